@@ -1,0 +1,847 @@
+using form;
+using game;
+using java.util;
+using kairo.unity.form;
+using kairo.unity.graph;
+using kairo.unity.graphics;
+using kairo.unity.math;
+using kairo.unity.surface;
+using kairo.unity.ui;
+using kairo.unity.util;
+using data;
+using ext.util;
+using main;
+using surface;
+using System;
+
+namespace form
+{
+	public partial class GameForm : MyFormBase
+	{
+		private void DrawVisibleFloorToggleButton(Graphics g, int floor, int x, int y)
+		{
+			Map map = apdat_.map_;
+			data.MapData mapData = apdat_.mapList_[map.dataId_];
+			int num = mapData.bottomFloor_ + floor - -2;
+			bool flag = visibleFloor_[floor];
+			apdat_.resGame_.DrawSeb(g, x, y, 12, num, flag ? 1 : 0);
+			// State 5 adds a badge beside the toggle. It counts expandable areas when expandMode_
+			// is 0 and addable areas when it is 1.
+			if (state_ == 5)
+			{
+				int num2 = (flag ? 25 : 18);
+				// The badge sits left of the toggle. The on and off sprites differ in width (25
+				// and 18), so the badge position follows the toggle state. It also moves by 1px
+				// every 10 frames to bob.
+				int num3 = x - num2 + 4 + loopCounter_ / 10 % 2;
+				int num4 = y;
+				apdat_.resGame_.DrawSebAnchor(g, num3, num4, 57, 4);
+				if (expandMode_ == 0)
+				{
+					apdat_.DrawNumImage(g, map.GetExpandableAreaNum(floor), 26, num3 - 9, num4 + 2, 4, false, 100);
+				}
+				else if (expandMode_ == 1)
+				{
+					apdat_.DrawNumImage(g, map.GetAddableAreaNum(floor), 26, num3 - 9, num4 + 2, 4, false, 100);
+				}
+			}
+			TutorialManager instance = TutorialManager.GetInstance();
+			if (instance.IsTutoring() && instance.GetTargetType() == 3)
+			{
+				apdat_.resCom_.DrawSeb(g, x - 25 - 8, y + 7, 4, loopCounter_);
+			}
+			// The touch id keeps the floor index in its low bits, so the handler can tell which
+			// floor's toggle was hit.
+			surface.GameView.AddTouch(g, 3, x - 25, y, 25, 14, 1507328 | floor);
+		}
+
+		private void DrawBuildModeButtons(Graphics g)
+		{
+			if (state_ != 1 && state_ != 7)
+			{
+				return;
+			}
+			// Each button's width and height are half of its sprite's size values. The row is
+			// centred: with VIEW_W 240 and a total width of 120, the first button starts at x 60.
+			g.PushOrigin(0, 0);
+			Seb seb = apdat_.resGame_.seb[2];
+			int maxFrame = seb.GetMaxFrame();
+			int[] array = new int[seb.GetMaxFrame()];
+			int[] array2 = new int[seb.GetMaxFrame()];
+			for (int i = 0; i < maxFrame; i++)
+			{
+				array[i] = seb.GetSprite(i, 0)[4] / 2;
+				array2[i] = seb.GetSprite(i, 0)[5] / 2;
+			}
+			int num = 0;
+			for (int j = 0; j < maxFrame; j++)
+			{
+				num += array[j];
+			}
+			int num2 = (VIEW_W - num) / 2;
+			int num3 = VIEW_H - array2[0] - 25;
+			int[][] array3 = new int[3][]
+			{
+				new int[2] { 0, 21 },
+				new int[2] { 1, 1 },
+				new int[2] { 2, 20 }
+			};
+			data.ChipModel chipModel = apdat_.chipModels_[buildNo_];
+			for (int k = 0; k < maxFrame; k++)
+			{
+				int num4 = array[k];
+				int num5 = array2[k];
+				Shortcut.Type type = (Shortcut.Type)array3[k][0];
+				// PAD entries only reserve space. They advance x without registering a shortcut.
+				if (type == Shortcut.Type.PAD)
+				{
+					num2 += num4;
+					continue;
+				}
+				Shortcut.AddShortcut(g, type, num2, num3, array3[k][1]);
+				num2 += num4;
+			}
+			g.PopOrigin();
+		}
+
+		private void DrawPopup(Graphics g)
+		{
+			// Popups are drawn only while this form is topmost. They move down with the building
+			// info panel, and move up 32px in state 0 while a mission is running, so they clear
+			// the mission frame.
+			if (apdat_.IsTopForm(this))
+			{
+				int num = VIEW_H;
+				if (IsBuildingInfoShow())
+				{
+					num += GetBuildingInfoOffsetY();
+				}
+				if (state_ == 0 && MissionManager.GetInstance().IsChallenging())
+				{
+					num -= 32;
+				}
+				PopupSystem.GetInstance().Draw(g, num);
+			}
+		}
+
+		public void DrawMissionFrame(Graphics g)
+		{
+			if (state_ != 0 || !apdat_.IsTopForm(this))
+			{
+				return;
+			}
+			MissionManager instance = MissionManager.GetInstance();
+			if (!instance.IsChallenging())
+			{
+				return;
+			}
+			int x = 8;
+			// The mission frame is 32px tall and sits at the bottom of the game view. It shifts by
+			// the same building-info offset that DrawPopup applies.
+			int num = view_.GetGameHeight() - 32;
+			if (IsBuildingInfoShow())
+			{
+				num += GetBuildingInfoOffsetY();
+			}
+			apdat_.resCom_.DrawSeb(g, x, num, 131);
+			g.PushFont(10);
+			instance.DrawProgressGauge(g, x + 15, num + 4);
+			int num2 = apdat_.DrawNumImage(g, apdat_.GetRealMonth() + "/" + apdat_.GetRealDay(), 133, x + 5, num + 1);
+			apdat_.resCom_.DrawSeb(g, x + 5 + num2 + 1, num + 1, 132);
+			g.SetColor(AppData.ColorWhite);
+			g.DrawString(instance.MakeTodayMissionTermText(), x + 113, num + 18, 2);
+			g.PopFont();
+			apdat_.resCom_.DrawSeb(g, x + 222, num - 3, 134);
+			surface.GameView.AddTouch(g, 39, x + 222, num - 3, 7, 7, 1966080, TouchOption.Create(134));
+		}
+
+		private void DrawTutorialFrame(Graphics g)
+		{
+			if (state_ != 0 || !apdat_.IsTopForm(this))
+			{
+				return;
+			}
+			TutorialManager instance = TutorialManager.GetInstance();
+			if (instance.IsTutoring())
+			{
+				instance.Draw(g, 10, view_.GetGameHeight() - 48);
+			}
+		}
+
+		private void DrawCustomerLevelUp(Graphics g)
+		{
+			if (state_ != 0 || !apdat_.IsTopForm(this))
+			{
+				return;
+			}
+			apdat_.DrawCustomerLevelUpPopup(g);
+		}
+
+		private void DrawFareUpPopup(Graphics g)
+		{
+			if (state_ != 0 || !apdat_.IsTopForm(this))
+			{
+				return;
+			}
+			apdat_.DrawFareUpPopup(g);
+		}
+
+		public void DrawFeverGauge(Graphics g)
+		{
+			int gameWidth = view_.GetGameWidth();
+			// The fever gauge and button sit below the floor toggles, which stack 14px per floor
+			// from y 65. With 3 floors the gauge is at y 107 and the button at y 117.
+			int y = 65 + apdat_.map_.GetFloorsNum() * 14;
+			apdat_.game_.DrawFeverGauge(g, gameWidth, y);
+		}
+
+		public void DrawFeverButton(Graphics g)
+		{
+			int x = view_.GetGameWidth() - 58 + 7;
+			int num = 65 + apdat_.map_.GetFloorsNum() * 14 + 10;
+			if (apdat_.game_.IsFeverTimeZone())
+			{
+				// During the fever time zone the button bobs 1px every 10 frames.
+				num += loopCounter_ / 10 % 2;
+			}
+			apdat_.game_.DrawFeverButton(g, x, num);
+		}
+
+		public void DrawFeverMeter(Graphics g)
+		{
+			if (state_ == 0 && apdat_.IsTopForm(this))
+			{
+				int x = (view_.GetGameWidth() - 100) / 2;
+				int y = 55;
+				apdat_.game_.DrawFeverMeter(g, x, y);
+			}
+		}
+
+		public void DrawParticles(Graphics g)
+		{
+			if (state_ == 0 && apdat_.IsTopForm(this))
+			{
+				ParticleSystem.GetInstance().Draw(g);
+			}
+		}
+
+		private void DrawPinchScaleForDebug(Graphics g)
+		{
+			if (!formMan_.IsPause() && !GamePad.GetInstance().hide_ && kairo.common.cfg.Config.DEBUG && (isPinch_ || pinchScaleFrame_ < 40))
+			{
+				// The flag is cleared on every draw. The overlay therefore stays only while
+				// pinching sets it again, or while pinchScaleFrame_ is below 40.
+				isPinch_ = false;
+				g.ClearClip();
+				g.SetRenderMode(1, 128, 128);
+				g.SetColor(0, 0, 0);
+				g.FillRect(0f, 14f, 25f, 14f);
+				g.SetRenderMode();
+				g.SetColor(255, 255, 255);
+				g.DrawString(scale_ + "%", 25f, 15f, 4);
+			}
+		}
+
+		private void DrawTouchedPosForDebug(Graphics g)
+		{
+			if (kairo.common.cfg.Config.DEBUG && touchedChip_ != null)
+			{
+				g.PushFont(10);
+				g.SetColor(AppData.ColorWhite);
+				g.DrawStringBold(string.Concat(touchedChip_.floor_, ", (", touchedChip_.xi_, ", ", touchedChip_.yi_, "), ", touchedChip_.landId_, ", ", touchedChip_.GetModel().name_), 0f, view_.GetGameHeight() - 20, AppData.ColorBlack);
+				g.PopFont();
+			}
+		}
+
+		private void GetLayoutMethod(out int width, out int height, out Image.Format format, out Image.Filter filterMode)
+		{
+			width = GetGameWidth();
+			height = GetGameHeight();
+			format = Image.Format.SCREEN_B;
+			filterMode = Image.Filter.NEAREST;
+		}
+
+		private bool DynamicRender(Graphics g, Offscreen offscreen)
+		{
+			// Drawing is skipped only when no redraw was requested, the offscreen already holds an
+			// image, and the form is inactive. An empty offscreen is always filled.
+			if (!shouldDraw_ && !offscreen.IsEmpty && !Active())
+			{
+				return false;
+			}
+			// VIEW_W and VIEW_H are overwritten with the game size for this frame. The finally
+			// block restores them and ends the paint even if drawing throws.
+			int vIEW_W = VIEW_W;
+			int vIEW_H = VIEW_H;
+			try
+			{
+				VIEW_W = GetGameWidth();
+				VIEW_H = GetGameHeight();
+				g.ClipRect(VIEW_X, VIEW_Y, VIEW_W, VIEW_H, true);
+				DrawBackground(g);
+				// Which states pass true decides whether the cursor chip is looked up in
+				// build/replace mode (1, 7) or states 3 and 8.
+				MapChip mapChip = GetCursorChip(state_ == 1 || state_ == 3 || state_ == 7 || state_ == 8);
+				if (mapChip != null && mapChip.GetBuilding() != null)
+				{
+					Building building = mapChip.GetBuilding();
+					// A chip that belongs to a building is replaced by the building's own chip.
+					// Frames and buttons then anchor to the building, not to the touched cell.
+					mapChip = building.mapchip_;
+				}
+				bool flag = mapChip != null;
+				if (flag && state_ == 1)
+				{
+					// Both counters wrap every 20 frames only in build state. The preview sprite
+					// is drawn while buildBlinkWait_ is below 10, so it blinks 10 frames on and 10
+					// off.
+					buildBlinkWait_ = (buildBlinkWait_ + 1) % 20;
+					buildTouchFrame_ = (buildTouchFrame_ + 1) % 20;
+				}
+				// Z-sorted objects are rebuilt each frame. Select frames inserted before Zsort are
+				// sorted together with the map objects.
+				apdat_.ClearZSortObjects();
+				int x = VIEW_X - camX_;
+				int y = VIEW_Y - camY_;
+				if (mapChip != null)
+				{
+					data.ChipModel model = mapChip.GetModel();
+					int floor = mapChip.floor_;
+					int num = model.sizeWidth_;
+					int num2 = model.sizeHeight_;
+					if (mapChip.building_ != null)
+					{
+						// A placed building's footprint comes from its chip grid rather than the
+						// model size. mapchips_ is indexed [row][column].
+						num = mapChip.building_.mapchips_[0].Length;
+						num2 = mapChip.building_.mapchips_.Length;
+					}
+					// The chip's xi_/yi_ is the far corner of the footprint, so the frame starts
+					// size-1 cells back. For example, a 2x3 building at (5,7) starts at (4,5).
+					int start_x = mapChip.xi_ - num + 1;
+					int start_y = mapChip.yi_ - num2 + 1;
+					DrawSelectFrame(g, floor, start_x, start_y, num, num2, flag, x, y);
+				}
+				MakeZObjects(g);
+				apdat_.Zsort();
+				apdat_.DrawZSortObjects(g);
+				if (apdat_.GetPriority() == 0)
+				{
+					DrawOverlayTopAlpha(g);
+				}
+				Map map = apdat_.maps_[0];
+				if (state_ == 0)
+				{
+					if (mapChip != null)
+					{
+						DrawBuildingButtons(g, mapChip, false, x, y);
+					}
+				}
+				else if ((state_ == 1 || state_ == 7) && mapChip != null)
+				{
+					data.ChipModel chipModel = apdat_.chipModels_[buildNo_];
+					int num3 = global::main.AppData.ClampMin(buildDir_, 0);
+					if (chipModel.type_ == 6)
+					{
+						// Stairs (type 6) use two frames per direction. The lower part uses
+						// buildDir_*2 and the upper-floor part uses the next frame.
+						num3 = buildDir_ * 2;
+					}
+					else if (chipModel.type_ == 7)
+					{
+						num3 = map.GetFloorChipFrame(mapChip.floor_);
+					}
+					int height = mapChip.GetModel(false).height_;
+					// The first pass draws the effect of each nearby building on the model being
+					// placed. A positive value uses frame 3 with ball frame 1, and a negative
+					// value uses frame 4 with ball frame 2. The building being replaced is
+					// ignored.
+					Vector<Building> aroundBuildings = map.GetAroundBuildings(mapChip.floor_, mapChip.xi_, mapChip.yi_, chipModel.sizeWidth_, chipModel.sizeHeight_, 2, false, -1, null);
+					foreach (Building item in aroundBuildings)
+					{
+						if (state_ == 7 && item == replaceBuilding_)
+						{
+							continue;
+						}
+						data.AffinityData affinityData = apdat_.SearchChipModelAffinity(item.model_.id_, chipModel.id_);
+						if (affinityData == null)
+						{
+							continue;
+						}
+						int right = AffinityData.GetValue(affinityData, 2);
+						MapChip mapChip2 = item.mapchip_;
+						DrawSelectFrame(g, mapChip2.floor_, mapChip2.xi_, mapChip2.yi_, right > 0 ? 3 : 4, x, y - mapChip2.GetModel(false).height_);
+						DrawBallLine(g, mapChip.drawX_ + 30, mapChip.drawY_ + 15 - height, mapChip2.drawX_ + 30, mapChip2.drawY_ + 15 - mapChip2.GetModel(false).height_, x, y, right > 0 ? 1 : 2);
+					}
+					// The second pass collects the effect of the placed model on its neighbours as
+					// bits: 1 for positive and 2 for negative. A marker over the cursor then shows
+					// 12 for both, 11 for positive only and 8 for negative only.
+					int num4 = 0;
+					foreach (Building item2 in aroundBuildings)
+					{
+						if (state_ == 7 && item2 == replaceBuilding_)
+						{
+							continue;
+						}
+						data.AffinityData affinityData2 = apdat_.SearchChipModelAffinity(chipModel.id_, item2.model_.id_);
+						if (affinityData2 != null)
+						{
+							bool flag2 = global::data.AffinityData.GetValue(affinityData2, 2) > 0;
+							if (flag2)
+							{
+								num4 |= 1;
+							}
+							else
+							{
+								num4 |= 2;
+							}
+							MapChip mapChip3 = item2.mapchip_;
+							DrawBallLine(g, mapChip.drawX_ + 30, mapChip.drawY_ + 15 - height, mapChip3.drawX_ + 30, mapChip3.drawY_ + 15 - mapChip3.GetModel(false).height_, x, y, flag2 ? 0 : 2);
+						}
+					}
+					if (num4 != 0)
+					{
+						int start_frame = 8;
+						if (BitUtil.Check(num4, 1) && BitUtil.Check(num4, 2))
+						{
+							start_frame = 12;
+						}
+						else if (BitUtil.Check(num4, 1))
+						{
+							start_frame = 11;
+						}
+						DrawSelectFrame(g, mapChip.floor_, mapChip.xi_, mapChip.yi_, start_frame, x, y - height + 35);
+					}
+					if (chipModel.IsAroundParamUp())
+					{
+						Vector<MapChip> aroundMapChips = map.GetAroundMapChips(mapChip.floor_, mapChip.xi_, mapChip.yi_, chipModel.sizeWidth_, chipModel.sizeHeight_, 1, -1);
+						foreach (MapChip item3 in aroundMapChips)
+						{
+							Building building2 = item3.building_;
+							// Neighbours that carry both flags 16 and 2048, other than the
+							// building being replaced, get frame 2. Every other nearby cell gets
+							// frame 6.
+							DrawSelectFrame(g, item3.floor_, item3.xi_, item3.yi_, (building2 != null && building2 != replaceBuilding_ && building2.model_.Check(16) && building2.model_.Check(2048)) ? 2 : 6, x, y - item3.GetModel(false).height_);
+						}
+					}
+					if (buildBlinkWait_ < 10)
+					{
+						if (chipModel.type_ == 8)
+						{
+							apdat_.resChip_.DrawSeb(g, mapChip.drawX_ + x, mapChip.drawY_ + y - height, chipModel.seb_, num3, 0);
+							apdat_.resChip_.DrawSeb(g, mapChip.drawX_ + x, mapChip.drawY_ + y - height, chipModel.seb_, num3, 2);
+						}
+						else
+						{
+							Seb seb = apdat_.resChip_.seb[chipModel.seb_];
+							int layersNum = seb.GetLayersNum();
+							for (int i = 0; i < layersNum; i++)
+							{
+								int[] array = seb.GetSprite(num3, i);
+								// Layers whose sprite entry [1] is negative are treated as empty
+								// and skipped.
+								if (array[1] >= 0)
+								{
+									apdat_.resChip_.DrawSeb(g, mapChip.drawX_ + x, mapChip.drawY_ + y - height, chipModel.seb_, num3, i);
+								}
+							}
+						}
+					}
+					int start_frame2 = 9;
+					int[] buildArea = GetBuildArea(mapChip, chipModel);
+					bool flag3 = false;
+					if (chipModel.type_ == 8)
+					{
+						flag3 = IsBuildElevatorPossible(mapChip.floor_, buildArea);
+					}
+					else
+					{
+						flag3 = IsBuildPossible(buildNo_, mapChip.floor_, buildArea);
+						// Stairs also need room on the floor above, in the area shifted by the
+						// stair offset. If that area is blocked, the footprint is marked with
+						// frame 10 instead of 9.
+						if (flag3 && chipModel.type_ == 6)
+						{
+							int[] buildArea2 = GetBuildArea(mapChip, chipModel, true);
+							flag3 = IsBuildPossible(buildNo_, mapChip.floor_ + 1, buildArea2);
+						}
+					}
+					if (!flag3)
+					{
+						start_frame2 = 10;
+					}
+					DrawSelectFramesInArea(g, buildArea, mapChip.floor_, start_frame2, x, y - height);
+					if (chipModel.type_.IsAny(6, 8))
+					{
+						int[] upFloorStairOffset = Map.GetUpFloorStairOffset(chipModel, buildDir_);
+						int num5 = upFloorStairOffset[0];
+						int num6 = upFloorStairOffset[1];
+						int[] cellCenter = map.GetCellCenter(mapChip.xi_ + num5, mapChip.yi_ + num6);
+						if (buildBlinkWait_ < 10)
+						{
+							if (chipModel.type_ == 6)
+							{
+								apdat_.resChip_.DrawSeb(g, cellCenter[0] - 30 + x, cellCenter[1] - 15 + y - Map.floorHeight_ * (mapChip.floor_ + 1) + (12 - height), chipModel.seb_, num3 + 1);
+							}
+							else if (chipModel.type_ == 8)
+							{
+								apdat_.resChip_.DrawSeb(g, cellCenter[0] - 30 + x, cellCenter[1] - 15 + y - Map.floorHeight_ * (mapChip.floor_ + 1) + (12 - height), chipModel.seb_, num3, 0);
+								apdat_.resChip_.DrawSeb(g, cellCenter[0] - 30 + x, cellCenter[1] - 15 + y - Map.floorHeight_ * (mapChip.floor_ + 1) + (12 - height), chipModel.seb_, num3, 2);
+							}
+						}
+						buildArea = GetBuildArea(mapChip, chipModel, true);
+						DrawSelectFramesInArea(g, buildArea, mapChip.floor_ + 1, start_frame2, x, y - height);
+					}
+					DrawFloorLabel(g, mapChip.floor_, mapChip.drawX_ + 30 + x, mapChip.drawY_ + 29 - mapChip.GetModel(false).height_ - 5 + y);
+					DrawBuildingButtons(g, mapChip, flag3, x, y);
+					if (state_ == 1 && !chipModel.IsInifinity())
+					{
+						int buildStock = chipModel.GetBuildStock();
+						int x2 = mapChip.drawX_ - 7 + 60 + x;
+						// The stock count rises by 29px for each extra row of the model, so it
+						// stays above tall footprints.
+						int y2 = mapChip.drawY_ - 8 - mapChip.GetModel(false).height_ - (chipModel.sizeHeight_ - 1) * 29 + y;
+						apdat_.DrawNumImage(g, LT("×<0>", buildStock), 78, x2, y2, 2);
+					}
+					if (!chipModel.Check(8192))
+					{
+						int num7 = mapChip.drawX_ + 30;
+						int num8 = mapChip.drawY_ + 15;
+						// The direction arrow moves 15px x 7px toward the facing side. It then
+						// moves further for larger models: 15px per extra column, and 22px or
+						// 7.5px per extra row depending on direction.
+						if (buildDir_ == 0)
+						{
+							num7 += 15;
+							num8 -= 7;
+							num7 += (chipModel.sizeWidth_ - 1) * 30 / 2;
+							num8 -= (chipModel.sizeHeight_ - 1) * 22;
+						}
+						else if (buildDir_ == 1)
+						{
+							num7 += 15;
+							num8 += 7;
+							num7 += (chipModel.sizeWidth_ - 1) * 30 / 2;
+							num8 -= (chipModel.sizeHeight_ - 1) * 15 / 2;
+						}
+						else if (buildDir_ == 2)
+						{
+							num7 -= 15;
+							num8 += 7;
+							num7 -= (chipModel.sizeWidth_ - 1) * 30 / 2;
+							num8 -= (chipModel.sizeHeight_ - 1) * 15 / 2;
+						}
+						else if (buildDir_ == 3)
+						{
+							num7 -= 15;
+							num8 -= 7;
+							num7 -= (chipModel.sizeWidth_ - 1) * 30 / 2;
+							num8 -= (chipModel.sizeHeight_ - 1) * 22;
+						}
+						num7 += x;
+						num8 += y;
+						num8 -= mapChip.GetModel(false).height_;
+						apdat_.resGame_.DrawSeb(g, num7, num8, 55, buildDir_);
+					}
+				}
+				DrawRouteSelectionMessage(g, x, y);
+				DrawExpandableAreas(g, x, y);
+				DrawPlatformExpandableAreas(g, x, y);
+				DrawFloorExpandableAreas(g, x, y);
+				DrawExpandConstructGauge(g, x, y);
+				DrawPlatformDirSelection(g, x, y);
+				DrawFingerCursor(g, mapChip, x, y);
+				DrawPresentPopup(g, x, y);
+				// Passenger counts on running trains are drawn only in state 0 and only when save
+				// slot 50 is 0.
+				if (state_ == 0 && apdat_.save_.ints[50] == 0)
+				{
+					TrainManager.GetInstance().DrawRunningTrainsPassengerNum(g, x, y);
+				}
+				g.ClearClip();
+			}
+			finally
+			{
+				canvas_.EndPaint(g);
+				VIEW_W = vIEW_W;
+				VIEW_H = vIEW_H;
+			}
+			return true;
+		}
+
+		private void DrawBallLine(Graphics g, int sx, int sy, int ex, int ey, int offX, int offY, int frame)
+		{
+			int num = ex - sx;
+			int num2 = ey - sy;
+			for (int i = 0; i < 6; i++)
+			{
+				// Six balls are placed at easing steps 0 to 5, which include both end points.
+				int num3 = Graph.Easing(sx, ex, 5, i);
+				int num4 = Graph.Easing(sy, ey, 5, i);
+				apdat_.resGame_.DrawSeb(g, num3 + offX, num4 + offY, 59, frame);
+			}
+		}
+
+		private int[] GetBuildArea(MapChip chip, data.ChipModel model, bool isUpFloor = false)
+		{
+			int num = chip.xi_;
+			int num2 = chip.yi_;
+			int num3 = model.sizeWidth_;
+			int num4 = model.sizeHeight_;
+			// Stairs take one extra cell along their facing direction. For directions 1 and 2 the
+			// origin also shifts one cell, because areas extend toward lower indices.
+			if (model.type_ == 6)
+			{
+				if (buildDir_ == 0)
+				{
+					num4++;
+				}
+				else if (buildDir_ == 1)
+				{
+					num++;
+					num3++;
+				}
+				else if (buildDir_ == 2)
+				{
+					num2++;
+					num4++;
+				}
+				else if (buildDir_ == 3)
+				{
+					num3++;
+				}
+				// The upper-floor area starts at the stair offset and moves one cell back toward
+				// the lower part. Models with flag 262144 are limited there to a depth of 2 cells.
+				if (isUpFloor)
+				{
+					int[] upFloorStairOffset = Map.GetUpFloorStairOffset(model, buildDir_);
+					num += upFloorStairOffset[0];
+					num2 += upFloorStairOffset[1];
+					if (buildDir_ == 0)
+					{
+						num2++;
+					}
+					else if (buildDir_ == 1)
+					{
+						num--;
+					}
+					else if (buildDir_ == 2)
+					{
+						num2--;
+					}
+					else if (buildDir_ == 3)
+					{
+						num++;
+					}
+					if (model.Check(262144))
+					{
+						if (buildDir_ == 0)
+						{
+							num4 = 2;
+						}
+						else if (buildDir_ == 1)
+						{
+							num3 = 2;
+						}
+						else if (buildDir_ == 2)
+						{
+							num4 = 2;
+						}
+						else if (buildDir_ == 3)
+						{
+							num3 = 2;
+						}
+					}
+				}
+			}
+			return new int[4] { num, num2, num3, num4 };
+		}
+
+		private void DrawSelectFramesInArea(Graphics g, int[] area, int floor, int selectFrame, int offX, int offY)
+		{
+			int num = area[0];
+			int num2 = area[1];
+			int num3 = area[2];
+			int num4 = area[3];
+			// Areas are walked from their origin toward lower x and y. The origin is the far
+			// corner, just as in the cursor footprint.
+			for (int num5 = num2; num5 > num2 - num4; num5--)
+			{
+				for (int num6 = num; num6 > num - num3; num6--)
+				{
+					DrawSelectFrame(g, floor, num6, num5, selectFrame, offX, offY);
+				}
+			}
+		}
+
+		private void DrawSelectFrame(Graphics g, int floor, int xi, int yi, int selectFrame, int offX, int offY)
+		{
+			int[] cellCenter = apdat_.GetCellCenter(xi, yi);
+			// Floors are raised by floorHeight_ each, so a cell's frame moves up by floor *
+			// floorHeight_.
+			apdat_.resGame_.DrawSeb(g, cellCenter[0] - 30 + offX, cellCenter[1] - 15 + offY - Map.floorHeight_ * floor, 0, selectFrame);
+		}
+
+		private void DrawBackground(Graphics g)
+		{
+			if (apdat_.timezoneColorEnable_)
+			{
+				g.SetColor(timeZoneColors_[1]);
+			}
+			else
+			{
+				g.SetColor(140, 220, 255);
+			}
+			g.FillRect(VIEW_X, VIEW_Y, VIEW_W, VIEW_H);
+		}
+
+		private void DrawSelectFrame(Graphics g, int floor, int xi, int yi, int width, int height, bool drawsSelectFrame, int offX, int offY)
+		{
+			Map map = apdat_.maps_[0];
+			for (int i = 0; i < height; i++)
+			{
+				for (int j = 0; j < width; j++)
+				{
+					MapChip mapChip = map.GetMapChipAt(floor, xi + j, yi + i);
+					DrawSelectFrame(g, mapChip, drawsSelectFrame, offX, offY);
+				}
+			}
+		}
+
+		private void DrawSelectFrame(Graphics g, MapChip selChip, bool drawsSelectFrame, int offX, int offY)
+		{
+			if (selChip != null && state_ != 1 && state_ != 6 && state_ != 4 && state_ != 5 && state_ != 7 && drawsSelectFrame && (state_ == 3 || cursorHideWait_ > 0) && (state_ == 3 || state_ == 8 || IsSelectable(selChip)))
+			{
+				data.ChipModel model = selChip.GetModel(false);
+				int num = selChip.drawY_ - model.height_;
+				int draw_frame = 1;
+				if (state_ == 3)
+				{
+					draw_frame = 0;
+				}
+				// A depth of parent depth + 999 makes the frame sort in front of the parent
+				// object.
+				apdat_.InsertZSortObject(0, 9, selChip.GetParent().depth_ + 999, 0, draw_frame, selChip.drawX_ + offX, num + offY);
+			}
+		}
+
+		private void DrawFingerCursor(Graphics g, MapChip selChip, int offX, int offY)
+		{
+			if (!apdat_.IsTopForm(this) || state_ == 1 || state_ == 3 || state_ == 7)
+			{
+				return;
+			}
+			if (selChip != null && IsSelectable(selChip) && cursorHideWait_ > 0 && !trackingFocus_ && state_ != 6)
+			{
+				apdat_.resCom_.DrawSeb(g, selChip.drawX_ + 30 + offX, selChip.drawY_ + 15 + offY - selChip.GetModel(false).height_, 0);
+			}
+			else if (trackingFocus_ && catchHuman_ != null)
+			{
+				apdat_.resCom_.DrawSeb(g, catchHuman_.drawX_, catchHuman_.drawY_ - 30 - 10, 0);
+			}
+		}
+
+		private void DrawPresentPopup(Graphics g, int offX, int offY)
+		{
+			apdat_.DrawPresentPopup(g, offX, offY);
+		}
+
+		private void DrawOverlayTopAlpha(Graphics g)
+		{
+			Seb seb = apdat_.resGame_.seb[24];
+			int num = seb.GetSprite(0, 0)[5];
+			apdat_.DrawSebScale(g, 0, 0, seb, 0, VIEW_W, VIEW_H);
+		}
+
+		private void DrawFloorLabel(Graphics g, int floor, int x, int y)
+		{
+			Map map = apdat_.maps_[0];
+			data.MapData mapData = apdat_.mapList_[map.dataId_];
+			int num = mapData.bottomFloor_ + floor - -2;
+			apdat_.resGame_.DrawSebAnchor(g, x, y, 11, num, 2);
+		}
+
+		private void DrawBuildingButtons(Graphics g, MapChip selChip, bool isBuildPossible, int offX, int offY)
+		{
+			data.ChipModel chipModel;
+			if (state_ == 0 && IsSelectable(selChip))
+			{
+				chipModel = selChip.GetModel();
+			}
+			else
+			{
+				if (state_ != 1 && state_ != 7)
+				{
+					return;
+				}
+				chipModel = apdat_.chipModels_[buildNo_];
+			}
+			// All buttons share one row above the model. The row rises by 29px per cell of the
+			// larger model side.
+			int num = Math.Max(chipModel.sizeWidth_, chipModel.sizeHeight_);
+			if (state_ == 1)
+			{
+				int num2 = selChip.drawX_ + 30 - 43 + offX;
+				int num3 = selChip.drawY_ - num * 29 - 20 + offY;
+				apdat_.resGame_.DrawSeb(g, num2, num3, 13, 2);
+				AddTouch(g, 5, num2, num3, 24, 24, 65558, TouchOption.Create().Margin(10, 10, 10, 10));
+			}
+			if (isBuildPossible)
+			{
+				int num4 = selChip.drawX_ + 30 - 12 + offX;
+				int num5 = selChip.drawY_ - num * 29 - 20 + offY;
+				apdat_.resGame_.DrawSeb(g, num4, num5, 13, 0);
+				AddTouch(g, 5, num4, num5, 24, 24, 65556, TouchOption.Create().Margin(10, 10, 10, 10));
+			}
+			if ((state_ == 1 || state_ == 7) && !chipModel.Check(8192))
+			{
+				int num6 = selChip.drawX_ + 30 + 19 + offX;
+				int num7 = selChip.drawY_ - num * 29 - 20 + offY;
+				apdat_.resGame_.DrawSeb(g, num6, num7, 13, 3);
+				AddTouch(g, 5, num6, num7, 24, 24, 65566, TouchOption.Create().Margin(10, 10, 10, 10));
+			}
+			if (state_ == 0 && IsSelectable(selChip) && !selChip.IsConstructing() && !chipModel.Check(8388608) && cursorHideWait_ > 0)
+			{
+				int num8 = selChip.drawX_ + 30 + 9 + offX;
+				int num9 = selChip.drawY_ - num * 29 - 20 + offY;
+				apdat_.resGame_.DrawSeb(g, num8, num9, 13, 4);
+				AddTouch(g, 5, num8, num9, 24, 24, 65561, TouchOption.Create().Margin(10, 10, 10, 10));
+			}
+			if (state_ == 0 && IsSelectable(selChip) && chipModel.Check(512) && chipModel.Check(2048) && cursorHideWait_ > 0)
+			{
+				int num10 = selChip.drawX_ + 30 - 33 + offX;
+				int num11 = selChip.drawY_ - num * 29 - 20 + offY;
+				apdat_.resGame_.DrawSeb(g, num10, num11, 13, 1);
+				AddTouch(g, 5, num10, num11, 24, 24, 65562, TouchOption.Create().Margin(10, 10, 10, 10));
+			}
+		}
+
+		private void DrawRouteSelectionMessage(Graphics g, int offX, int offY)
+		{
+			if (state_ != 0)
+			{
+				return;
+			}
+			Map map = apdat_.maps_[0];
+			foreach (Platform platform in map.platforms_)
+			{
+				if (platform.Route == -1 && visibleFloor_[platform.floor_])
+				{
+					int[] areaCenter = map.GetAreaCenter(platform.floor_, new Rect(platform.xi_, platform.yi_, platform.width_, platform.height_));
+					int num = areaCenter[0] + offX;
+					int num2 = areaCenter[1] + offY;
+					if (KairoMath.CheckHitRect(num - 44, num2 - 12, 88, 24, 0, 0, VIEW_W, VIEW_H))
+					{
+						apdat_.resGame_.DrawSebAnchor(g, num, num2, 14, 34);
+						g.SetColor(AppData.ColorBlack);
+						g.DrawString("路线选择", num - 1, num2 - 3, 34);
+						// The touch id holds areaId_ + floor_*1000 in its low bits. For example,
+						// area 15 on floor 2 gives 2015. Since + binds tighter than |, the sum is
+						// computed first.
+						AddTouch(g, 3, num - 44, num2 - 12, 88, 23, 1769472 | platform.areaId_ + platform.floor_ * 1000);
+					}
+				}
+			}
+		}
+	}
+}

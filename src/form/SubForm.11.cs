@@ -1,0 +1,964 @@
+using System;
+using kairo.unity;
+using kairo.unity.util;
+using kairo.unity.form;
+using kairo.unity.ui;
+using kairo.unity.surface;
+using kairo.unity.graph;
+using java.util;
+using system.billing;
+using system.billing.ui;
+using surface;
+using form;
+using main;
+using data;
+using ext.util;
+
+namespace form
+{
+	public partial class SubForm : MyFormBase
+	{
+		/// <summary>
+		/// Advances the reward event; only the confirm pulse, held at frame 40, grants the reward
+		/// and closes the dialog. Returns false only when the final Pop does.
+		/// </summary>
+		private bool UpdateEventGet()
+		{
+			apdat_.resCom_.seb[TYPE_ITEM_BOX].Frame();
+
+			// Holding the confirm key runs four steps per call, so the animation plays at four
+			// times speed.
+			int num = 1;
+			if(canvas_.CheckKeyState(1048576))
+			{
+				num = 4;
+			}
+
+			for(int i = 0;i < num;i ++)
+			{
+				frame_ ++;
+			// Frame is clamped at 40, so once there, every later call repeats the pulse check
+			// until confirm is pressed.
+			if(frame_ > 40)
+				{
+					frame_ = 40;
+					if(canvas_.CheckKeyPulse(1048576))
+					{
+						// array1_ holds type, index and amount. Type selects the target: 0 money,
+						// 1 coin, 2 point, 3 car stock, 4 build stock, 5 item stock. Any other
+						// type grants nothing but still closes the dialog.
+						int type = array1_[0];
+						int index = array1_[1];
+						int value = array1_[2];
+
+						if(type == 0)
+						{
+							apdat_.AddMoney(value,false);
+						}
+						else if(type == 1)
+						{
+							apdat_.AddCoin(value);
+						}
+						else if(type == 2)
+						{
+							apdat_.AddPoint(value,false);
+						}
+						else if(type == 3)
+						{
+							// For types 3 to 5, index must be valid for the matching model list,
+							// or the lookup throws before anything is granted.
+							CarModel model = apdat_.carModels_[index];
+							model.AddStock(value);
+						}
+						else if(type == 4)
+						{
+							ChipModel model = apdat_.chipModels_[index];
+							model.AddBuildStock(value);
+						}
+						else if(type == 5)
+						{
+							ItemData model = apdat_.itemData_[index];
+							model.AddStock(value);
+						}
+
+						// The save dialog is pushed before this one is popped, so it follows the
+						// reward screen.
+						if(save_) Push(new SubForm(6));
+
+						return Pop();
+					}
+				}
+			}
+
+			return true;
+		}
+
+		/// <summary>
+		/// Draws the same reward that UpdateEventGet grants, so both must read array1_ the same
+		/// way.
+		/// </summary>
+		private void DrawEventGet(Graphics g,int x,int y)
+		{
+			int type = array1_[0];
+			int index = array1_[1];
+
+			resEvent_.DrawSeb(g,x + 115,y + 9,4);
+
+			DrawGetObj(g,type,index,x + 115,y + 9);
+
+			apdat_.DrawChara(g,x + TYPE_TRAIN_DEVELOP_CONFIRM,y + 126,TYPE_BALANCE_REPORT,loopCounter_,34,200);
+			apdat_.DrawChara(g,x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM,y + 126,TYPE_BALANCE_REPORT,loopCounter_,TYPE_RESEARCH,200);
+
+			// With bool1_ set, a white overlay fades from 255 to 0 over the first 10 frames as a
+			// flash-in.
+			if(bool1_)
+			{
+				int value = (int) Graph.Easing(255,0,10,frame_,-100);
+
+				Lib.FillAlpha(g,AppData.ColorWhite,x,y,EventBgWidth,EventBgHeight,value);
+			}
+		}
+
+		/// <summary>
+		/// value is an index into the model list for types 3 to 5 and is ignored for the currency
+		/// types.
+		/// </summary>
+		private void DrawGetObj(Graphics g,int type,int value,int x,int y)
+		{
+			if(type == 0)
+			{
+				apdat_.resCom_.DrawSebAnchor(g,x,y + TYPE_TRAIN_DEVELOP_CONFIRM,34,34);
+			}
+			else if(type == 1)
+			{
+				apdat_.resCom_.DrawSebAnchor(g,x,y + TYPE_TRAIN_DEVELOP_CONFIRM,TYPE_PLATFORM_SELECT,34);
+			}
+			else if(type == 2)
+			{
+				apdat_.resCom_.DrawSebAnchor(g,x,y + TYPE_TRAIN_DEVELOP_CONFIRM,TYPE_MAP_LOAD,34);
+			}
+			else if(type == 3)
+			{
+				CarModel model = apdat_.carModels_[value];
+
+				apdat_.DrawCar(g,x + 15,y + 57,model.seb_,2,model,TYPE_MAP_LOAD);
+			}
+			else if(type == 4)
+			{
+				ChipModel model = apdat_.chipModels_[value];
+
+				DrawChipModel(g,x,y,model);
+			}
+			else if(type == 5)
+			{
+				ItemData model = apdat_.itemData_[value];
+
+				int ax = x - 16;
+				int ay = y + TYPE_TRAIN_DEVELOP_CONFIRM - 16;
+
+				DrawItemIcon(g,model,ax,ay,false,false,false,false);
+			}
+
+			return ;
+		}
+
+		/// <summary>
+		/// Multi-tile models are drawn at a different scale, and the offsets scale with it so the
+		/// model stays anchored to the bottom of the 64x64 clip.
+		/// </summary>
+		private void DrawChipModel(Graphics g,int x,int y,ChipModel model)
+		{
+			int scale = SHOP_SELECT_MENU_SIZE;
+
+			if(model.sizeWidth_ > 1 || model.sizeHeight_ > 1)
+			{
+				scale = TYPE_MAP_LOAD;
+			}
+
+			g.ClipRect(x - TYPE_MAIL,y + 3,64,64,true);
+			DrawScaledChipModel(g,model,x - 30 * scale / SHOP_SELECT_MENU_SIZE,y + 3 + 64 - TYPE_RESEARCH_MENU * scale / SHOP_SELECT_MENU_SIZE,scale);
+			// Pops the clip set by ClipRect above; the two calls must stay paired.
+			g.PopClip();
+		}
+
+		private void InitEventRecruit()
+		{
+			// array1_[0] must be a valid index into characters_.
+			chara_ = apdat_.characters_[array1_[0]];
+		}
+
+		private void DrawEventRecruit(Graphics g,int x,int y)
+		{
+			resEvent_.DrawSeb(g,x + 115,y + 9,4);
+			apdat_.DrawHuman(g,x + 115 + 25,y + 9 + TYPE_PAY_COST,2,loopCounter_,chara_,200,-1);
+			apdat_.DrawFukidashi(
+				g,"雇佣",AppData.ColorBlack,
+				x + 115 - TYPE_MAP_LEVEL_UP,
+				y - 1 + loopCounter_ / 10 % 2,
+				DLGID_HIGHSPEED_MODE_RENTAL,20,
+				TYPE_ITEM_BOX,34,
+				false,0
+			);
+			apdat_.DrawChara(g,x + TYPE_RECRUIT_SELECT,y + 112,TYPE_YEARLY_REPORT,loopCounter_,TYPE_RESEARCH,SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g,x + 185,y + 112,44,loopCounter_,34,SHOP_SELECT_MENU_SIZE);
+		}
+
+		private void InitEventUseItem()
+		{
+			// The item index is array1_[1], not array1_[0] as in the hiring and move-in events.
+			item_ = apdat_.itemData_[array1_[1]];
+			// Rewinds the effect animation so every item use replays it from the start.
+			apdat_.resCom_.seb[123].SetCurFrame(0);
+		}
+
+		private bool UpdateEventUseItem()
+		{
+			int num = 1;
+			if(canvas_.CheckKeyState(1048576))
+			{
+				num = 4;
+			}
+
+			Seb seb = apdat_.resCom_.seb[123];
+
+			for(int i = 0;i < num;i++)
+			{
+				// The effect only advances after a delay and stops on its last frame instead of
+				// looping.
+				if(frame_ > TYPE_RECRUIT_SELECT && seb.GetCurFrame() < seb.GetMaxFrame() - 1)
+				{
+					seb.Frame();
+				}
+
+				frame_ ++;
+
+				// The dialog closes by itself once frame_ reaches DialogBoxHeight. No key press is
+				// needed.
+				if(frame_ >= DialogBoxHeight)
+				{
+					frame_ = DialogBoxHeight;
+
+					return Pop();
+				}
+			}
+
+			return true;
+		}
+
+		private void DrawEventUseItemText(Graphics g,int x,int y)
+		{
+			x ++;
+			y += 132;
+
+			Lib.FillBox(g,x,y,228,76,AppData.ColorWhite);
+			TextLayout.Draw(g,eventText_,x,y,228,76,Lib.GetColorOfRGB(30,30,30),6,34);
+
+			GameView.AddTouch(6);
+		}
+
+		private void DrawEventUseItem(Graphics g,int x,int y)
+		{
+			apdat_.DrawChara(g,x + 67,y + 112,TYPE_TARGET_CUSTOMER_SELECT,loopCounter_,TYPE_RESEARCH,SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g,x + 85,y + 112,TYPE_TARGET_CUSTOMER_SELECT,loopCounter_,34,SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g,x + 144,y + 112,TYPE_CAMERA_MOVE,loopCounter_,TYPE_TOWN_DEVELOP_CONFIRM,SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g,x + 163,y + 112,TYPE_CAMERA_MOVE,loopCounter_,TYPE_TARGET_CUSTOMER_SELECT,SHOP_SELECT_MENU_SIZE);
+
+			// The icon starts rising at frame 15 and moves up 24 pixels over 20 frames.
+			int itemy = (int) Graph.Easing(0,-24,20,frame_ - 15,SHOP_SELECT_MENU_SIZE);
+
+			// The icon is solid before frame 30, then blinks on even frames until the effect takes
+			// over.
+			if(frame_ < 30 || frame_ < TYPE_RECRUIT_SELECT && frame_ % 2 == 0)
+			{
+				DrawItemIcon(g,item_,x + SHOP_SELECT_MENU_SIZE + 1,y + TYPE_BACKGROUND_LOAD + itemy,false,false,false,false);
+			}
+
+			if(frame_ >= TYPE_RECRUIT_SELECT)
+			{
+				apdat_.resCom_.DrawSeb(g,x + 115,y + TYPE_BACKGROUND_LOAD + itemy,123);
+			}
+
+			// The white fade-out over the scene starts later and takes 20 frames.
+			int value = (int) Graph.Easing(0,255,20,frame_ - TYPE_PLATFORM_SELECT,SHOP_SELECT_MENU_SIZE);
+
+			Lib.FillAlpha(g,AppData.ColorWhite,x,y,EventBgWidth,131,value);
+		}
+
+		private void InitEventMove()
+		{
+			int index = array1_[0];
+			chara_ = apdat_.characters_[index];
+			// Starting pose and character set for the move-in scene; the update loop changes them
+			// at fixed frames.
+			value2_ = 6;
+			value3_ = 126;
+			text_ = string.Empty;
+		}
+
+		/// <summary>
+		/// Runs the move-in scene as a frame-keyed timeline. Confirm can skip it at any frame.
+		/// </summary>
+		private bool UpdateEventMove()
+		{
+			int num = 1;
+			if(canvas_.CheckKeyState(1048576))
+			{
+				num = 4;
+			}
+
+			for(int i = 0;i < num;i++)
+			{
+				frame_ ++;
+				// Wraps before int overflow; value4_ drives the background characters' animation.
+				value4_ = (value4_ + 1) % int.MaxValue;
+
+				if(frame_ < 20)
+				{
+					// The newcomer walks in from x 220 to 147 during the first 20 frames.
+					value1_ = (int) Graph.Easing(220,147,20,frame_,80);
+				}
+				else if(frame_ == 20)
+				{
+					value2_ = 2;
+				}
+				else if(frame_ == 30)
+				{
+					text_ = "您好";
+				}
+				else if(frame_ >= TYPE_TRAIN_DEVELOP_CONFIRM && frame_ <= 40)
+				{
+					value4_ = 0;
+				}
+				else if(frame_ == 40)
+				{
+					text_ = string.Empty;
+					value3_ = TYPE_CAMERA_MOVE;
+				}
+				else if(frame_ == TYPE_RECRUIT_SELECT)
+				{
+					value3_ = 127;
+				}
+				else if(frame_ == TYPE_MAP_LOAD)
+				{
+					value3_ = TYPE_TARGET_CUSTOMER_SELECT;
+				}
+				else if(frame_ == TYPE_LOBI)
+				{
+					text_ = "移居了!";
+				}
+				else if(frame_ == 80)
+				{
+					value3_ = TYPE_YEARLY_REPORT;
+				}
+
+				// The skip check sits inside the loop, so with the key held it runs on each of the
+				// four sub-steps.
+				if(canvas_.CheckKeyPulse(1048576))
+				{
+					return Pop();
+				}
+			}
+
+			return true;
+		}
+
+		private void DrawEventMove(Graphics g,int x,int y)
+		{
+			apdat_.DrawChara(g,x + TYPE_TRAIN_SET_APPLY,y + DLGID_HIGHSPEED_MODE_RENTAL,value3_,value4_,TYPE_RESEARCH,SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g,x + 72,y + DLGID_HIGHSPEED_MODE_RENTAL,value3_,value4_,TYPE_TARGET_CUSTOMER_SELECT,SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g,x + DLGID_LAYOFF,y + DLGID_HIGHSPEED_MODE_RENTAL,value3_,value4_,TYPE_TOWN_DEVELOP_CONFIRM,SHOP_SELECT_MENU_SIZE);
+
+			apdat_.DrawHuman(g,x + value1_,y + DLGID_HIGHSPEED_MODE_RENTAL,value2_,loopCounter_,chara_,SHOP_SELECT_MENU_SIZE,-1);
+
+			// An empty text_ hides the speech bubble between lines.
+			if(text_.Length > 0)
+			{
+				DrawFukidashi(g,text_,x + value1_,y + TYPE_TOWN_DEVELOP_COMPLETE + loopCounter_ / 10 % 2,AppData.ColorBlue);
+			}
+		}
+
+		private void DrawEventMoveText(Graphics g,int x,int y)
+		{
+			x ++;
+			y += 132;
+
+			g.SetColor(255,255,255);
+			Lib.FillBox(g,x,y,228,76,-1);
+			// Reveals the text top-down, 76 pixels over 40 frames.
+			int value = (int) Graph.Easing(0,76,40,frame_,0);
+			g.PushClip(x,y,228,value);
+			TextLayout.Draw(g,eventText_,x,y,228,76,Lib.GetColorOfRGB(30,30,30),6,34);
+			g.PopClip();
+
+			// Until frame 80 a touch only advances. After that the prompt icon appears and the
+			// touch closes.
+			if(frame_ < 80)
+			{
+				GameView.AddTouch(6);
+			}
+			else
+			{
+				apdat_.resCom_.DrawSeb(g,x + DialogBoxWidth,y + 68,TYPE_ITEM_BOX);
+				GameView.AddTouch(2);
+			}
+		}
+
+		/// <summary>
+		/// Draws four category tabs. Each tab registers a touch with id 131072 OR its index, so the
+		/// index is recovered from the low bits.
+		/// </summary>
+		private void DrawBuildTabs(Graphics g,int dx,int dy)
+		{
+			g.PushFont(10);
+
+			for(int i = 0;i < 4;i++)
+			{
+				int x = dx + i * TYPE_RECRUIT_SELECT;
+				int y = dy;
+
+				bool focus = i == select_;
+
+				apdat_.resCom_.DrawSeb(g,x,y,17,focus ? 0 : 1);
+
+				g.SetColor(focus ? AppData.ColorBlack : AppData.ColorWhite);
+				g.DrawString(ChipModel.CATEGORY_STR[i],x + 11 * 2,y + 9 + 1,34);
+
+				// boolArray_ marks a tab that has something new.
+				if(boolArray_[i])
+				{
+					DrawSeb(g,x,y - 5,3,CoinShopBoxHeight);
+				}
+
+				GameView.AddTouch(g,3,x,y,44,19,131072 | i,TouchOption.Create().Margin(0,0,0,0));
+			}
+
+			g.PopFont();
+		}
+
+		private void DrawBuildListBoxRender(Graphics g,int index,int x,int y)
+		{
+			DrawBuildBox(g,index,x,y);
+		}
+
+		private void DrawBuildBox(Graphics g,int index,int x,int y)
+		{
+			// aryList_ holds one list of chip model indices per tab, and select_ picks the current
+			// tab.
+			int imodel = (int) ((Vector<object>) aryList_[select_]).ElementAt(index);
+			ChipModel model = apdat_.chipModels_[imodel];
+
+			apdat_.resCom_.DrawSeb(g,x,y,18);
+
+			g.ClipRect(x + 2,y + 2,98,53,true);
+
+			int scale = TYPE_MAP_LOAD;
+
+			// Only 1x1 models use the larger scale, the same rule as DrawChipModel.
+			if(model.sizeWidth_ == 1 && model.sizeHeight_ == 1)
+			{
+				scale = SHOP_SELECT_MENU_SIZE;
+			}
+
+			DrawScaledChipModel(g,model,x + TYPE_TRADER_SELECT - 30 * scale / SHOP_SELECT_MENU_SIZE,y + 57 - TYPE_RESEARCH_MENU * scale / SHOP_SELECT_MENU_SIZE - 3,scale);
+
+			g.PopClip();
+
+			if(model.new_)
+			{
+				apdat_.resCom_.DrawSeb(g,x + 1,y + 2,CoinShopBoxHeight);
+			}
+
+			// Models with unlimited stock hide the stock count.
+			if(!model.IsInifinity())
+			{
+				apdat_.DrawNumImage(g,"×" + model.GetBuildStock(),78,x + SHOP_SELECT_MENU_SIZE,y + 3,4,false,SHOP_SELECT_MENU_SIZE);
+			}
+
+			if(bool1_)
+			{
+				g.PushFont(10);
+				g.SetColor(AppData.ColorWhite);
+
+				if(model.addNumLevelInterval_ > 0)
+				{
+					g.DrawStringBold(LT("城镇Lv<0>1个",model.addNumLevelInterval_),
+						x + 3,y + 4,Color(87,87,87,255));
+				}
+
+				if(model.attribute_ != 0)
+				{
+					DrawAttributeIcon(g,model.attribute_,x + 1,y + TYPE_MAIL_BOX);
+
+					string str = AppData.AttributeStrs[model.attribute_];
+					g.DrawStringBold(LT("<0>系",str),
+						x + 103 * 1 - 85,y + 34,Color(87,87,87,255));
+				}
+
+				g.PopFont();
+			}
+
+			// The name is shown only for the selected box, and only while its marker (786432 OR
+			// index) is active.
+			if(index == select2_)
+			{
+				if(GameView.CheckMarker(11,786432|index))
+				{
+					g.SetColor(AppData.ColorWhite);
+					g.DrawStringBold(model.name_,x + TYPE_TRADER_SELECT,y + TYPE_MAIL,AppData.ColorBlack,2);
+				}
+			}
+
+			{
+				int price = model.GetPrice();
+				int numSeb = GetPriceSeb(price,1);
+				int numWidth = 17 + apdat_.GetNumImageWidth(price,numSeb,SHOP_SELECT_MENU_SIZE);
+
+				apdat_.resCom_.DrawSeb(g,x + TYPE_TRADER_SELECT - numWidth / 2,y + TYPE_RECRUIT_SELECT,34);
+				apdat_.DrawNumImage(g,Comma(price),numSeb,x + TYPE_TRADER_SELECT + numWidth / 2,y + TYPE_ITEM_BOX,4,false,SHOP_SELECT_MENU_SIZE);
+
+				// Darkens the box when the price can't be paid or the stock is used up, and the
+				// build is greyed out.
+				if(!apdat_.CheckMoney(price) || (!model.IsInifinity() && model.GetBuildStock() <= 0))
+				{
+					Lib.FillAlpha(g,Lib.BLACK,x,y,BUILD_BUTTON_WIDTH,57,64);
+				}
+			}
+		}
+
+		private void DrawItemShopBox(Graphics g,ItemData item,int x,int y)
+		{
+			Lib.FillBox(g,x,y,ItemShopBoxWidth,34,new int[]{
+				Lib.GetColorOfRGB(129,191,185),
+				Lib.GetColorOfRGB(193,245,241),
+			});
+
+			DrawItemIcon(g,item,x + 2 - 1,y + (2 - 1),true,false,true,true);
+
+			g.PushFont(10);
+			g.SetColor(66,66,66);
+			g.DrawString(item.name_,x + TYPE_TRAIN_DEVELOP_CONFIRM,y + 4);
+			g.PopFont();
+
+			apdat_.resCom_.DrawSeb(g,x + TYPE_TRAIN_DEVELOP_CONFIRM,y + 18,SHOP_SELECT_MENU_SIZE,item.dayOfWeek_);
+
+			// The price color switches when points are not enough.
+			int priceColor = apdat_.CheckPoint(item.GetPrice()) ? TYPE_TRAIN_PLACE : 220 * 1 - 108;
+
+			int swidth = apdat_.DrawNumImage(g,Comma(item.GetPrice()),priceColor,x + BUILD_BUTTON_WIDTH,y + 21,4,false,SHOP_SELECT_MENU_SIZE);
+
+			apdat_.resCom_.DrawSebAnchor(g,x + BUILD_BUTTON_WIDTH - swidth - 3,y + 18,TYPE_MAP_LOAD,4);
+		}
+
+		private void DrawItemExpainBox(Graphics g,int x,int y,ItemData item)
+		{
+			Lib.FillBox(g,x,y,217,40,new int[]{
+				Color(157,157,157,255),AppData.ColorWhite,
+			});
+
+			g.PushFont(10);
+			g.SetColor(DLGID_RENEW,DLGID_RENEW,DLGID_RENEW);
+			g.DrawString(item.explain_,x + 108,y + 20,34);
+			g.PopFont();
+		}
+
+		private void DrawCoinShopBox(Graphics g,ItemData item,int x,int y)
+		{
+			// Category 1 is a coin pack drawn with its amount; category 2 shows the name split on
+			// "<br>" and centered vertically.
+			Lib.FillBox(g,x,y,CoinShopBoxWidth,CoinShopBoxHeight,new int[]{
+				Lib.GetColorOfRGB(245,245,245),
+				Lib.GetColorOfRGB(187,187,187),
+			});
+
+			if(item.category_ == 1)
+			{
+				DrawCoinOnStand(g,x + TYPE_PLATFORM_SELECT,y + 19);
+
+				int numWidth2 = apdat_.GetNumImageWidth(item.num_,TYPE_TRAIN_SET_APPLY,SHOP_SELECT_MENU_SIZE) + 1 + 12;
+
+				apdat_.DrawNumImage(g,item.num_,TYPE_TRAIN_SET_APPLY,x + TYPE_PLATFORM_SELECT - numWidth2 / 2 + 1,y + 14,1,false,SHOP_SELECT_MENU_SIZE);
+				apdat_.resCom_.DrawSebAnchor(g,x + TYPE_PLATFORM_SELECT + numWidth2 / 2 + 1,y + 14,TYPE_MESSAGE_BOX,4);
+			}
+			else if(item.category_ == 2)
+			{
+				string[] strs = StringUtil.Split(item.name_,"<br>");
+
+				int fontHeight = g.GetFont().GetHeight() + 3;
+				// Total height minus the trailing gap. For example, 2 lines with an 11 px font
+				// give 2*14-3 = 25.
+				int strHeight = strs.Length * fontHeight - 3;
+
+				g.PushFont(9);
+				g.SetColor(255,255,255);
+
+				for(int i = 0;i < strs.Length;i++)
+				{
+					g.DrawStringBold(
+						strs[i],
+						x + TYPE_PLATFORM_SELECT,y + (CoinShopBoxHeight - strHeight) / 2 + i * fontHeight - 2,
+						Lib.GetColorOfRGB(TYPE_RECRUIT_SELECT,TYPE_RECRUIT_SELECT,TYPE_RECRUIT_SELECT),34
+					);
+				}
+
+				g.PopFont();
+			}
+
+			Lib.FillBox(g,x + 1,y + 44,108,20,Lib.GetColorOfRGB(143,143,143));
+
+			// Currency 1 is coins, 2 is a store purchase, 3 is an ad reward, 4 is a review reward.
+			if(item.currency_ == 1)
+			{
+				int costNum = apdat_.GetCoinPrice(item.num_);
+				int numSeb = GetPriceSeb(costNum,1);
+				int numWidth = 15 + apdat_.GetNumImageWidth(costNum,numSeb,SHOP_SELECT_MENU_SIZE);
+
+				apdat_.resCom_.DrawSeb(g,x + (CoinShopBoxWidth - numWidth) / 2,y + TYPE_ITEM_BOX,34);
+				apdat_.DrawNumImage(g,Comma(costNum),numSeb,x + (CoinShopBoxWidth + numWidth) / 2 + 1,y + TYPE_HIGHSCORE,4,false,SHOP_SELECT_MENU_SIZE);
+			}
+			else if(item.currency_ == 2)
+			{
+				// The store product id is built from the item's price value.
+				BillingItem billItem = MyBilling.GetInstance().GetItem("item_" + item.GetPrice() + "_case0");
+
+				string str = billItem.GetPrice();
+				// Shows placeholder text until the store returns a price string.
+				str = str.Length > 0 ? str : "￥---";
+				g.SetColor(AppData.ColorWhite);
+				g.DrawString(str,x + TYPE_PLATFORM_SELECT,y + TYPE_MESSAGE_BOX,34);
+			}
+			else if(item.currency_ == 3)
+			{
+				if(!apdat_.IsAdEnabled())
+				{
+					g.SetColor(255,255,255);
+					g.DrawString("免费",x + TYPE_PLATFORM_SELECT,y + TYPE_MESSAGE_BOX,34);
+				}
+			}
+			else if(item.currency_ == 4)
+			{
+				if(!apdat_.HasReviewedCoinGotten())
+				{
+					g.SetColor(255,255,255);
+					g.DrawString("免费",x + TYPE_PLATFORM_SELECT,y + TYPE_MESSAGE_BOX,34);
+				}
+			}
+
+			// A second pass draws covering overlays on top of the price row drawn above.
+			if(item.currency_ == 3)
+			{
+				if(apdat_.IsAdEnabled())
+				{
+					Lib.FillAlpha(g,Lib.BLACK,x + 1,y + 1,108,TYPE_BACKGROUND_LOAD);
+
+					// Time left on the ad cooldown is split into zero-padded h/m/s. For example,
+					// 3,723,000 ms gives 01, 02, 03.
+					long timeMillis = AppData.AD_TIME_MILLIS - apdat_.GetAdElapsedTimeMillis();
+					int timeHour = (int) (timeMillis / 1000 / 60 / 60);
+					int timeMinute = (int) (timeMillis / 1000 / 60 % 60);
+					int timeSecond = (int) (timeMillis / 1000 % 60);
+					string timeHourStr = StringUtil.FormatString(string.Empty + timeHour,2,'0');
+					string timeMinuteStr = StringUtil.FormatString(string.Empty + timeMinute,2,'0');
+					string timeSecondStr = StringUtil.FormatString(string.Empty + timeSecond,2,'0');
+
+					g.PushFont(10);
+					g.SetColor(255,255,255);
+					g.DrawString(LT("剩余 <0>时间<1>分<2>秒",timeHourStr + "\t" + timeMinuteStr + "\t" + timeSecondStr),x + TYPE_PLATFORM_SELECT,y + TYPE_SHOP_SELECT,34);
+					g.PopFont();
+				}
+			}
+			else if(item.currency_ == 4)
+			{
+				if(apdat_.IsReviewed())
+				{
+					Lib.FillAlpha(g,Lib.BLACK,x + 1,y + 1,108,TYPE_BACKGROUND_LOAD);
+
+					g.PushFont(10);
+					g.SetColor(255,255,255);
+					g.DrawString("非常感谢",x + TYPE_PLATFORM_SELECT,y + TYPE_SHOP_SELECT,34);
+					g.PopFont();
+				}
+			}
+
+			// The sale badge is drawn last so it sits on top of every overlay.
+			if(item.category_ == 1)
+			{
+				if(apdat_.IsCostSale(3))
+				{
+					DrawSeb(g,x,y,3,107);
+				}
+			}
+
+			return ;
+		}
+
+		private void DrawCoinOnStand(Graphics g,int x,int y)
+		{
+			apdat_.resCom_.DrawSebAnchor(g,x,y + 25,TYPE_TRADER_SELECT,66);
+			apdat_.resCom_.DrawSeb(g,x,y,TYPE_ITEM_BUY);
+		}
+
+		/// <summary>
+		/// Rebuilds ary1_ as rows of mark, source, parameter and value. A null building leaves it
+		/// empty.
+		/// </summary>
+		private void UpdateBuildInfoCombinationStrs()
+		{
+			ary1_ = new Vector();
+
+			if(building_ == null)
+			{
+				return ;
+			}
+
+			foreach(int[] wk in building_.affinityList_)
+			{
+				int index = wk[0];
+				int value = wk[1];
+
+				AffinityData data = apdat_.affinityData_[index];
+
+				// Effect type 5 and parameter slot 5 appear only for rented buildings, and the
+				// same rule is used in every block below.
+				if(data.effectType_ == 5 && !building_.IsRent())
+				{
+					continue;
+				}
+
+				((Vector) ary1_).Add(new string[]{
+					AffinityData.GetMark(data),
+					AffinityData.GetModelName(data),
+					AffinityData.GetEffect(data),
+					AffinityData.GetValueStr(data,value),
+				});
+			}
+
+			foreach(int imodel in building_.aroundParamUpChips_)
+			{
+				ChipModel model = apdat_.chipModels_[imodel];
+
+				for(int k = 0;k < 6;k++)
+				{
+					if(k == 5 && !building_.IsRent())
+					{
+						continue;
+					}
+
+					int param = model.aroundParams_[k];
+
+					if(param <= 0) continue;
+
+					((Vector) ary1_).Add(new string[]{
+						"○",
+						model.name_,ChipModel.PARAM_NAMES[k],
+						"+" + param + "%",
+					});
+				}
+			}
+
+			if(building_.Check(1))
+			{
+				for(int l = 0;l < 6;l++)
+				{
+					// These penalty rows skip parameters 3 and 4. The next block skips 1 and 4.
+					if(l == 3 || l == 4)
+					{
+						continue;
+					}
+
+					if(l == 5 && !building_.IsRent())
+					{
+						continue;
+					}
+
+					((Vector) ary1_).Add(new string[]{
+						"×",
+						"难过街",ChipModel.PARAM_NAMES[l],
+						"-" + DLGID_RENEW + "%",
+					});
+				}
+			}
+
+			if(building_.Check(2))
+			{
+				for(int l = 0;l < 6;l++)
+				{
+					if(l == 1 || l == 4)
+					{
+						continue;
+					}
+
+					if(l == 5 && !building_.IsRent())
+					{
+						continue;
+					}
+
+					((Vector) ary1_).Add(new string[]{
+						"×",
+						building_.model_.goodLocation_ == 0 ? "站点相性" : "候车厅相性",
+						ChipModel.PARAM_NAMES[l],"-" + 30 + "%",
+					});
+				}
+			}
+
+			if(building_.GetSeasonBonus() > 0)
+			{
+				((Vector) ary1_).Add(new string[]{
+					"○","季节奖励",ChipModel.PARAM_NAMES[0],
+					"+" + building_.GetSeasonBonus(),
+				});
+			}
+
+			for(var i = 0;i < 6;i++)
+			{
+				int param = building_.GetTradersParam(i);
+
+				if(param == 0) continue;
+
+				((Vector) ary1_).Add(new string[]{
+					"○","业者奖励",ChipModel.PARAM_NAMES[i],
+					"+" + LT(ChipModel.PARAM_RATE_FORMATS[i],param),
+				});
+			}
+
+			{
+				int param = building_.GetMapAttributeValue();
+
+				if(param > 0)
+				{
+					((Vector) ary1_).Add(new string[]{
+						string.Empty,LT("<0>の<1>值",apdat_.map_.GetMapData().name_ + "\t" + AppData.AttributeStrs[building_.model_.attribute_]),string.Empty,
+						"+" + param,
+					});
+				}
+			}
+		}
+
+		private void UpdateBuildInfoEquipmentParamStrs()
+		{
+			ary2_ = new Vector();
+
+			if(building_ == null)
+			{
+				return ;
+			}
+
+			int quality = building_.GetEquipmentParam(0);
+			int stock = building_.GetEquipmentParam(1);
+			int charge = building_.GetEquipmentParam(2);
+			int rent = building_.GetEquipmentParam(5);
+
+			if(quality > 0)
+			{
+				((Vector) ary2_).Add(new string[]{
+					"品质",
+					LT("+<0>%",quality),
+				});
+			}
+
+			if(stock > 0 && building_.GetStockMax() > 0)
+			{
+				((Vector) ary2_).Add(new string[]{
+					"库存",
+					LT("+<0>",stock),
+				});
+			}
+
+			if(charge > 0 && building_.GetCharge() > 0)
+			{
+				((Vector) ary2_).Add(new string[]{
+					"使用",
+					LT("+<0>%",charge),
+				});
+			}
+
+			if(rent > 0 && building_.GetRent() > 0)
+			{
+				((Vector) ary2_).Add(new string[]{
+					"租金",
+					LT("+<0>%",rent),
+				});
+			}
+
+			return ;
+		}
+
+		/// <summary>
+		/// Note that a null building_ leaves the item list empty even though only the item is read.
+		/// </summary>
+		private void UpdateItemParamStrs(ItemData item)
+		{
+			ary3_ = new Vector();
+
+			if(building_ == null)
+			{
+				return ;
+			}
+
+			int quality = item.paramQualityRate_;
+			int stock = item.paramStock_;
+			int charge = item.paramChargeRate_;
+			int rent = item.paramRentRate_;
+
+			if(quality > 0)
+			{
+				((Vector) ary3_).Add(new string[]{
+					ChipModel.PARAM_NAMES[0],
+					LT("+<0>%",quality),
+				});
+			}
+
+			if(stock > 0)
+			{
+				((Vector) ary3_).Add(new string[]{
+					ChipModel.PARAM_NAMES[1],
+					LT("+<0>",stock),
+				});
+			}
+
+			if(charge > 0)
+			{
+				((Vector) ary3_).Add(new string[]{
+					ChipModel.PARAM_NAMES[2],
+					LT("+<0>%",charge),
+				});
+			}
+
+			if(rent > 0)
+			{
+				((Vector) ary3_).Add(new string[]{
+					ChipModel.PARAM_NAMES[5],
+					LT("+<0>%",rent),
+				});
+			}
+
+		}
+
+		private void DrawRankStars(Graphics g,int x,int y,int rank,int max,int padding = 0)
+		{
+			for(int i = 0;i < max;i++)
+			{
+				apdat_.resCom_.DrawSeb(g,
+					x + i * (11 + padding),y,
+					79,i < rank ? 0 : 1
+				);
+			}
+
+			return ;
+		}
+
+		private void DrawBuildInfoListBox(Graphics g,int index,int x,int y)
+		{
+			// Row layout follows UpdateBuildInfoCombinationStrs: mark, source, parameter name,
+			// value right-aligned.
+			string[] s = ((Vector) ary1_).ElementAt(index) as string[];
+
+			g.SetColor(TYPE_MAP_LOAD,TYPE_MAP_LOAD,TYPE_MAP_LOAD);
+			g.DrawString(s[0],x,y);
+			g.DrawString(s[1],x + 16,y);
+			g.SetColor(24,80,243);
+			g.DrawString(s[2],x + 48 * 3 - 32,y);
+			g.SetColor(TYPE_MAP_LOAD,TYPE_MAP_LOAD,TYPE_MAP_LOAD);
+			g.DrawString(s[3],x + 188,y,4);
+		}
+	}
+}
