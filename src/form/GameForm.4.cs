@@ -1,22 +1,22 @@
 using System;
-using bririlin.common.gl;
-using bririlin.common.geom;
+using kairo.common.gl;
+using kairo.common.geom;
 using data;
-using bririlin.common.cfg;
+using kairo.common.cfg;
 using cfg;
 using game;
 using main;
-using bririlin.common.sound;
+using kairo.common.sound;
 using ext.util;
 using java.io;
 using java.util;
-using bririlin.common.kaomoji;
-using bririlin.unity.ui;
-using bririlin.unity.graphics;
+using kairo.common.kaomoji;
+using kairo.unity.ui;
+using kairo.unity.graphics;
 using proto.rd;
-using bririlin.unity.math;
-using bririlin.unity.surface;
-using bririlin.util;
+using kairo.unity.math;
+using kairo.unity.surface;
+using kairo.util;
 
 namespace form
 {
@@ -51,7 +51,7 @@ namespace form
 
 				// Culls with a 66x73 box around the marker, which covers the anchor sprite bobbing
 				// above the center.
-				if (!BririlinMath.CheckHitRect(scx - 33, scy - 55, 66, 73, 0, 0, VIEW_W, VIEW_H)) {
+				if (!KairoMath.CheckHitRect(scx - 33, scy - 55, 66, 73, 0, 0, VIEW_W, VIEW_H)) {
 					continue;
 				}
 
@@ -103,7 +103,7 @@ namespace form
 					int scx = center[0] + offX;
 					int scy = center[1] + offY;
 
-					if (!BririlinMath.CheckHitRect(scx - 33, scy - 55, 66, 73, 0, 0, VIEW_W, VIEW_H)) {
+					if (!KairoMath.CheckHitRect(scx - 33, scy - 55, 66, 73, 0, 0, VIEW_W, VIEW_H)) {
 						continue;
 					}
 
@@ -151,7 +151,7 @@ namespace form
 					int scx = center[0] + offX;
 					int scy = center[1] + offY;
 
-					if (!BririlinMath.CheckHitRect(scx - 33, scy - 55, 66, 73, 0, 0, VIEW_W, VIEW_H)) {
+					if (!KairoMath.CheckHitRect(scx - 33, scy - 55, 66, 73, 0, 0, VIEW_W, VIEW_H)) {
 						continue;
 					}
 
@@ -183,7 +183,7 @@ namespace form
 				int scx = center[0] - 21 + offX;
 				int scy = center[1] - 21 + offY;
 
-				if (!BririlinMath.CheckHitRect(scx, scy, 42, 7, 0, 0, VIEW_W, VIEW_H)) {
+				if (!KairoMath.CheckHitRect(scx, scy, 42, 7, 0, 0, VIEW_W, VIEW_H)) {
 					continue;
 				}
 				// Progress percent assumes construction ends at frame 2000; frame 1000 gives 50.
@@ -386,7 +386,7 @@ namespace form
 				Seb sprite = (Seb)apdat_.resBody_.seb[seb];
 				int[] bounds = apdat_.GetBRectSeb(sprite, x, y, frame);
 				// Culls on the sprite's real bounding rect for this frame rather than a fixed box.
-				if (!BririlinMath.CheckHitRect(bounds[0], bounds[1], bounds[2], bounds[3],
+				if (!KairoMath.CheckHitRect(bounds[0], bounds[1], bounds[2], bounds[3],
 				                            VIEW_X, VIEW_Y, VIEW_W, VIEW_H)) {
 					continue;
 				}

@@ -1,24 +1,24 @@
 using System;
-using bririlin.unity.graphics;
+using kairo.unity.graphics;
 using data;
 using form;
 using game;
-using bririlin.unity.m3d4.util3d;
-using bririlin.unity;
+using kairo.unity.m3d4.util3d;
+using kairo.unity;
 using java.util;
-using bririlin.common.cfg;
+using kairo.common.cfg;
 using ext.util;
-using bririlin.unity.ui;
-using bririlin.unity.util;
-using bririlin.unity.media;
-using bririlin.unity.surface;
+using kairo.unity.ui;
+using kairo.unity.util;
+using kairo.unity.media;
+using kairo.unity.surface;
 using main;
 
 namespace form
 {
 	public partial class GameForm : global::form.MyFormBase
 	{
-		public void MakeZMapChips(global::bririlin.unity.ui.Graphics g, global::game.Map map)
+		public void MakeZMapChips(global::kairo.unity.ui.Graphics g, global::game.Map map)
 		{
 			int offsetX = global::form.GameForm.VIEW_X - camX_;
 			int offsetY = global::form.GameForm.VIEW_Y - camY_;
@@ -62,7 +62,7 @@ namespace form
 						if (mapChip.building_ == null)
 						{
 							global::data.ChipModel model = mapChip.GetModel();
-							global::bririlin.unity.ui.Seb chipSeb = this.apdat_.resChip_.seb[model.seb_];
+							global::kairo.unity.ui.Seb chipSeb = this.apdat_.resChip_.seb[model.seb_];
 							rect = this.apdat_.GetBRectSeb(chipSeb, drawX, drawY, mapChip.GetFrame());
 							left = rect[0];
 							top = rect[1];
@@ -72,7 +72,7 @@ namespace form
 						else
 						{
 							global::data.ChipModel model = mapChip.GetModel();
-							global::bririlin.unity.ui.Seb chipSeb = this.apdat_.resChip_.seb[model.seb_];
+							global::kairo.unity.ui.Seb chipSeb = this.apdat_.resChip_.seb[model.seb_];
 							rect = this.apdat_.GetBRectSeb(chipSeb, drawX, drawY, mapChip.GetFrame());
 							left = rect[0];
 							top = rect[1];
@@ -253,10 +253,10 @@ namespace form
 					{
 						frame = this.loopCounter_ % this.apdat_.resChip_.seb[seb].GetMaxFrame();
 					}
-					if (global::bririlin.common.cfg.Config.DEBUG && global::cfg.MyConfig.DEBUG_GAME_FORM)
+					if (global::kairo.common.cfg.Config.DEBUG && global::cfg.MyConfig.DEBUG_GAME_FORM)
 					{
 						this.apdat_.InsertZSortObject((int)chip.landId_, 3, chip.depth_ + 1, 77, (int)chip.landId_, x + 30, y - 15, 0, alpha, color);
-						if (global::bririlin.unity.util.BitUtil.Check(chip.flag_, 2))
+						if (global::kairo.unity.util.BitUtil.Check(chip.flag_, 2))
 						{
 							color = global::form.MyFormBase.Color(255, 0, 0, 255);
 						}
@@ -636,7 +636,7 @@ namespace form
 					if (buildingModel.id_ == 172)
 					{
 						int charaSebIndex = 46;
-						global::bririlin.unity.ui.Seb charaSeb = this.apdat_.resBody_.seb[charaSebIndex];
+						global::kairo.unity.ui.Seb charaSeb = this.apdat_.resBody_.seb[charaSebIndex];
 						int maxFrame = charaSeb.GetMaxFrame();
 						// Model 172 places its corner character at x+70 when the frame is 2, and
 						// at x-10 otherwise.
@@ -684,14 +684,14 @@ namespace form
 					{
 						int presentX = x + 30;
 						// The present bobs 6 pixels up and down along a sine of loopCounter_*6.
-						int presentY = y - 20 - 13 * (buildingModel.sizeHeight_ - 1) + (int)(global::bririlin.unity.m3d4.util3d.FastMath.Sin((float)(loopCounter_ * 6)) * 6f);
+						int presentY = y - 20 - 13 * (buildingModel.sizeHeight_ - 1) + (int)(global::kairo.unity.m3d4.util3d.FastMath.Sin((float)(loopCounter_ * 6)) * 6f);
 						if (apdat_.GetPriority() == 0)
 						{
 							apdat_.InsertZSortObject(0, 9, chip.depth_ + 998, 10, 0, presentX, presentY);
 						}
 						apdat_.InsertZSortObject(0, 9, chip.depth_ + 999, 8, 0, presentX, presentY);
 						global::game.MapChip presentChip = building.mapchip_;
-						AddTouch(g, 3, presentX - 16, presentY - 16, 32, 32, 1835008, global::bririlin.unity.surface.TouchOption.Create(new int[]
+						AddTouch(g, 3, presentX - 16, presentY - 16, 32, 32, 1835008, global::kairo.unity.surface.TouchOption.Create(new int[]
 						{
 							presentChip.floor_,
 							presentChip.xi_,
@@ -722,13 +722,13 @@ namespace form
 						// night animation for the whole of hour 0.
 						if (this.apdat_.GetHour() == 6 && this.apdat_.GetMinute() < 20)
 						{
-							global::bririlin.unity.ui.Seb morningSeb = this.apdat_.resGame_.seb[52];
+							global::kairo.unity.ui.Seb morningSeb = this.apdat_.resGame_.seb[52];
 							int morningMaxFrame = morningSeb.GetMaxFrame();
 							this.apdat_.InsertZSortObject(0, 9, chip.depth_ + 999, 52, loopCounter_ % morningMaxFrame, x + 5, y - 15);
 						}
 						else if (this.apdat_.GetHour() == 0)
 						{
-							global::bririlin.unity.ui.Seb nightSeb = this.apdat_.resGame_.seb[53];
+							global::kairo.unity.ui.Seb nightSeb = this.apdat_.resGame_.seb[53];
 							int nightMaxFrame = nightSeb.GetMaxFrame();
 							this.apdat_.InsertZSortObject(0, 9, chip.depth_ + 999, 53, loopCounter_ % nightMaxFrame, x + 5, y - 15);
 						}
@@ -741,7 +741,7 @@ namespace form
 			}
 		}
 
-		private void DrawVisitorList(global::bririlin.unity.ui.Graphics g, int x, int y, global::game.MapChip chip)
+		private void DrawVisitorList(global::kairo.unity.ui.Graphics g, int x, int y, global::game.MapChip chip)
 		{
 			int capacity = chip.GetModel().capacity_;
 			if (capacity <= 0)

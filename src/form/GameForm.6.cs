@@ -7,11 +7,11 @@ using game;
 
 using data;
 
-using bririlin.common.cfg;
-using bririlin.unity.form;
-using bririlin.unity.surface;
-using bririlin.unity.util;
-using bririlin.unity.ui;
+using kairo.common.cfg;
+using kairo.unity.form;
+using kairo.unity.surface;
+using kairo.unity.util;
+using kairo.unity.ui;
 
 using main;
 
@@ -20,7 +20,7 @@ using surface;
 using ext.util;
 
 using UnityEngine;
-using Bririlin=bririlin.unity.math.BririlinMath;
+using Bririlin=kairo.unity.math.KairoMath;
 using Rect=ext.util.Rect;
 
 	public partial class GameForm : MyFormBase {

@@ -1,9 +1,9 @@
 using ext.util;
 using game;
 using java.util;
-using bririlin.unity.ui;
-using bririlin.unity;
-using bririlin.unity.form;
+using kairo.unity.ui;
+using kairo.unity;
+using kairo.unity.form;
 using main;
 using System;
 using data;

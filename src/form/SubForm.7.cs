@@ -7,10 +7,10 @@ using ext.util;
 using game;
 using data;
 using surface;
-using bririlin.unity.form;
-using bririlin.unity.surface;
-using bririlin.unity.ui;
-using bririlin.unity.graph;
+using kairo.unity.form;
+using kairo.unity.surface;
+using kairo.unity.ui;
+using kairo.unity.graph;
 using main;
 
 namespace form

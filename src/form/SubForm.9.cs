@@ -1,11 +1,11 @@
 using UnityEngine;
 using form;
-using bririlin.unity.form;
-using bririlin.unity.ui;
-using bririlin.unity.surface;
-using bririlin.unity.util;
-using bririlin.unity.io;
-using bririlin.unity.graph;
+using kairo.unity.form;
+using kairo.unity.ui;
+using kairo.unity.surface;
+using kairo.unity.util;
+using kairo.unity.io;
+using kairo.unity.graph;
 using java.util;
 using main;
 using game;

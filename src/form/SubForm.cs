@@ -1,17 +1,17 @@
 using System;
 using UnityEngine;
-using bririlin.unity.ui;
-using bririlin.unity.util;
-using bririlin.unity.form;
-using bririlin.unity.graph;
-using bririlin.common.cfg;
+using kairo.unity.ui;
+using kairo.unity.util;
+using kairo.unity.form;
+using kairo.unity.graph;
+using kairo.common.cfg;
 using main;
 using surface;
 using data;
 using system.form;
 using ext.util;
 using game;
-using ui = bririlin.unity.ui;
+using ui = kairo.unity.ui;
 using JSystem = java.lang.JSystem;
 
 namespace form{

@@ -3,7 +3,7 @@ using form;
 using java.io;
 using java.lang;
 using java.util;
-using bririlin.unity.util;
+using kairo.unity.util;
 
 namespace game
 {
@@ -70,7 +70,7 @@ namespace game
 					// kept.
 					passengersNum_[PASSENGER_GET_OFF] = train_.GetDownPassengersNumPerCar() + 1;
 					passengersNum_[PASSENGER_KEEP] = train_.GetPassengersNumPerCar() - passengersNum_[PASSENGER_GET_OFF];
-					if (bririlin.common.cfg.Config.DEBUG && apdat_.game_.rush_) {
+					if (kairo.common.cfg.Config.DEBUG && apdat_.game_.rush_) {
 						passengersNum_[PASSENGER_GET_OFF] = 50;
 					}
 				}

@@ -1,6 +1,6 @@
 using ext.util;
 using java.io;
-using bririlin.unity.util;
+using kairo.unity.util;
 
 namespace game
 {

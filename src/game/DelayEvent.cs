@@ -1,7 +1,7 @@
 using ext.util;
 using java.io;
 using java.lang;
-using bririlin.unity.util;
+using kairo.unity.util;
 
 namespace game
 {

@@ -1,6 +1,6 @@
 using form;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.unity.ui;
+using kairo.unity.util;
 
 namespace game
 {
@@ -111,7 +111,7 @@ namespace game
 				// At most EFFECT_MAX effects are drawn per frame; the rest are dropped with a log
 				// line.
 				if (num >= EFFECT_MAX) {
-					bririlin.unity.util.Log.Println("[EffectManager.Draw] visibleCount >= EFFECT_MAX");
+					kairo.unity.util.Log.Println("[EffectManager.Draw] visibleCount >= EFFECT_MAX");
 					break;
 				}
 				if (e.frame_ < 0) {

@@ -3,8 +3,8 @@ using form;
 using java.io;
 using java.lang;
 using java.util;
-using bririlin.unity.graph;
-using bririlin.unity.util;
+using kairo.unity.graph;
+using kairo.unity.util;
 using System;
 using System.Collections.Generic;
 

@@ -1,0 +1,10 @@
+namespace kairo.unity.util
+{
+	public static class BitUtil
+	{
+		public static bool Check (int value, int flag)
+		{
+			return (value & flag) != 0;
+		}
+	}
+}
