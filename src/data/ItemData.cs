@@ -39,6 +39,7 @@ namespace data
     public const int FLAG_ITEM_GET = 2;
     public const int STATE_UNFINDED = 0;
     public const int STATE_FINDED = 1;
+    public const int ITEM_WELCOMEPACK_BOX_ID = 1;
     public string name_;
     public int category_;
     public int type_;

@@ -338,7 +338,7 @@ namespace form {
 						// The debug form is popped first, so the map select screen is pushed onto
 						// the form underneath it.
 						Pop();
-						return Push(SubForm.CreateMapSelect(true));
+						return Push(SubForm.CreateMapSelect(true, false));
 					}
 				}
 				else if(select_ == i++) {
@@ -674,13 +674,13 @@ namespace form {
 					}
 					else if(canvas_.CheckKeyPulse(KEY.ENTER)) {
 						if(mapSelectMenuIndex_ == 0) {
-							return Push(SubForm.CreateMapSelectMenu(mapSelectMenuIndex_, new int[]{0}, true));
+							return Push(SubForm.CreateMapSelectMenu(mapSelectMenuIndex_, new int[]{0}, true, false));
 						}
 						else if(mapSelectMenuIndex_ == 1) {
-							return Push(SubForm.CreateMapSelectMenu(mapSelectMenuIndex_, new int[]{2, 1}, true));
+							return Push(SubForm.CreateMapSelectMenu(mapSelectMenuIndex_, new int[]{2, 1}, true, false));
 						}
 						else if(mapSelectMenuIndex_ == 2) {
-							return Push(SubForm.CreateMapSelectMenu(mapSelectMenuIndex_, new int[]{3, 1}, true));
+							return Push(SubForm.CreateMapSelectMenu(mapSelectMenuIndex_, new int[]{3, 1}, true, false));
 						}
 					}
 				}

@@ -639,7 +639,7 @@ namespace form
 					}
 					
 					foreach (MapData it2 in apdat_.mapList_) {
-						SysGame sg = apdat_.GetSysGame(it2.id_);
+						Property sg = apdat_.GetSysGame(it2.id_);
 						sg.ints[7] = Lib.Random(75, 110);
 					}
 					int otherMapPaid = apdat_.TotalOtherMapLastProfits(40);

@@ -1,22 +1,16 @@
 using System;
-using kairo.common.gl;
-using kairo.common.geom;
 using data;
 using kairo.common.cfg;
 using cfg;
 using game;
 using main;
-using kairo.common.sound;
 using ext.util;
 using java.io;
 using java.util;
-using kairo.common.kaomoji;
 using kairo.unity.ui;
 using kairo.unity.graphics;
-using proto.rd;
 using kairo.unity.math;
 using kairo.unity.surface;
-using kairo.util;
 
 namespace form
 {

@@ -10,7 +10,6 @@ using kairo.common.cfg;
 using ext.util;
 using kairo.unity.ui;
 using kairo.unity.util;
-using kairo.unity.media;
 using kairo.unity.surface;
 using main;
 
@@ -1007,7 +1006,7 @@ namespace form
 		private global::game.MapChip GetCursorChip(bool ignoreViewFlag = false)
 		{
 			// The cursor is probed 12 pixels lower, where the visual centre of a tile lies.
-			return base.GetChip(this.apdat_.save_.ints[1], this.apdat_.save_.ints[2] + 12, ignoreViewFlag);
+			return GetChip(this.apdat_.save_.ints[1], this.apdat_.save_.ints[2] + 12, ignoreViewFlag);
 		}
 	}
 }

@@ -4,12 +4,10 @@ using java.util;
 using kairo.unity.util;
 using kairo.unity.ui;
 using kairo.unity.surface;
-using kairo.unity.controller;
 using kairo.common.cfg;
 
 using ext.util;
 
-using state;
 using surface;
 using main;
 

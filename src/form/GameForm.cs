@@ -2,14 +2,12 @@ using kairo.unity.graphics;
 using kairo.unity.m3d4.util3d;
 using java.util;
 using kairo.unity.graph;
-using kairo.unity.ad;
 using UnityEngine;
 using System;
 using UnityStandardAssets.ImageEffects;
 using kairo.unity.form;
 using kairo.unity.util;
 using ext.util;
-using kairo.unity.it;
 using game;
 using data;
 using java.io;
@@ -398,11 +396,11 @@ public partial class GameForm : MyFormBase
 		this.apdat_.save_.ints[2] = AppData.Clamp(y, map.viewY_, viewBottom - 6);
 		// The camera centres on the cursor but is clamped so the view never shows beyond the map
 		// bounds.
-		this.camX_ = AppData.Clamp(this.apdat_.save_.ints[1] - base.GetGameWidth() / 2, map.viewX_, viewRight - base.GetGameWidth());
-		this.camY_ = AppData.ClampMin(this.apdat_.save_.ints[2] - base.GetGameHeight() / 2, map.viewY_);
+		this.camX_ = AppData.Clamp(this.apdat_.save_.ints[1] - GetGameWidth() / 2, map.viewX_, viewRight - GetGameWidth());
+		this.camY_ = AppData.ClampMin(this.apdat_.save_.ints[2] - GetGameHeight() / 2, map.viewY_);
 		// The lower clamp is applied last, so if the map is shorter than the screen the camera
 		// pins to the bottom edge rather than viewY_.
-		this.camY_ = AppData.ClampMax(this.camY_, viewBottom - base.GetGameHeight());
+		this.camY_ = AppData.ClampMax(this.camY_, viewBottom - GetGameHeight());
 	}
 	
 	private bool _update(int frameCount)

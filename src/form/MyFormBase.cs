@@ -16,7 +16,7 @@ namespace form
 	/// Shared base for game screens. It holds app singletons, frame counters, dialog results and
 	/// helpers for windows, number text, money text and touch areas.
 	/// </summary>
-	public class MyFormBase : kairo.unity.form.FormBase
+	public partial class MyFormBase : kairo.unity.form.FormBase
 	{
 		internal IApplication app_;
 		internal AppData apdat_;

@@ -4,7 +4,6 @@ namespace form {
 
   using java.util;
 
-  using kairo.unity.framework;
   using kairo.unity.graph;
   using kairo.unity.m3d4.util3d;
   using kairo.unity.surface;
@@ -16,10 +15,8 @@ namespace form {
   using game;
   using main;
 
-  using paydom;
   using surface;
   using system.billing;
-  using system.billing.ui;
 
   public partial class SubForm : MyFormBase {
 
@@ -32,11 +29,11 @@ namespace form {
       string[] array = StringUtil.Split(text_, "\t");
       string s1 = array[0];
       string s2 = array[1];
-      FillBox(g, x + 32, y + 11, 150, 23, new int[]{
+      ext.util.Lib.FillBox(g, x + 32, y + 11, 150, 23, new int[]{
         Color(187, 238, 108, 255),
         Color(0xd5, 0xf5, 0xa5, 255)});
       DrawStringBold(g, s1, x + 32, y + 11, 150, 23, AppData.ColorWhite, 34, Color(62, 92, 64, 255));
-      FillBox(g, x + 32, y + 36, 150, 23, new int[]{
+      ext.util.Lib.FillBox(g, x + 32, y + 36, 150, 23, new int[]{
         Color(0xc7, 0xc7, 0xc7, 255),
         Color(219, 219, 0xdf, 255)});
       DrawString(g, s2, x + 32, y + 36, 150, 23, 34, Color(80, 80, 80, 255));

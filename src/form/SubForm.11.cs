@@ -7,7 +7,6 @@ using kairo.unity.surface;
 using kairo.unity.graph;
 using java.util;
 using system.billing;
-using system.billing.ui;
 using surface;
 using form;
 using main;

@@ -6,8 +6,6 @@ using kairo.unity;
 using kairo.unity.ui;
 using kairo.unity.util;
 using kairo.unity.graphics;
-using kairo.unity.media;
-using kairo.unity.resource;
 using java.util;
 using main;
 using data;
@@ -15,7 +13,6 @@ using ext.util;
 using surface;
 using game;
 using form;
-using game.character;
 
 namespace form {
 	using kairo.unity.surface;

@@ -1,9 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
 using java.util;
-using ext.serial;
-using kairo.unity.mission;
-using kairo.unity.message;
 using kairo.unity.surface;
 using kairo.unity.ui;
 using kairo.unity.util;
@@ -11,31 +8,10 @@ using data;
 using game;
 using main;
 using form;
-using map;
 using menu;
 using surface;
-using kairo.unity.util.i18n;
-using ui;
 using ext.util;
-using dialog;
-using android.content;
-using ctrl = kairo.unity.ui.control;
-using msg = kairo.unity.ui.msg;
-using ani = kairo.unity.ani;
-using ext.serial.atomic;
-using kairo.unity.atoms;
-using kairo.unity.atoms.collision;
-using kairo.unity.atoms.constraint;
-using kairo.unity.atoms.loader;
-using kairo.unity.atoms.quad;
-using kairo.unity.err;
 using kairo.unity.graph;
-using kairo.unity.i18n;
-using kairo.unity.ui.font;
-using kairo.unity.ui.option;
-using kairo.unity.message.atomic;
-using ui.tweener;
-using State = atomic.State;
 
 namespace form
 {
@@ -56,7 +32,7 @@ namespace form
 				g.PushFont(10);
 				Lib.DrawTextBox (g, "下一目标", main.AppData.ColorWhite, x + 82, y + 5, 76, 14, new int[]{ Color (0xff, 0xaf, 0xbe, 0xff), Color (0xed, 0x45, DLGID_PURCHASE_HIGHSPEED_MODE, 0xff) });
 
-				int population = apdat_.save_.ints [(int)Save_INT.POPULATION];
+				int population = apdat_.save_.ints [(int)SaveData.INT.Population];
 				int target = apdat_.GetNextPopulation ();
 
 				int y1 = y + 23;
@@ -192,7 +168,7 @@ namespace form
 
 				data.MapData mdata = apdat_.map_.GetMapData ();
 
-				g.DrawString (LT("Lv<0>", (long)apdat_.save_.ints[(int)Save_INT.TICKET_LEVEL]), x + 7, y);
+				g.DrawString (LT("Lv<0>", (long)apdat_.save_.ints[(int)SaveData.INT.TownLv]), x + 7, y);
 				g.DrawString (mdata.name_, x + 66, y, 2);
 				g.DrawString (apdat_.GetStationName (mdata.id_), x + 136, y, 2);
 				int rank1 = apdat_.GetMapRank (mdata.id_);
@@ -204,7 +180,7 @@ namespace form
 				g.SetColor (main.AppData.ColorBlack);
 				g.DrawString ("人口", x + 9, y + 17);
 				g.DrawString (":", x + TYPE_TRAIN_SET_APPLY, y + 17);
-				g.DrawString (LT("<0>人", (long)apdat_.save_.ints[(int)Save_INT.POPULATION]), x + TYPE_SEASON_EVENT, y + 17);
+				g.DrawString (LT("<0>人", (long)apdat_.save_.ints[(int)SaveData.INT.Population]), x + TYPE_SEASON_EVENT, y + 17);
 				g.DrawString ("合计财产", x + 9, y + TYPE_RESEARCH_MENU);
 				g.DrawString (":", x + TYPE_TRAIN_SET_APPLY, y + TYPE_RESEARCH_MENU);
 				g.DrawString (LT("<0>万", Comma(value2_)), x + TYPE_SEASON_EVENT, y + TYPE_RESEARCH_MENU);
@@ -218,7 +194,7 @@ namespace form
 				g.DrawString (LT("<0>人", Comma(value1_)), x + 149, y + 17);
 				g.DrawString ("今月利用", x + DLGID_PURCHASE_HIGHSPEED_MODE, y + TYPE_RESEARCH_MENU);
 				g.DrawString (":", x + 142, y + TYPE_RESEARCH_MENU);
-				g.DrawString (LT("<0>人", Comma(apdat_.save_.ints[(int)Save_INT.CUSTOMER_MONTH])), x + 149, y + TYPE_RESEARCH_MENU);
+				g.DrawString (LT("<0>人", Comma(apdat_.save_.ints[(int)SaveData.INT.CustomerMonth])), x + 149, y + TYPE_RESEARCH_MENU);
 				g.DrawString ("今月销售", x + DLGID_PURCHASE_HIGHSPEED_MODE, y + TYPE_BALANCE_REPORT);
 				g.DrawString (":", x + 142, y + TYPE_BALANCE_REPORT);
 				g.DrawString (LT("<0>万", Comma(longValue1_)), x + 149, y + TYPE_BALANCE_REPORT);

@@ -6,12 +6,9 @@ using ext.util;
 using game;
 using java.lang;
 using java.util;
-using java.context;
-using java.text;
 using kairo.unity.api;
 using kairo.unity.form;
 using kairo.unity.native;
-using kairo.unity.system;
 using kairo.unity.ui;
 using kairo.unity.util;
 using system.install;
@@ -23,7 +20,6 @@ using main;
 using surface;
 using system.billing;
 using system.form;
-using Exception = system.Exception;
 
 namespace form
 {
@@ -905,7 +901,7 @@ namespace form
             textAry_ = new string[map.GetFloorsMaxNum()];
             for (int i = 0; i < textAry_.Length; ++i)
             {
-                textAry_[i] = MakeFloorStr(map, i, "B", "F");
+                textAry_[i] = apdat_.MakeFloorStr(map, i, "B", "F");
             }
 
             bool1_ = true;
@@ -962,7 +958,7 @@ namespace form
                 {
                     if (state == 1)
                     {
-                        var t = MakeFloorStr(apdat_.map_, index, "地下", "楼");
+                        var t = apdat_.MakeFloorStr(apdat_.map_, index, "地下", "楼");
                         dialog_ = MakeDialog(1, LT("<0>的扩建需要\n费用 <1>万", t + "\t" + Comma(apdat_.map_.GetAddFloorCost())), "決定", 0, "确认", null);
                         return Push(dialog_);
                     }

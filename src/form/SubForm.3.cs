@@ -43,7 +43,7 @@ namespace form
 				}
 
 				g.SetColor(AddFloorStrColors[state]);
-				g.DrawString(MakeFloorStr(apdat_.map_, floor, "B", "F"), px + 25, py + 7, 2);
+				g.DrawString(apdat_.MakeFloorStr(apdat_.map_, floor, "B", "F"), px + 25, py + 7, 2);
 
 				if (state == 1)
 				{
@@ -142,7 +142,7 @@ namespace form
 			Lib.DrawRepeatSeb(g, apdat_.resCom_.seb[30], px2, py2, 218, TYPE_TRAIN_DEVELOP_CONFIRM);
 
 			string str;
-			string strFloor = MakeFloorStr(apdat_.map_, apdat_.map_.GetFloorsMaxNum() - 1 - select_, "地下", "楼");
+			string strFloor = apdat_.MakeFloorStr(apdat_.map_, apdat_.map_.GetFloorsMaxNum() - 1 - select_, "地下", "楼");
 			if (mode_ == 0)
 			{
 				if (bool1_)
@@ -208,9 +208,9 @@ namespace form
 				if (item.currency_ == 0)
 				{
 					int price = item.GetPrice();
-					apdat_.PayCost(price, 0, delegate(int result)
+					apdat_.PayCost(price, 0, delegate(bool result)
 					{
-						return Pop();
+						Pop();
 					});
 				}
 			}
@@ -699,7 +699,7 @@ namespace form
 					if (mapchip_ != null)
 					{
 						MapData mapData = apdat_.mapList_[map_.dataId_];
-						g.DrawString(MakeFloorStr(apdat_.map_, mapchip_.floor_, "B", "F"), x + 6, y + 8);
+						g.DrawString(apdat_.MakeFloorStr(apdat_.map_, mapchip_.floor_, "B", "F"), x + 6, y + 8);
 					}
 					g.DrawString(chipModel_.name_, x + 6 + 24, y + 8);
 
@@ -882,7 +882,7 @@ namespace form
 					if (mapchip_ != null)
 					{
 						MapData mapData = apdat_.mapList_[map_.dataId_];
-						g.DrawString(MakeFloorStr(apdat_.map_, mapchip_.floor_, "B", "F"), px + TYPE_PLATFORM_SELECT, py + 18);
+						g.DrawString(apdat_.MakeFloorStr(apdat_.map_, mapchip_.floor_, "B", "F"), px + TYPE_PLATFORM_SELECT, py + 18);
 					}
 					g.DrawString(chipModel_.name_, px + 78, py + 18);
 					if (building_ != null)

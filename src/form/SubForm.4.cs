@@ -418,7 +418,7 @@ namespace form
 			g.SetColor(AppData.ColorBlack);
 			if (trainSet_ != null && trainSet_.platformNo_ != -1 && trainSet_.floor_ != -1)
 			{
-				g.DrawString(MakeFloorStr(apdat_.map_, trainSet_.floor_, "B", "F"), tx + 4, ty + 5);
+				g.DrawString(apdat_.MakeFloorStr(apdat_.map_, trainSet_.floor_, "B", "F"), tx + 4, ty + 5);
 				g.DrawString(LT ("<0>班线", trainSet_.platformNo_ + 1), tx + 21, ty + 5);
 			}
 			else

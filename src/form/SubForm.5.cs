@@ -3,7 +3,6 @@ using java.util;
 using kairo.unity.form;
 using kairo.unity.surface;
 using kairo.unity.ui;
-using game.env;
 using data;
 using game;
 using surface;
@@ -11,7 +10,6 @@ using main;
 using ext.util;
 using kairo.unity;
 using UnityEngine;
-using kairo.lib;
 
 namespace form
 {

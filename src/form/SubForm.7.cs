@@ -530,7 +530,7 @@ namespace form
 			longArray1_ = new long[num];
 			for (int l = 0; l < num; l++)
 			{
-				longArray1_[l] = instance.ComputeTotal((BalanceRecordPeriod)l);
+				longArray1_[l] = instance.ComputeTotal((BalanceRecordPeriod)(l + 1));
 			}
 
 			pagesNum_ = num;

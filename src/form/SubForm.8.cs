@@ -6,12 +6,10 @@ using kairo.unity.graph;
 using kairo.unity.ui;
 using kairo.unity.util;
 using ext.util;
-using ext.pict.format;
 using surface;
 using main;
 using data;
 using lobi;
-using network;
 using game;
 using java.util;
 

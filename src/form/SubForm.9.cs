@@ -12,6 +12,7 @@ using game;
 using surface;
 using data;
 using ext.util;
+using system.billing;
 
 namespace form {
 	public partial class SubForm : MyFormBase {

@@ -226,7 +226,7 @@ public partial class SubForm : MyFormBase {
 				if (mode_ == 0) {
 					//1だけ追加
 					Building building = apdat_.map_.facilities_.FirstElement() as Building;
-					apdat_.save_.itemTable_[ItemData.ITEM_WELCOMEPACK_BOX_ID].AddStock(1);
+					apdat_.itemData_[ItemData.ITEM_WELCOMEPACK_BOX_ID].AddStock(1);
 					tc.ResearcherCreate((int)building.sx_, (int)building.sy_, building.mapchip_.floor_);
 				} else if (mode_ == 1) {
 					tc.ResearcherCreate();
@@ -437,7 +437,7 @@ public partial class SubForm : MyFormBase {
 								building.AddStock(stock * rand / SHOP_SELECT_MENU_SIZE);
 							}
 						}
-						Push(MakeEvent(0, "活动", LT("<0>的设施的库存恢复了！", MakeFloorStr(apdat_.map_, floor, "B", "F")), false));
+						Push(MakeEvent(0, "活动", LT("<0>的设施的库存恢复了！", apdat_.MakeFloorStr(apdat_.map_, floor, "B", "F")), false));
 					}
 				}else if(item_.type_ == 7) {
 					if(templf.result_ != -1) {

@@ -12,7 +12,6 @@ namespace main
 	using System.Reflection;
 	using kairo.unity.graph;
 	using system.billing;
-	using system.billing.ui;
 	using kairo.unity.sound;
 	using ext.util;
 	using kairo.unity;

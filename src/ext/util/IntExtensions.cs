@@ -1,7 +1,6 @@
 using System;
 using java.util;
 using kairo.unity.ui;
-using kairo.unity.gameobject;
 
 
 namespace ext.util

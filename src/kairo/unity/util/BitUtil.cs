@@ -6,5 +6,10 @@ namespace kairo.unity.util
 		{
 			return (value & flag) != 0;
 		}
+
+		public static int On (int value, int flag)
+		{
+			return value | flag;
+		}
 	}
 }

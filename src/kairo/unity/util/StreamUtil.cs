@@ -83,7 +83,12 @@ namespace kairo.unity.util
 			Type type = typeof(T).GetElementType ();
 			Array array = Array.CreateInstance (type, length);
 			for (int i = 0; i < length; i++) {
-				array.SetValue (Convert.ChangeType (ReadNumber (stream, size), type), i);
+				long value = ReadNumber (stream, size);
+				// byte is unsigned: its values 128..255 come back sign-extended from one byte.
+				if (type == typeof(byte)) {
+					value &= 0xff;
+				}
+				array.SetValue (Convert.ChangeType (value, type), i);
 			}
 			return array as T;
 		}

@@ -1,0 +1,244 @@
+using System.Collections.Generic;
+using kairo.unity.surface;
+using kairo.unity.ui;
+using surface;
+
+namespace kairo.unity.form
+{
+	/// <summary>
+	/// The stack of forms, the bottom one first. Each frame the start class calls Update, which
+	/// hands the touches to the view, decides the keys and updates the top form, and then Draw,
+	/// which draws every form from the bottom up.
+	/// </summary>
+	public class FormManager
+	{
+		private static FormManager instance_;
+		private List<FormBase> forms_ = new List<FormBase>();
+		private List<FormBase> tmpStack_ = new List<FormBase>();
+		private bool pause_;
+		private int targetFps_ = 30;
+		private Graphics graphics_;
+		private FormBase drawingForm_;
+
+		public static FormManager GetInstance()
+		{
+			if (instance_ == null) {
+				instance_ = new FormManager();
+			}
+			return instance_;
+		}
+
+		/// <summary>Puts form on top: the form below is suspended, form is initialised.</summary>
+		public bool Push(FormBase form)
+		{
+			FormBase top = GetTopForm();
+			if (top != null) {
+				top.Suspend();
+			}
+			forms_.Add(form);
+			form.Init();
+			return true;
+		}
+
+		/// <summary>Puts form just under (under true) or just over pos, and initialises it.</summary>
+		public bool Push(FormBase pos, FormBase form, bool under)
+		{
+			int index = forms_.IndexOf(pos);
+			if (index < 0) {
+				return Push(form);
+			}
+			if (!under) {
+				index++;
+			}
+			if (index == forms_.Count) {
+				forms_[index - 1].Suspend();
+			}
+			forms_.Insert(index, form);
+			form.Init();
+			return true;
+		}
+
+		/// <summary>Takes the top form off the stack.</summary>
+		public bool Pop()
+		{
+			FormBase top = GetTopForm();
+			if (top == null) {
+				return false;
+			}
+			return RemoveForm(top);
+		}
+
+		/// <summary>Takes form off the stack.</summary>
+		public bool Pop(FormBase form)
+		{
+			return RemoveForm(form);
+		}
+
+		/// <summary>
+		/// Takes form off the stack wherever it stands and finishes it; when it was on top, the
+		/// form now on top resumes. False when form is not on the stack.
+		/// </summary>
+		public bool RemoveForm(FormBase form)
+		{
+			int index = forms_.IndexOf(form);
+			if (index < 0) {
+				return false;
+			}
+			bool wasTop = index == forms_.Count - 1;
+			forms_.RemoveAt(index);
+			form.Finish();
+			if (wasTop && forms_.Count > 0) {
+				GetTopForm().Resume();
+			}
+			return true;
+		}
+
+		/// <summary>Finishes every form, the top one first, and empties the stack.</summary>
+		public bool RemoveAllForms()
+		{
+			while (forms_.Count > 0) {
+				FormBase top = forms_[forms_.Count - 1];
+				forms_.RemoveAt(forms_.Count - 1);
+				top.Finish();
+			}
+			return true;
+		}
+
+		/// <summary>Puts form in the place of the top form, which is finished.</summary>
+		public bool ChangeCurrentForm(FormBase form)
+		{
+			if (forms_.Count > 0) {
+				FormBase top = forms_[forms_.Count - 1];
+				forms_.RemoveAt(forms_.Count - 1);
+				top.Finish();
+			}
+			forms_.Add(form);
+			form.Init();
+			return true;
+		}
+
+		/// <summary>The form at index, 0 being the bottom one.</summary>
+		public FormBase GetForm(int index)
+		{
+			return forms_[index];
+		}
+
+		public int GetFormsNum()
+		{
+			return forms_.Count;
+		}
+
+		/// <summary>The form on top, or null when the stack is empty.</summary>
+		public FormBase GetTopForm()
+		{
+			return forms_.Count == 0 ? null : forms_[forms_.Count - 1];
+		}
+
+		/// <summary>Keeps form aside, off the stack, until PopTmpStack takes it back.</summary>
+		public void PushTmpStack(FormBase form)
+		{
+			tmpStack_.Add(form);
+		}
+
+		/// <summary>The form kept aside last, or null when none is kept.</summary>
+		public FormBase PopTmpStack()
+		{
+			if (tmpStack_.Count == 0) {
+				return null;
+			}
+			FormBase form = tmpStack_[tmpStack_.Count - 1];
+			tmpStack_.RemoveAt(tmpStack_.Count - 1);
+			return form;
+		}
+
+		public bool IsPause()
+		{
+			return pause_;
+		}
+
+		/// <summary>While paused, Update leaves the forms as they are.</summary>
+		public void SetPause(bool pause)
+		{
+			pause_ = pause;
+		}
+
+		public void SetTargetFps(int fps)
+		{
+			targetFps_ = fps;
+		}
+
+		/// <summary>The frame rate the forms ask for; the start class runs the frames at it.</summary>
+		public int GetTargetFps()
+		{
+			return targetFps_;
+		}
+
+		/// <summary>The form being drawn, whose touch areas the view is collecting; null between draws.</summary>
+		public FormBase GetDrawingForm()
+		{
+			return drawingForm_;
+		}
+
+		/// <summary>
+		/// One frame's logic: work posted to the UI thread runs, the view hands out the touches
+		/// made since the last frame, the keys are decided and the top form is updated.
+		/// </summary>
+		public void Update()
+		{
+			if (pause_) {
+				return;
+			}
+			IApplication app = IApplication.GetCurrentApp();
+			if (app != null) {
+				app.RunUiThreadTasks();
+			}
+			if (SurfaceManager.view_ != null) {
+				SurfaceManager.view_.ProcessTouches();
+			}
+			Canvas.GetInstance().DecideKeyState();
+			FormBase top = GetTopForm();
+			if (top != null) {
+				top.Update();
+			}
+		}
+
+		/// <summary>Draws every form, the bottom one first, and the touch effects over them.</summary>
+		public void Draw(Graphics g)
+		{
+			graphics_ = g;
+			DrawForms(g);
+			TouchEffectManager.GetInstance().Draw(g);
+		}
+
+		private void DrawForms(Graphics g)
+		{
+			if (SurfaceManager.view_ != null) {
+				SurfaceManager.view_.BeginPaint();
+			}
+			FormBase[] forms = forms_.ToArray();
+			foreach (FormBase form in forms) {
+				drawingForm_ = form;
+				g.SetOrigin(0, 0);
+				try {
+					form.Draw(g);
+				} finally {
+					drawingForm_ = null;
+				}
+			}
+			g.SetOrigin(0, 0);
+		}
+
+		/// <summary>
+		/// Draws every form again at once on the screen of the last frame, so that a changed
+		/// setting shows before the frame ends. Nothing is drawn before the first frame or while
+		/// the forms are being drawn.
+		/// </summary>
+		public void DrawAllForms()
+		{
+			if (graphics_ == null || drawingForm_ != null) {
+				return;
+			}
+			DrawForms(graphics_);
+		}
+	}
+}
