@@ -27,6 +27,51 @@ namespace tests
 			Assert.True (mail.share_);
 		}
 
+		private static ItemData Item (int currency, int shopType, long price, int flag)
+		{
+			var item = new ItemData ();
+			item.Load (new StringArrayStream (string.Join ("\t", new object[] {
+				3, "道具", ItemData.CATEGORY_ITEM, ItemData.TYPE_STOCK_RECOVERY, shopType, currency, price, 1, "1,2",
+				0, 1, 0, 2, 0, 0, 0, 0, 0, 0, 0, "说明", flag, 1 })));
+			return item;
+		}
+
+		[Fact]
+		public void ItemPriceFollowsCurrencySeasonAndRate ()
+		{
+			var apdat = AppData.GetInstance ();
+			apdat.game_.costRates_ [1] = 80;
+			Assert.Equal (120, Item (ItemData.CurrencyBilling, ItemData.ShopTypeItem, 120, 0).GetPrice ());
+			var item = Item (ItemData.CurrencyMoney, ItemData.ShopTypeItem, 300, 0);
+			Assert.Equal (240, item.GetPrice ());
+			apdat.save_.ints [9] = 1;
+			Assert.Equal (120, item.GetPrice ());
+			apdat.game_.costRates_ [1] = 1;
+			Assert.Equal (3, item.GetPrice ());
+		}
+
+		[Fact]
+		public void StockNeverDropsBelowZeroAndFirstFindCountsOnce ()
+		{
+			var apdat = AppData.GetInstance ();
+			var found = Item (ItemData.CurrencyMoney, ItemData.ShopTypeItem, 300, ItemData.FLAG_INIT_FIND);
+			found.NewGame ();
+			Assert.Equal (ItemData.STATE_FINDED, found.state_);
+			Assert.Equal (0, apdat.save_.ints [35]);
+
+			var item = Item (ItemData.CurrencyMoney, ItemData.ShopTypeItem, 300, 0);
+			item.NewGame ();
+			Assert.Equal (2, item.GetStock ());
+			item.SubStock (5);
+			Assert.Equal (0, item.GetStock ());
+			Assert.Equal (ItemData.STATE_UNFINDED, item.state_);
+			item.AddStock (-1);
+			item.AddStock (1);
+			Assert.Equal (1, item.GetStock ());
+			Assert.True (item.new_);
+			Assert.Equal (1, apdat.save_.ints [35]);
+		}
+
 		[Fact]
 		public void EventCountsGoToTheirOwnStreamOnly ()
 		{

@@ -16,12 +16,11 @@ namespace game
 	public class Building {
 		public const int FLAG_BAD_STREET = 1;
 		public const int FLAG_BAD_LOCATION = 2;
-		public const int PARAMS_NUM = 6;
 		/// <summary>Frames a wanted building waits between trader applications.</summary>
 		private const int APPLY_FRAME = 600;
 		private const int APPLY_MAX = 3;
 		private const int REWARD_SHOW_FRAME = 15;
-		private const int BAD_STREET_RATE = 20;
+		private const int BAD_STREET_RATE = 90;
 		private const int BAD_LOCATION_RATE = 30;
 
 		private static main.AppData apdat_;
@@ -162,6 +161,7 @@ namespace game
 		}
 
 		public void Update() {
+			ForgetGoneVisitors();
 			if (IsWanted()) {
 				if (applyFrame_ >= 0 && GetAppliedNum() < APPLY_MAX) {
 					applyFrame_++;
@@ -296,7 +296,8 @@ namespace game
 
 		/// <summary>
 		/// Recomputes affinities with the buildings around, the neighbours that raise params, and
-		/// the bad street / bad location flags.
+		/// the bad street / bad location flags (the good location is looked for range / 10 + 1
+		/// cells around).
 		/// </summary>
 		public void UpdateBonusParams(bool around, bool affinity, int range) {
 			isInvalidAroundParams_ = false;
@@ -326,22 +327,24 @@ namespace game
 					}
 				}
 			}
-			// A facility with no other facility within range stands on a bad street; one whose
-			// good location (0 station, 1 concourse) is not beside it is badly placed.
+			// A facility with no floor or platform beside it stands on a bad street where few
+			// can reach it; one away from its good location (0 the platforms, 1 the concourse
+			// floor) within range is badly placed.
 			flag_ = 0;
 			if (model_.Check(512)) {
-				var far = map.GetAroundBuildings(mc.floor_, mc.xi_, mc.yi_, model_.sizeWidth_, model_.sizeHeight_, range / 10 + 1, true, mc.landId_, map.facilities_);
-				bool alone = true;
-				foreach (Building b in far) {
-					if (b != this) {
-						alone = false;
+				var beside = map.GetAroundMapChips(mc.floor_, mc.xi_, mc.yi_, model_.sizeWidth_, model_.sizeHeight_, 1, -1);
+				bool street = false;
+				foreach (MapChip c in beside) {
+					int t = c.GetModelType(false);
+					if (c.building_ == null && (t == ModelType.FLOOR || t == ModelType.PLATFORM)) {
+						street = true;
 						break;
 					}
 				}
-				if (alone) {
+				if (!street) {
 					flag_ |= FLAG_BAD_STREET;
 				}
-				var chips = map.GetAroundMapChips(mc.floor_, mc.xi_, mc.yi_, model_.sizeWidth_, model_.sizeHeight_, 1, -1);
+				var chips = map.GetAroundMapChips(mc.floor_, mc.xi_, mc.yi_, model_.sizeWidth_, model_.sizeHeight_, range / 10 + 1, -1);
 				bool good = false;
 				foreach (MapChip c in chips) {
 					int t = c.GetModelType(false);
@@ -537,6 +540,44 @@ namespace game
 
 		public void RemoveVisitor(Human h) {
 			visitingHumans_.Remove(h.id_);
+		}
+
+		/// <summary>
+		/// A satisfied customer sometimes leaves a present (an item) at the facility, one at a
+		/// time, for the player to pick up.
+		/// </summary>
+		public void LeavePresent(Human h) {
+			if (present_ != -1 || !h.satisfied_ || !Lib.Hits(20)) {
+				return;
+			}
+			var items = new Vector<int>();
+			foreach (ItemData item in apdat_.itemData_) {
+				if (item != null && item.category_ == ItemData.CATEGORY_ITEM) {
+					items.Add(item.id_);
+				}
+			}
+			if (!items.IsEmpty()) {
+				present_ = items.ElementAt(Lib.Random(items.Size()));
+			}
+		}
+
+		/// <summary>
+		/// Drops visitors who are no longer on the map (cleared from it without leaving).
+		/// </summary>
+		private void ForgetGoneVisitors() {
+			for (int i = visitingHumans_.Size() - 1; i >= 0; i--) {
+				int id = visitingHumans_.ElementAt(i);
+				bool found = false;
+				foreach (Human h in mapchip_.map_.allHumans_) {
+					if (h.id_ == id) {
+						found = true;
+						break;
+					}
+				}
+				if (!found) {
+					visitingHumans_.RemoveElementAt(i);
+				}
+			}
 		}
 
 		public bool IsFull() {

@@ -277,7 +277,7 @@ namespace game
 			var start = sn.dir_ == 0 ? sn.stair_.downStairStartChip_ : sn.stair_.upStairStartChip_;
 			var p = start.GetCenter();
 			AddCommandMove(p[0], p[1], 0);
-			AddCommand(CMD_CLIMB, sn.dir_);
+			AddCommand(CMD_CLIMB);
 			return true;
 		}
 
@@ -497,6 +497,7 @@ namespace game
 			}
 			building_ = b;
 			b.AddVisitor(this);
+			b.eventCornerChara_ = characterIndex_;
 			BitOn(HIDDEN);
 			ChangeState(STATUS_USE);
 			int speed = main.AppData.ClampMin(b.model_.animSpeedRate_, 1);
@@ -539,12 +540,21 @@ namespace game
 				case 4: b.AddReward(1); break;
 			}
 			b.UseStock();
+			// Uses by the model's level-up character bring the facility's next level nearer.
+			var model = b.model_;
+			if (model.levelTermChara_ == GetCharacter().id_ && model.level_ < model.levelMax_) {
+				model.remainingUseCountToLevelUp_--;
+				if (model.remainingUseCountToLevelUp_ <= 0) {
+					model.LevelUp();
+				}
+			}
 			int quality = b.GetQuality();
 			var item = b.GetAttachedItem();
 			if (item != null && item.type_ == ItemData.TYPE_SATISFACTION_UP) {
 				quality *= 2;
 			}
 			AddSatisfaction(quality / 10 + 1);
+			b.LeavePresent(this);
 			GoToNextFacility(b.mapchip_);
 		}
 
@@ -736,7 +746,7 @@ namespace game
 					}
 					break;
 				case CMD_CLIMB:
-					Climb(cmd);
+					Climb();
 					break;
 				case CMD_ARRIVE:
 					commands_.RemoveElementAt(0);
@@ -775,7 +785,8 @@ namespace game
 				hp_--;
 				hpCost_++;
 			}
-			// Screen directions: 0 up-right, 1 down-right, 2 down-left, 3 up-left.
+			// Facing as Map.DIRECT: 0 (-y) is up-right on screen, 1 (+x) down-right, 2 (+y)
+			// down-left, 3 (-x) up-left.
 			if (dx >= 0) {
 				dir_ = dy < 0 ? 0 : 1;
 			} else {
@@ -790,7 +801,7 @@ namespace game
 		/// Goes along the first stair of the route: walks to the other end while rising or
 		/// sinking by one floor, then stands on the new floor.
 		/// </summary>
-		private void Climb(int[] cmd) {
+		private void Climb() {
 			if (stairRoute_.IsEmpty()) {
 				commands_.RemoveElementAt(0);
 				return;

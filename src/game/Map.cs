@@ -375,7 +375,6 @@ namespace game
 			UseArea(CONCOURSE_AREA, g);
 			var land = new ExpandableArea(OccupyArea.LAND, CONCOURSE_AREA, g, concourse.x + concourse.width - 1, concourse.y + concourse.height - 1, concourse.width, concourse.height);
 			floorAreas_.Add(land);
-			addFloorAreaCount_ = 0;
 
 			// Passages from both edges of the map into the middle of the concourse.
 			for (int y = concourse.y + 1; y <= concourse.y + 2; y++) {
@@ -395,8 +394,7 @@ namespace game
 			var pr = AREA_RECTS[PLATFORM_AREA];
 			UseArea(PLATFORM_AREA, g);
 			// The platform's track is its first row (it turns its back to the map's edge).
-			var platform = MakePlatform(PLATFORM_AREA, g, new Rect(pr.x, pr.y + 1, pr.width, pr.height - 1), 0);
-			platform.Route = -1;
+			MakePlatform(PLATFORM_AREA, g, new Rect(pr.x, pr.y + 1, pr.width, pr.height - 1), 0);
 
 			int enter = FindModel(ModelType.ENTER_WICKET);
 			int exit = FindModel(ModelType.EXIT_WICKET);
@@ -557,14 +555,14 @@ namespace game
 		}
 
 		/// <summary>
-		/// An area on the map's far row has no room for a track in front, so its platform turns
-		/// its back.
+		/// The area at the far end of the bands has no room for a track in front, so its platform
+		/// turns its back.
 		/// </summary>
 		public bool IsLastPlatformArea(Area area) {
 			if (area == null) {
 				return false;
 			}
-			return area.rect_.y >= GetHeightNum(area.floor_) - 1 || area.rect_.y + 1 >= AREA_RECTS[3].y + AREA_RECTS[3].height;
+			return area.rect_.y + 1 >= BAND_BOTTOM;
 		}
 
 		public int GetAddablePlatformNum() {

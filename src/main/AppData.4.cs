@@ -2,7 +2,6 @@ namespace main
 {
 	using java.io;
 	using java.util;
-	using kairo.unity.io;
 	using kairo.unity.util;
 	using ext.util;
 	using data;

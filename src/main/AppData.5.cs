@@ -2,8 +2,6 @@ namespace main
 {
 	using java.util;
 	using kairo.unity.form;
-	using kairo.unity.util;
-	using ext.util;
 	using data;
 	using game;
 	using form;
@@ -572,7 +570,8 @@ namespace main
 		}
 
 		/// <summary>
-		/// Whether one condition line ({ Script.Type, arguments }) holds.
+		/// Whether one condition line ({ Script.Type, arguments }) holds; a condition on the map
+		/// does not hold while no map is loaded.
 		/// </summary>
 		public bool CheckTerm(int[] term)
 		{
@@ -604,25 +603,25 @@ namespace main
 			case Script.Type.RunningTrainNum:
 				return TrainManager.GetInstance().CountRunningCarTypes() >= value;
 			case Script.Type.AddAreaNum:
-				return map_.GetAddAreaCount() >= value;
+				return map_ != null && map_.GetAddAreaCount() >= value;
 			case Script.Type.BuildNum:
-				return map_.facilities_.Size() >= value;
+				return map_ != null && map_.facilities_.Size() >= value;
 			case Script.Type.FloorAddNum:
-				return map_.GetFloorAddCount() >= value;
+				return map_ != null && map_.GetFloorAddCount() >= value;
 			case Script.Type.Coin:
 				return sysSave_.ints[(int)SystemData.INT.Coin] >= value;
 			case Script.Type.Point:
 				return GetPoint() >= value;
 			case Script.Type.PlatformAddNum:
-				return map_.GetAddPlatformCount() >= value;
+				return map_ != null && map_.GetAddPlatformCount() >= value;
 			case Script.Type.FloorAreaAddNum:
-				return map_.GetAddFloorAreaCount() >= value;
+				return map_ != null && map_.GetAddFloorAreaCount() >= value;
 			case Script.Type.ExpandNum:
-				return map_.GetExpandCount() >= value;
+				return map_ != null && map_.GetExpandCount() >= value;
 			case Script.Type.AddUpperFloor:
-				return HasFacilityOnFloor(map_.GetGroundFloorIndex() + 1);
+				return map_ != null && HasFacilityOnFloor(map_.GetGroundFloorIndex() + 1);
 			case Script.Type.AddUnderGround:
-				return HasFacilityOnFloor(map_.GetGroundFloorIndex() - 1);
+				return map_ != null && HasFacilityOnFloor(map_.GetGroundFloorIndex() - 1);
 			case Script.Type.CustomerMaxLevel:
 				return GetCustomerMaxLevel() >= value;
 			case Script.Type.FoundResearcherNum:
@@ -636,7 +635,7 @@ namespace main
 			case Script.Type.TotalProperty:
 				return TotalProperty() >= value;
 			case Script.Type.RouteSet:
-				return map_.GetPlatformByRoute(value) != null;
+				return map_ != null && map_.GetPlatformByRoute(value) != null;
 			case Script.Type.Ranking:
 				{
 					int rank = GetMapRank(term[1]);

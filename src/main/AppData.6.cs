@@ -404,30 +404,13 @@ namespace main
 		}
 
 		/// <summary>
-		/// After a failed load, drops the resources read so far so that the next start reads
-		/// them all again.
+		/// After a failed load: the resources are to be fetched again at the next start. Here they
+		/// are read from res/ at every start and nothing is kept between starts, so only the log
+		/// says so; the resources already loaded (resCom_) stay for the error dialog.
 		/// </summary>
 		public void ResourceReDownload()
 		{
-			foreach (ResourceManager rm in new ResourceManager[] {resCom_, resBody_, resHead_, resTrain_, resFukidashi_, resGame_, resGadget_, resSound_})
-			{
-				if (rm != null)
-				{
-					rm.Dispose();
-				}
-			}
-			if (resSeasonChips_ != null)
-			{
-				foreach (ResourceManager rm in resSeasonChips_)
-				{
-					if (rm != null)
-					{
-						rm.Dispose();
-					}
-				}
-			}
-			resCom_ = resBody_ = resHead_ = resTrain_ = resFukidashi_ = resGame_ = resGadget_ = resSound_ = resChip_ = null;
-			resSeasonChips_ = null;
+			Log.Println("[AppData.ResourceReDownload] the resources are read again at the next start");
 		}
 
 		/// <summary>

@@ -5,7 +5,6 @@ namespace main
 	using ext.util;
 	using data;
 	using game;
-	using form;
 	using surface;
 
 	/// <summary>
@@ -315,11 +314,10 @@ namespace main
 		/// </summary>
 		public void DrawCar(Graphics g, int x, int y, int seb, int num, CarModel model, int scale)
 		{
-			int sebNo = model.overwriteImg_ != -1 && model.overwriteImg_ < resTrain_.seb.Length ? model.overwriteImg_ : seb;
-			int carWidth = resTrain_.seb[sebNo].GetBoundingRect()[2] * scale / 100;
+			int carWidth = resTrain_.seb[seb].GetBoundingRect()[2] * scale / 100;
 			for (int i = num - 1; i >= 0; i--)
 			{
-				resTrain_.DrawSebScale(g, x - i * carWidth, y, sebNo, i == 0 ? 0 : 1, scale);
+				resTrain_.DrawSebScale(g, x - i * carWidth, y, seb, i == 0 ? 0 : 1, scale);
 			}
 		}
 

@@ -1,8 +1,9 @@
 // Stand-in for the game's servers: an HTTP server on this machine, at the address that
 // kairo.unity.io.Http.Server names (http://localhost:8080 by default), so that no request leaves
-// the machine. It answers registration (/regist.cgi: the newest app id 101, then a key made up
-// here), the server time (/time.cgi: this machine's clock, ms since 1970 UTC) and the maker's
-// service (/kairo/start: "0", accepted); other parts add their routes with Route.
+// the machine. It answers registration (/regist.cgi: the newest app id, taken to be the one
+// that asks, then a key made up here), the server time (/time.cgi: this machine's clock, ms
+// since 1970 UTC) and the maker's service (/kairo/start: "0", accepted); other parts add their
+// routes with Route.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -18,7 +19,7 @@ namespace server
 
 		static StandInServer()
 		{
-			Route("/regist.cgi", query => "101\n" + Guid.NewGuid().ToString("N") + "\n");
+			Route("/regist.cgi", query => System.Web.HttpUtility.ParseQueryString(query)["app"] + "\n" + Guid.NewGuid().ToString("N") + "\n");
 			Route("/time.cgi", query => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString());
 			Route("/kairo/start", body => "0\n");
 		}

@@ -79,10 +79,11 @@ namespace ext.util
 
 		public static void FillAlpha(Graphics g, int color, int x, int y, int w, int h, int alpha)
 		{
+			int[] mode = g.GetRenderMode();
 			g.SetRenderMode(1, alpha);
 			g.SetColor(color);
 			g.FillRect(x, y, w, h);
-			g.SetRenderMode();
+			g.SetRenderMode(mode[0], mode[1], mode[2]);
 		}
 
 		/// <summary>
@@ -292,7 +293,7 @@ namespace ext.util
 
 		public static T RandomElement<T>(Vector<T> vector)
 		{
-			return vector.ElementAt(Random(vector.Size()));
+			return vector.Size() == 0 ? default(T) : vector.ElementAt(Random(vector.Size()));
 		}
 
 		/// <summary>value as a percentage of total (0 when total is 0).</summary>

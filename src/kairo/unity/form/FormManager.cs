@@ -19,6 +19,7 @@ namespace kairo.unity.form
 		private int targetFps_ = 30;
 		private Graphics graphics_;
 		private FormBase drawingForm_;
+		private int initializing_;
 
 		public static FormManager GetInstance()
 		{
@@ -36,7 +37,7 @@ namespace kairo.unity.form
 				top.Suspend();
 			}
 			forms_.Add(form);
-			form.Init();
+			InitForm(form);
 			return true;
 		}
 
@@ -54,8 +55,19 @@ namespace kairo.unity.form
 				forms_[index - 1].Suspend();
 			}
 			forms_.Insert(index, form);
-			form.Init();
+			InitForm(form);
 			return true;
+		}
+
+		/// <summary>Initialises form; meanwhile DrawAllForms draws nothing (the form is not ready).</summary>
+		private void InitForm(FormBase form)
+		{
+			initializing_++;
+			try {
+				form.Init();
+			} finally {
+				initializing_--;
+			}
 		}
 
 		/// <summary>Takes the top form off the stack.</summary>
@@ -113,7 +125,7 @@ namespace kairo.unity.form
 				top.Finish();
 			}
 			forms_.Add(form);
-			form.Init();
+			InitForm(form);
 			return true;
 		}
 
@@ -230,12 +242,12 @@ namespace kairo.unity.form
 
 		/// <summary>
 		/// Draws every form again at once on the screen of the last frame, so that a changed
-		/// setting shows before the frame ends. Nothing is drawn before the first frame or while
-		/// the forms are being drawn.
+		/// setting shows before the frame ends. Nothing is drawn before the first frame, while
+		/// the forms are being drawn or while a form is being initialised.
 		/// </summary>
 		public void DrawAllForms()
 		{
-			if (graphics_ == null || drawingForm_ != null) {
+			if (graphics_ == null || drawingForm_ != null || initializing_ > 0) {
 				return;
 			}
 			DrawForms(graphics_);

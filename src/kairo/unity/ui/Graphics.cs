@@ -215,6 +215,12 @@ namespace kairo.unity.ui
 			alpha2_ = alpha2;
 		}
 
+		/// <summary>mode, alpha, alpha2 of the render mode, for a helper that puts it back.</summary>
+		internal int[] GetRenderMode()
+		{
+			return new int[] { renderMode_, alpha_, alpha2_ };
+		}
+
 		public void SetSharpnessEnable(bool enable)
 		{
 			sharpness_ = enable;
@@ -336,7 +342,7 @@ namespace kairo.unity.ui
 
 		private void DrawText(string text, int x, int y, int anchor, int color, int borderColor, bool bold)
 		{
-			if (text == null)
+			if (string.IsNullOrEmpty(text))
 			{
 				return;
 			}
@@ -402,7 +408,7 @@ namespace kairo.unity.ui
 
 		private void AddImage(Image img, int x, int y, int dw, int dh, int sx, int sy, int sw, int sh, string label)
 		{
-			if (img == null)
+			if (img == null || dw <= 0 || dh <= 0)
 			{
 				return;
 			}

@@ -7,7 +7,7 @@ namespace kairo.unity.ui
 	/// Lays out text in a box: it breaks lines at "\n" and "&lt;br&gt;" and where the next character
 	/// would pass the width, colours the parts between "&lt;co=RRGGBB&gt;" and "&lt;/co&gt;", and draws a
 	/// registered pictograph for "&lt;NAME&gt;". An instance shows its text one character after another
-	/// at its speed (hundredths of a character a frame).
+	/// at its speed (thousandths of a character a frame).
 	/// </summary>
 	public sealed class TextLayout
 	{
@@ -50,7 +50,7 @@ namespace kairo.unity.ui
 		private int anchor_;
 		private int color_ = Graphics.GetColorOfRGB(0, 0, 0);
 		private int lineSpace_;
-		private int speed_ = 100;
+		private int speed_ = 1000;
 		private string text_ = string.Empty;
 		private int glyphs_;
 		private int shown_;
@@ -130,17 +130,17 @@ namespace kairo.unity.ui
 		/// <summary>Shows more of the text, by the speed.</summary>
 		public void Frame()
 		{
-			shown_ = System.Math.Min(shown_ + speed_, glyphs_ * 100);
+			shown_ = System.Math.Min(shown_ + speed_, glyphs_ * 1000);
 		}
 
 		public void Flush()
 		{
-			shown_ = glyphs_ * 100;
+			shown_ = glyphs_ * 1000;
 		}
 
 		public bool IsEnd()
 		{
-			return shown_ >= glyphs_ * 100;
+			return shown_ >= glyphs_ * 1000;
 		}
 
 		public void Draw(Graphics g, int x, int y)
@@ -149,7 +149,7 @@ namespace kairo.unity.ui
 			{
 				g.PushFont(fontSize_);
 			}
-			DrawTagged(g, text_, x, y, width_, height_, color_, lineSpace_, anchor_, shown_ / 100);
+			DrawTagged(g, text_, x, y, width_, height_, color_, lineSpace_, anchor_, shown_ / 1000);
 			if (fontSize_ != -1)
 			{
 				g.PopFont();

@@ -1,0 +1,120 @@
+using System.IO;
+using form;
+using Xunit;
+
+namespace tests
+{
+	/// <summary>The start: boot to the title, a new game, a saved game continued, a broken table.</summary>
+	[Collection("game")]
+	public class StartTests
+	{
+		private static bool OnGameScreen(Harness h)
+		{
+			return h.Top == h.Data.frmGame_;
+		}
+
+		private static void BootToTitle(Harness h)
+		{
+			Assert.IsType<BootForm>(h.Top);
+			h.ToTitle();
+		}
+
+		[Fact]
+		public void BootShowsTheTitleAndANewGameOpensTheGameScreen()
+		{
+			using (Harness h = new Harness()) {
+				BootToTitle(h);
+				Assert.True(h.Shows("开始游戏"));
+				Assert.False(h.Shows("继续游戏"));
+				h.TapArea(0x00020000);
+				// The first game opens with the opening event over the game screen.
+				Assert.True(h.RunUntil(() => h.Top is SubForm && ((SubForm)h.Top).type_ == 3), "no opening event; top: " + h.Top);
+				Assert.Equal(h.Data.frmGame_, kairo.unity.form.FormManager.GetInstance().GetForm(0));
+				h.Tap(120, 160);
+				Assert.True(h.RunUntil(() => OnGameScreen(h)), "no game screen; top: " + h.Top);
+				Assert.NotNull(h.Data.map_);
+				Assert.True(h.Data.SaveDataExists(h.Data.mapList_[0].id_));
+				Assert.Equal(h.Data.mapList_[0].id_, h.Data.sysSave_.ints[6]);
+			}
+		}
+
+		[Fact]
+		public void ASavedGameIsContinuedAfterARestart()
+		{
+			string saveDir = Harness.TempDir();
+			try {
+				int time;
+				long money;
+				string name;
+				using (Harness h = new Harness(saveDir: saveDir)) {
+					h.ToNewGame();
+					h.Tap(120, 160);
+					Assert.True(h.RunUntil(() => OnGameScreen(h)));
+					h.Frames(60);
+					h.Data.save_.lngs[main.AppData.SAVEL_MONEY] += 1234;
+					// The save screen (6), as the game screen opens it.
+					kairo.unity.form.FormManager.GetInstance().Push(new SubForm(6));
+					Assert.True(h.RunUntil(() => h.Shows("保存完毕")));
+					time = h.Data.save_.ints[(int)data.SaveData.INT.Time];
+					Assert.NotEqual(6 * 60 * 60, time);
+					money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY];
+					name = h.Data.save_.strs[main.AppData.SAVES_NAME];
+				}
+				using (Harness h = new Harness(saveDir: saveDir)) {
+					BootToTitle(h);
+					Assert.True(h.Shows("继续游戏"));
+					h.TapArea(0x00020001);
+					Assert.True(h.RunUntil(() => OnGameScreen(h)), "no game screen; top: " + h.Top);
+					Assert.Equal(time, h.Data.save_.ints[(int)data.SaveData.INT.Time]);
+					Assert.Equal(money, h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
+					Assert.Equal(name, h.Data.save_.strs[main.AppData.SAVES_NAME]);
+				}
+			} finally {
+				Directory.Delete(saveDir, true);
+			}
+		}
+
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void ABrokenOrMissingTableGivesTheErrorDialog(bool missing)
+		{
+			string res = Harness.TempDir();
+			try {
+				Copy(Harness.RepoRes, res);
+				string tables = Path.Combine(res, "tables");
+				string[] index = File.ReadAllLines(Path.Combine(tables, "scr.inf"));
+				string chips = Path.Combine(tables, index[0].Trim());
+				if (missing) {
+					File.Delete(chips);
+				} else {
+					// The chip table's first row loses its columns after the id.
+					string[] rows = File.ReadAllLines(chips);
+					rows[0] = rows[0].Split('\t')[0] + "\tx";
+					File.WriteAllLines(chips, rows);
+				}
+				using (Harness h = new Harness(resDir: res)) {
+					Assert.True(h.RunUntil(() => h.Top is SubForm), "no error dialog; top: " + h.Top);
+					Assert.Equal(1, ((SubForm)h.Top).type_);
+					h.Frames(1);
+					Assert.True(h.Shows("读取失败。"));
+					// Its button closes the dialog, and the boot closes the forms.
+					h.Key("ENTER");
+					Assert.True(h.RunUntil(() => h.Top == null), "the forms did not close; top: " + h.Top);
+				}
+			} finally {
+				Directory.Delete(res, true);
+			}
+		}
+
+		private static void Copy(string from, string to)
+		{
+			foreach (string dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories)) {
+				Directory.CreateDirectory(dir.Replace(from, to));
+			}
+			foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories)) {
+				File.Copy(file, file.Replace(from, to));
+			}
+		}
+	}
+}
