@@ -10,7 +10,7 @@ namespace tests
 	{
 		public DataTests ()
 		{
-			new AppData ();
+			new AppData ().save_ = new SaveData ();
 		}
 
 		[Fact]

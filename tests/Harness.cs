@@ -24,7 +24,7 @@ namespace tests
 	/// </summary>
 	public sealed class Harness : IDisposable
 	{
-		private static readonly string repoRes_ = Storage.ResDir;
+		private static readonly string repoRes_ = Directory.Exists(Storage.ResDir) ? Storage.ResDir : SourceRes();
 		private static readonly string saveDir_ = Storage.SaveDir;
 		private static string server_;
 
@@ -51,11 +51,28 @@ namespace tests
 			// What a new process would not have: the forms and cameras of an earlier start.
 			FormManager.GetInstance().RemoveAllForms();
 			DisplayList.Clear();
+			// One AppData a process, as in the game (its classes keep it in static fields): made fresh in place.
+			main.AppData data = main.AppData.GetInstance();
+			if (data != null) {
+				main.AppData fresh = new main.AppData();
+				for (Type t = typeof(main.AppData); t != typeof(object); t = t.BaseType) {
+					foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly)) {
+						f.SetValue(data, f.GetValue(fresh));
+					}
+				}
+				typeof(main.AppData).GetField("instance_", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, data);
+			}
 			App = new GameObject("App").AddComponent<main.App>();
 			App.Start();
 		}
 
 		public static string RepoRes { get { return repoRes_; } }
+
+		/// <summary>res/ beside tests/ in the source tree: the build output may lie outside it (--artifacts-path).</summary>
+		private static string SourceRes([System.Runtime.CompilerServices.CallerFilePath] string here = "")
+		{
+			return Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(here)), "res");
+		}
 
 		public static string TempDir()
 		{

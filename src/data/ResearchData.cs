@@ -18,8 +18,8 @@ namespace data
   {
     public enum Type
     {
-      Device = 0,
-      Car = 1,
+      Car = 0,
+      Device = 1,
       Research = 2,
     }
 

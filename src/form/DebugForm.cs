@@ -858,6 +858,7 @@ namespace form {
 				}
 
 				// 選択.
+				i = GetText()[STATE_MAIN].Length; // the else-if chain stops counting at the selected row
 				if(canvas_.CheckKeyRepeat(KEY.UP)) {
 					select_--;
 					if(select_ < 0) {

@@ -23,6 +23,9 @@ namespace form
 			// One update a frame until CheckFpsBoost has measured the frame rate.
 			frameSkipList_ = new int[] { 1 };
 			InitFpsBoost();
+			// Several updates a frame (high speed mode, frame skipping) are on; the debug menu's
+			// fast forward entry turns them off.
+			skipFrame_ = true;
 		}
 	}
 }

@@ -517,7 +517,6 @@ namespace form {
 			menus_ = MAIN_MENU;
 			// チュートリアル中は目標のメニューのタブを開く
 			TutorialManager tut = TutorialManager.GetInstance();
-			select_ = 0;
 			if (tut.IsTutoring()) {
 				int m = apdat_.GetMainMenu(tut.GetTargetMenu());
 				if (m != -1) {

@@ -74,7 +74,8 @@ namespace game
 			present_ = -1;
 			sebFrame_ = -1;
 			eventCornerChara_ = 0;
-			equipmentSlots_ = Lib.CreateIntArray(System.Math.Max(model.GetEquipmentMax(), 0), -1);
+			// The facility info (SubForm 18) draws ten slots, the model's equipment count of them open.
+			equipmentSlots_ = Lib.CreateIntArray(10, -1);
 			attachedItem_ = -1;
 			attachedItemTime_ = 0;
 			rewardType_ = model.rewardType_;
@@ -265,7 +266,7 @@ namespace game
 		}
 
 		public int GetEquipmentMax() {
-			return equipmentSlots_.Length;
+			return main.AppData.Clamp(model_.GetEquipmentMax(), 0, equipmentSlots_.Length);
 		}
 
 		public int GetAttributeValue() {
@@ -449,8 +450,8 @@ namespace game
 
 		public int GetEmptyEquipSlotsNum() {
 			int n = 0;
-			foreach (int id in equipmentSlots_) {
-				if (id == -1) {
+			for (int i = 0; i < GetEquipmentMax(); i++) {
+				if (equipmentSlots_[i] == -1) {
 					n++;
 				}
 			}

@@ -381,7 +381,8 @@ namespace game
 				for (int x = 0; x < WIDTH; x++) {
 					var mc = floor_[g].mapchips_[y][x];
 					if (mc.landId_ == 0) {
-						mc.id_ = apdat_.floorChip_;
+						// The edge cells stay wild ground: GameForm draws the walls of a floor chip from all four neighbours.
+						mc.id_ = x == 0 || x == WIDTH - 1 ? apdat_.wildChip_ : apdat_.floorChip_;
 						mc.frame_ = GetFloorChipFrame(g);
 						mc.landId_ = LAND_STATION;
 						mc.view_ &= ~1;
@@ -798,9 +799,9 @@ namespace game
 			};
 			for (int dir = 0; dir < 4; dir++) {
 				var r = rects[dir];
-				// Clip to the map.
-				int x0 = System.Math.Max(r.x, 0), y0 = System.Math.Max(r.y, 0);
-				int x1 = System.Math.Min(r.x + r.width, WIDTH), y1 = System.Math.Min(r.y + r.height, HEIGHT);
+				// Clip to the map less its outermost cells (GameForm draws a floor or platform chip's walls from all four neighbours).
+				int x0 = System.Math.Max(r.x, 1), y0 = System.Math.Max(r.y, 1);
+				int x1 = System.Math.Min(r.x + r.width, WIDTH - 1), y1 = System.Math.Min(r.y + r.height, HEIGHT - 1);
 				r = new Rect(x0, y0, x1 - x0, y1 - y0);
 				bool ok = (area.areaType_ == OccupyArea.LAND || dir == 1 || dir == 3) && IsFreeRect(area.floor_, r);
 				if (area.areaType_ == OccupyArea.PLATFORM && ok) {

@@ -39,10 +39,13 @@ namespace game
 		}
 
 		/// <summary>
-		/// 案内中の行。全て済んでいれば null。
+		/// 案内中の行。ゲーム前か、全て済んでいれば null。
 		/// </summary>
 		private TutorialData GetCurrent()
 		{
+			if (apdat_.save_ == null) {
+				return null;
+			}
 			int step = apdat_.save_.ints[(int)SaveData.INT.TutorialStep];
 			if (!Lib.CheckLength(apdat_.tutorialData_, step)) {
 				return null;

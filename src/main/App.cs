@@ -23,7 +23,7 @@ namespace main
 		public void Start()
 		{
 			app_ = new IApplication();
-			apdat_ = new AppData();
+			apdat_ = AppData.GetInstance() ?? new AppData();
 			formMan_ = FormManager.GetInstance();
 			surfaceMan_ = new SurfaceManager();
 			canvas_ = Canvas.GetInstance();

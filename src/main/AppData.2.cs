@@ -18,7 +18,6 @@ namespace main
 		public AppData()
 		{
 			instance_ = this;
-			save_ = new SaveData();
 			sysSave_ = new SystemData();
 			game_ = new Game();
 		}

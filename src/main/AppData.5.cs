@@ -385,6 +385,8 @@ namespace main
 		public const int SCR_POINT = 6;
 		/// <summary>{ 7, assist message id } an assist popup with the argument text.</summary>
 		public const int SCR_POPUP = 7;
+		/// <summary>{ 8, news } the news screen (a news mail's first line: its list shows that news' title).</summary>
+		public const int SCR_NEWS = 8;
 		/// <summary>{ 15, item[, num] } an item given.</summary>
 		public const int SCR_ITEM = 15;
 		/// <summary>{ 18, route } a route found.</summary>
@@ -516,6 +518,9 @@ namespace main
 				break;
 			case SCR_POPUP:
 				PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, scr[1], arg);
+				break;
+			case SCR_NEWS:
+				eventForms_.Add(SubForm.MakeNews(scr[1]));
 				break;
 			case SCR_ITEM:
 				{

@@ -381,7 +381,8 @@ namespace main
 			bool open = IsHighspeedModeOpen();
 			int frame = !open ? 2 : (sysSave_.ints[23] == 1 ? 1 : 0);
 			resCom_.DrawSeb(g, x, y, SEB_SPEED_BUTTON, frame);
-			GameView.AddTouch(g, 5, x, y, 36, 24, 0x00070000 | (open ? (sysSave_.ints[23] + 1) % 2 : sysSave_.ints[23]));
+			// SubForm 0x190000 value 5: toggles the mode, or offers it for sale while locked
+			GameView.AddTouch(g, 5, x, y, 36, 24, 0x00190000 | 5);
 		}
 
 		/// <summary>

@@ -30,6 +30,7 @@ namespace surface
 		private const int INPUT_DOWN = 0;
 		private const int INPUT_MOVE = 1;
 		private const int INPUT_UP = 2;
+		private const int INPUT_PINCH = 3;
 
 		private int gameWidth_;
 		private int gameHeight_;
@@ -273,6 +274,14 @@ namespace surface
 			TouchUp(x, y);
 		}
 
+		/// <summary>Two fingers at x, y move apart (change &gt; 0) or together: the area there gets a pinch.</summary>
+		public void Pinch(int x, int y, int change)
+		{
+			lock (input_) {
+				input_.Add(new int[] { INPUT_PINCH, x, y, change });
+			}
+		}
+
 		/// <summary>True while a finger is down that went down on an area of kind id.</summary>
 		public bool CheckFirstTouch(int id)
 		{
@@ -290,6 +299,13 @@ namespace surface
 			foreach (int[] t in input) {
 				int x = t[1];
 				int y = t[2];
+				if (t[0] == INPUT_PINCH) {
+					TouchComponent p = HitTest(x, y);
+					if (p != null) {
+						Send(TouchEvent.PINCHED, p, x, y, 0, 0, t[3]);
+					}
+					continue;
+				}
 				int dx = x - lastTouchX;
 				int dy = y - lastTouchY;
 				lastTouchX = x;
@@ -328,7 +344,7 @@ namespace surface
 			}
 		}
 
-		private bool Send(int type, TouchComponent c, int x, int y, int dx, int dy)
+		private bool Send(int type, TouchComponent c, int x, int y, int dx, int dy, int pinch = 0)
 		{
 			if (c.form == null) {
 				return true;
@@ -336,6 +352,7 @@ namespace surface
 			TouchEvent e = new TouchEvent(type, c, x, y);
 			e.dx = dx;
 			e.dy = dy;
+			e.pinch = pinch;
 			// Forms that take touch events declare OnTouchEvent(TouchEvent) themselves.
 			MethodInfo m = c.form.GetType().GetMethod("OnTouchEvent", new System.Type[] { typeof(TouchEvent) });
 			if (m == null || m.ReturnType != typeof(bool)) {
@@ -384,7 +401,7 @@ namespace surface
 				canvas.KeyClick(Canvas.KEY_ENTER);
 			} else {
 				c.form.SetTouchValue(c.value, Low(c.value));
-				if (c.option.Check(TouchOption.FLAG_DECIDE)) {
+				if (c.option.Check(TouchOption.FLAG_DECIDE | TouchOption.FLAG_SELECT)) {
 					canvas.KeyClick(Canvas.KEY_ENTER);
 				}
 			}

@@ -18,6 +18,8 @@ namespace kairo.unity.surface
 		/// its length chooses the first of the shown entries, as its value.
 		/// </summary>
 		public const int FLAG_BAR = 0x2;
+		/// <summary>A list element (ScrollList.AddElementTouch flag 1): a tap chooses it and clicks the decide key.</summary>
+		public const int FLAG_SELECT = 0x1;
 		/// <summary>The area marks the selected entry (see GameView.CheckMarker).</summary>
 		public const int FLAG_MARKER = 0x10;
 		/// <summary>A tap also clicks the decide key after the value is set.</summary>

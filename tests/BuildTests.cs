@@ -1,0 +1,454 @@
+using System;
+using System.Linq;
+using form;
+using game;
+using kairo.unity.ui;
+using Xunit;
+
+namespace tests
+{
+	/// <summary>Jobs 6-9: build, expand, facility info and rent, fever, missions, popups and high speed; then the rules under them.</summary>
+	[Collection("game")]
+	public class BuildTests
+	{
+		/// <summary>Holds the arrow keys until the game's cursor stands over cell (xi, yi) of floor f.</summary>
+		private static void CursorTo(Harness h, int f, int xi, int yi)
+		{
+			int[] c = h.Data.GetCellCenter(xi, yi);
+			int tx = c[0], ty = c[1] - 12 - Map.GetFloorHeight(f);
+			foreach (bool xAxis in new[] { true, false }) {
+				for (int n = 0; n < 400; n++) {
+					int d = xAxis ? tx - h.Data.save_.ints[1] : ty - h.Data.save_.ints[2];
+					if (Math.Abs(d) <= 6) {
+						break;
+					}
+					int key = Canvas.GetKeyId(xAxis ? (d > 0 ? "RIGHT" : "LEFT") : (d > 0 ? "DOWN" : "UP"));
+					Canvas.GetInstance().KeyPressed(key);
+					h.Frames(1);
+					Canvas.GetInstance().KeyReleased(key);
+				}
+			}
+			h.Frames(1);
+		}
+
+		private static GameForm Game(Harness h)
+		{
+			return h.Data.frmGame_;
+		}
+
+		/// <summary>A new game on the game screen (the opening event closed).</summary>
+		private static void NewGame(Harness h)
+		{
+			h.ToNewGame();
+			h.Tap(120, 160);
+			Assert.True(h.RunUntil(() => h.Top == Game(h)), "no game screen; top: " + h.Top);
+		}
+
+		/// <summary>Taps the talks and events away until the game screen is on top again.</summary>
+		private static void CloseTalks(Harness h)
+		{
+			for (int i = 0; i < 20 && h.Top != Game(h); i++) {
+				if (i % 2 == 0) {
+					h.Tap(120, 160);
+				} else {
+					h.Key("ENTER");
+				}
+				h.Frames(3);
+			}
+			Assert.True(h.Top == Game(h), "still on top: " + (h.Top is SubForm ? ((SubForm)h.Top).type_ + " " + string.Join("|", h.Texts()) : "" + h.Top));
+		}
+
+		private static Building BuildingAt(Harness h, int xi, int yi)
+		{
+			MapChip mc = h.Data.map_.GetMapChipAt(1, xi, yi);
+			return mc.building_;
+		}
+
+		[Fact]
+		public void AFacilityIsBuiltFromTheBuildMenuMovedAndTakenDown()
+		{
+			using (Harness h = new Harness()) {
+				NewGame(h);
+				long money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY];
+				data.ChipModel kiosk = h.Data.chipModels_[20];
+				// The tutorial asks for a kiosk until one is built.
+				Assert.True(h.Shows("打开菜单，建造一个报刊亭吧。"));
+				// Menu, its first entry (build), the shop tab, the kiosk.
+				h.Key("SOFT_RIGHT");
+				h.Key("ENTER");
+				Assert.Equal(12, ((SubForm)h.Top).type_);
+				h.TapArea(0x20001);
+				Assert.True(h.Shows("报刊亭"));
+				h.TapArea(0xc0000);
+				Assert.Equal(GameForm.STATE_BUILD, Game(h).state_);
+				Assert.True(h.Shows(kiosk.explain_));
+				// Not on the wall; on the concourse floor.
+				CursorTo(h, 1, 1, 2);
+				h.Key("ENTER");
+				Assert.True(h.Shows("无法建在那里"));
+				Assert.Null(BuildingAt(h, 1, 2));
+				CursorTo(h, 1, 8, 12);
+				h.Key("ENTER");
+				Building b = BuildingAt(h, 8, 12);
+				Assert.Equal(20, b.model_.id_);
+				Assert.True(b.IsConstructing());
+				Assert.Equal(money - kiosk.GetPrice(), h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
+				// Out of build mode, the talk closed: the construction runs until the kiosk opens.
+				h.Key("SOFT_LEFT");
+				CloseTalks(h);
+				Assert.Equal(GameForm.STATE_MAIN, Game(h).state_);
+				Assert.True(h.RunUntil(() => !b.IsConstructing(), 10000), "still under construction");
+				Assert.True(h.Data.map_.facilities_.Contains(b));
+				Assert.False(h.Shows("打开菜单，建造一个报刊亭吧。"));
+				// Tapped, it shows its panel; its move key (replace mode) takes it to the next cell.
+				CursorTo(h, 1, 8, 12);
+				h.Key("ENTER");
+				Assert.True(h.Shows("报刊亭"));
+				h.Key("USER1");
+				Assert.Equal(GameForm.STATE_REPLACE, Game(h).state_);
+				CursorTo(h, 1, 10, 12);
+				h.Key("ENTER");
+				Assert.Equal(GameForm.STATE_MAIN, Game(h).state_);
+				Assert.Null(BuildingAt(h, 8, 12));
+				Building moved = BuildingAt(h, 10, 12);
+				Assert.Equal(20, moved.model_.id_);
+				Assert.False(moved.IsConstructing());
+				Assert.Equal(money - kiosk.GetPrice(), h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
+				// Destruct mode from the build menu's first tab takes it down.
+				CloseTalks(h);
+				h.Key("SOFT_RIGHT");
+				h.Key("ENTER");
+				h.TapArea(0x20000);
+				Assert.True(h.Shows("拆除"));
+				h.TapArea(0xc0000);
+				Assert.Equal(GameForm.STATE_DESTRUCT, Game(h).state_);
+				CursorTo(h, 1, 10, 12);
+				h.Key("ENTER");
+				Assert.Null(BuildingAt(h, 10, 12));
+				Assert.False(h.Data.map_.facilities_.Contains(moved));
+			}
+		}
+
+		[Fact]
+		public void APlatformIsExpandedAndAnotherAddedFromTheMenu()
+		{
+			using (Harness h = new Harness()) {
+				NewGame(h);
+				Map map = h.Data.map_;
+				Platform first = map.platforms_.ElementAt(0);
+				int width = first.width_;
+				// No event of the first commit opens the two menus (see the report): open them as an event would.
+				h.Data.OpenMenu(5);
+				h.Data.OpenMenu(6);
+				Assert.Equal(2, map.GetExpandableAreaNum());
+				// Expand (14 is the menu's second entry): the strip right of the platform.
+				h.Key("SOFT_RIGHT");
+				h.TapArea(0xc0001);
+				Assert.Equal(GameForm.STATE_EXPAND, Game(h).state_);
+				long money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY] - map.GetExpandCost();
+				CursorTo(h, 1, 14, 8);
+				h.Key("ENTER");
+				Assert.True(h.Shows("站点延长推广工作"));
+				h.Key("ENTER");
+				h.Frames(3);
+				Assert.Equal(money, h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
+				Assert.Equal(1, map.constructAreas_.Size());
+				// Its gauge's button ends the work for 10 coins.
+				CloseTalks(h);
+				h.Data.AddCoin(10);
+				h.TapArea(0x1001d);
+				Assert.True(h.Shows("要结束工程吗?"));
+				h.Key("ENTER");
+				h.Frames(3);
+				Assert.Equal(0, map.constructAreas_.Size());
+				Assert.Equal(width + 1, first.width_);
+				Assert.Equal(ModelType.PLATFORM, map.GetMapChipAt(1, 14, 8).GetModelType());
+				// Add area (the third entry): the youngest band, a platform on it (14, then platform mode).
+				CloseTalks(h);
+				Area band = map.GetYoungestAddableArea();
+				h.Key("SOFT_RIGHT");
+				h.TapArea(0xc0002);
+				CloseTalks(h);
+				Assert.Equal(GameForm.STATE_EXPAND, Game(h).state_);
+				CursorTo(h, band.floor_, band.rect_.x - 1, band.rect_.y - 1);
+				h.Key("ENTER");
+				Assert.Equal(14, ((SubForm)h.Top).type_);
+				h.Key("ENTER");
+				Assert.Equal(GameForm.STATE_PLATFORM, Game(h).state_);
+				h.Key("ENTER");
+				Assert.True(h.Shows("家具追加费用"));
+				int platforms = map.platforms_.Size();
+				h.Key("ENTER");
+				h.Frames(3);
+				Assert.Equal(1, map.constructAreas_.Size());
+				ConstructArea c = map.constructAreas_.ElementAt(0);
+				Assert.Equal(band.id_, c.areaId_);
+				CloseTalks(h);
+				h.Data.AddCoin(10);
+				h.TapArea(0x1001d);
+				h.Key("ENTER");
+				h.Frames(3);
+				Assert.Equal(platforms + 1, map.platforms_.Size());
+			}
+		}
+
+		[Fact]
+		public void AFacilityShowsItsInfoPaysItsRentAndAWantedShopTakesATrader()
+		{
+			using (Harness h = new Harness()) {
+				NewGame(h);
+				Map map = h.Data.map_;
+				// An open kiosk (moved there: no construction) and a wanted convenience store.
+				Building kiosk = map.Build(20, 1, 8, 12, false, 2, true, true);
+				Building store = map.Build(21, 1, 12, 12, false, 2, false, true);
+				Assert.True(store.IsWanted());
+				// Tapped, the panel; its info key opens the facility info (18).
+				CursorTo(h, 1, 8, 12);
+				h.Key("ENTER");
+				h.Key("USER2");
+				Assert.Equal(18, ((SubForm)h.Top).type_);
+				h.Frames(1);
+				Assert.True(h.Shows("报刊亭"));
+				h.Key("SOFT_RIGHT");
+				CloseTalks(h);
+				// 23:00 collects the rent, with spring's rent bonus (120%).
+				int rent = kiosk.GetRent();
+				Assert.True(rent > 0);
+				long money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY];
+				h.Data.save_.ints[(int)data.SaveData.INT.Time] = 23 * 3600 - 30;
+				Assert.True(h.RunUntil(() => h.Data.save_.lngs[main.AppData.SAVEL_MONEY] != money, 5000), "no rent");
+				Assert.Equal(money + rent + rent * 20 / 100, h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
+				Assert.True(h.RunUntil(() => h.Shows("回收了"), 3000), "no rent popup");
+				// A trader that applied is chosen from the store (51): its construction starts.
+				store.appliedTraders_.Add(0);
+				CloseTalks(h);
+				CursorTo(h, 1, 12, 12);
+				h.Key("ENTER");
+				Assert.Equal(SubForm.TYPE_TRADER_SELECT, ((SubForm)h.Top).type_);
+				CloseTalks51(h);
+				h.Key("ENTER");
+				Assert.Equal(0, store.trader_.id_);
+				Assert.False(store.IsWanted());
+				Assert.True(store.IsConstructing());
+			}
+		}
+
+		/// <summary>Taps away the talk that the trader select opens with.</summary>
+		private static void CloseTalks51(Harness h)
+		{
+			for (int i = 0; i < 10 && !(h.Top is SubForm && ((SubForm)h.Top).type_ == SubForm.TYPE_TRADER_SELECT); i++) {
+				h.Tap(120, 160);
+				h.Frames(3);
+			}
+		}
+
+		[Fact]
+		public void FeverHighspeedMissionAndPopupsOnTheGameScreen()
+		{
+			using (Harness h = new Harness()) {
+				NewGame(h);
+				main.AppData d = h.Data;
+				int time = (int)data.SaveData.INT.Time;
+				// A full gauge gives the fever button only in a rush hour; tapped, the fever runs.
+				d.game_.AddFeverGauge(game.Game.FEVER_GAUGE_MAX);
+				d.save_.ints[time] = 12 * 3600;
+				h.Frames(2);
+				Assert.DoesNotContain(h.Areas(), a => a.value == 0x1D0000);
+				d.save_.ints[time] = 7 * 3600 + 1800;
+				h.Frames(2);
+				h.TapArea(0x1D0000);
+				Assert.True(d.game_.IsFever());
+				h.Frames(1);
+				Assert.True(h.Shows("FEVER!"));
+				// A present picked up from a facility: the item in stock, its name rising.
+				Building kiosk = d.map_.Build(20, 1, 8, 12, false, 2, true, true);
+				kiosk.present_ = 0;
+				int stock = d.itemData_[0].GetStock();
+				CursorTo(h, 1, 8, 12);
+				h.Key("ENTER");
+				Assert.Equal(stock + 1, d.itemData_[0].GetStock());
+				CloseTalks(h);
+				Assert.True(h.RunUntil(() => h.Shows(d.itemData_[0].name_), 2000), "no present popup");
+				// A customer's level up shows its bar.
+				data.Character c = d.characters_[0];
+				d.AddCustomerLevelUpPopup(c);
+				h.Frames(2);
+				Assert.True(h.Shows(c.name_ + " Lv"));
+				// High speed: locked, the menu's button offers it for sale; rented, it runs three updates a frame.
+				h.Key("SOFT_RIGHT");
+				h.TapArea(0x190005);
+				Assert.Equal(1, ((SubForm)h.Top).type_);
+				h.Key("SOFT_RIGHT");
+				Assert.Equal(2, ((SubForm)h.Top).type_);
+				// (The billing stand-in answers unpaid: rented as the coin payment would.)
+				d.RentHighspeedMode();
+				h.TapArea(0x190005);
+				Assert.Equal(1, d.sysSave_.ints[23]);
+				h.Key("SOFT_RIGHT");
+				CloseTalks(h);
+				int t0 = d.save_.ints[time];
+				h.Frames(1);
+				Assert.Equal(3 * d.GetAddTime(), d.save_.ints[time] - t0);
+				// The mission (its menu opened as for the fever): started from the menu's key, its frame shows.
+				d.OpenMenu(24);
+				h.Key("SOFT_RIGHT");
+				h.Key("USER1");
+				Assert.True(MissionManager.GetInstance().IsChallenging());
+				h.Key("SOFT_RIGHT");
+				CloseTalks(h);
+				h.Frames(1);
+				Assert.True(h.Shows(MissionManager.GetInstance().MakeTodayMissionTermText()));
+			}
+		}
+
+		// ---- the rules under the jobs -------------------------------------------------------
+
+		[Fact]
+		public void RentComesFromOpenFacilitiesWithTheSeasonBonusUpToItsLimit()
+		{
+			using (Harness h = new Harness()) {
+				NewGame(h);
+				main.AppData d = h.Data;
+				Map map = d.map_;
+				int season = (int)data.SaveData.INT.Season;
+				long money = d.save_.lngs[main.AppData.SAVEL_MONEY];
+				// Nothing to collect: no money, and the popup says so.
+				Building building = map.Build(20, 1, 8, 12, false, 2, false, true);
+				d.CollectRent();
+				Assert.Equal(money, d.save_.lngs[main.AppData.SAVEL_MONEY]);
+				Assert.True(PopupShows(h, "今日的租金无法回收"));
+				// Open, in spring (rent bonus 120%, limit 1000): the rent and a fifth more.
+				map.Build(20, 1, 6, 12, false, 2, true, true);
+				Building open = map.GetMapChipAt(1, 6, 12).building_;
+				int rent = open.GetRent();
+				d.save_.ints[season] = 0;
+				d.CollectRent();
+				Assert.Equal(money + rent + rent * 20 / 100, d.save_.lngs[main.AppData.SAVEL_MONEY]);
+				// Summer has no rent bonus.
+				money = d.save_.lngs[main.AppData.SAVEL_MONEY];
+				d.save_.ints[season] = 1;
+				d.CollectRent();
+				Assert.Equal(money + rent, d.save_.lngs[main.AppData.SAVEL_MONEY]);
+				// Over the limit of spring's bonus (two open kiosks against a limit below their rent), none.
+				while (building.IsConstructing()) {
+					building.Update();
+				}
+				data.SeasonBonusData bonus = d.SearchSeasonBonus(0, 0);
+				int limit = bonus.effectLimit_;
+				bonus.effectLimit_ = 2 * rent - 1;
+				try {
+					money = d.save_.lngs[main.AppData.SAVEL_MONEY];
+					d.save_.ints[season] = 0;
+					d.CollectRent();
+					Assert.Equal(money + 2 * rent, d.save_.lngs[main.AppData.SAVEL_MONEY]);
+				} finally {
+					bonus.effectLimit_ = limit;
+				}
+			}
+		}
+
+		private static bool PopupShows(Harness h, string text)
+		{
+			return h.RunUntil(() => h.Shows(text), 2000);
+		}
+
+		[Fact]
+		public void TheBestFacilityIsANeighbourOfTheLastOneElseOneOfTheCandidates()
+		{
+			using (Harness h = new Harness()) {
+				NewGame(h);
+				main.AppData d = h.Data;
+				Map map = d.map_;
+				data.Character chara = d.characters_[0];
+				Assert.Null(d.ChooseBestFacility(new java.util.Vector<Building>(), chara, null));
+				Building a = map.Build(20, 1, 3, 11, false, 2, true, true);
+				Building near = map.Build(22, 1, 4, 12, false, 2, true, true);
+				Building far = map.Build(26, 1, 12, 12, false, 2, true, true);
+				java.util.Vector<Building> all = new java.util.Vector<Building>();
+				all.Add(a);
+				all.Add(near);
+				all.Add(far);
+				for (int i = 0; i < 20; i++) {
+					// From a, the only other candidate within two cells.
+					Assert.Same(near, d.ChooseBestFacility(all, chara, a));
+					Assert.Contains(d.ChooseBestFacility(all, chara, null), new[] { a, near, far });
+				}
+				// With no candidate around the last one, the choice is among all.
+				java.util.Vector<Building> two = new java.util.Vector<Building>();
+				two.Add(a);
+				two.Add(far);
+				Assert.Contains(d.ChooseBestFacility(two, chara, a), new[] { a, far });
+			}
+		}
+
+		[Fact]
+		public void ConstructionsCountDownAndOpen()
+		{
+			using (Harness h = new Harness()) {
+				NewGame(h);
+				Map map = h.Data.map_;
+				// A facility: its build time, then it opens with a full stock.
+				Building b = map.Build(20, 1, 8, 12, false, 2, false, true);
+				Assert.Equal(b.model_.buildWait_, b.buildWait_);
+				b.stock_ = 0;
+				for (int i = 1; i < b.model_.buildWait_; i++) {
+					b.Update();
+				}
+				Assert.True(b.IsConstructing());
+				b.Update();
+				Assert.False(b.IsConstructing());
+				Assert.Equal(b.GetStockMax(), b.stock_);
+				Assert.True(map.invalidBuildings_.Contains(b));
+				// A moved facility opens at once; a wanted one waits for its trader.
+				Assert.False(map.Build(20, 1, 6, 12, false, 2, true, true).IsConstructing());
+				Building wanted = map.Build(21, 1, 12, 12, false, 2, false, true);
+				wanted.Update();
+				Assert.True(wanted.IsWanted());
+				Assert.False(wanted.IsConstructing());
+				// An area's work ends after Map.CONSTRUCT_FRAME updates.
+				Platform p = map.platforms_.ElementAt(0);
+				int width = p.width_;
+				ConstructArea c = map.ExpandArea(p, 1);
+				Assert.Null(map.ExpandArea(p, 1));
+				for (int i = 1; i < Map.CONSTRUCT_FRAME; i++) {
+					map.UpdateExpandConstruct();
+				}
+				Assert.Equal(width, p.width_);
+				map.UpdateExpandConstruct();
+				Assert.False(map.constructAreas_.Contains(c));
+				Assert.True(p.width_ > width);
+			}
+		}
+
+		[Fact]
+		public void AResearchRunsItsPeriodWithItsDelayThenCompletes()
+		{
+			using (Harness h = new Harness()) {
+				NewGame(h);
+				ResearchManager rm = ResearchManager.GetInstance();
+				data.ResearchData rd = h.Data.researchData_[0];
+				rm.AddResearcher(0, 6);
+				Researcher r = rm.GetResearcher(0);
+				Assert.False(r.IsRunning());
+				rm.StartResearch(0, rd.id_);
+				Assert.True(r.IsRunning());
+				Assert.Equal((int)data.ResearchData.State.Under, rd.state_);
+				int period = r.GetRemainingTime();
+				Assert.Equal(rd.periodHour_ * 3600 * 100 / rm.GetResearchSpeedRate(rd.type_), period);
+				// A second start on a busy researcher changes nothing.
+				rm.StartResearch(0, 1);
+				Assert.Same(rd, r.GetResearch());
+				int elapsed = 0;
+				bool delayed = false;
+				while (r.IsRunning()) {
+					rm.ProgressAllResearches(600);
+					elapsed += 600;
+					delayed |= r.IsDelay();
+				}
+				// The delay, if it struck (at half the way), adds its hours once.
+				Assert.InRange(elapsed - period - (delayed ? rd.delayPeriodHour_ * 3600 : 0), 0, 599);
+				Assert.Equal((int)data.ResearchData.State.Complete, rd.state_);
+			}
+		}
+	}
+}

@@ -1,0 +1,538 @@
+using System.Linq;
+using form;
+using Xunit;
+
+namespace tests
+{
+	/// <summary>The main menu and the screens it opens: shops, customers, maps, trains, research, town, mail.</summary>
+	[Collection("game")]
+	public class MenuTests
+	{
+		/// <summary>A new game on the game screen, the opening event closed.</summary>
+		private static Harness NewGame()
+		{
+			Harness h = new Harness();
+			h.ToNewGame();
+			h.Tap(120, 160);
+			Assert.True(h.RunUntil(() => h.Top == h.Data.frmGame_), "no game screen; top: " + h.Top);
+			h.Frames(2);
+			return h;
+		}
+
+		private static int TopType(Harness h)
+		{
+			return h.Top is SubForm ? ((SubForm)h.Top).type_ : -1;
+		}
+
+		/// <summary>Taps through talks and events until the game screen is on top.</summary>
+		private static void ToGame(Harness h)
+		{
+			for (int k = 0; k < 10 && h.Top != h.Data.frmGame_; k++) {
+				h.Tap(120, 160);
+				h.Frames(30);
+			}
+			Assert.True(h.Top == h.Data.frmGame_, "no game screen; top " + h.Top + " " + TopType(h));
+		}
+
+		/// <summary>Opens the main menu at a tab from the game screen's mini menu.</summary>
+		private static void OpenMenu(Harness h, int tab)
+		{
+			h.TapArea(0x190000 | tab);
+			h.Frames(2);
+			Assert.Equal(2, TopType(h));
+		}
+
+		/// <summary>Unlocks a menu entry as its event does (the system save's menu bits).</summary>
+		private static void Unlock(Harness h, int menu)
+		{
+			h.Data.sysSave_.lngs[10] |= 1L << menu;
+		}
+
+		/// <summary>Drags the top form from (x, y0) to (x, y1) over a few frames.</summary>
+		private static void Drag(Harness h, int x, int y0, int y1)
+		{
+			var v = surface.SurfaceManager.view_;
+			v.TouchDown(x, y0);
+			h.Frames(1);
+			for (int k = 1; k <= 4; k++) {
+				v.TouchMove(x, y0 + (y1 - y0) * k / 4);
+				h.Frames(1);
+			}
+			v.TouchUp(x, y1);
+			h.Frames(2);
+		}
+
+		[Fact]
+		public void MainMenuTabsNewMarksLockedEntriesExitAndBackToTitle()
+		{
+			using (Harness h = NewGame()) {
+				// The mini menu opens the menu at that tab; a tab area switches the sub-menu.
+				OpenMenu(h, 0);
+				Assert.True(h.Shows("建设") && h.Shows("? ? ? ?"));
+				h.TapArea(0x20003);
+				h.Frames(1);
+				Assert.True(h.Shows("顾客一览") && h.Shows("决算报告"));
+				// A new mark counts on its tab and goes when the entry is opened.
+				h.Data.sysSave_.lngs[11] &= ~(1L << 17);
+				int marks = h.Data.GetSubMenuNewNum(3);
+				h.Data.sysSave_.lngs[11] |= 1L << 17;
+				Assert.Equal(marks + 1, h.Data.GetSubMenuNewNum(3));
+				h.TapArea(0xc0002);
+				Assert.True(h.RunUntil(() => TopType(h) == SubForm.TYPE_BALANCE_REPORT, 2000));
+				Assert.Equal(marks, h.Data.GetSubMenuNewNum(3));
+				h.Key("SOFT_RIGHT");
+				Assert.True(h.RunUntil(() => TopType(h) == 2, 2000));
+				// Exit asks first; "否" keeps the game.
+				Drag(h, 20, 120, 20);
+				h.TapArea(0xc0007);
+				Assert.True(h.RunUntil(() => TopType(h) == 1, 2000));
+				h.Frames(1);
+				Assert.True(h.Shows("结束游戏"));
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => TopType(h) == 2, 2000));
+				// A locked entry (car picture book) opens nothing; its talk waits for the game screen.
+				Drag(h, 20, 50, 130);
+				Assert.False(h.Data.IsMenuOpen(16));
+				h.TapArea(0xc0001);
+				h.Frames(3);
+				Assert.Equal(2, TopType(h));
+				h.Key("SOFT_RIGHT");
+				Assert.True(h.RunUntil(() => TopType(h) == 0, 2000), "no locked talk; top " + TopType(h));
+				ToGame(h);
+				// Back to title.
+				OpenMenu(h, 3);
+				Drag(h, 20, 120, 20);
+				h.TapArea(0xc0006);
+				Assert.True(h.RunUntil(() => h.Top is TitleForm), "no title; top " + h.Top);
+			}
+		}
+
+		[Fact]
+		public void TheShopsAndTheItemBox()
+		{
+			using (Harness h = NewGame()) {
+				OpenMenu(h, 2);
+				h.TapArea(0xc0001);
+				Assert.Equal(SubForm.TYPE_SHOP_SELECT, TopType(h));
+				Assert.True(h.Shows("道具商店") && h.Shows("硬币商店"));
+				// The coin shop (17) asks the store its prices; the billing stand-in has none.
+				h.TapArea(0x20001);
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => TopType(h) == 17 && h.Shows("￥---"), 2000), "top " + TopType(h));
+				h.Key("SOFT_RIGHT");
+				Assert.True(h.RunUntil(() => TopType(h) == 2, 2000), "top " + TopType(h));
+				data.ItemData item = ToItemShop(h);
+				// Enough points: paid at once, and the shop closes back to the menu.
+				h.Data.save_.lngs[main.AppData.SAVEL_POINT] = item.GetPrice() + 5;
+				h.TapArea(0x20000);
+				Assert.True(h.RunUntil(() => TopType(h) == 2, 2000));
+				Assert.Equal(5, h.Data.save_.lngs[main.AppData.SAVEL_POINT]);
+				// The item box: "使用" on the car lottery ticket takes one from its stock and gives a car.
+				data.ItemData ticket = h.Data.itemData_.First(i => i.type_ == 8);
+				ticket.AddStock(1 - ticket.GetStock());
+				h.TapArea(0xc0000);
+				Assert.Equal(SubForm.TYPE_ITEM_BOX, TopType(h));
+				for (int k = 0; k < 13 && !h.Shows(ticket.name_); k++) {
+					h.TapArea(0x20000 | k);
+					h.Frames(1);
+				}
+				h.TapArea(0x10019);
+				Assert.True(h.RunUntil(() => TopType(h) == 3, 2000), "no use item event; top " + TopType(h));
+				Assert.Equal(0, ticket.GetStock());
+			}
+		}
+
+		/// <summary>Turns the customer list's pages (RIGHT) until name shows.</summary>
+		private static void PageTo(Harness h, string name)
+		{
+			for (int k = 0; k < 8 && !h.Shows(name); k++) {
+				h.Key("RIGHT");
+			}
+			Assert.True(h.Shows(name), "no page with " + name);
+		}
+
+		[Fact]
+		public void ATargetCustomerIsPickedFromTheListAndShowsItsInfo()
+		{
+			using (Harness h = NewGame()) {
+				Unlock(h, 10);
+				OpenMenu(h, 1);
+				h.TapArea(0xc0003);
+				Assert.Equal(SubForm.TYPE_TARGET_CUSTOMER_SELECT, TopType(h));
+				Assert.True(h.Shows("未设定"));
+				Assert.Equal(-1, h.Data.GetTargetCustomerId(2));
+				// An empty slot opens the customer list (20); the customer picked becomes its target.
+				h.TapArea(0x20002);
+				h.Key("ENTER");
+				Assert.Equal(20, TopType(h));
+				h.Frames(1);
+				// A customer that is a target already is refused.
+				data.Character taken = h.Data.characters_[h.Data.GetTargetCustomerId(0)];
+				PageTo(h, taken.name_);
+				h.TapArea(0x20000);
+				h.Key("ENTER");
+				Assert.Equal(20, TopType(h));
+				// A customer found (script 27, as events find them) and not a target is taken.
+				data.Character c = h.Data.characters_[5];
+				h.Data.ExecuteScript(new int[] { 27, c.id_ });
+				Assert.False(h.Data.IsTargetCustomer(c.id_));
+				h.Key("SOFT_RIGHT");
+				h.TapArea(0x20002);
+				h.Key("ENTER");
+				PageTo(h, c.name_);
+				for (int i = 0; i < 2 && TopType(h) == 20; i++) {
+					h.TapArea(0x20000 | i);
+					h.Key("ENTER");
+				}
+				Assert.True(h.RunUntil(() => TopType(h) == SubForm.TYPE_TARGET_CUSTOMER_SELECT, 2000), "top " + TopType(h));
+				Assert.Equal(c.id_, h.Data.GetTargetCustomerId(2));
+				// A set slot shows the customer's info (19).
+				h.Key("ENTER");
+				Assert.Equal(19, TopType(h));
+				Assert.True(h.RunUntil(() => h.Shows("客人情报") && h.Shows(c.name_), 2000));
+			}
+		}
+
+		[Fact]
+		public void ATrainSetIsMadeWithABoughtCarAndRoutesAreListed()
+		{
+			using (Harness h = NewGame()) {
+				Unlock(h, 8);
+				Unlock(h, 9);
+				OpenMenu(h, 1);
+				h.TapArea(0xc0001);
+				Assert.Equal(23, TopType(h));
+				Assert.True(h.Shows("新的车辆编成"));
+				h.TapArea(0x20000);
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => TopType(h) == 24, 2000));
+				h.Frames(1);
+				Assert.True(h.Shows("编成完了"));
+				// The first car of the list has no stock: the confirm (25) buys it with money.
+				data.CarModel car = h.Data.carModels_.First(c => !c.Check(1) && c.state_ != 0);
+				Assert.Equal(0, car.GetStock());
+				long money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY];
+				h.TapArea(0xc0000);
+				h.Key("ENTER");
+				Assert.Equal(25, TopType(h));
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => TopType(h) == 24, 2000));
+				Assert.Equal(money - car.GetPrice(), h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
+				// "编成完了" makes the train set in slot 0 and shows the apply screen (52).
+				h.TapArea(0x10019);
+				Assert.Equal(SubForm.TYPE_TRAIN_SET_APPLY, TopType(h));
+				game.TrainSet set = game.TrainManager.GetInstance().GetTrainSet(0);
+				Assert.NotNull(set);
+				Assert.Equal(car.id_, set.ToArray()[0].id_);
+				h.Frames(5);
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => TopType(h) == 23, 2000), "top " + TopType(h));
+				// The route select (27) lists the routes with their fares.
+				h.Key("SOFT_RIGHT");
+				Assert.True(h.RunUntil(() => TopType(h) == 2, 2000), "top " + TopType(h));
+				h.TapArea(0xc0002);
+				Assert.Equal(SubForm.TYPE_ROUTE_SELECT, TopType(h));
+				Assert.True(h.Shows(h.Data.routeData_[0].name_) && h.Shows("运费"));
+			}
+		}
+
+		[Fact]
+		public void MailsAreReadFromTheMailBox()
+		{
+			using (Harness h = NewGame()) {
+				game.Mail news = game.MailManager.AddMail(h.Data.mailData_[4], 0, "", null);
+				game.Mail report = game.MailManager.AddMail(h.Data.mailData_[3], 0, "青叶公园", h.Data.researchData_[4]);
+				h.TapArea(0x190004);
+				Assert.True(h.RunUntil(() => TopType(h) == SubForm.TYPE_MAIL_BOX, 2000));
+				h.Frames(1);
+				// A news mail is listed under its news' title; read in the box, its script gives its money.
+				Assert.True(h.Shows(h.Data.news_[1].title_) && h.Shows(report.mailData_.name_));
+				int n = game.MailManager.GetMail(0) == news ? 0 : 1;
+				long money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY];
+				h.TapArea(0x20000 | n);
+				h.Key("ENTER");
+				Assert.True(news.read_);
+				Assert.Equal(SubForm.TYPE_MAIL_BOX, TopType(h));
+				Assert.Equal(money + 50, h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
+				// Another mail opens (32) with its text; read, it stays until its button is used.
+				Assert.False(report.read_);
+				h.TapArea(0x20000 | (1 - n));
+				h.Key("ENTER");
+				Assert.Equal(SubForm.TYPE_MAIL, TopType(h));
+				Assert.True(report.read_);
+				Assert.True(h.RunUntil(() => h.Shows("青叶公园完成了。"), 2000));
+				h.Key("SOFT_RIGHT");
+				Assert.True(h.RunUntil(() => TopType(h) == SubForm.TYPE_MAIL_BOX, 2000));
+				Assert.Equal(2, game.MailManager.GetAllMailsNum());
+				// Back on the game screen the news mail's news (7) shows.
+				h.Key("SOFT_RIGHT");
+				Assert.True(h.RunUntil(() => TopType(h) == 7 && h.Shows(h.Data.news_[1].title_), 3000), "top " + TopType(h));
+			}
+		}
+
+		/// <summary>
+		/// From a new game with a kiosk open: the research screen (28), a researcher recruited into
+		/// slot 0 through the recruit select (45), his welcome box opened, the research menu (29) open.
+		/// </summary>
+		private static void ToResearchMenu(Harness h)
+		{
+			h.Data.map_.Build(20, 1, 8, 12, false, 0, false, true);
+			Assert.True(h.RunUntil(() => !h.Data.map_.facilities_.IsEmpty(), 10000), "the kiosk did not open");
+			ToGame(h);
+			Unlock(h, 7);
+			OpenMenu(h, 1);
+			h.TapArea(0xc0000);
+			Assert.Equal(SubForm.TYPE_RESEARCH, TopType(h));
+			// The schoolgirl brings the engineer; the empty slot opens the recruit select.
+			h.Data.characters_[2].FindResearcher();
+			h.TapArea(0x20000);
+			h.Key("ENTER");
+			Assert.Equal(SubForm.TYPE_RECRUIT_SELECT, TopType(h));
+			h.Frames(1);
+			data.Character r = h.Data.characters_[7];
+			Assert.True(h.Shows(r.name_));
+			long money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY];
+			h.Key("ENTER");
+			Assert.True(h.RunUntil(() => TopType(h) == SubForm.TYPE_RESEARCH, 5000), "top " + TopType(h));
+			Assert.Equal(money - r.recruitCost_, h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
+			Assert.Equal(r.id_, game.ResearchManager.GetInstance().GetResearcher(0).GetCharacter().id_);
+			// The recruit's welcome box opens at the next decide on the list (a use item event).
+			h.TapArea(0x20000);
+			h.Key("ENTER");
+			Assert.True(h.RunUntil(() => TopType(h) == 3 && h.Shows("使用了研究员欢迎礼盒。"), 2000));
+			for (int k = 0; k < 10 && TopType(h) != SubForm.TYPE_RESEARCH; k++) {
+				h.Tap(120, 160);
+				h.Frames(20);
+			}
+			Assert.Equal(SubForm.TYPE_RESEARCH, TopType(h));
+			// What 15:00 does each day: the researches whose terms hold unlock.
+			game.ResearchManager.GetInstance().UpdateResearchList(true);
+			// The slot: the first decide greets the new researcher, the next opens the research menu.
+			h.TapArea(0x20000);
+			h.Key("ENTER");
+			h.Key("ENTER");
+			Assert.Equal(SubForm.TYPE_RESEARCH_MENU, TopType(h));
+		}
+
+		[Fact]
+		public void AResearcherIsRecruitedAndStartsACarDevelopment()
+		{
+			using (Harness h = NewGame()) {
+				ToResearchMenu(h);
+				// Train develop (34): the express, its confirm (35), paid in money, and the research runs.
+				data.ResearchData rd = h.Data.researchData_[2];
+				h.TapArea(0x20000);
+				h.Key("ENTER");
+				Assert.Equal(34, TopType(h));
+				h.Frames(1);
+				Assert.True(h.Shows(h.Data.carModels_[rd.dataId_].name_));
+				h.TapArea(0x20000);
+				h.Key("ENTER");
+				Assert.Equal(SubForm.TYPE_TRAIN_DEVELOP_CONFIRM, TopType(h));
+				// "決定" pays the research in points (its currency) and starts it in the researcher's slot.
+				Assert.Equal(data.ItemData.CurrencyPoint, rd.currency_);
+				h.Data.save_.lngs[main.AppData.SAVEL_POINT] = rd.cost_ + 1;
+				h.Key("ENTER");
+				Assert.Equal(1, TopType(h));
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => TopType(h) == SubForm.TYPE_MESSAGE_BOX, 2000), "top " + TopType(h));
+				Assert.Equal(1, h.Data.save_.lngs[main.AppData.SAVEL_POINT]);
+				Assert.True(game.ResearchManager.GetInstance().GetResearcher(0).IsRunning());
+				Assert.Equal((int)data.ResearchData.State.Under, rd.state_);
+			}
+		}
+
+		[Fact]
+		public void ATownDevelopmentIsPaidCompletedAndItsMailGrowsTheTown()
+		{
+			using (Harness h = NewGame()) {
+				ToResearchMenu(h);
+				data.ResearchData rd = h.Data.researchData_[4];
+				h.TapArea(0x20002);
+				h.Key("ENTER");
+				Assert.Equal(SubForm.TYPE_TOWN_DEVELOP, TopType(h));
+				h.Frames(1);
+				Assert.True(h.Shows(rd.name_));
+				h.TapArea(0x20000);
+				h.Key("ENTER");
+				Assert.Equal(SubForm.TYPE_TOWN_DEVELOP_CONFIRM, TopType(h));
+				long money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY];
+				h.Key("ENTER");
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => TopType(h) == SubForm.TYPE_MESSAGE_BOX, 2000), "top " + TopType(h));
+				Assert.Equal(money - rd.cost_, h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
+				Assert.Equal((int)data.ResearchData.State.Under, rd.state_);
+				// Short of the people for level 2, the month end leaves the town as it is.
+				Assert.True(h.Data.save_.ints[(int)data.SaveData.INT.Population] < h.Data.popEventData_[0].population_[h.Data.map_.dataId_]);
+				h.Data.LevelTownUp();
+				Assert.Equal(1, h.Data.save_.ints[(int)data.SaveData.INT.TownLv]);
+				// Completed, its mail comes; the mail's button opens the town develop complete (61).
+				game.ResearchManager.GetInstance().CompleteResearch(0);
+				Assert.Equal((int)data.ResearchData.State.Complete, rd.state_);
+				Assert.Equal(1, game.MailManager.GetAllMailsNum());
+				int population = h.Data.save_.ints[(int)data.SaveData.INT.Population];
+				for (int k = 0; k < 6 && h.Top != h.Data.frmGame_; k++) {
+					h.Key(TopType(h) == SubForm.TYPE_MESSAGE_BOX ? "ENTER" : "SOFT_RIGHT");
+					h.Frames(3);
+				}
+				ToGame(h);
+				h.TapArea(0x190004);
+				h.TapArea(0x20000);
+				h.Key("ENTER");
+				Assert.Equal(SubForm.TYPE_MAIL, TopType(h));
+				// The mail's "研究开发" button: the bonus people come, the mail goes, the research
+				// screen opens over the town develop complete (61).
+				h.TapArea(0x20001);
+				h.Key("ENTER");
+				Assert.Equal(SubForm.TYPE_RESEARCH, TopType(h));
+				Assert.Equal(population + rd.bonusValues_[6], h.Data.save_.ints[(int)data.SaveData.INT.Population]);
+				Assert.Equal(0, game.MailManager.GetAllMailsNum());
+				h.Key("SOFT_RIGHT");
+				Assert.True(h.RunUntil(() => TopType(h) == SubForm.TYPE_TOWN_DEVELOP_COMPLETE, 2000), "top " + TopType(h));
+				// The town has the people for level 2: the month end raises it and shows the map level up (42).
+				Assert.True(h.Data.save_.ints[(int)data.SaveData.INT.Population] >= h.Data.popEventData_[0].population_[h.Data.map_.dataId_]);
+				h.Data.LevelTownUp();
+				Assert.Equal(2, h.Data.save_.ints[(int)data.SaveData.INT.TownLv]);
+				Assert.True(h.RunUntil(() => TopType(h) == SubForm.TYPE_MAP_LEVEL_UP, 2000), "top " + TopType(h));
+			}
+		}
+
+		[Fact]
+		public void TheMapSelectRenamesAStationAndStartsAnotherMap()
+		{
+			string saveDir = Harness.TempDir();
+			try {
+				using (Harness h = new Harness(saveDir: saveDir)) {
+					h.ToNewGame();
+				}
+				// With a saved game the title's first entry is the map select (21).
+				using (Harness h = new Harness(saveDir: saveDir)) {
+					h.ToTitle();
+					h.TapArea(0x00020000);
+					Assert.True(h.RunUntil(() => TopType(h) == 21, 3000), "no map select; top " + h.Top);
+					h.Frames(1);
+					// Station name input (the text panel stand-in answers with the new name).
+					data.MapData first = h.Data.mapList_[0], next = h.Data.mapList_[1];
+					kfw.panel.MainPanel.nextInput = "新站";
+					h.Key("USER1");
+					h.Frames(1);
+					Assert.Equal("新站", h.Data.GetStationName(first.id_));
+					Assert.True(h.Shows("新站"));
+					// A map not yet found opens nothing; once found, its menu (22) starts it.
+					Assert.False(next.IsOpen());
+					h.TapArea(0x20001);
+					h.Key("ENTER");
+					Assert.Equal(21, TopType(h));
+					h.Data.GetSysGame(next.id_).ints[0] = data.MapData.STATE_FINDED;
+					h.Key("ENTER");
+					Assert.Equal(22, TopType(h));
+					h.Frames(1);
+					Assert.True(h.Shows(h.Data.GetStationName(next.id_)));
+					h.Key("ENTER");
+					Assert.True(h.RunUntil(() => h.Top == h.Data.frmGame_ || TopType(h) == 3, 10000), "top " + h.Top);
+					Assert.Equal(next.id_, h.Data.map_.dataId_);
+				}
+			} finally {
+				System.IO.Directory.Delete(saveDir, true);
+			}
+		}
+
+		private static int Coins(Harness h)
+		{
+			return h.Data.sysSave_.ints[(int)data.SystemData.INT.Coin];
+		}
+
+		/// <summary>From the game screen or the shop tab of the menu: the item shop (16) through the shop select (54).</summary>
+		private static data.ItemData ToItemShop(Harness h)
+		{
+			if (TopType(h) != 2) {
+				OpenMenu(h, 2);
+			}
+			h.TapArea(0xc0001);
+			h.TapArea(0x20000);
+			h.Key("ENTER");
+			Assert.True(h.RunUntil(() => TopType(h) == 16, 2000));
+			h.Frames(1);
+			return h.Data.itemData_.First(i => h.Shows(i.name_));
+		}
+
+		// ---- the rules under these screens
+
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void ShortPointsArePaidInCoinsOnlyWhenTheCoinsCover(bool coins)
+		{
+			using (Harness h = NewGame()) {
+				data.ItemData item = ToItemShop(h);
+				int proxy = h.Data.GetPointProxyCoin(item.GetPrice());
+				h.Data.save_.lngs[main.AppData.SAVEL_POINT] = item.GetPrice() - 1;
+				h.Data.sysSave_.ints[(int)data.SystemData.INT.Coin] = coins ? proxy : proxy - 1;
+				// The pay cost screen offers the coins; "決定" takes them if there are enough.
+				h.TapArea(0x20000);
+				Assert.True(h.RunUntil(() => TopType(h) == 1, 2000));
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => TopType(h) == (coins ? 2 : 16), 2000), "top " + TopType(h));
+				Assert.Equal(coins ? 0 : proxy - 1, Coins(h));
+				Assert.Equal(item.GetPrice() - 1, h.Data.save_.lngs[main.AppData.SAVEL_POINT]);
+			}
+		}
+
+		[Fact]
+		public void LeavingTheTrainSetUndoesItAndRefundsTheCarBought()
+		{
+			using (Harness h = NewGame()) {
+				Unlock(h, 8);
+				OpenMenu(h, 1);
+				h.TapArea(0xc0001);
+				h.TapArea(0x20000);
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => TopType(h) == 24, 2000));
+				data.CarModel car = h.Data.carModels_.First(c => !c.Check(1) && c.state_ != 0);
+				long money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY];
+				h.TapArea(0xc0000);
+				h.Key("ENTER");
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => TopType(h) == 24, 2000));
+				Assert.Equal(money - car.GetPrice(), h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
+				// "复原" asks "要返回变更以前吗？"; "是" gives the money back and makes no train set.
+				h.Key("SOFT_LEFT");
+				Assert.Equal(1, TopType(h));
+				h.TapArea(0x20001);
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => TopType(h) == 23, 2000), "top " + TopType(h));
+				Assert.Equal(money, h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
+				Assert.Equal(0, car.GetStock());
+				Assert.Null(game.TrainManager.GetInstance().GetTrainSet(0));
+			}
+		}
+
+		[Theory]
+		[InlineData(4)]
+		[InlineData(5)]
+		public void AResearchIsFinishedAtOnceOnlyForFiveCoins(int coins)
+		{
+			using (Harness h = NewGame()) {
+				ToResearchMenu(h);
+				data.ResearchData rd = h.Data.researchData_[2];
+				h.TapArea(0x20000);
+				h.Key("ENTER");
+				h.TapArea(0x20000);
+				h.Key("ENTER");
+				Assert.Equal(SubForm.TYPE_TRAIN_DEVELOP_CONFIRM, TopType(h));
+				h.Data.save_.lngs[main.AppData.SAVEL_POINT] = rd.cost_;
+				h.Data.sysSave_.ints[(int)data.SystemData.INT.Coin] = coins;
+				// "[c5]完成": paid and finished with five coins; with fewer nothing is paid or started.
+				h.Key("ENTER");
+				h.TapArea(0x20001);
+				h.Key("ENTER");
+				h.Frames(3);
+				bool paid = coins >= 5;
+				Assert.Equal(paid ? 0 : rd.cost_, h.Data.save_.lngs[main.AppData.SAVEL_POINT]);
+				Assert.Equal(paid ? 0 : coins, Coins(h));
+				Assert.Equal(paid ? (int)data.ResearchData.State.Complete : (int)data.ResearchData.State.Unlock, rd.state_);
+				Assert.False(game.ResearchManager.GetInstance().GetResearcher(0).IsRunning());
+			}
+		}
+	}
+}

@@ -1,0 +1,599 @@
+using System;
+using System.IO;
+using System.Linq;
+using data;
+using form;
+using game;
+using kairo.unity.form;
+using kairo.unity.ui;
+using system.billing;
+using system.form;
+using Xunit;
+
+namespace tests
+{
+	/// <summary>Reports, ranking, seasons, settings, the message screens, purchases, stand-ins and the debug menu.</summary>
+	[Collection("game")]
+	public class MessageTests
+	{
+		/// <summary>A new game on the game screen, its opening closed and its tutorial done.</summary>
+		static Harness Game(string saveDir = null)
+		{
+			Harness h = new Harness(saveDir: saveDir);
+			h.ToNewGame();
+			h.Tap(120, 160);
+			Assert.True(h.RunUntil(() => h.Top == h.Data.frmGame_), "no game screen; top: " + h.Top);
+			h.Data.save_.ints[(int)SaveData.INT.TutorialStep] = h.Data.tutorialData_.Length;
+			h.Frames(2);
+			return h;
+		}
+
+		static int Type(Harness h)
+		{
+			SubForm f = h.Top as SubForm;
+			return f == null ? -1 : f.type_;
+		}
+
+		static void Until(Harness h, int type, int ms = 8000)
+		{
+			Assert.True(h.RunUntil(() => Type(h) == type, ms), "no screen " + type + "; top: " + h.Top + " " + Type(h));
+			h.Frames(6);
+		}
+
+		static void Back(Harness h, FormBase to)
+		{
+			Assert.True(h.RunUntil(() => h.Top == to, 8000), "not back; top: " + h.Top + " " + Type(h));
+		}
+
+		/// <summary>Main menu tab (by its mini menu button), then the entry.</summary>
+		static void Menu(Harness h, int tab, int entry)
+		{
+			h.TapArea(0x190000 | tab);
+			Until(h, 2);
+			h.TapArea(0xc0000 | entry);
+		}
+
+		static bool OnStack(Harness h, FormBase f)
+		{
+			FormManager m = FormManager.GetInstance();
+			return Enumerable.Range(0, m.GetFormsNum()).Any(i => m.GetForm(i) == f);
+		}
+
+		static bool OnStack(Harness h, int type)
+		{
+			FormManager m = FormManager.GetInstance();
+			return Enumerable.Range(0, m.GetFormsNum()).Any(i => m.GetForm(i) is SubForm && ((SubForm)m.GetForm(i)).type_ == type);
+		}
+
+		/// <summary>Drags the main menu's entry list up by dy.</summary>
+		static void DragList(Harness h, int dy)
+		{
+			surface.SurfaceManager.view_.TouchDown(20, 130);
+			h.Frames(1);
+			for (int i = 1; i <= 4; i++) {
+				surface.SurfaceManager.view_.TouchMove(20, 130 - dy * i / 4);
+				h.Frames(1);
+			}
+			surface.SurfaceManager.view_.TouchUp(20, 130 - dy);
+			h.Frames(20);
+		}
+
+		/// <summary>Points, money, coins (the currencies 0, 1, 2).</summary>
+		static long[] Purse(Harness h)
+		{
+			return new long[]{ h.Data.GetPoint(), h.Data.GetMoney(), h.Data.sysSave_.ints[(int)SystemData.INT.Coin] };
+		}
+
+		static void Open(Harness h, FormBase f)
+		{
+			h.Data.Push(f);
+			h.Frames(6);
+		}
+
+		/// <summary>Decides (closes) the screens over the one of this type, at most n of them.</summary>
+		static void DecideUntil(Harness h, int type, int n = 6)
+		{
+			for (int i = 0; i < n && Type(h) != type; i++) {
+				h.Frames(45);
+				h.Key("ENTER");
+				h.Frames(5);
+			}
+			Until(h, type, 1000);
+		}
+
+		// ---- jobs
+
+		[Fact]
+		public void BalanceReportShowsTheIncomeOfEachPeriod()
+		{
+			using (Harness h = Game()) {
+				h.Data.AddMoney(321, true);
+				BalanceRecordManager.GetInstance().AddExpense(BalanceRecordPeriod.Daily, BalanceRecordType.Train, 21);
+				Menu(h, 3, 2);
+				Until(h, 41);
+				// The day's facility income, train expense and their total.
+				Assert.True(h.Shows("今日") && h.Shows("321万") && h.Shows("21万") && h.Shows("300万"));
+				h.Key("RIGHT");
+				Assert.True(h.Shows("本月") && h.Shows("321万"));
+				h.Key("SOFT_RIGHT");
+				Until(h, 2);
+			}
+		}
+
+		[Fact]
+		public void TheYearEndShowsTheYearlyReportThenTheRanking()
+		{
+			using (Harness h = Game()) {
+				h.Data.save_.ints[(int)SaveData.INT.Month] = 11;
+				h.Data.save_.ints[(int)SaveData.INT.Time] = 24 * 60 * 60 - 60;
+				Assert.True(h.RunUntil(() => OnStack(h, 43), 20000), "no yearly report");
+				// The year's talk, then the map select asks whether to stay on this map: yes.
+				DecideUntil(h, 21);
+				h.Key("ENTER");
+				Until(h, 1);
+				Assert.True(h.Shows("继续游戏嘛?"));
+				h.Key("RIGHT");
+				h.Key("ENTER");
+				Until(h, 43);
+				int score = h.Data.GetHighScore();
+				// The score: 1 point a 10 users, a person, 100 satisfaction, 100 of assets, at least 1 each.
+				Assert.Equal(1 + 1 + 1 + Math.Max(h.Data.TotalProperty() / 100, 1), score);
+				Assert.True(h.Shows("合计财产"));
+				h.Key("ENTER");
+				Until(h, 44);
+				Assert.True(h.Shows(h.Data.save_.strs[main.AppData.SAVES_NAME]));
+			}
+		}
+
+		[Fact]
+		public void StationProfitsListsTheOtherMaps()
+		{
+			using (Harness h = Game()) {
+				// The mission frame's command (GameForm touch 39, value 1) opens it; the frame draws only its value 0.
+				Open(h, new SubForm(57));
+				Assert.True(h.Shows("其他站点销售"));
+				Assert.True(h.Shows(h.Data.mapList_[1].name_));
+				h.Key("SOFT_RIGHT");
+				Back(h, h.Data.frmGame_);
+			}
+		}
+
+		[Fact]
+		public void RankingBonusPaysItsPrizesAndTheFirstPlaceCar()
+		{
+			using (Harness h = Game()) {
+				RankingData r = h.Data.rankingData_[0];
+				int coin = h.Data.sysSave_.ints[(int)SystemData.INT.Coin];
+				long money = h.Data.GetMoney();
+				Open(h, SubForm.CreateRankingBonus(1, r));
+				h.Frames(60);
+				h.Key("ENTER");
+				Assert.Equal(coin + r.coin_, h.Data.sysSave_.ints[(int)SystemData.INT.Coin]);
+				Assert.Equal(money + r.prize_, h.Data.GetMoney());
+				// First place: the map's car, shown by a get event.
+				Until(h, 3);
+				Assert.True(h.Data.map_.GetMapData().rankingBonusGotten_);
+				Assert.NotEqual(0, h.Data.carModels_[h.Data.map_.GetMapData().rankingBonusCar_].state_);
+			}
+		}
+
+		[Fact]
+		public void HighscoreSavesAndOpensTheChatServicesRanking()
+		{
+			using (Harness h = Game()) {
+				h.Data.OpenMenu(21);
+				lobi.LobiClient.LastRequest = string.Empty;
+				Menu(h, 2, 4);
+				Until(h, 49);
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => lobi.LobiClient.LastRequest.StartsWith("ranking"), 5000), "no ranking: " + lobi.LobiClient.LastRequest);
+			}
+		}
+
+		[Fact]
+		public void SeasonEventSelectComesAtNoonOfTheSeasonsLastMonthAndReserves()
+		{
+			using (Harness h = Game()) {
+				h.Data.save_.ints[(int)SaveData.INT.Month] = 2;
+				h.Data.save_.ints[(int)SaveData.INT.Time] = 12 * 60 * 60 - 30;
+				Assert.True(h.RunUntil(() => OnStack(h, 58), 20000), "no season event select");
+				DecideUntil(h, 58);
+				SeasonEventData ev = h.Data.seasonEventData_.First(e => h.Data.GetSeason(e.month_ + 1) == h.Data.save_.ints[(int)SaveData.INT.Season]);
+				Assert.True(h.Shows(ev.name_));
+				// The first one chosen and held: its cost is paid and it runs in its month.
+				ev.state_ = Math.Max(ev.state_, 1);
+				h.Data.AddMoney(100000);
+				h.Data.AddPoint(100000);
+				h.Data.AddCoin(1000);
+				long[] purse = Purse(h);
+				h.Key("ENTER");
+				h.Key("SOFT_LEFT");
+				purse[ev.costType_] -= ev.cost_;
+				Assert.Equal(purse, Purse(h));
+				h.Data.save_.ints[(int)SaveData.INT.Month] = ev.month_;
+				Assert.Same(ev, SeasonEventManager.GetInstance().GetCurrentEvent());
+			}
+		}
+
+		[Fact]
+		public void SeasonEventShowsTheRidersThenTheSpecialGuest()
+		{
+			using (Harness h = Game()) {
+				SeasonEventData e = h.Data.seasonEventData_[0];
+				Open(h, SubForm.CreateSeasonEvent(e.id_, 1, 7, 2));
+				Assert.True(h.RunUntil(() => h.Shows(h.Data.characters_[1].name_ + "7人"), 5000));
+				h.Frames(80);
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => h.Shows(h.Data.characters_[2].name_), 5000));
+				h.Frames(80);
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => Type(h) != 59, 5000));
+			}
+		}
+
+		[Fact]
+		public void SettingsChangeTheBgmVolumeAndKeepItInTheSystemSave()
+		{
+			string dir = Harness.TempDir();
+			try {
+				int volume, se;
+				using (Harness h = Game(dir)) {
+					Menu(h, 3, 4);
+					Until(h, 4);
+					// BGM one up by its arrow, SE (the next row) one down by the left key.
+					volume = h.Data.sysSave_.ints[3];
+					se = Math.Max(h.Data.sysSave_.ints[4] - 1, 0);
+					h.TapArea(0x80000 | (volume + 1));
+					Assert.Equal(volume + 1, h.Data.sysSave_.ints[3]);
+					h.Key("DOWN");
+					h.Key("LEFT");
+					Assert.Equal(se, h.Data.sysSave_.ints[4]);
+					h.Key("SOFT_RIGHT");
+					Until(h, 2);
+				}
+				using (Harness h = new Harness(saveDir: dir)) {
+					h.ToTitle();
+					Assert.Equal(volume + 1, h.Data.sysSave_.ints[3]);
+					Assert.Equal(se, h.Data.sysSave_.ints[4]);
+				}
+			} finally {
+				Directory.Delete(dir, true);
+			}
+		}
+
+		[Fact]
+		public void ManualTurnsItsPages()
+		{
+			using (Harness h = Game()) {
+				h.TapArea(0x190003);
+				Until(h, 2);
+				DragList(h, 60);
+				h.TapArea(0xc0005);
+				Until(h, 5);
+				int n = h.Data.manuals_.Length;
+				Assert.True(h.Shows("操作说明 1/" + n));
+				h.Key("RIGHT");
+				Assert.True(h.Shows("操作说明 2/" + n));
+				h.Key("LEFT");
+				h.Key("LEFT");
+				Assert.True(h.Shows("操作说明 " + n + "/" + n));
+				h.Key("ENTER");
+				Until(h, 2);
+			}
+		}
+
+		[Fact]
+		public void NewsShowsItsTextThenClosesAndWaitClosesByItself()
+		{
+			using (Harness h = Game()) {
+				Open(h, SubForm.MakeNews(0));
+				Assert.True(h.Shows(h.Data.news_[0].title_));
+				h.Key("ENTER");
+				Assert.Equal(7, Type(h));
+				h.Key("ENTER");
+				Back(h, h.Data.frmGame_);
+				Open(h, new SubForm(8));
+				Assert.True(h.Shows("请稍候…"));
+				Back(h, h.Data.frmGame_);
+			}
+		}
+
+		[Fact]
+		public void SaveScreenWritesTheGameToTheSaveFolder()
+		{
+			using (Harness h = Game()) {
+				h.Data.AddMoney(777);
+				long money = h.Data.GetMoney();
+				Menu(h, 3, 3);
+				Until(h, 6);
+				Assert.True(h.RunUntil(() => h.Shows("保存完毕"), 5000));
+				h.Key("ENTER");
+				Until(h, 2);
+				h.Data.AddMoney(1);
+				h.Data.LoadGame(h.Data.map_.GetMapData().id_);
+				Assert.Equal(money, h.Data.GetMoney());
+			}
+		}
+
+		[Fact]
+		public void SeasonBonusAddsItsShareToTheRentUpToItsLimit()
+		{
+			using (Harness h = Game()) {
+				ChipModel shop = h.Data.chipModels_.First(c => c != null && c.GetRent() > 0 && c.traderType_ == 0);
+				Building b = h.Data.map_.Build(shop.id_, 0, 3, 3, false, 0, true, true);
+				Assert.NotNull(b);
+				int rent = 0;
+				foreach (Building f in h.Data.map_.facilities_) {
+					rent += f.IsConstructing() || f.IsWanted() ? 0 : f.GetRent();
+				}
+				SeasonBonusData spring = h.Data.SearchSeasonBonus(0, 0);
+				int[] seasons = { 0, 1, 0 };
+				int[] limits = { rent, rent, rent - 1 };
+				int[] bonus = { rent * (spring.value_ - 100) / 100, 0, 0 };
+				for (int i = 0; i < seasons.Length; i++) {
+					h.Data.save_.ints[(int)SaveData.INT.Season] = seasons[i];
+					spring.effectLimit_ = limits[i];
+					long money = h.Data.GetMoney();
+					h.Data.CollectRent();
+					Assert.Equal(money + rent + bonus[i], h.Data.GetMoney());
+				}
+			}
+		}
+
+		// ---- messages
+
+		[Fact]
+		public void TalkShowsEachPageAndCloses()
+		{
+			using (Harness h = Game()) {
+				// A locked entry (research) runs event 13: a talk, shown by the game screen.
+				Menu(h, 1, 0);
+				h.Key("SOFT_RIGHT");
+				Until(h, 0);
+				Assert.True(h.Shows(h.Data.talks_[1].text_.Substring(0, 4)));
+				h.Key("ENTER");
+				h.Key("ENTER");
+				Back(h, h.Data.frmGame_);
+				// Two pages: the first press shows a page at once, the next turns it, the last closes.
+				int id = Array.FindIndex(h.Data.talks_, t => t != null && t.text_.Contains("\t"));
+				string[] pages = h.Data.talks_[id].text_.Split('\t');
+				Open(h, SubForm.MakeTalkForm(id, string.Empty));
+				h.Key("ENTER");
+				Assert.True(h.Shows(pages[0].Substring(0, 4)));
+				h.Key("ENTER");
+				h.Key("ENTER");
+				Assert.True(h.Shows(pages[1].Substring(0, 4)));
+				for (int i = 1; i < pages.Length; i++) {
+					h.Key("ENTER");
+					h.Key("ENTER");
+				}
+				Back(h, h.Data.frmGame_);
+			}
+		}
+
+		[Fact]
+		public void ExitDialogNoKeepsTheGameYesClosesIt()
+		{
+			using (Harness h = Game()) {
+				h.TapArea(0x190003);
+				Until(h, 2);
+				DragList(h, 60);
+				h.TapArea(0xc0007);
+				Until(h, 1);
+				Assert.True(h.Shows("结束游戏"));
+				h.Key("ENTER");
+				Until(h, 2);
+				h.Key("ENTER");
+				Until(h, 1);
+				h.Key("RIGHT");
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => h.Top == null, 5000), "the game did not close; top: " + h.Top);
+			}
+		}
+
+		[Fact]
+		public void MessageBoxShowsItsLinesAndClosesOnDecide()
+		{
+			using (Harness h = Game()) {
+				Open(h, SubForm.CreateMessageBox("第一行\n第二行"));
+				h.Frames(5);
+				Assert.True(h.Shows("第一行") && h.Shows("第二行"));
+				h.Key("ENTER");
+				Back(h, h.Data.frmGame_);
+			}
+		}
+
+		[Fact]
+		public void EventScreenRunsEachKindAndAGetEventGivesItsReward()
+		{
+			using (Harness h = Game()) {
+				int chip = Array.FindIndex(h.Data.chipModels_, c => c != null);
+				// A building levels up by the uses of its level-up character.
+				int levelChip = Array.FindIndex(h.Data.chipModels_, c => c != null && c.levelTermChara_ >= 0);
+				// kind, scr: { character / chip / car / map / research state, ... }
+				int[][] kinds = {
+					new int[]{ 0 }, new int[]{ 1 }, new int[]{ 2, 1 }, new int[]{ 3, 1 }, new int[]{ 4 }, new int[]{ 5 },
+					new int[]{ 6, levelChip }, new int[]{ 7, 1 }, new int[]{ 8, chip, 0 }, new int[]{ 9, 0, 1 },
+					new int[]{ 14, 1 }, new int[]{ 15, 0, 1 }, new int[]{ 16, 1 }, new int[]{ 17, 0, 0 },
+				};
+				h.Data.AddMoney(10000);
+				foreach (int[] k in kinds) {
+					int[] scr = k.Skip(1).Concat(new int[3]).Take(3).ToArray();
+					Open(h, SubForm.MakeEvent(k[0] + "&事件" + k[0] + "&正文&1", string.Empty, scr));
+					Assert.True(Type(h) == 3, "kind " + k[0] + " did not open");
+					for (int i = 0; i < 8 && h.Top != h.Data.frmGame_; i++) {
+						h.Frames(50);
+						h.Key("ENTER");
+					}
+					Assert.True(h.Top == h.Data.frmGame_, "kind " + k[0] + " did not close; top: " + h.Top + " " + Type(h));
+				}
+				int coin = h.Data.sysSave_.ints[(int)SystemData.INT.Coin];
+				Open(h, SubForm.MakeGetEvent(EventData.EVENT_TYPE_GET_COIN, -1, 5));
+				h.Frames(50);
+				h.Key("ENTER");
+				Back(h, h.Data.frmGame_);
+				Assert.Equal(coin + 5, h.Data.sysSave_.ints[(int)SystemData.INT.Coin]);
+			}
+		}
+
+		// ---- purchases
+
+		[Fact]
+		public void HighspeedModeStaysUnpaidUnlessTheStoreGrantsIt()
+		{
+			using (Harness h = Game()) {
+				BillingStore.Reset();
+				string product = MyBilling.GetInstance().GetItem(MyBilling.ITEM_HIGHSPEED_MODE).productId_;
+				for (int pass = 0; pass < 2; pass++) {
+					// The main menu's locked high speed button offers it: cash purchase.
+					h.TapArea(0x190000);
+					Until(h, 2);
+					h.TapArea(0x190005);
+					Until(h, 1);
+					h.Key("RIGHT");
+					h.Key("ENTER");
+					Assert.True(h.RunUntil(() => h.Top is BillingForm, 3000), "no purchase; top: " + h.Top);
+					h.Frames(2);
+					h.Key("ENTER");
+					Assert.True(h.Shows(pass == 0 ? "购买没有完成。" : "购买完成了。"));
+					Assert.Equal(pass == 1, h.Data.IsHighspeedModeOpen());
+					h.Key("ENTER");
+					Until(h, 2);
+					h.Key("SOFT_RIGHT");
+					Back(h, h.Data.frmGame_);
+					BillingStore.Grant(product);
+				}
+				// Bought, the mode is on, and the button switches it.
+				Assert.Equal(1, h.Data.sysSave_.ints[23]);
+				h.TapArea(0x190000);
+				Until(h, 2);
+				h.TapArea(0x190005);
+				Assert.Equal(0, h.Data.sysSave_.ints[23]);
+			}
+		}
+
+		[Fact]
+		public void ACoinPackGivesItsCoinsOnlyWhenPaid()
+		{
+			using (Harness h = Game()) {
+				BillingStore.Reset();
+				// The coin shop pushes this purchase for a coin pack (currency 2).
+				ItemData pack = h.Data.itemData_.First(i => i != null && i.currency_ == 2);
+				BillingItem item = MyBilling.GetInstance().GetItem("item_" + pack.GetPrice() + "_case0");
+				int coin = h.Data.sysSave_.ints[(int)SystemData.INT.Coin];
+				Open(h, new BillingForm(BillingForm.TYPE_PURCHASE) { item_ = item });
+				h.Key("ENTER");
+				Assert.Equal(coin, h.Data.sysSave_.ints[(int)SystemData.INT.Coin]);
+				h.Key("ENTER");
+				BillingStore.Grant(item.productId_);
+				Open(h, new BillingForm(BillingForm.TYPE_PURCHASE) { item_ = item });
+				h.Key("ENTER");
+				Assert.Equal(coin + pack.num_, h.Data.sysSave_.ints[(int)SystemData.INT.Coin]);
+			}
+		}
+
+		[Fact]
+		public void PayCostPaysWhatItCanAndOffersCoinsForMissingMoney()
+		{
+			using (Harness h = Game()) {
+				h.Data.sysSave_.ints[(int)SystemData.INT.Coin] = 0;
+				int paid = 0;
+				// Coins that run short: nothing is paid.
+				h.Data.PayCost(3, 2, p => paid++);
+				h.Frames(6);
+				Back(h, h.Data.frmGame_);
+				Assert.Equal(0, paid);
+				// Money that runs short: the coins instead, when there are enough.
+				long money = h.Data.GetMoney();
+				h.Data.AddCoin(1000);
+				h.Data.PayCost(money + 1, 1, p => paid += p ? 10 : 1);
+				Until(h, 1);
+				h.Key("ENTER");
+				Back(h, h.Data.frmGame_);
+				Assert.Equal(1, paid);
+				Assert.Equal(money, h.Data.GetMoney());
+				Assert.True(h.Data.sysSave_.ints[(int)SystemData.INT.Coin] < 1000);
+				// Enough money: paid in money.
+				h.Data.PayCost(1, 1, p => paid += p ? 10 : 1);
+				Back(h, h.Data.frmGame_);
+				Assert.Equal(11, paid);
+				Assert.Equal(money - 1, h.Data.GetMoney());
+			}
+		}
+
+		// ---- stand-ins
+
+		[Fact]
+		public void ChatOtherAppsAndTheSiteGoToTheirStandIns()
+		{
+			using (Harness h = Game()) {
+				h.Data.OpenMenu(13);
+				h.Data.OpenMenu(14);
+				lobi.LobiClient.LastRequest = string.Empty;
+				Menu(h, 2, 3);
+				Assert.True(h.RunUntil(() => lobi.LobiClient.LastRequest.StartsWith("chat "), 5000), "no chat: " + lobi.LobiClient.LastRequest);
+				Until(h, 2);
+				h.TapArea(0xc0002);
+				Assert.True(h.RunUntil(() => h.Top is system.install.InstallForm, 5000), "no install form; top: " + h.Top);
+				h.Key("SOFT_RIGHT");
+				Until(h, 2);
+				h.TapArea(0x20003);
+				device.Device.openedUrls.Clear();
+				h.Key("SOFT_LEFT");
+				Assert.Contains(kairo.common.cfg.Config.URL_SITE, device.Device.openedUrls);
+			}
+		}
+
+		[Fact]
+		public void BackgroundLoadRaisesTheBackgroundLevel()
+		{
+			using (Harness h = Game()) {
+				int level = h.Data.map_.backgroundLevel_;
+				Open(h, new SubForm(63));
+				Assert.True(h.Shows("正在读取中…"));
+				Back(h, h.Data.frmGame_);
+				Assert.Equal(level + 1, h.Data.map_.backgroundLevel_);
+			}
+		}
+
+		[Fact]
+		public void DebugMenuRunsEachEntry()
+		{
+			kairo.common.cfg.Config.DEBUG_CMD = true;
+			try {
+				using (Harness h = Game()) {
+					// The 68 rows of DebugForm.GetText, chosen by the down key; a row that closes the menu
+					// (map select, reports...) is followed by the game screen and the menu again at the next row.
+					DebugForm debug = null;
+					for (int e = 0; e < 68; e++) {
+						if (h.Top != debug) {
+							for (int i = 0; i < 10 && h.Top != h.Data.frmGame_ && h.Top != null; i++) {
+								FormManager.GetInstance().Pop();
+								h.Frames(3);
+							}
+							Assert.True(h.Top == h.Data.frmGame_, "after entry " + (e - 1) + " no game screen; top: " + h.Top);
+							h.Key("0");
+							Assert.True(h.RunUntil(() => h.Top is DebugForm, 3000), "no debug menu; top: " + h.Top);
+							debug = (DebugForm)h.Top;
+							// A tap on a row selects it.
+							debug.SetTouchValue(Canvas.KEY_UP, e);
+						}
+						h.Key("ENTER");
+						h.Frames(3);
+						for (int i = 0; i < 10 && h.Top != debug && OnStack(h, debug); i++) {
+							FormManager.GetInstance().Pop();
+							h.Frames(3);
+						}
+						if (h.Top == debug) {
+							h.Key("DOWN");
+						}
+					}
+					// Row 16, reached by the down key alone, opened every menu.
+					Assert.True(h.Data.IsMenuOpen(21));
+				}
+			} finally {
+				kairo.common.cfg.Config.DEBUG_CMD = false;
+			}
+		}
+	}
+}
