@@ -108,12 +108,6 @@ namespace tests
 		/// <summary>Runs the boot until the title is on top.</summary>
 		public void ToTitle()
 		{
-			// Now and then (cause not found yet) the boot closes the game before the title, as after
-			// a failed server call; then it is started once more, and the reason is kept.
-			if (RunUntil(() => Top is form.TitleForm || Top == null) && Top == null) {
-				Console.Error.WriteLine("the boot closed the game: '" + Http.GetErrorText() + "'; started again");
-				App.Start();
-			}
 			Assert.True(RunUntil(() => Top is form.TitleForm), "the title did not open; top: " + Top + ", http: " + Http.GetErrorText());
 			Frames(1);
 		}

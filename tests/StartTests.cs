@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using form;
 using Xunit;
@@ -21,6 +22,40 @@ namespace tests
 
 		[Fact]
 		public void BootShowsTheTitleAndANewGameOpensTheGameScreen()
+		{
+			// The server's clock a day ahead of this machine's, and what the maker's service is sent.
+			string start = null;
+			server.StandInServer.Route("/time.cgi", q => (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + 86400000L).ToString());
+			server.StandInServer.Route("/kairo/start", body => { start = body; return "0\n"; });
+			try {
+				using (Harness h = new Harness()) {
+					Assert.IsType<BootForm>(h.Top);
+					int gauge = 0;
+					Assert.True(h.RunUntil(() => {
+						lock (UnityEngine.DisplayList.Items) {
+							foreach (UnityEngine.DisplayItem item in UnityEngine.DisplayList.Items) {
+								if (item.Text != null && item.Text.StartsWith("seb 2 frame 1")) {
+									gauge = Math.Max(gauge, item.W);
+								}
+							}
+						}
+						return h.Top is TitleForm;
+					}), "no title; top: " + h.Top);
+					Assert.Equal(94, gauge);
+					byte[] key = h.Data.sysSave_.bins[0];
+					Assert.NotEmpty(key);
+					Assert.Equal(30, h.Data.sysSave_.ints[5]);
+					Assert.Contains("key=" + Convert.ToHexString(key).ToLowerInvariant() + "&", start);
+					Assert.InRange(game.ClockTime.GetTime() - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), 86390000L, 86410000L);
+				}
+			} finally {
+				server.StandInServer.Route("/time.cgi", q => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds().ToString());
+				server.StandInServer.Route("/kairo/start", body => "0\n");
+			}
+		}
+
+		[Fact]
+		public void ANewGameOpensTheGameScreen()
 		{
 			using (Harness h = new Harness()) {
 				BootToTitle(h);

@@ -350,10 +350,11 @@ namespace tests
 		[InlineData(2, DIR.DOWN, true, Car.MIDDLE)]
 		public void ACarsPlaceInItsSetTurnsWithTheDirection(int index, int dir, bool pull, int place)
 		{
-			// Car keeps the AppData of its first use: there must be one, as in the game.
-			using (new Harness()) {
-				Assert.Equal(place, Car.GetPlaceInTrainSet(index, 3, dir, pull));
+			// Car keeps the AppData of its first use: there must be one, as in the game (no boot).
+			if (main.AppData.GetInstance() == null) {
+				new main.AppData();
 			}
+			Assert.Equal(place, Car.GetPlaceInTrainSet(index, 3, dir, pull));
 		}
 	}
 }

@@ -138,12 +138,11 @@ namespace form
 		ChangeState(STATE_BOOT);
 
 		regist_ = null;
+		loadElapsedTimeStrs_ = new Vector<string[]>();
 		th_ = new JThread(this);
 		th_.Start();
 
 		oldUpdateTime_ = JSystem.CurrentTimeMillis();
-
-		loadElapsedTimeStrs_ = new Vector<string[]>();
 
 		if (initApp)
 		{

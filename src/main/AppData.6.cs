@@ -376,6 +376,7 @@ namespace main
 			if (lines.Length > 1 && lines[1].Length > 0)
 			{
 				sysSave_.bins[0] = System.Text.Encoding.UTF8.GetBytes(lines[1].Trim());
+				system.KairoService.GetInstance().SetKey(sysSave_.bins[0]);
 			}
 			return reply;
 		}

@@ -41,6 +41,14 @@ namespace system
 		}
 
 		/// <summary>
+		/// The key that registration gave, in place of the one Init took.
+		/// </summary>
+		public void SetKey(byte[] key)
+		{
+			key_ = key;
+		}
+
+		/// <summary>
 		/// Signs in: posts the application id, the key (hex) and the options to the service. Its
 		/// answer's first line is 0 when it accepts; otherwise the second line says why.
 		/// </summary>
