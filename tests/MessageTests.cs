@@ -562,34 +562,59 @@ namespace tests
 			kairo.common.cfg.Config.DEBUG_CMD = true;
 			try {
 				using (Harness h = Game()) {
-					// The 68 rows of DebugForm.GetText, chosen by the down key; a row that closes the menu
-					// (map select, reports...) is followed by the game screen and the menu again at the next row.
-					DebugForm debug = null;
+					// The 68 rows of DebugForm.GetText, each opened afresh by a tap on it, its index moved by
+					// RIGHT (money up, dialog types 3 and 6, event message 6 with chip 126, the map select
+					// menu with its third choices); rows 61 and 62 run the new building and new train events.
+					int[] formOf = { 17, 21, 26, 58, 30, 56, 44, 1, 45, 3, 46, 0, 47, 7, 48, 5, 49, 22, 50, 23, 51, 24, 53, 33, 55, 42, 57, 43, 58, 44, 59, 1 };
 					for (int e = 0; e < 68; e++) {
-						if (h.Top != debug) {
+						if (e == 61 || e == 62) {
+							continue;
+						}
+						foreach (int right in e == 10 ? new[] { 1 } : e == 44 ? new[] { 3, 6 } : e == 45 ? new[] { 6 } : e == 49 ? new[] { 2 } : new[] { 0 }) {
 							for (int i = 0; i < 10 && h.Top != h.Data.frmGame_ && h.Top != null; i++) {
 								FormManager.GetInstance().Pop();
 								h.Frames(3);
 							}
-							Assert.True(h.Top == h.Data.frmGame_, "after entry " + (e - 1) + " no game screen; top: " + h.Top);
+							Assert.True(h.Top == h.Data.frmGame_, "before entry " + e + " no game screen; top: " + h.Top);
 							h.Key("0");
 							Assert.True(h.RunUntil(() => h.Top is DebugForm, 3000), "no debug menu; top: " + h.Top);
-							debug = (DebugForm)h.Top;
-							// A tap on a row selects it.
+							DebugForm debug = (DebugForm)h.Top;
 							debug.SetTouchValue(Canvas.KEY_UP, e);
-						}
-						h.Key("ENTER");
-						h.Frames(3);
-						for (int i = 0; i < 10 && h.Top != debug && OnStack(h, debug); i++) {
-							FormManager.GetInstance().Pop();
-							h.Frames(3);
-						}
-						if (h.Top == debug) {
-							h.Key("DOWN");
+							long money = h.Data.GetMoney();
+							for (int i = 0; i < right; i++) {
+								h.Key("RIGHT");
+							}
+							h.Key("ENTER");
+							h.Frames(6);
+							int form = Array.IndexOf(formOf, e);
+							if (form >= 0 && form % 2 == 0) {
+								Assert.True(Type(h) == formOf[form + 1], "entry " + e + " opened " + h.Top + " " + Type(h));
+							}
+							if (e == 6) {
+								Assert.Equal((int)ChipModel.State.Exist, h.Data.chipModels_[126].state_);
+							} else if (e == 10) {
+								Assert.Equal(money + 10000, h.Data.GetMoney());
+							} else if (e == 16) {
+								Assert.True(h.Data.IsMenuOpen(21));
+							} else if (e == 42) {
+								Assert.True(h.Shows(h.Data.characters_[0].name_));
+								h.Key("SOFT_RIGHT");
+							} else if (e == 45) {
+								Assert.True(h.Shows("咖啡店"));
+							} else if (e == 49) {
+								// 继续 of the map being played: the game screen alone, on map 0.
+								h.Key("RIGHT");
+								h.Key("ENTER");
+								Assert.True(h.RunUntil(() => !OnStack(h, 22) && !OnStack(h, 50), 8000), "no map load; top: " + h.Top);
+								Assert.Equal(0, h.Data.map_.GetMapData().id_);
+								Assert.True(FormManager.GetInstance().GetForm(0) == h.Data.frmGame_ && !OnStack(h, debug));
+							} else if (e == 52) {
+								Assert.Equal(1, MailManager.GetAllMailsNum());
+							} else if (e == 53) {
+								Assert.True(h.Shows(h.Data.characters_[4].name_));
+							}
 						}
 					}
-					// Row 16, reached by the down key alone, opened every menu.
-					Assert.True(h.Data.IsMenuOpen(21));
 				}
 			} finally {
 				kairo.common.cfg.Config.DEBUG_CMD = false;

@@ -590,7 +590,10 @@ namespace form {
 						dialogIndex_ = (dialogIndex_-1+8)%8;
 					}
 					else if(canvas_.CheckKeyPulse(KEY.ENTER)) {
-						return Push(SubForm.MakeDialog(dialogIndex_, "对话消息", "了解", 0, "信息", null));
+						// Type 3 draws the train set of its argument and type 6 a title and a text parted
+						// by a tab, so those two get them.
+						return Push(SubForm.MakeDialog(dialogIndex_, dialogIndex_ == 6 ? "对话消息\t对话消息" : "对话消息", "了解", 0, "信息",
+							dialogIndex_ == 3 ? new TrainSet("对话消息", new CarModel[]{apdat_.carModels_[0]}) : null));
 					}
 
 				}
@@ -673,14 +676,17 @@ namespace form {
 						mapSelectMenuIndex_ = (mapSelectMenuIndex_-1+3)%3;
 					}
 					else if(canvas_.CheckKeyPulse(KEY.ENTER)) {
+						// The menu is for the map being played, and the debug form is popped first as
+						// for 地图选择, so that the map load leaves no debug form under the game screen.
+						Pop();
 						if(mapSelectMenuIndex_ == 0) {
-							return Push(SubForm.CreateMapSelectMenu(mapSelectMenuIndex_, new int[]{0}, true, false));
+							return Push(SubForm.CreateMapSelectMenu(apdat_.map_.GetMapData().id_, new int[]{0}, true, false));
 						}
 						else if(mapSelectMenuIndex_ == 1) {
-							return Push(SubForm.CreateMapSelectMenu(mapSelectMenuIndex_, new int[]{2, 1}, true, false));
+							return Push(SubForm.CreateMapSelectMenu(apdat_.map_.GetMapData().id_, new int[]{2, 1}, true, false));
 						}
 						else if(mapSelectMenuIndex_ == 2) {
-							return Push(SubForm.CreateMapSelectMenu(mapSelectMenuIndex_, new int[]{3, 1}, true, false));
+							return Push(SubForm.CreateMapSelectMenu(apdat_.map_.GetMapData().id_, new int[]{3, 1}, true, false));
 						}
 					}
 				}
