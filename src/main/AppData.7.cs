@@ -217,7 +217,7 @@ namespace main
 				g.DrawScaledImage(rm.img[imgNo],
 				                  x + (sl[(int)ImageData.DstX_add] - rect[0]) * w / rect[2], y + (sl[(int)ImageData.DstY_add] - rect[1]) * h / rect[3],
 				                  sw * w / rect[2], sh * h / rect[3],
-				                  sl[(int)ImageData.SrcX], sl[(int)ImageData.SrcY], sw, sh);
+				                  sl[(int)ImageData.SrcX], sl[(int)ImageData.SrcY], sw, sh, "seb " + System.Array.IndexOf(rm.seb, seb) + " frame " + frame + " layer " + System.Array.IndexOf(seb.GetSprites(frame), sl));
 			}
 		}
 

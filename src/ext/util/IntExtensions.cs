@@ -232,7 +232,7 @@ namespace ext.util
 				                   x + (sl [(int)ImageData.DstX_add] * xscale) / 100, y + (sl [(int)ImageData.DstY_add] * yscale) / 100,
 				                   Width2, Height2,
 				                   sl [(int)ImageData.SrcX], sl [(int)ImageData.SrcY],
-				                   sl [(int)ImageData.Width], sl [(int)ImageData.Height]);
+				                   sl [(int)ImageData.Width], sl [(int)ImageData.Height], "seb " + seb + " frame " + frame + " layer " + layerno);
 			}
 		}
 	}

@@ -1,6 +1,6 @@
 // Stand-in for the platform's billing store (the app store's in-app purchase service). It knows
 // no prices and answers every purchase as unpaid; only a test's own call to Grant may make the
-// next purchase of a product succeed.
+// next purchase of a product succeed. It keeps the last purchase asked for (the host prints it).
 using System.Collections.Generic;
 
 namespace system.billing
@@ -9,6 +9,11 @@ namespace system.billing
 	{
 		private static readonly HashSet<string> granted_ = new HashSet<string>();
 		private static readonly HashSet<string> subscribed_ = new HashSet<string>();
+
+		/// <summary>
+		/// The last purchase asked for: "purchase ID" or "subscribe ID".
+		/// </summary>
+		public static string LastRequest = string.Empty;
 
 		/// <summary>
 		/// The store's price text for a product: none is known, so empty.
@@ -23,6 +28,7 @@ namespace system.billing
 		/// </summary>
 		public static bool Purchase(string productId, bool subscription)
 		{
+			LastRequest = (subscription ? "subscribe " : "purchase ") + productId;
 			if (!granted_.Remove(productId)) {
 				return false;
 			}

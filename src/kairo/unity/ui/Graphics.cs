@@ -323,9 +323,10 @@ namespace kairo.unity.ui
 			AddImage(img, Round(x), Round(y), w, h, sx, sy, w, h, null);
 		}
 
-		public void DrawScaledImage(Image img, float dx, float dy, float dw, float dh, int sx, int sy, int sw, int sh)
+		/// <summary>The part (sx, sy, sw, sh) of the image stretched over (dx, dy, dw, dh); label names a sprite drawn so.</summary>
+		public void DrawScaledImage(Image img, float dx, float dy, float dw, float dh, int sx, int sy, int sw, int sh, string label = null)
 		{
-			AddImage(img, Round(dx), Round(dy), Round(dw), Round(dh), sx, sy, sw, sh, null);
+			AddImage(img, Round(dx), Round(dy), Round(dw), Round(dh), sx, sy, sw, sh, label);
 		}
 
 		/// <summary>A sprite line of a sprite set: the image part, labelled with the sprite.</summary>
