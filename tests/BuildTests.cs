@@ -353,6 +353,33 @@ namespace tests
 		}
 
 		[Fact]
+		public void APresentAndThePlatformModesDirectionAndOkAreTakenByTaps()
+		{
+			using (Harness h = new Harness()) {
+				NewGame(h);
+				main.AppData d = h.Data;
+				// The present over a facility is picked up by a tap on it.
+				Building kiosk = d.map_.Build(20, 1, 8, 12, false, 2, true, true);
+				kiosk.present_ = 0;
+				int stock = d.itemData_[0].GetStock();
+				CursorTo(h, 1, 8, 12);
+				h.TapArea(0x1C0000);
+				Assert.Equal(stock + 1, d.itemData_[0].GetStock());
+				CloseTalks(h);
+				// Platform mode: a tap on the other direction chooses it, its OK button decides.
+				Area band = d.map_.GetYoungestAddableArea();
+				Game(h).PlatformMode(band.id_, band.floor_, false);
+				h.Frames(3);
+				h.TapArea(0x1A0000);
+				Assert.Equal(0, Game(h).GetTouchValue(0x1A0000, 0));
+				Assert.Equal(GameForm.STATE_PLATFORM, Game(h).state_);
+				h.Frames(3);
+				h.TapArea(surface.GameView.V_BUTTON | Canvas.KEYID_ENTER);
+				Assert.True(h.RunUntil(() => h.Shows("家具追加费用"), 2000), "no confirm");
+			}
+		}
+
+		[Fact]
 		public void TheBestFacilityIsANeighbourOfTheLastOneElseOneOfTheCandidates()
 		{
 			using (Harness h = new Harness()) {

@@ -187,7 +187,7 @@ namespace tests
 			view.Tap(30, 45);
 			Frame(fm);
 			Assert.Equal(2, menu.select);
-			Assert.Equal(new[] { TouchEvent.PRESSED, TouchEvent.RELEASED, TouchEvent.CLICKED }, menu.events);
+			Assert.Equal(new[] { TouchEvent.PRESSED, TouchEvent.FOCUSED, TouchEvent.RELEASED, TouchEvent.CLICKED }, menu.events);
 			Assert.Empty(game.events);
 
 			// In the button's margin: its key is clicked for this frame.
@@ -210,7 +210,7 @@ namespace tests
 			view.Tap(30, 45);
 			Frame(fm);
 			Assert.Equal(0, menu.select);
-			Assert.Equal(new[] { TouchEvent.PRESSED, TouchEvent.RELEASED, TouchEvent.CLICKED }, menu.events);
+			Assert.Equal(new[] { TouchEvent.PRESSED, TouchEvent.FOCUSED, TouchEvent.RELEASED, TouchEvent.CLICKED }, menu.events);
 
 			// Once the menu is gone the game's drag area takes the touch, and holds it while down.
 			fm.Pop();
@@ -219,7 +219,7 @@ namespace tests
 			view.TouchMove(110, 95);
 			Frame(fm);
 			Assert.True(view.CheckFirstTouch(19));
-			Assert.Equal(new[] { TouchEvent.PRESSED, TouchEvent.DRAGGED }, game.events);
+			Assert.Equal(new[] { TouchEvent.PRESSED, TouchEvent.FOCUSED, TouchEvent.DRAGGED }, game.events);
 			view.TouchUp(110, 95);
 			Frame(fm);
 			Assert.False(view.CheckFirstTouch(19));

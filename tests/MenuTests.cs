@@ -204,7 +204,6 @@ namespace tests
 				Assert.Equal(23, TopType(h));
 				Assert.True(h.Shows("新的车辆编成"));
 				h.TapArea(0x20000);
-				h.Key("ENTER");
 				Assert.True(h.RunUntil(() => TopType(h) == 24, 2000));
 				h.Frames(1);
 				Assert.True(h.Shows("编成完了"));
@@ -213,7 +212,6 @@ namespace tests
 				Assert.Equal(0, car.GetStock());
 				long money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY];
 				h.TapArea(0xc0000);
-				h.Key("ENTER");
 				Assert.Equal(25, TopType(h));
 				h.Key("ENTER");
 				Assert.True(h.RunUntil(() => TopType(h) == 24, 2000));
@@ -286,7 +284,6 @@ namespace tests
 			// The schoolgirl brings the engineer; the empty slot opens the recruit select.
 			h.Data.characters_[2].FindResearcher();
 			h.TapArea(0x20000);
-			h.Key("ENTER");
 			Assert.Equal(SubForm.TYPE_RECRUIT_SELECT, TopType(h));
 			h.Frames(1);
 			data.Character r = h.Data.characters_[7];
@@ -298,7 +295,6 @@ namespace tests
 			Assert.Equal(r.id_, game.ResearchManager.GetInstance().GetResearcher(0).GetCharacter().id_);
 			// The recruit's welcome box opens at the next decide on the list (a use item event).
 			h.TapArea(0x20000);
-			h.Key("ENTER");
 			Assert.True(h.RunUntil(() => TopType(h) == 3 && h.Shows("使用了研究员欢迎礼盒。"), 2000));
 			for (int k = 0; k < 10 && TopType(h) != SubForm.TYPE_RESEARCH; k++) {
 				h.Tap(120, 160);
@@ -309,7 +305,6 @@ namespace tests
 			game.ResearchManager.GetInstance().UpdateResearchList(true);
 			// The slot: the first decide greets the new researcher, the next opens the research menu.
 			h.TapArea(0x20000);
-			h.Key("ENTER");
 			h.Key("ENTER");
 			Assert.Equal(SubForm.TYPE_RESEARCH_MENU, TopType(h));
 		}
@@ -322,12 +317,10 @@ namespace tests
 				// Train develop (34): the express, its confirm (35), paid in money, and the research runs.
 				data.ResearchData rd = h.Data.researchData_[2];
 				h.TapArea(0x20000);
-				h.Key("ENTER");
 				Assert.Equal(34, TopType(h));
 				h.Frames(1);
 				Assert.True(h.Shows(h.Data.carModels_[rd.dataId_].name_));
 				h.TapArea(0x20000);
-				h.Key("ENTER");
 				Assert.Equal(SubForm.TYPE_TRAIN_DEVELOP_CONFIRM, TopType(h));
 				// "決定" pays the research in points (its currency) and starts it in the researcher's slot.
 				Assert.Equal(data.ItemData.CurrencyPoint, rd.currency_);
@@ -354,7 +347,6 @@ namespace tests
 				h.Frames(1);
 				Assert.True(h.Shows(rd.name_));
 				h.TapArea(0x20000);
-				h.Key("ENTER");
 				Assert.Equal(SubForm.TYPE_TOWN_DEVELOP_CONFIRM, TopType(h));
 				long money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY];
 				h.Key("ENTER");
@@ -378,7 +370,6 @@ namespace tests
 				ToGame(h);
 				h.TapArea(0x190004);
 				h.TapArea(0x20000);
-				h.Key("ENTER");
 				Assert.Equal(SubForm.TYPE_MAIL, TopType(h));
 				// The mail's "研究开发" button: the bonus people come, the mail goes, the research
 				// screen opens over the town develop complete (61).
@@ -450,7 +441,6 @@ namespace tests
 			}
 			h.TapArea(0xc0001);
 			h.TapArea(0x20000);
-			h.Key("ENTER");
 			Assert.True(h.RunUntil(() => TopType(h) == 16, 2000));
 			h.Frames(1);
 			return h.Data.itemData_.First(i => h.Shows(i.name_));
@@ -486,12 +476,10 @@ namespace tests
 				OpenMenu(h, 1);
 				h.TapArea(0xc0001);
 				h.TapArea(0x20000);
-				h.Key("ENTER");
 				Assert.True(h.RunUntil(() => TopType(h) == 24, 2000));
 				data.CarModel car = h.Data.carModels_.First(c => !c.Check(1) && c.state_ != 0);
 				long money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY];
 				h.TapArea(0xc0000);
-				h.Key("ENTER");
 				h.Key("ENTER");
 				Assert.True(h.RunUntil(() => TopType(h) == 24, 2000));
 				Assert.Equal(money - car.GetPrice(), h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
@@ -516,9 +504,7 @@ namespace tests
 				ToResearchMenu(h);
 				data.ResearchData rd = h.Data.researchData_[2];
 				h.TapArea(0x20000);
-				h.Key("ENTER");
 				h.TapArea(0x20000);
-				h.Key("ENTER");
 				Assert.Equal(SubForm.TYPE_TRAIN_DEVELOP_CONFIRM, TopType(h));
 				h.Data.save_.lngs[main.AppData.SAVEL_POINT] = rd.cost_;
 				h.Data.sysSave_.ints[(int)data.SystemData.INT.Coin] = coins;

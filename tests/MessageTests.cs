@@ -392,6 +392,51 @@ namespace tests
 		}
 
 		[Fact]
+		public void ATapChoosesADialogButtonOrAListRowAndATapOnTheChosenOneDecidesIt()
+		{
+			using (Harness h = Game()) {
+				SubForm dialog = SubForm.MakeDialog("结束游戏", "否\t是", 0, "信息");
+				Open(h, dialog);
+				h.TapArea(0x20001);
+				h.Frames(2);
+				Assert.Equal(1, Type(h));
+				h.TapArea(0x20001);
+				Back(h, h.Data.frmGame_);
+				Assert.Equal(1, dialog.GetResult());
+				// The route select's rows: the first row chosen by a tap, then decided by a second.
+				Open(h, SubForm.CreateRouteSelect(h.Data.map_.platforms_.ElementAt(0)));
+				h.TapArea(0x20001);
+				h.TapArea(0x20000);
+				h.Frames(2);
+				Assert.Equal(SubForm.TYPE_ROUTE_SELECT, Type(h));
+				h.TapArea(0x20000);
+				Until(h, 1);
+				Assert.True(h.Shows(MyFormBase.LT("<0>确认这样设定吗？", h.Data.routeData_[0].name_)));
+			}
+		}
+
+		[Fact]
+		public void TheDebugMenusDecideButtonRunsTheChosenRow()
+		{
+			kairo.common.cfg.Config.DEBUG_CMD = true;
+			try {
+				using (Harness h = Game()) {
+					h.Key("0");
+					Assert.True(h.RunUntil(() => h.Top is DebugForm, 3000), "no debug menu; top: " + h.Top);
+					Assert.False(h.Data.mapList_.All(m => m.IsOpen()));
+					// The row "全发现 地图", then 決定.
+					h.TapArea(0x20009);
+					h.Frames(2);
+					h.TapArea(Canvas.KEY_ENTER);
+					h.Frames(2);
+					Assert.True(h.Data.mapList_.All(m => m.IsOpen()));
+				}
+			} finally {
+				kairo.common.cfg.Config.DEBUG_CMD = false;
+			}
+		}
+
+		[Fact]
 		public void MessageBoxShowsItsLinesAndClosesOnDecide()
 		{
 			using (Harness h = Game()) {

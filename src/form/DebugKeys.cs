@@ -17,13 +17,14 @@ namespace form {
 
 	/// <summary>
 	/// The kinds of touch area the debug menu adds (GameView.AddTouch ids, as the screens use
-	/// them: 3 a row that is selected, 5 a button, 6 an arrow or side button, 13 a drag bar).
+	/// them: 3 a row that is selected, 13 a drag bar; its buttons, whose values are the key masks
+	/// above, are GameView.KEY_AREA: a tap clicks their key).
 	/// </summary>
 	public static class TOUCH {
 		public const int SELECT_MOVE = 3;
-		public const int SELECT = 5;
-		public const int LEFT = 6;
-		public const int RIGHT = 6;
+		public const int SELECT = surface.GameView.KEY_AREA;
+		public const int LEFT = surface.GameView.KEY_AREA;
+		public const int RIGHT = surface.GameView.KEY_AREA;
 		public const int LIST_DRAG = 13;
 	}
 

@@ -68,9 +68,12 @@ namespace main
 			shortcuts_.Clear();
 		}
 
+		/// <summary>
+		/// Drops the buttons registered so far. Buttons drawn since (into the map's offscreen
+		/// image, which is drawn after the screen) are kept for the next RegisterTouches.
+		/// </summary>
 		public static void removeAllShortcuts()
 		{
-			shortcuts_.Clear();
 			registered_.Clear();
 		}
 

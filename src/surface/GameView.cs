@@ -17,7 +17,10 @@ namespace surface
 	/// TouchEvent (OnTouchEvent, when the form has one); when that returns true, a tap applies the
 	/// area: its option's keys are clicked, or on a KEY_AREA its value is clicked as a key mask,
 	/// or a value of 0 clicks the decide key, or else the form's SetTouchValue gets the value and
-	/// its low 16 bits as a signed short (a V_BUTTON value thus clicks key 1 &lt;&lt; low bits). An option with the decide flag clicks the decide key after the value.
+	/// its low 16 bits as a signed short (a V_BUTTON value thus clicks key 1 &lt;&lt; low bits). An option with the decide flag clicks the decide key after the value,
+	/// and so does a tap on an entry (a row, a list element or a tile, with no flag but the
+	/// marker) that the form had already chosen when the finger went down: a first tap chooses,
+	/// a second decides. A finger that goes down on an area, or moves onto it, focuses it.
 	/// A bar (TouchOption.FLAG_BAR) sets its value from where it is pressed and dragged instead.
 	/// </summary>
 	public class GameView
@@ -43,6 +46,7 @@ namespace surface
 		private int firstTouchId_ = -1;
 		private TouchComponent captured_;
 		private TouchComponent focused_;
+		private bool chosen_;
 		public int lastTouchX;
 		public int lastTouchY;
 
@@ -315,8 +319,12 @@ namespace surface
 					captured_ = HitTest(x, y);
 					focused_ = captured_;
 					firstTouchId_ = captured_ != null ? captured_.id : -1;
+					chosen_ = captured_ != null && IsChosen(captured_);
 					if (captured_ != null && Send(TouchEvent.PRESSED, captured_, x, y, 0, 0)) {
 						Slide(captured_, x, y);
+					}
+					if (captured_ != null) {
+						Send(TouchEvent.FOCUSED, captured_, x, y, 0, 0);
 					}
 				} else if (t[0] == INPUT_MOVE && down_) {
 					if (captured_ != null && Send(TouchEvent.DRAGGED, captured_, x, y, dx, dy)) {
@@ -387,6 +395,13 @@ namespace surface
 			}
 		}
 
+		/// <summary>An entry of a selection (a row 3, a list element 11, a tile 24) that its form has chosen.</summary>
+		private static bool IsChosen(TouchComponent c)
+		{
+			return (c.id == 3 || c.id == 11 || c.id == 24) && c.form != null && c.option.keys == 0
+				&& (c.option.flag & ~TouchOption.FLAG_MARKER) == 0 && c.form.GetTouchValue(c.value, 0) == Low(c.value);
+		}
+
 		private void Apply(TouchComponent c)
 		{
 			if (c.option.drag || c.option.IsBar() || c.form == null) {
@@ -401,7 +416,7 @@ namespace surface
 				canvas.KeyClick(Canvas.KEY_ENTER);
 			} else {
 				c.form.SetTouchValue(c.value, Low(c.value));
-				if (c.option.Check(TouchOption.FLAG_DECIDE | TouchOption.FLAG_SELECT)) {
+				if (chosen_ || c.option.Check(TouchOption.FLAG_DECIDE | TouchOption.FLAG_SELECT)) {
 					canvas.KeyClick(Canvas.KEY_ENTER);
 				}
 			}

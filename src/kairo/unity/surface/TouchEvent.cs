@@ -10,7 +10,7 @@ namespace kairo.unity.surface
 		public const int PRESSED = 0;
 		/// <summary>The finger that went down on the area left the screen.</summary>
 		public const int RELEASED = 1;
-		/// <summary>A pressed finger moved onto the area.</summary>
+		/// <summary>A finger went down on the area or, pressed, moved onto it.</summary>
 		public const int FOCUSED = 2;
 		/// <summary>The finger went down and up on the same area: a tap.</summary>
 		public const int CLICKED = 5;
