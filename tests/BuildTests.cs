@@ -380,6 +380,19 @@ namespace tests
 		}
 
 		[Fact]
+		public void TheMissionBoxsButtonStartsTheMission()
+		{
+			using (Harness h = new Harness()) {
+				NewGame(h);
+				h.Data.OpenMenu(24);
+				h.TapArea(0x190002);
+				h.Frames(2);
+				h.TapArea(surface.GameView.V_BUTTON | Canvas.KEYID_USER1);
+				Assert.True(MissionManager.GetInstance().IsChallenging());
+			}
+		}
+
+		[Fact]
 		public void TheBestFacilityIsANeighbourOfTheLastOneElseOneOfTheCandidates()
 		{
 			using (Harness h = new Harness()) {

@@ -146,6 +146,16 @@ namespace tests
 		}
 
 		[Fact]
+		public void TheRankingIsLeftByATapOnItsBar()
+		{
+			using (Harness h = Game()) {
+				Open(h, new SubForm(44));
+				h.TapArea(surface.GameView.V_BUTTON | Canvas.KEYID_SOFT_LEFT);
+				Back(h, h.Data.frmGame_);
+			}
+		}
+
+		[Fact]
 		public void StationProfitsListsTheOtherMaps()
 		{
 			using (Harness h = Game()) {

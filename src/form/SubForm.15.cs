@@ -145,7 +145,7 @@ namespace form
 						g.DrawString (text, x1 + TYPE_YEARLY_REPORT, y1 + 11, 34);
 						apdat_.DrawNumberCircle (g, x1 +  86 - 5, y1, missionManager.GetTodayRemainingMissionNum());
 
-						GameView.AddButton (g, x1, y1, 86, 23, sebId1, 0, TouchOption.FORM);
+						GameView.AddButton (g, x1, y1, 86, 23, sebId1, GameView.V_BUTTON | 25, TouchOption.FORM);
 						// 位置はズレるがmargin指定しない
 
 						TutorialManager tutorialManager1 = TutorialManager.GetInstance ();
