@@ -71,7 +71,10 @@ namespace tests
 				NewGame(h);
 				long money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY];
 				data.ChipModel kiosk = h.Data.chipModels_[20];
-				// The tutorial asks for a kiosk until one is built.
+				// The tutorial waits for a look around (a drag, a pinch or the arrow keys), then asks for a kiosk until one is built.
+				h.Frames(5);
+				Assert.True(h.Shows("先看看周围吧。"));
+				h.Key("RIGHT");
 				Assert.True(h.Shows("打开菜单，建造一个报刊亭吧。"));
 				// Menu, its first entry (build), the shop tab, the kiosk.
 				h.Key("SOFT_RIGHT");
@@ -99,7 +102,11 @@ namespace tests
 				Assert.Equal(GameForm.STATE_MAIN, Game(h).state_);
 				Assert.True(h.RunUntil(() => !b.IsConstructing(), 10000), "still under construction");
 				Assert.True(h.Data.map_.facilities_.Contains(b));
-				Assert.False(h.Shows("打开菜单，建造一个报刊亭吧。"));
+				// Then it waits for the floor button.
+				h.Frames(5);
+				Assert.True(h.Shows("用楼层按钮切换显示的楼层。"));
+				h.TapArea(0x170001);
+				Assert.True(h.Shows("让客人乘车吧。"));
 				// Tapped, it shows its panel; its move key (replace mode) takes it to the next cell.
 				CursorTo(h, 1, 8, 12);
 				h.Key("ENTER");

@@ -30,6 +30,8 @@ namespace data
       MissionState = 54,   // 今日の任務の状態 (MissionManager.STATE_*)
       MissionRemaining = 55, // 今日の残り任務数
       TutorialStep = 56,   // チュートリアルの進行 (TutorialData の番号)
+      CameraMove = 57,     // 画面を動かした回数 (ドラッグ、ピンチ、キー)
+      FloorButton = 58,    // 階の表示ボタンを押した回数
     }
 
     /// <summary>

@@ -586,6 +586,7 @@ namespace form
 				if (result)
 				{
 					this.cursorHideWait_ = 40;
+					this.apdat_.save_.ints[(int)SaveData.INT.CameraMove]++;
 				}
 				else
 				{

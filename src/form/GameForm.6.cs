@@ -235,6 +235,7 @@ using Rect=ext.util.Rect;
 			else if(id == 3) {
 				if((v&0xFFFF0000) == 0x170000) {
 					if(type == 5) {
+						apdat_.save_.ints[(int)SaveData.INT.FloorButton]++;
 						ChangeFloorVisible(v & 0xFFFF, false);
 					}
 					return false;
@@ -736,6 +737,7 @@ using Rect=ext.util.Rect;
 			camX_ = AppData.Clamp(x, map.viewX_, maxViewX-GetGameWidth());
 			camY_ = AppData.ClampMin(y, map.viewY_);
 			camY_ = AppData.ClampMax(camY_, maxViewY-GetGameHeight());
+			apdat_.save_.ints[(int)SaveData.INT.CameraMove]++;
 			
 			apdat_.save_.ints[1] = camX_ + GetGameWidth()/2;
 			apdat_.save_.ints[2] = camY_ + GetGameHeight()/2;

@@ -39,6 +39,8 @@ namespace game
 			RouteSet,				// { RouteSet, 路線番号 }
 			Ranking,				// { Ranking, マップ番号, 順位 }
 			Build,					// { Build, 機器番号, 個数 }
+			CameraMove,				// { CameraMove, 回数 }
+			FloorButton,			// { FloorButton, 回数 }
 		}
 	}
 }

@@ -648,6 +648,10 @@ namespace main
 				}
 			case Script.Type.Build:
 				return chipModels_[term[1]].GetBuildNum() >= term[2];
+			case Script.Type.CameraMove:
+				return save_.ints[(int)SaveData.INT.CameraMove] >= value;
+			case Script.Type.FloorButton:
+				return save_.ints[(int)SaveData.INT.FloorButton] >= value;
 			}
 			return false;
 		}
