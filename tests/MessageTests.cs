@@ -146,13 +146,27 @@ namespace tests
 		}
 
 		[Fact]
-		public void StationProfitsListsTheOtherMaps()
+		public void StationProfitsOpenFromTheMonthlyReportOnceAnotherStationIsPlayed()
 		{
 			using (Harness h = Game()) {
-				// The mission frame's command (GameForm touch 39, value 1) opens it; the frame draws only its value 0.
-				Open(h, new SubForm(57));
+				// Another station found (as a ranking achievement finds one) and moved to from the year end's map select.
+				h.Data.mapList_[2].ChangeState(MapData.STATE_FINDED);
+				h.Data.save_.ints[(int)SaveData.INT.Month] = 11;
+				h.Data.save_.ints[(int)SaveData.INT.Time] = 24 * 60 * 60 - 60;
+				Assert.True(h.RunUntil(() => OnStack(h, 21), 20000), "no map select");
+				DecideUntil(h, 21);
+				h.Key("LEFT");
+				h.Key("ENTER");
+				Until(h, 22);
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => h.Data.map_.GetMapData().id_ == 2 && h.Top == h.Data.frmGame_), "not on the other station; top: " + h.Top);
+				// Its month end: the monthly report shows the first station's profits; their button opens the list.
+				h.Data.save_.ints[(int)SaveData.INT.Time] = 24 * 60 * 60 - 60;
+				Assert.True(h.RunUntil(() => h.Shows("详细")), "no profits in the monthly report");
+				h.TapArea(0x1e0001);
+				Until(h, 57);
 				Assert.True(h.Shows("其他站点销售"));
-				Assert.True(h.Shows(h.Data.mapList_[1].name_));
+				Assert.True(h.Shows(h.Data.mapList_[0].name_));
 				h.Key("SOFT_RIGHT");
 				Back(h, h.Data.frmGame_);
 			}

@@ -623,6 +623,7 @@ namespace form
 				Color(11, 164, 172, 255),
 				Color(42, 213, 222, 255)
 			});
+            GameView.AddTouch(g, 39, x + 160, y + 3, 28, 18, 1966081);
 
             g.PopFont();
 
