@@ -205,10 +205,11 @@ namespace tests
 		}
 
 		[Fact]
-		public void SeasonEventSelectComesAtNoonOfTheSeasonsLastMonthAndReserves()
+		public void SeasonEventSelectComesAtNoonOfTheSeasonsFirstMonthAndItsTrainsBringTheRiders()
 		{
 			using (Harness h = Game()) {
-				h.Data.save_.ints[(int)SaveData.INT.Month] = 2;
+				h.Data.save_.ints[(int)SaveData.INT.Month] = 5;
+				h.Data.save_.ints[(int)SaveData.INT.Season] = 1;
 				h.Data.save_.ints[(int)SaveData.INT.Time] = 12 * 60 * 60 - 30;
 				Assert.True(h.RunUntil(() => OnStack(h, 58), 20000), "no season event select");
 				DecideUntil(h, 58);
@@ -226,19 +227,15 @@ namespace tests
 				Assert.Equal(purse, Purse(h));
 				h.Data.save_.ints[(int)SaveData.INT.Month] = ev.month_;
 				Assert.Same(ev, SeasonEventManager.GetInstance().GetCurrentEvent());
-			}
-		}
-
-		[Fact]
-		public void SeasonEventShowsTheRidersThenTheSpecialGuest()
-		{
-			using (Harness h = Game()) {
-				SeasonEventData e = h.Data.seasonEventData_[0];
-				Open(h, SubForm.CreateSeasonEvent(e.id_, 1, 7, 2));
-				Assert.True(h.RunUntil(() => h.Shows(h.Data.characters_[1].name_ + "7人"), 5000));
+				// In its month a train that stops shows all its riders (the debug menu's two rows on), then the special guest.
+				TimeAndSaveTests.SetRoute(h);
+				h.Data.game_.seasonEventNumMax_ = true;
+				h.Data.game_.seasonEventSpecialChara_ = true;
+				Assert.True(h.RunUntil(() => { if (Type(h) == 3 || Type(h) == 0) h.Key("ENTER"); return Type(h) == 59; }, 30000), "no season event; top: " + h.Top + " " + Type(h));
+				Assert.True(h.RunUntil(() => h.Shows(h.Data.characters_[ev.chara_].name_ + ev.charaNum_ + "人"), 5000));
 				h.Frames(80);
 				h.Key("ENTER");
-				Assert.True(h.RunUntil(() => h.Shows(h.Data.characters_[2].name_), 5000));
+				Assert.True(h.RunUntil(() => h.Shows(h.Data.characters_[ev.specialChara_].name_), 5000));
 				h.Frames(80);
 				h.Key("ENTER");
 				Assert.True(h.RunUntil(() => Type(h) != 59, 5000));

@@ -34,7 +34,7 @@ namespace tests
 		}
 
 		/// <summary>Gives platform 0 a route and a train set of car model 0, as the route select's confirm does.</summary>
-		private static Platform SetRoute(Harness h)
+		internal static Platform SetRoute(Harness h)
 		{
 			Platform p = h.Data.map_.GetPlatform(0);
 			p.Route = h.Data.routeData_[0].id_;

@@ -36,6 +36,7 @@ namespace game
 		public int frame_;
 		public int trackYi_;
 		public int passengersNum_;
+		public int seasonEventId_;
 		public int seasonEventCharaId_;
 		public int seasonEventCharasNum_;
 		public int seasonEventSpecialCharaId_;
@@ -76,6 +77,7 @@ namespace game
 			seasonEventSpecialCharaId_ = -1;
 			var ev = SeasonEventManager.GetInstance().GetCurrentEvent();
 			if (ev != null) {
+				seasonEventId_ = ev.id_;
 				seasonEventCharaId_ = ev.chara_;
 				seasonEventCharasNum_ = apdat_.game_.seasonEventNumMax_ ? ev.charaNum_ : Lib.Random(ev.charaNum_ + 1);
 				if (ev.specialChara_ != -1 && (apdat_.game_.seasonEventSpecialChara_ || Lib.Hits(10))) {
@@ -144,6 +146,9 @@ namespace game
 						frame_ = 0;
 						foreach (Car c in cars_) {
 							c.PreapreAppearance();
+						}
+						if (seasonEventCharasNum_ > 0 || seasonEventSpecialCharaId_ != -1) {
+							apdat_.Push(form.SubForm.CreateSeasonEvent(seasonEventId_, seasonEventCharaId_, seasonEventCharasNum_, seasonEventSpecialCharaId_));
 						}
 					}
 					break;
