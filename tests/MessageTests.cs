@@ -232,7 +232,8 @@ namespace tests
 				h.Data.AddCoin(1000);
 				long[] purse = Purse(h);
 				h.Key("ENTER");
-				h.Key("SOFT_LEFT");
+				// Its 決定 button, by touch.
+				h.TapArea(surface.GameView.V_BUTTON | Canvas.KEYID_USER2);
 				purse[ev.costType_] -= ev.cost_;
 				Assert.Equal(purse, Purse(h));
 				h.Data.save_.ints[(int)SaveData.INT.Month] = ev.month_;
