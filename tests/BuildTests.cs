@@ -47,7 +47,7 @@ namespace tests
 		/// <summary>Taps the talks and events away until the game screen is on top again.</summary>
 		private static void CloseTalks(Harness h)
 		{
-			for (int i = 0; i < 20 && h.Top != Game(h); i++) {
+			for (int i = 0; i < 40 && h.Top != Game(h); i++) {
 				if (i % 2 == 0) {
 					h.Tap(120, 160);
 				} else {
@@ -137,9 +137,15 @@ namespace tests
 				Map map = h.Data.map_;
 				Platform first = map.platforms_.ElementAt(0);
 				int width = first.width_;
-				// No event of the first commit opens the two menus (see the report): open them as an event would.
-				h.Data.OpenMenu(5);
-				h.Data.OpenMenu(6);
+				// Three facilities in July: the next hour opens the expansion.
+				map.Build(20, 1, 8, 12, false, 2, true, true);
+				map.Build(26, 1, 6, 12, false, 2, true, true);
+				map.Build(26, 1, 10, 12, false, 2, true, true);
+				h.Data.save_.ints[(int)data.SaveData.INT.Month] = 6;
+				h.NextHour();
+				CloseTalks(h);
+				Assert.True(h.Data.IsMenuOpen(5));
+				Assert.False(h.Data.IsMenuOpen(6));
 				Assert.Equal(2, map.GetExpandableAreaNum());
 				// Expand (14 is the menu's second entry): the strip right of the platform.
 				h.Key("SOFT_RIGHT");
@@ -163,8 +169,12 @@ namespace tests
 				Assert.Equal(0, map.constructAreas_.Size());
 				Assert.Equal(width + 1, first.width_);
 				Assert.Equal(ModelType.PLATFORM, map.GetMapChipAt(1, 14, 8).GetModelType());
-				// Add area (the third entry): the youngest band, a platform on it (14, then platform mode).
+				// Expanded once, the next hour opens adding an area (the third entry): the youngest band,
+				// a platform on it (14, then platform mode).
 				CloseTalks(h);
+				h.NextHour();
+				CloseTalks(h);
+				Assert.True(h.Data.IsMenuOpen(6));
 				Area band = map.GetYoungestAddableArea();
 				h.Key("SOFT_RIGHT");
 				h.TapArea(0xc0002);
@@ -218,6 +228,7 @@ namespace tests
 				h.Data.save_.ints[(int)data.SaveData.INT.Time] = 23 * 3600 - 30;
 				Assert.True(h.RunUntil(() => h.Data.save_.lngs[main.AppData.SAVEL_MONEY] != money, 5000), "no rent");
 				Assert.Equal(money + rent + rent * 20 / 100, h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
+				CloseTalks(h);
 				Assert.True(h.RunUntil(() => h.Shows("回收了"), 3000), "no rent popup");
 				// A trader that applied is chosen from the store (51): its construction starts.
 				store.appliedTraders_.Add(0);
@@ -230,6 +241,70 @@ namespace tests
 				Assert.Equal(0, store.trader_.id_);
 				Assert.False(store.IsWanted());
 				Assert.True(store.IsConstructing());
+				// Open, its fare widens the station's fare range: the fare-up bar.
+				CloseTalks(h);
+				Assert.True(h.RunUntil(() => !store.IsConstructing(), 10000), "still under construction");
+				Assert.True(h.RunUntil(() => h.Shows("运费范围扩大了1站！(1站)"), 3000), "no fare-up bar");
+			}
+		}
+
+		[Fact]
+		public void TwoKiosksInJuneFindTheConvenienceStore()
+		{
+			using (Harness h = new Harness()) {
+				NewGame(h);
+				// Two kiosks built (counted as the build mode counts them) in June: the next hour finds the store.
+				h.Data.map_.Build(20, 1, 8, 12, false, 2, true, true);
+				h.Data.map_.Build(20, 1, 6, 12, false, 2, true, true);
+				h.Data.chipModels_[20].AddBuildNum(2);
+				Assert.Equal(0, h.Data.chipModels_[21].state_);
+				h.Data.save_.ints[(int)data.SaveData.INT.Month] = 5;
+				h.NextHour();
+				Assert.Equal(1, h.Data.chipModels_[21].state_);
+			}
+		}
+
+		[Fact]
+		public void TheAddFloorMailOpensTheSecondFloor()
+		{
+			using (Harness h = new Harness()) {
+				NewGame(h);
+				Map map = h.Data.map_;
+				int second = map.GetGroundFloorIndex() + 1;
+				// Three facilities in August: the next hour brings the add-floor mail.
+				map.Build(20, 1, 8, 12, false, 2, true, true);
+				map.Build(26, 1, 6, 12, false, 2, true, true);
+				map.Build(26, 1, 10, 12, false, 2, true, true);
+				h.PlayTo(8);
+				Assert.Equal(1, MailManager.GetAllMailsNum());
+				// Its "楼层增加" opens the add floor (15): the second floor, a platform on it, paid.
+				h.TapArea(0x190004);
+				h.TapArea(0x20000);
+				h.Key("ENTER");
+				h.TapArea(0x20001);
+				h.Key("ENTER");
+				Assert.Equal(15, ((SubForm)h.Top).type_);
+				Assert.Equal(1, map.GetFloorState(second));
+				h.TapArea(0x20001);
+				h.Key("ENTER");
+				h.Key("ENTER");
+				h.Frames(3);
+				Assert.Equal(14, ((SubForm)h.Top).type_);
+				h.Key("ENTER");
+				h.Frames(3);
+				Assert.Equal(GameForm.STATE_PLATFORM, Game(h).state_);
+				h.Key("ENTER");
+				h.Frames(3);
+				h.Key("ENTER");
+				h.Frames(3);
+				// The floor opens, the mail goes, and the camera shows the new floor with its talk.
+				Assert.Equal(2, map.GetFloorState(second));
+				Assert.Equal(0, MailManager.GetAllMailsNum());
+				for (int i = 0; i < 20 && !h.Shows("新的楼层完成了！"); i++) {
+					h.Tap(120, 160);
+					h.Frames(20);
+				}
+				Assert.True(h.Shows("新的楼层完成了！"));
 			}
 		}
 
@@ -289,8 +364,11 @@ namespace tests
 				int t0 = d.save_.ints[time];
 				h.Frames(1);
 				Assert.Equal(3 * d.GetAddTime(), d.save_.ints[time] - t0);
-				// The mission (its menu opened as for the fever): started from the menu's key, its frame shows.
-				d.OpenMenu(24);
+				// The mission (its menu open from August on): started from the menu's key, its frame shows.
+				d.save_.ints[(int)data.SaveData.INT.Month] = 7;
+				h.NextHour();
+				CloseTalks(h);
+				Assert.True(d.IsMenuOpen(24));
 				h.Key("SOFT_RIGHT");
 				h.Key("USER1");
 				Assert.True(MissionManager.GetInstance().IsChallenging());

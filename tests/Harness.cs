@@ -123,6 +123,27 @@ namespace tests
 
 		public main.AppData Data { get { return main.AppData.GetInstance(); } }
 
+		/// <summary>From the game screen, the clock set a little before the next hour (not midnight) and run past it: each hour play runs the events whose conditions hold.</summary>
+		public void NextHour()
+		{
+			int[] ints = Data.save_.ints;
+			int time = (int)data.SaveData.INT.Time, hour = Math.Min(ints[time] / 3600 + 1, 23);
+			ints[time] = hour * 3600 - 30;
+			Assert.True(RunUntil(() => ints[time] >= hour * 3600, 5000), "the hour did not pass; top: " + Top);
+		}
+
+		/// <summary>NextHour in a month (1-12), the talks and events that the hour brings tapped away.</summary>
+		public void PlayTo(int month)
+		{
+			Data.save_.ints[(int)data.SaveData.INT.Month] = month - 1;
+			NextHour();
+			for (int i = 0; i < 40 && Top != Data.frmGame_; i++) {
+				Tap(120, 160);
+				Frames(20);
+			}
+			Assert.True(Top == Data.frmGame_, "no game screen; top: " + Top);
+		}
+
 		/// <summary>A touch at game coordinates, taken by the next frame.</summary>
 		public void Tap(int x, int y)
 		{

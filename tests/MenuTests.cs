@@ -34,18 +34,22 @@ namespace tests
 			Assert.True(h.Top == h.Data.frmGame_, "no game screen; top " + h.Top + " " + TopType(h));
 		}
 
+		/// <summary>Taps through talks and events until a screen of this type shows text.</summary>
+		private static void TapTo(Harness h, int type, string text)
+		{
+			for (int k = 0; k < 10 && !(TopType(h) == type && h.Shows(text)); k++) {
+				h.Tap(120, 160);
+				h.Frames(30);
+			}
+			Assert.True(TopType(h) == type && h.Shows(text), "no " + text + "; top " + TopType(h));
+		}
+
 		/// <summary>Opens the main menu at a tab from the game screen's mini menu.</summary>
 		private static void OpenMenu(Harness h, int tab)
 		{
 			h.TapArea(0x190000 | tab);
 			h.Frames(2);
 			Assert.Equal(2, TopType(h));
-		}
-
-		/// <summary>Unlocks a menu entry as its event does (the system save's menu bits).</summary>
-		private static void Unlock(Harness h, int menu)
-		{
-			h.Data.sysSave_.lngs[10] |= 1L << menu;
 		}
 
 		/// <summary>Drags the top form from (x, y0) to (x, y1) over a few frames.</summary>
@@ -155,7 +159,14 @@ namespace tests
 		public void ATargetCustomerIsPickedFromTheListAndShowsItsInfo()
 		{
 			using (Harness h = NewGame()) {
-				Unlock(h, 10);
+				// Two customers found (script 27, as events find them): the next hour opens the target customers.
+				h.Data.ExecuteScript(new int[] { 27, 3 });
+				h.Data.ExecuteScript(new int[] { 27, 4 });
+				h.Frames(2);
+				ToGame(h);
+				Assert.False(h.Data.IsMenuOpen(10));
+				h.PlayTo(4);
+				Assert.True(h.Data.IsMenuOpen(10));
 				OpenMenu(h, 1);
 				h.TapArea(0xc0003);
 				Assert.Equal(SubForm.TYPE_TARGET_CUSTOMER_SELECT, TopType(h));
@@ -197,8 +208,8 @@ namespace tests
 		public void ATrainSetIsMadeWithABoughtCarAndRoutesAreListed()
 		{
 			using (Harness h = NewGame()) {
-				Unlock(h, 8);
-				Unlock(h, 9);
+				// June: the train sets (May) and the routes are open.
+				h.PlayTo(6);
 				OpenMenu(h, 1);
 				h.TapArea(0xc0001);
 				Assert.Equal(23, TopType(h));
@@ -240,7 +251,11 @@ namespace tests
 		public void MailsAreReadFromTheMailBox()
 		{
 			using (Harness h = NewGame()) {
-				game.Mail news = game.MailManager.AddMail(h.Data.mailData_[4], 0, "", null);
+				// September brings the news mail.
+				h.PlayTo(9);
+				Assert.Equal(1, game.MailManager.GetAllMailsNum());
+				game.Mail news = game.MailManager.GetMail(0);
+				Assert.Same(h.Data.mailData_[4], news.mailData_);
 				game.Mail report = game.MailManager.AddMail(h.Data.mailData_[3], 0, "青叶公园", h.Data.researchData_[4]);
 				h.TapArea(0x190004);
 				Assert.True(h.RunUntil(() => TopType(h) == SubForm.TYPE_MAIL_BOX, 2000));
@@ -254,6 +269,10 @@ namespace tests
 				Assert.True(news.read_);
 				Assert.Equal(SubForm.TYPE_MAIL_BOX, TopType(h));
 				Assert.Equal(money + 50, h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
+				// Read again, it shows its news again but gives its money only once.
+				h.TapArea(0x20000 | n);
+				h.Key("ENTER");
+				Assert.Equal(money + 50, h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
 				// Another mail opens (32) with its text; read, it stays until its button is used.
 				Assert.False(report.read_);
 				h.TapArea(0x20000 | (1 - n));
@@ -264,9 +283,9 @@ namespace tests
 				h.Key("SOFT_RIGHT");
 				Assert.True(h.RunUntil(() => TopType(h) == SubForm.TYPE_MAIL_BOX, 2000));
 				Assert.Equal(2, game.MailManager.GetAllMailsNum());
-				// Back on the game screen the news mail's news (7) shows.
+				// Back on the game screen (after the mail box's talk) the news mail's news (7) shows.
 				h.Key("SOFT_RIGHT");
-				Assert.True(h.RunUntil(() => TopType(h) == 7 && h.Shows(h.Data.news_[1].title_), 3000), "top " + TopType(h));
+				TapTo(h, 7, h.Data.news_[1].title_);
 			}
 		}
 
@@ -276,20 +295,25 @@ namespace tests
 		/// </summary>
 		private static void ToResearchMenu(Harness h)
 		{
+			// May without a facility: the research stays closed (its recruiting needs one).
+			h.PlayTo(5);
+			Assert.False(h.Data.IsMenuOpen(7));
 			h.Data.map_.Build(20, 1, 8, 12, false, 0, false, true);
 			Assert.True(h.RunUntil(() => !h.Data.map_.facilities_.IsEmpty(), 10000), "the kiosk did not open");
 			ToGame(h);
-			Unlock(h, 7);
+			// A facility open: the next hour opens the research, and the schoolgirl brings the engineer (the recruit event).
+			data.Character r = h.Data.characters_[7];
+			h.NextHour();
+			TapTo(h, 3, r.name_ + "想加入研究所！");
+			ToGame(h);
 			OpenMenu(h, 1);
 			h.TapArea(0xc0000);
 			Assert.Equal(SubForm.TYPE_RESEARCH, TopType(h));
-			// The schoolgirl brings the engineer; the empty slot opens the recruit select.
-			h.Data.characters_[2].FindResearcher();
+			// The empty slot opens the recruit select.
 			h.TapArea(0x20000);
 			h.Key("ENTER");
 			Assert.Equal(SubForm.TYPE_RECRUIT_SELECT, TopType(h));
 			h.Frames(1);
-			data.Character r = h.Data.characters_[7];
 			Assert.True(h.Shows(r.name_));
 			long money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY];
 			h.Key("ENTER");
@@ -482,7 +506,7 @@ namespace tests
 		public void LeavingTheTrainSetUndoesItAndRefundsTheCarBought()
 		{
 			using (Harness h = NewGame()) {
-				Unlock(h, 8);
+				h.PlayTo(5);
 				OpenMenu(h, 1);
 				h.TapArea(0xc0001);
 				h.TapArea(0x20000);

@@ -121,9 +121,11 @@ namespace tests
 		}
 
 		[Fact]
-		public void TheYearEndShowsTheYearlyReportThenTheRanking()
+		public void TheYearEndShowsTheYearlyReportTheRankingItsBonusAndANewMap()
 		{
 			using (Harness h = Game()) {
+				// The year's income puts the station first.
+				h.Data.AddMoney(50000, true);
 				h.Data.save_.ints[(int)SaveData.INT.Month] = 11;
 				h.Data.save_.ints[(int)SaveData.INT.Time] = 24 * 60 * 60 - 60;
 				Assert.True(h.RunUntil(() => OnStack(h, 43), 20000), "no yearly report");
@@ -136,12 +138,32 @@ namespace tests
 				h.Key("ENTER");
 				Until(h, 43);
 				int score = h.Data.GetHighScore();
-				// The score: 1 point a 10 users, a person, 100 satisfaction, 100 of assets, at least 1 each.
-				Assert.Equal(1 + 1 + 1 + Math.Max(h.Data.TotalProperty() / 100, 1), score);
+				// The score: the profit, 1 point a 10 users, a person, 100 satisfaction, 100 of assets, at least 1 each.
+				Assert.Equal(50000 + 1 + 1 + 1 + Math.Max(h.Data.TotalProperty() / 100, 1), score);
 				Assert.True(h.Shows("合计财产"));
 				h.Key("ENTER");
 				Until(h, 44);
 				Assert.True(h.Shows(h.Data.save_.strs[main.AppData.SAVES_NAME]));
+				// First place: its bonus (56) pays the prizes of the rank the score reached, and the map's car comes with a get event.
+				RankingData r = h.Data.GetRankingData(score);
+				int coin = h.Data.sysSave_.ints[(int)SystemData.INT.Coin];
+				long money = h.Data.GetMoney();
+				h.Key("SOFT_LEFT");
+				Until(h, SubForm.TYPE_RANKING_BONUS);
+				h.Frames(60);
+				h.Key("ENTER");
+				Assert.Equal(coin + r.coin_, h.Data.sysSave_.ints[(int)SystemData.INT.Coin]);
+				Assert.Equal(money + r.prize_, h.Data.GetMoney());
+				Until(h, 3);
+				Assert.True(h.Data.map_.GetMapData().rankingBonusGotten_);
+				Assert.NotEqual(0, h.Data.carModels_[h.Data.map_.GetMapData().rankingBonusCar_].state_);
+				// The rank reached opens the next map at the next hour (the ranking achievement event).
+				DecideUntil(h, -1);
+				Assert.False(h.Data.mapList_[1].IsOpen());
+				h.NextHour();
+				Until(h, 3);
+				Assert.True(h.Shows(h.Data.mapList_[1].name_));
+				Assert.True(h.Data.mapList_[1].IsOpen());
 			}
 		}
 
@@ -159,29 +181,11 @@ namespace tests
 		}
 
 		[Fact]
-		public void RankingBonusPaysItsPrizesAndTheFirstPlaceCar()
-		{
-			using (Harness h = Game()) {
-				RankingData r = h.Data.rankingData_[0];
-				int coin = h.Data.sysSave_.ints[(int)SystemData.INT.Coin];
-				long money = h.Data.GetMoney();
-				Open(h, SubForm.CreateRankingBonus(1, r));
-				h.Frames(60);
-				h.Key("ENTER");
-				Assert.Equal(coin + r.coin_, h.Data.sysSave_.ints[(int)SystemData.INT.Coin]);
-				Assert.Equal(money + r.prize_, h.Data.GetMoney());
-				// First place: the map's car, shown by a get event.
-				Until(h, 3);
-				Assert.True(h.Data.map_.GetMapData().rankingBonusGotten_);
-				Assert.NotEqual(0, h.Data.carModels_[h.Data.map_.GetMapData().rankingBonusCar_].state_);
-			}
-		}
-
-		[Fact]
 		public void HighscoreSavesAndOpensTheChatServicesRanking()
 		{
 			using (Harness h = Game()) {
-				h.Data.OpenMenu(21);
+				// November opens the highscore.
+				h.PlayTo(11);
 				lobi.LobiClient.LastRequest = string.Empty;
 				Menu(h, 2, 4);
 				Until(h, 49);
@@ -346,13 +350,14 @@ namespace tests
 		public void TalkShowsEachPageAndCloses()
 		{
 			using (Harness h = Game()) {
-				// A locked entry (research) runs event 13: a talk, shown by the game screen.
+				// A locked entry (research) runs event 13: its talk says so, shown by the game screen.
 				Menu(h, 1, 0);
 				h.Key("SOFT_RIGHT");
 				Until(h, 0);
-				Assert.True(h.Shows(h.Data.talks_[1].text_.Substring(0, 4)));
-				h.Key("ENTER");
-				h.Key("ENTER");
+				Assert.True(h.Shows("这个菜单还"));
+				for (int i = 0; i < 4 && Type(h) == 0; i++) {
+					h.Key("ENTER");
+				}
 				Back(h, h.Data.frmGame_);
 				// Two pages: the first press shows a page at once, the next turns it, the last closes.
 				int id = Array.FindIndex(h.Data.talks_, t => t != null && t.text_.Contains("\t"));
@@ -433,6 +438,38 @@ namespace tests
 				h.Key("ENTER");
 				Back(h, h.Data.frmGame_);
 				Assert.Equal(coin + 5, h.Data.sysSave_.ints[(int)SystemData.INT.Coin]);
+			}
+		}
+
+		[Fact]
+		public void PlayBringsACustomersPresentAndARemovalRequest()
+		{
+			using (Harness h = Game()) {
+				// A customer reaching level 5 (as its exits do): its present event (3), the item, then its level-up bar.
+				Character c = h.Data.characters_[1];
+				int stock = h.Data.itemData_[0].GetStock();
+				for (int i = 0; i < 4; i++) {
+					c.LevelUp(true, true);
+				}
+				Until(h, 3);
+				Assert.True(h.RunUntil(() => h.Shows("收到了" + c.name_ + "送来的礼物。"), 2000), "no present");
+				DecideUntil(h, -1);
+				Assert.True(h.Data.itemData_[0].GetStock() > stock);
+				Assert.True(h.RunUntil(() => h.Shows(c.name_ + " Lv5"), 2000), "no level-up bar");
+				// Five facilities: at the next hour a shop asks to leave (4); "決定" pays its fee.
+				for (int x = 4; x < 14; x += 2) {
+					h.Data.map_.Build(26, 1, x, 12, false, 2, true, true);
+				}
+				h.NextHour();
+				for (int i = 0; i < 10 && !h.Shows("放弃委托"); i++) {
+					h.Frames(45);
+					h.Key("ENTER");
+				}
+				Assert.True(h.Shows("放弃委托"));
+				long money = h.Data.GetMoney();
+				h.Key("ENTER");
+				Back(h, h.Data.frmGame_);
+				Assert.Equal(money - 100, h.Data.GetMoney());
 			}
 		}
 
@@ -527,8 +564,8 @@ namespace tests
 		public void ChatOtherAppsAndTheSiteGoToTheirStandIns()
 		{
 			using (Harness h = Game()) {
-				h.Data.OpenMenu(13);
-				h.Data.OpenMenu(14);
+				// October opens the chat and the other apps.
+				h.PlayTo(10);
 				lobi.LobiClient.LastRequest = string.Empty;
 				Menu(h, 2, 3);
 				Assert.True(h.RunUntil(() => lobi.LobiClient.LastRequest.StartsWith("chat "), 5000), "no chat: " + lobi.LobiClient.LastRequest);
@@ -548,11 +585,17 @@ namespace tests
 		public void BackgroundLoadRaisesTheBackgroundLevel()
 		{
 			using (Harness h = Game()) {
+				// The people for town level 3 at the month end: the level up loads the next background (63) under its screen (42).
 				int level = h.Data.map_.backgroundLevel_;
-				Open(h, new SubForm(63));
+				h.Data.save_.ints[(int)SaveData.INT.TownLv] = 2;
+				h.Data.save_.ints[(int)SaveData.INT.Population] = h.Data.popEventData_[1].population_[h.Data.map_.dataId_];
+				h.Data.save_.ints[(int)SaveData.INT.Time] = 24 * 60 * 60 - 30;
+				Assert.True(h.RunUntil(() => OnStack(h, 63), 20000), "no background load");
+				h.Frames(1);
 				Assert.True(h.Shows("正在读取中…"));
-				Back(h, h.Data.frmGame_);
+				DecideUntil(h, -1);
 				Assert.Equal(level + 1, h.Data.map_.backgroundLevel_);
+				Assert.Equal(3, h.Data.save_.ints[(int)SaveData.INT.TownLv]);
 			}
 		}
 

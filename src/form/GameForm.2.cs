@@ -711,6 +711,7 @@ namespace form
 					if (nowHour == 7) {
 						apdat_.UpdateCharacterDebut();
 					}
+					apdat_.CheckEvents();
 					if (nowHour == 12 && (apdat_.GetMonth() + 1) % 3 == 0) {
 						apdat_.ExecEvent(101, null, string.Empty, -1);
 						base.Push(new SubForm(58));

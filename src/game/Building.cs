@@ -195,6 +195,10 @@ namespace game
 			if (!mapchip_.map_.invalidBuildings_.Contains(this)) {
 				mapchip_.map_.invalidBuildings_.Add(this);
 			}
+			// Open, its fare counts in the station's fare range (GameForm updates it).
+			if (model_.GetParam(3) > 0) {
+				mapchip_.map_.updatesFareRangeBuildings_.Add(this);
+			}
 		}
 
 		// ---- parameters ----------------------------------------------------------------------

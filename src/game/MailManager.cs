@@ -91,8 +91,8 @@ namespace game
 		}
 
 		/// <summary>
-		/// メールのスクリプトを実行する。品を渡すスクリプトは1通につき1度だけ実行し、
-		/// ニュース(TypeNews)は読むたびに実行する。
+		/// メールのスクリプトを実行する。1通につき1度だけ実行し、
+		/// ニュース(TypeNews)は読むたびにニュースだけを見せる(品は1度だけ)。
 		/// </summary>
 		/// <param name="mail">メール。</param>
 		/// <param name="read">既読にするか。</param>
@@ -102,7 +102,8 @@ namespace game
 				mail.read_ = true;
 			}
 			MailData md = mail.mailData_;
-			if (mail.itemReceived_ && md.type_ != MailData.TypeNews) {
+			bool received = mail.itemReceived_;
+			if (received && md.type_ != MailData.TypeNews) {
 				return;
 			}
 			mail.itemReceived_ = true;
@@ -110,6 +111,9 @@ namespace game
 				return;
 			}
 			foreach (int[] line in md.script_) {
+				if (received && line[0] != AppData.SCR_NEWS) {
+					continue;
+				}
 				AppData.GetInstance().ExecuteScript(line, mail.args_, -1);
 			}
 		}

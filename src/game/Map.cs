@@ -1336,14 +1336,14 @@ namespace game
 		}
 
 		/// <summary>
-		/// The station's fare range (the fares of its buildings); each rise since the last call
+		/// The station's fare range (the fares of its open buildings); each rise since the last call
 		/// is returned as { rise, new range }, null when nothing changed.
 		/// </summary>
 		public Vector<int[]> UpdateFareRange() {
 			updatesFareRangeBuildings_.RemoveAllElements();
 			int range = 0;
 			foreach (Building b in buildings_) {
-				if (!b.IsConstructing()) {
+				if (!b.IsConstructing() && !b.IsWanted()) {
 					range += b.GetFare();
 				}
 			}

@@ -117,7 +117,7 @@ namespace main
 		/// <summary>
 		/// The event run when a currency runs short: 0 points, 1 money, 2 coins.
 		/// </summary>
-		public static readonly int[] NOT_ENOUGH_EVENTS = new int[] {22, 24, 23};
+		public static readonly int[] NOT_ENOUGH_EVENTS = new int[] {93, 94, 95};
 
 		/// <summary>
 		/// The slot of save_.strs that holds the station name of the game.

@@ -369,7 +369,7 @@ namespace main
 		//イベント
 
 		//スクリプトの命令 (1行は { 命令, 引数... })
-		/// <summary>{ 0, talk } a talk.</summary>
+		/// <summary>{ 0, talk } a talk, spoken by the character that runs the script (value) if any.</summary>
 		public const int SCR_TALK = 0;
 		/// <summary>{ 1, event message } the event screen of a message.</summary>
 		public const int SCR_EVENT = 1;
@@ -387,6 +387,16 @@ namespace main
 		public const int SCR_POPUP = 7;
 		/// <summary>{ 8, news } the news screen (a news mail's first line: its list shows that news' title).</summary>
 		public const int SCR_NEWS = 8;
+		/// <summary>{ 9, menu } a closed menu opened (with its new mark).</summary>
+		public const int SCR_MENU = 9;
+		/// <summary>{ 10, mail } a mail delivered, with its popup.</summary>
+		public const int SCR_MAIL = 10;
+		/// <summary>{ 11, customer } the researcher that the customer brings found, shown by the recruit event.</summary>
+		public const int SCR_RESEARCHER = 11;
+		/// <summary>{ 12, item[, num] } the present event of the character that runs the script (value), and the item given.</summary>
+		public const int SCR_PRESENT = 12;
+		/// <summary>{ 13, map } a map opened, shown by the ranking achievement event.</summary>
+		public const int SCR_MAP = 13;
 		/// <summary>{ 15, item[, num] } an item given.</summary>
 		public const int SCR_ITEM = 15;
 		/// <summary>{ 18, route } a route found.</summary>
@@ -458,6 +468,21 @@ namespace main
 		}
 
 		/// <summary>
+		/// Runs each event whose conditions play has met: the rows with conditions (the others run
+		/// where the code calls them by id), each up to its run limit.
+		/// </summary>
+		public void CheckEvents()
+		{
+			foreach (EventData ev in eventData_)
+			{
+				if (ev != null && ev.termScript_.Length > 0)
+				{
+					ExecEvent(ev.id_);
+				}
+			}
+		}
+
+		/// <summary>
 		/// Runs a script from line on; a wait line keeps the rest for later (delayEvents_).
 		/// </summary>
 		public void ExecuteScript(int[][] script, int[] argi, int line, string arg, int value)
@@ -496,7 +521,7 @@ namespace main
 			switch (scr[0])
 			{
 			case SCR_TALK:
-				eventForms_.Add(SubForm.MakeTalkForm(scr[1], arg));
+				eventForms_.Add(value < 0 ? SubForm.MakeTalkForm(scr[1], arg) : SubForm.MakeTalkForm(scr[1], value, arg));
 				break;
 			case SCR_EVENT:
 				eventForms_.Add(SubForm.MakeEvent(scr[1], arg, scr));
@@ -521,6 +546,34 @@ namespace main
 				break;
 			case SCR_NEWS:
 				eventForms_.Add(SubForm.MakeNews(scr[1]));
+				break;
+			case SCR_MENU:
+				OpenMenu(scr[1]);
+				break;
+			case SCR_MAIL:
+				{
+					MailData mail = mailData_[scr[1]];
+					PopupSystem.GetInstance().CreatePopup(Popup.Type.Mail, mail.chara_, mail.popup_, false, arg, mail);
+				}
+				break;
+			case SCR_RESEARCHER:
+				{
+					Character customer = characters_[scr[1]];
+					customer.FindResearcher();
+					Character researcher = characters_[customer.researcherCharaId_];
+					eventForms_.Add(SubForm.MakeEvent(EventMessage.EVENT_MSG_RECRUIT, researcher.name_, new int[] {researcher.id_}));
+				}
+				break;
+			case SCR_PRESENT:
+				eventForms_.Add(SubForm.MakeEvent(3, arg, new int[] {ClampMin(value, 0)}));
+				ExecuteScript(new int[] {SCR_ITEM, scr[1], num});
+				break;
+			case SCR_MAP:
+				{
+					MapData map = mapList_[scr[1]];
+					map.ChangeState(MapData.STATE_FINDED);
+					eventForms_.Add(SubForm.MakeEvent(EventMessage.EVENT_MSG_RANKING_COMPLETE, map.name_, new int[] {map.id_}));
+				}
 				break;
 			case SCR_ITEM:
 				{
