@@ -287,7 +287,6 @@ namespace tests
 				// Its "楼层增加" opens the add floor (15): the second floor, a platform on it, paid.
 				h.TapArea(0x190004);
 				h.TapArea(0x20000);
-				h.Key("ENTER");
 				h.TapArea(0x20001);
 				h.Key("ENTER");
 				Assert.Equal(15, ((SubForm)h.Top).type_);
