@@ -122,11 +122,17 @@ namespace tests
 				h.Key("SOFT_RIGHT");
 				Assert.True(h.RunUntil(() => TopType(h) == 2, 2000), "top " + TopType(h));
 				data.ItemData item = ToItemShop(h);
-				// Enough points: paid at once, and the shop closes back to the menu.
+				// Enough points: paid at once, the item is added to its stock and the item buy (46)
+				// shows it; decided, it closes back to the menu.
 				h.Data.save_.lngs[main.AppData.SAVEL_POINT] = item.GetPrice() + 5;
+				int stock = item.GetStock();
 				h.TapArea(0x20000);
-				Assert.True(h.RunUntil(() => TopType(h) == 2, 2000));
+				Assert.True(h.RunUntil(() => TopType(h) == SubForm.TYPE_ITEM_BUY && h.Shows(item.name_ + " 购入"), 2000), "top " + TopType(h));
 				Assert.Equal(5, h.Data.save_.lngs[main.AppData.SAVEL_POINT]);
+				Assert.Equal(stock + item.num_, item.GetStock());
+				h.Frames(5);
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => TopType(h) == 2, 2000));
 				// The item box: "使用" on the car lottery ticket takes one from its stock and gives a car.
 				data.ItemData ticket = h.Data.itemData_.First(i => i.type_ == 8);
 				ticket.AddStock(1 - ticket.GetStock());
@@ -194,6 +200,65 @@ namespace tests
 		}
 
 		[Fact]
+		public void ALevelUnlockPaidInCoinsUnlocksAndTheListThenShowsWhoCameMeanwhile()
+		{
+			using (Harness h = NewGame()) {
+				OpenMenu(h, 3);
+				h.TapArea(0xc0000);
+				Assert.Equal(20, TopType(h));
+				h.Frames(1);
+				data.Character c = h.Data.characters_[1];
+				PageTo(h, c.name_);
+				// A customer of the same page found while the list is open (as events find them).
+				data.Character newcomer = h.Data.characters_.First(n => n.type_ == c.type_ && n.generation_ == c.generation_ && n.state_ != 1);
+				h.Data.ExecuteScript(new int[] { 27, newcomer.id_ });
+				// Its level cap raised with no points: the pay cost offers coins, and they pay it.
+				int limit = c.levelLimit_;
+				h.Data.save_.lngs[main.AppData.SAVEL_POINT] = 0;
+				h.Data.sysSave_.ints[(int)data.SystemData.INT.Coin] = h.Data.GetPointProxyCoin(data.Character.GetLevelUnlockCost(c.level_));
+				h.Key("USER1");
+				Assert.Equal(1, TopType(h));
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => TopType(h) == 1, 2000), "no coin offer; top " + TopType(h));
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => h.Shows(c.name_ + "の能力値"), 2000), string.Join("|", h.Texts()));
+				Assert.Equal(0, Coins(h));
+				Assert.True(c.levelLimit_ > limit);
+				// The dialog closed, the list is made again and shows both.
+				Assert.False(h.Shows(newcomer.name_));
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => TopType(h) == 20, 2000));
+				h.Frames(2);
+				Assert.True(h.Shows(c.name_) && h.Shows(newcomer.name_), string.Join("|", h.Texts()));
+			}
+		}
+
+		[Fact]
+		public void TrainPlaceListsOnlyThePlatformsWithARoute()
+		{
+			using (Harness h = NewGame()) {
+				game.Platform platform = h.Data.map_.platforms_.FirstElement();
+				game.TrainSet set = game.TrainManager.GetInstance().CreateTrainSet(0, new data.CarModel[] { h.Data.carModels_[0] });
+				// Its only platform has no route: nothing to place the set on, and deciding does nothing.
+				Assert.Equal(-1, platform.Route);
+				h.Data.Push(SubForm.CreateTrainPlace(set));
+				h.Frames(3);
+				Assert.False(h.Shows("1班线"));
+				h.Key("ENTER");
+				Assert.Equal(SubForm.TYPE_TRAIN_PLACE, TopType(h));
+				Assert.Equal(-1, set.platformNo_);
+				h.Key("SOFT_RIGHT");
+				// With a route it is listed, and the set goes there.
+				platform.Route = 0;
+				h.Data.Push(SubForm.CreateTrainPlace(set));
+				h.Frames(3);
+				Assert.True(h.Shows("1班线"));
+				h.Key("ENTER");
+				Assert.Equal(platform.platformNo_, set.platformNo_);
+			}
+		}
+
+		[Fact]
 		public void ATrainSetIsMadeWithABoughtCarAndRoutesAreListed()
 		{
 			using (Harness h = NewGame()) {
@@ -245,7 +310,7 @@ namespace tests
 				h.TapArea(0x190004);
 				Assert.True(h.RunUntil(() => TopType(h) == SubForm.TYPE_MAIL_BOX, 2000));
 				h.Frames(1);
-				// A news mail is listed under its news' title; read in the box, its script gives its money.
+				// A news mail is listed under its news' title; read in the box, its script queues its news and its money.
 				Assert.True(h.Shows(h.Data.news_[1].title_) && h.Shows(report.mailData_.name_));
 				int n = game.MailManager.GetMail(0) == news ? 0 : 1;
 				long money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY];
@@ -253,7 +318,7 @@ namespace tests
 				h.Key("ENTER");
 				Assert.True(news.read_);
 				Assert.Equal(SubForm.TYPE_MAIL_BOX, TopType(h));
-				Assert.Equal(money + 50, h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
+				Assert.Equal(money, h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
 				// Another mail opens (32) with its text; read, it stays until its button is used.
 				Assert.False(report.read_);
 				h.TapArea(0x20000 | (1 - n));
@@ -267,6 +332,14 @@ namespace tests
 				// Back on the game screen the news mail's news (7) shows.
 				h.Key("SOFT_RIGHT");
 				Assert.True(h.RunUntil(() => TopType(h) == 7 && h.Shows(h.Data.news_[1].title_), 3000), "top " + TopType(h));
+				// Then the money's get event: closed, it gives the money, once.
+				h.Key("ENTER");
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => TopType(h) == 3 && h.Shows("得到了50万元！"), 3000), "top " + TopType(h));
+				h.Frames(45);
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => h.Top == h.Data.frmGame_, 3000), "top " + TopType(h));
+				Assert.Equal(money + 50, h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
 			}
 		}
 
@@ -389,11 +462,103 @@ namespace tests
 				Assert.Equal(0, game.MailManager.GetAllMailsNum());
 				h.Key("SOFT_RIGHT");
 				Assert.True(h.RunUntil(() => TopType(h) == SubForm.TYPE_TOWN_DEVELOP_COMPLETE, 2000), "top " + TopType(h));
+				// It shows the people before and after the bonus.
+				string before = main.AppData.Comma(population) + "人", after = main.AppData.Comma(population + rd.bonusValues_[6]) + "人";
+				Assert.True(h.RunUntil(() => h.Shows(before) && h.Shows(after), 2000), string.Join("|", h.Texts()));
 				// The town has the people for level 2: the month end raises it and shows the map level up (42).
 				Assert.True(h.Data.save_.ints[(int)data.SaveData.INT.Population] >= h.Data.popEventData_[0].population_[h.Data.map_.dataId_]);
 				h.Data.LevelTownUp();
 				Assert.Equal(2, h.Data.save_.ints[(int)data.SaveData.INT.TownLv]);
 				Assert.True(h.RunUntil(() => TopType(h) == SubForm.TYPE_MAP_LEVEL_UP, 2000), "top " + TopType(h));
+			}
+		}
+
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void ABuildInvestIsStartedOrFinishedAtOnceForFiveCoins(bool now)
+		{
+			using (Harness h = NewGame()) {
+				game.ResearchManager rm = game.ResearchManager.GetInstance();
+				rm.AddResearcher(0, 7);
+				data.ResearchData rd = h.Data.researchData_[0];
+				rm.UnlockResearch(rd);
+				h.Data.Push(SubForm.CreateBuildInvest(0));
+				h.Frames(3);
+				Assert.Equal(data.ItemData.CurrencyPoint, rd.currency_);
+				h.Data.save_.lngs[main.AppData.SAVEL_POINT] = rd.cost_;
+				h.Data.sysSave_.ints[(int)data.SystemData.INT.Coin] = 5;
+				// "決定" starts the research in the researcher's slot; "[c5]完成" also finishes it for five coins.
+				h.Key("ENTER");
+				Assert.Equal(1, TopType(h));
+				h.TapArea(0x20000 | (now ? 1 : 0));
+				h.Key("ENTER");
+				h.Frames(3);
+				Assert.Equal(0, h.Data.save_.lngs[main.AppData.SAVEL_POINT]);
+				Assert.Equal(now ? 0 : 5, Coins(h));
+				Assert.Equal(now ? (int)data.ResearchData.State.Complete : (int)data.ResearchData.State.Under, rd.state_);
+				Assert.Equal(!now, rm.GetResearcher(0).IsRunning());
+			}
+		}
+
+		[Fact]
+		public void AnEmptyPageDecidesNothingAndAnUnlockRefillsTheScreensOwnList()
+		{
+			using (Harness h = NewGame()) {
+				game.ResearchManager rm = game.ResearchManager.GetInstance();
+				h.Data.sysSave_.ints[(int)data.SystemData.INT.Coin] = 100;
+				// The lists as the research screen (28) makes them: nothing unlocked in a new game.
+				rm.UpdateResearchList(false);
+				// Train develop (34), build invest (30) and town develop (36), research types 0 to 2.
+				SubForm[] screens = { SubForm.CreateTrainDevelop(0), SubForm.CreateBuildInvest(0), SubForm.CreateTownDevelop(0) };
+				int[] decided = { SubForm.TYPE_TRAIN_DEVELOP_CONFIRM, 1, SubForm.TYPE_TOWN_DEVELOP_CONFIRM };
+				for (int type = 0; type < 3; type++) {
+					Assert.True(rm.GetUnlockedResearchList(type).IsEmpty());
+					data.ResearchData rd = rm.GetLockedResearchList(type).ElementAt(0);
+					h.Data.Push(screens[type]);
+					h.Frames(3);
+					int screen = TopType(h);
+					// Nothing on the 实施可能 page: deciding opens nothing.
+					h.Key("ENTER");
+					Assert.Equal(screen, TopType(h));
+					// On the 查看条件 page its first research is unlocked for coins...
+					h.Key("USER2");
+					h.Key("ENTER");
+					h.Key("ENTER");
+					Assert.True(h.RunUntil(() => TopType(h) == SubForm.TYPE_MESSAGE_BOX, 2000), "top " + TopType(h));
+					h.Frames(10);
+					h.Key("ENTER");
+					Assert.True(h.RunUntil(() => TopType(h) == screen, 2000), "top " + TopType(h));
+					// ...and the 实施可能 page of the same screen offers it.
+					h.Key("USER1");
+					h.Key("ENTER");
+					Assert.Equal(decided[type], TopType(h));
+					Assert.True(h.RunUntil(() => h.Shows(rd.name_), 2000), rd.name_ + ": " + string.Join("|", h.Texts()));
+					h.Data.PopAllSubForms();
+					h.Frames(3);
+				}
+			}
+		}
+
+		[Fact]
+		public void AResearchMailGivesTheFacilityItDeveloped()
+		{
+			using (Harness h = NewGame()) {
+				data.ResearchData rd = h.Data.researchData_[0];
+				data.ChipModel chip = h.Data.chipModels_[rd.dataId_];
+				Assert.NotEqual(rd.id_, rd.dataId_);
+				game.MailManager.AddMail(h.Data.mailData_[0], 7, rd.name_, rd);
+				h.TapArea(0x190004);
+				Assert.True(h.RunUntil(() => TopType(h) == SubForm.TYPE_MAIL_BOX, 2000));
+				h.Frames(1);
+				h.TapArea(0x20000);
+				h.Key("ENTER");
+				Assert.Equal(SubForm.TYPE_MAIL, TopType(h));
+				// "确定": the facility of the research is found, and its event shows on the game screen.
+				h.TapArea(0x20000);
+				h.Key("ENTER");
+				h.Key("SOFT_RIGHT");
+				Assert.True(h.RunUntil(() => TopType(h) == 3 && h.Shows(chip.name_), 3000), "top " + TopType(h) + ": " + string.Join("|", h.Texts()));
 			}
 		}
 
@@ -428,6 +593,10 @@ namespace tests
 					Assert.Equal(22, TopType(h));
 					h.Frames(1);
 					Assert.True(h.Shows(h.Data.GetStationName(next.id_)));
+					// Its tiles: the station and 开始 first (menu 5 starts), then 更改 (menu 4 renames); no name doubles 站.
+					System.Collections.Generic.List<string> tiles = h.Texts();
+					Assert.True(tiles.IndexOf("开始") >= 0 && tiles.IndexOf("开始") < tiles.IndexOf("更改"), string.Join("|", tiles));
+					Assert.DoesNotContain(tiles, t => t.Contains("站站"));
 					h.Key("ENTER");
 					Assert.True(h.RunUntil(() => h.Top == h.Data.frmGame_ || TopType(h) == 3, 10000), "top " + h.Top);
 					Assert.Equal(next.id_, h.Data.map_.dataId_);
@@ -472,7 +641,7 @@ namespace tests
 				h.TapArea(0x20000);
 				Assert.True(h.RunUntil(() => TopType(h) == 1, 2000));
 				h.Key("ENTER");
-				Assert.True(h.RunUntil(() => TopType(h) == (coins ? 2 : 16), 2000), "top " + TopType(h));
+				Assert.True(h.RunUntil(() => TopType(h) == (coins ? SubForm.TYPE_ITEM_BUY : 16), 2000), "top " + TopType(h));
 				Assert.Equal(coins ? 0 : proxy - 1, Coins(h));
 				Assert.Equal(item.GetPrice() - 1, h.Data.save_.lngs[main.AppData.SAVEL_POINT]);
 			}

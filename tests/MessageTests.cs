@@ -121,6 +121,43 @@ namespace tests
 		}
 
 		[Fact]
+		public void RentFaresFeesAndCarsAreBookedInTheirOwnRows()
+		{
+			using (Harness h = Game()) {
+				// Summer: no season bonus on the rent.
+				h.Data.save_.ints[(int)SaveData.INT.Season] = 1;
+				Map map = h.Data.map_;
+				Building kiosk = map.Build(20, 1, 6, 12, false, 2, true, true);
+				h.Data.CollectRent();
+				// The day's fees: a fare at an exit wicket and a use of the kiosk.
+				Building wicket = map.exitWickets_.FirstElement();
+				wicket.AddReward(7);
+				kiosk.AddReward(3);
+				long money = h.Data.GetMoney();
+				h.Data.CollectReward(1, true);
+				BalanceRecordManager b = BalanceRecordManager.GetInstance();
+				Assert.Equal(kiosk.GetRent(), b.GetIncome(BalanceRecordPeriod.Daily, BalanceRecordType.Rent));
+				Assert.Equal(7, b.GetIncome(BalanceRecordPeriod.Daily, BalanceRecordType.Fare));
+				Assert.Equal(h.Data.GetMoney() - money - 7, b.GetIncome(BalanceRecordPeriod.Daily, BalanceRecordType.Facility));
+				// A car bought in the train set (24) through its confirm (25) is a train expense.
+				long facility = b.GetExpense(BalanceRecordPeriod.Daily, BalanceRecordType.Facility);
+				h.Data.OpenMenu(8);
+				Menu(h, 1, 1);
+				Until(h, 23);
+				h.TapArea(0x20000);
+				h.Key("ENTER");
+				Until(h, 24);
+				CarModel car = h.Data.carModels_.First(c => !c.Check(1) && c.state_ != 0);
+				h.TapArea(0xc0000);
+				h.Key("ENTER");
+				h.Key("ENTER");
+				Until(h, 24);
+				Assert.Equal(car.GetPrice(), b.GetExpense(BalanceRecordPeriod.Daily, BalanceRecordType.Train));
+				Assert.Equal(facility, b.GetExpense(BalanceRecordPeriod.Daily, BalanceRecordType.Facility));
+			}
+		}
+
+		[Fact]
 		public void TheYearEndShowsTheYearlyReportThenTheRanking()
 		{
 			using (Harness h = Game()) {
@@ -174,6 +211,20 @@ namespace tests
 				Until(h, 3);
 				Assert.True(h.Data.map_.GetMapData().rankingBonusGotten_);
 				Assert.NotEqual(0, h.Data.carModels_[h.Data.map_.GetMapData().rankingBonusCar_].state_);
+			}
+		}
+
+		[Fact]
+		public void TheRankingsBonusKeepsTheEventThatWaits()
+		{
+			using (Harness h = Game()) {
+				// Ranked in, with a talk waiting for the game screen (as the year end leaves one).
+				h.Data.UpdateMapHighscore(h.Data.map_.GetMapData().id_, 100000);
+				h.Data.ExecuteScript(new int[] { main.AppData.SCR_TALK, 0 });
+				Open(h, new SubForm(44));
+				h.Key("SOFT_LEFT");
+				// The bonus and the talk both show.
+				Assert.True(OnStack(h, SubForm.TYPE_RANKING_BONUS) && OnStack(h, 0), "top " + Type(h));
 			}
 		}
 
@@ -433,6 +484,26 @@ namespace tests
 				h.Key("ENTER");
 				Back(h, h.Data.frmGame_);
 				Assert.Equal(coin + 5, h.Data.sysSave_.ints[(int)SystemData.INT.Coin]);
+			}
+		}
+
+		[Fact]
+		public void AFoundCarOrFacilityShowsItsEventNewThenAdded()
+		{
+			using (Harness h = Game()) {
+				CarModel car = h.Data.carModels_.First(c => c.state_ == 0);
+				ChipModel chip = h.Data.chipModels_.First(c => c != null && c.state_ == 0);
+				// Scripts 28 and 29 (as events and research mails give them), twice each.
+				foreach (int[] scr in new[] { new int[] { main.AppData.SCR_CAR, car.id_ }, new int[] { main.AppData.SCR_CHIP, chip.id_ } }) {
+					foreach (string mark in new[] { "新发现", "追加!" }) {
+						h.Data.ExecuteScript(scr);
+						string name = scr[0] == main.AppData.SCR_CAR ? car.name_ : chip.name_;
+						Assert.True(h.RunUntil(() => Type(h) == 3 && h.Shows(name) && h.Shows(mark), 3000), string.Join("|", h.Texts()));
+						h.Frames(45);
+						h.Key("ENTER");
+						Back(h, h.Data.frmGame_);
+					}
+				}
 			}
 		}
 

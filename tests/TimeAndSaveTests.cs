@@ -138,14 +138,14 @@ namespace tests
 		{
 			using (Harness h = new Harness()) {
 				ToGameScreen(h);
-				long money = h.Data.GetMoney();
 				h.Data.ExecuteScript(new int[][] { new int[] { main.AppData.SCR_WAIT, 30 }, new int[] { main.AppData.SCR_MONEY, 5 } }, null, 0, string.Empty, -1);
 				for (int i = 0; i < 29; i++) {
 					h.App.Update();
 				}
-				Assert.Equal(money, h.Data.GetMoney());
+				Assert.Equal(h.Data.frmGame_, h.Top);
+				// The money line runs on the 30th update; its get event shows then.
 				h.App.Update();
-				Assert.Equal(money + 5, h.Data.GetMoney());
+				Assert.True(h.RunUntil(() => h.Shows("得到了5万元！"), 2000));
 				Assert.Equal(0, h.Data.delayEvents_.Size());
 			}
 		}

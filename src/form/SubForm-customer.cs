@@ -236,6 +236,10 @@ namespace form {
 			if( dialog_ != null ){
 				SubForm dialog = dialog_;
 				dialog_ = null;
+				if( CallbackDialogExit != null ){
+					CallbackDialogExit( dialog.result_ );
+					CallbackDialogExit = null;
+				}
 				if( dialog.dialogId_ == DLGID_CHARA_LEVEL_UNLOCK ){
 					if( dialog.result_ == 0 ){
 						Character chara = aryList_[ page_ ].ElementAt(select_) as Character;

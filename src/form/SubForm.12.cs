@@ -225,18 +225,13 @@ namespace form
 			Character chara = apdat_.characters_[charaId];
 			apdat_.PayCost(Character.GetLevelUnlockCost(chara.level_), 0, delegate(bool result)
 			{
-				if (result)
+				apdat_.UnlockingCharaLevel(chara);
+				MakeDescriptionDialog(LT("<0>の能力値の能力ランクを引き上げました。", chara.name_));
+				aryList_ = apdat_.GetCustomerList(SORT_LEVEL_HIGHT_TO_LOW);
+				CallbackDialogExit += (int result0) => 
 				{
-					apdat_.UnlockingCharaLevel(chara);
-					MakeDescriptionDialog(LT("<0>の能力値の能力ランクを引き上げました。", chara.name_));
-					aryList_ = apdat_.GetCustomerList(SORT_LEVEL_HIGHT_TO_LOW);
-					CallbackDialogExit += (int result0) => 
-					{
-						UpdateData();
-					};
-					return;
-				}
-				MakeDescriptionDialog(LT("資金が不足しています。"));
+					UpdateData();
+				};
 			});
 		}
 

@@ -395,11 +395,11 @@ namespace form
             if (apdat_.CheckCoin(research.unlockCost_)) {
                 apdat_.SubCoin(research.unlockCost_);
                 ResearchManager.GetInstance().UnlockResearch(research);
-                if (type_ == 30) {
+                if (type_ == 34) {
                     InitTrainDevelop();
-                } else if (type_ == 32) {
+                } else if (type_ == 36) {
                     InitTownDevelop();
-                } else if (type_ == 31) {
+                } else if (type_ == 30) {
                     InitBuildInvest();
                 }
                 scrollList_.SetElementsNum(
@@ -523,10 +523,10 @@ namespace form
                 }
                 mail.itemReceived_ = true;
                 if (researchData.type_ == 1) {
-                    apdat_.ExecuteScript(new int[] { TYPE_RESEARCH_MENU, researchData.id_, eventCharaId },
+                    apdat_.ExecuteScript(new int[] { TYPE_RESEARCH_MENU, researchData.dataId_, eventCharaId },
                         String.Empty, -1);
                 } else if (researchData.type_ == 0) {
-                    apdat_.ExecuteScript(new int[] { TYPE_RESEARCH, researchData.id_, eventCharaId },
+                    apdat_.ExecuteScript(new int[] { TYPE_RESEARCH, researchData.dataId_, eventCharaId },
                         String.Empty, -1);
                 } else if (researchData.type_ == 2) {
                     int coinNum = researchData.bonusValues_[0];
@@ -538,8 +538,6 @@ namespace form
                         }
                     }
                     int extraCoins = apdat_.save_.ints[18];
-                    apdat_.Push(CreateTownDevelopComplete(coinNum, population,
-                        routePoints, extraCoins));
                     int mapId = researchData.bonusValues_[2];
                     if (mapId != -1) {
                         apdat_.ExecuteScript(new int[] { TYPE_ROUTE_SELECT, mapId },
@@ -547,6 +545,8 @@ namespace form
                     }
                     apdat_.AddPopulation(population, false);
                     apdat_.AddRoutePoint(routePoints);
+                    apdat_.Push(CreateTownDevelopComplete(coinNum, population,
+                        routePoints, extraCoins));
                     if (eventCharaId != -1) {
                         apdat_.Push(MakeGetEvent(5, eventCharaId, 1, false));
                     }

@@ -210,6 +210,8 @@ namespace form
 					int price = item.GetPrice();
 					apdat_.PayCost(price, 0, delegate(bool result)
 					{
+						item.AddStock(item.num_);
+						Push(CreateItemBuy(item));
 						Pop();
 					});
 				}

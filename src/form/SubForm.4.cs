@@ -582,6 +582,9 @@ namespace form
 						{
 							value4_ = model.GetPrice();
 							value6_ = 1;
+							// 設備費として記録された購入費を車両費に付け替える
+							BalanceRecordManager.GetInstance().AddExpense(BalanceRecordPeriod.Daily, BalanceRecordType.Facility, -value4_);
+							BalanceRecordManager.GetInstance().AddExpense(BalanceRecordPeriod.Daily, BalanceRecordType.Train, value4_);
 						}
 						else
 						{
@@ -736,7 +739,10 @@ namespace form
 			this.ary1_ = new Vector();
 			foreach (Platform pf in map.platforms_)
 			{
-				ary1_.Add(pf);
+				if (pf.Route != -1)
+				{
+					ary1_.Add(pf);
+				}
 			}
 
 			TrainSet[] ts = new TrainSet[ary1_.Size()];
@@ -764,6 +770,10 @@ namespace form
 			
 			if (canvas_.CheckKeyPulse(0x100000))
 			{
+				if (ary1_.IsEmpty())
+				{
+					return true;
+				}
 				Platform pl = ary1_.ElementAt(select_) as Platform;
 				TrainManager trainManager = TrainManager.GetInstance();
 				TrainSet ts_old = trainManager.SearchTrainSet(pl.platformNo_);

@@ -430,12 +430,20 @@ namespace form
 					ResearchData rsd = dlg.research_;
 					if (dlg.result_ == 0) {
 						apdat_.PayCost (rsd.cost_, rsd.currency_, 
-	                     delegate { Pop(); });
+	                     delegate {
+							ResearchManager.GetInstance ().StartResearch (value1_, rsd.id_);
+							Pop();
+						});
 						return true;
 					} else if (dlg.result_ == 1) {
 						if (apdat_.CheckCoin (5)) {
 							apdat_.PayCost (rsd.cost_, rsd.currency_, 
-	                        delegate { Pop(); });
+	                        delegate {
+								apdat_.SubCoin (5);
+								ResearchManager.GetInstance ().StartResearch (value1_, rsd.id_);
+								ResearchManager.GetInstance ().CompleteResearch (value1_);
+								Pop();
+							});
 						} else {
 							apdat_.ExecNotEnoughEvent (2);
 						}
@@ -449,6 +457,9 @@ namespace form
 				// Page 0 lists unlocked research, which can be invested in. Page 1 lists locked
 				// research, which shows its conditions.
 				if (page_ == 0) {
+					if (ary1_.IsEmpty ()) {
+						return true;
+					}
 					ResearchData rsd = ary1_.ElementAt (select_) as ResearchData;
 					dialog_ = MakeDialog (4, "设备的投资\n" + rsd.name_ + "\n" + LT ("费用 <0>", MyFormBase.Comma (rsd.cost_)), "決定\t[c" + 5 + "]完成", 0, "确认");
 					dialog_.research_ = rsd;

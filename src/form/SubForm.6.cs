@@ -513,6 +513,10 @@ namespace form
 			{
 				if (this.@page_ == 0)
 				{
+					if (this.@ary1_.IsEmpty())
+					{
+						return true;
+					}
 					global::data.ResearchData researchData_ = (global::data.ResearchData)this.@ary1_.ElementAt(this.@select_);
 					return base.Push(CreateTrainDevelopConfirm(this.@value1_, researchData_));
 				}
@@ -726,6 +730,10 @@ namespace form
 			{
 				if (this.@page_ == 0)
 				{
+					if (this.@ary1_.IsEmpty())
+					{
+						return true;
+					}
 					global::data.ResearchData researchData_ = (global::data.ResearchData)this.@ary1_.ElementAt(this.@select_);
 					return base.Push(CreateTownDevelopConfirm(this.@value1_, researchData_));
 				}

@@ -125,7 +125,8 @@ public partial class SubForm : MyFormBase {
 				return Pop();
 			}
 			Push(CreateRankingBonus(value1_, ranking_));
-			apdat_.ExecEvent();
+			var formBase = apdat_.ExecEvent();
+			if(formBase != null) Push(formBase);
 			return Pop();
 		}
 		return true;

@@ -36,15 +36,15 @@ namespace main
 		}
 
 		/// <summary>
-		/// income: money that the station's facilities bring in (rent, fares, fees), also kept as
-		/// facility income of the day in the balance; false for money given by items and events.
+		/// income: money that the station brings in (rent, fares, fees), also kept as income of the
+		/// day in the balance under type; false for money given by items and events.
 		/// </summary>
-		public void AddMoney(long value, bool income = false)
+		public void AddMoney(long value, bool income = false, BalanceRecordType type = BalanceRecordType.Facility)
 		{
 			save_.lngs[SAVEL_MONEY] += value;
 			if (income)
 			{
-				BalanceRecordManager.GetInstance().AddIncome(BalanceRecordPeriod.Daily, BalanceRecordType.Facility, value);
+				BalanceRecordManager.GetInstance().AddIncome(BalanceRecordPeriod.Daily, type, value);
 			}
 		}
 
@@ -505,15 +505,12 @@ namespace main
 				PlaySe(scr[1]);
 				break;
 			case SCR_MONEY:
-				AddMoney(scr[1]);
 				eventForms_.Add(SubForm.MakeGetEvent(EventData.EVENT_TYPE_GET_MONEY, 0, scr[1]));
 				break;
 			case SCR_COIN:
-				AddCoin(scr[1]);
 				eventForms_.Add(SubForm.MakeGetEvent(EventData.EVENT_TYPE_GET_COIN, 0, scr[1]));
 				break;
 			case SCR_POINT:
-				AddPoint(scr[1]);
 				eventForms_.Add(SubForm.MakeGetEvent(EventData.EVENT_TYPE_GET_POINT, 0, scr[1]));
 				break;
 			case SCR_POPUP:
@@ -526,7 +523,6 @@ namespace main
 				{
 					ItemData item = itemData_[scr[1]];
 					item.ChangeState(ItemData.STATE_FINDED);
-					item.AddStock(num);
 					eventForms_.Add(SubForm.MakeGetEvent(EventData.EVENT_TYPE_GET_ITEM, item.id_, num));
 				}
 				break;
@@ -559,7 +555,7 @@ namespace main
 					int msg = carModel.state_ == CarModel.STATE_FINDED ? EventMessage.EVENT_MSG_ADD_TRAIN : EventMessage.EVENT_MSG_NEW_TRAIN;
 					carModel.ChangeState(CarModel.STATE_FINDED);
 					carModel.AddStock(1);
-					eventForms_.Add(SubForm.MakeEvent(msg, carModel.name_, scr));
+					eventForms_.Add(SubForm.MakeEvent(msg, carModel.name_, new int[] {scr[1], msg == EventMessage.EVENT_MSG_ADD_TRAIN ? 1 : 0, 0}));
 				}
 				break;
 			case SCR_CHIP:
@@ -568,7 +564,7 @@ namespace main
 					int msg = chipModel.state_ == 1 ? EventMessage.EVENT_MSG_ADD_BUILDING : EventMessage.EVENT_MSG_NEW_BUILDING;
 					chipModel.ChangeState(1);
 					chipModel.AddBuildStock(1);
-					eventForms_.Add(SubForm.MakeEvent(msg, chipModel.name_, scr));
+					eventForms_.Add(SubForm.MakeEvent(msg, chipModel.name_, new int[] {scr[1], msg == EventMessage.EVENT_MSG_ADD_BUILDING ? 1 : 0, 0}));
 				}
 				break;
 			}

@@ -65,7 +65,7 @@ namespace main
 			//--------
 			//報酬付与
 
-			apdat_.AddMoney(collectRentSum + seasonBonus, true);
+			apdat_.AddMoney(collectRentSum + seasonBonus, true, BalanceRecordType.Rent);
 
 			//--------
 			//リザルトポップアップの追加
@@ -171,7 +171,9 @@ namespace main
 
 			if(type == 1)
 			{
-				apdat_.AddMoney(collectNum + seasonBonus, true);
+				int fare = targetBuildings.Where((Building b) => { return !map.facilities_.Contains(b); }).Select((Building b) => { return b.GetRewardNum(); }).Sum();
+				apdat_.AddMoney(fare, true, BalanceRecordType.Fare);
+				apdat_.AddMoney(collectNum - fare + seasonBonus, true);
 			} else if(type == 2)
 			{
 				apdat_.AddPoint(collectNum + seasonBonus, true);
