@@ -468,7 +468,8 @@ namespace tests
 		{
 			using (Harness h = new Harness()) {
 				NewGame(h);
-				h.Data.OpenMenu(24);
+				// August: the missions are open.
+				h.PlayTo(8);
 				h.TapArea(0x190002);
 				h.Frames(2);
 				h.TapArea(surface.GameView.V_BUTTON | Canvas.KEYID_USER1);
