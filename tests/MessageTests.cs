@@ -746,9 +746,6 @@ namespace tests
 					// menu with its third choices); rows 61 and 62 run the new building and new train events.
 					int[] formOf = { 17, 21, 26, 58, 30, 56, 44, 1, 45, 3, 46, 0, 47, 7, 48, 5, 49, 22, 50, 23, 51, 24, 53, 33, 55, 42, 57, 43, 58, 44, 59, 1 };
 					for (int e = 0; e < 68; e++) {
-						if (e == 61 || e == 62) {
-							continue;
-						}
 						foreach (int right in e == 10 ? new[] { 1 } : e == 44 ? new[] { 3, 6 } : e == 45 ? new[] { 6 } : e == 49 ? new[] { 2 } : new[] { 0 }) {
 							for (int i = 0; i < 10 && h.Top != h.Data.frmGame_ && h.Top != null; i++) {
 								FormManager.GetInstance().Pop();
@@ -791,6 +788,11 @@ namespace tests
 								Assert.Equal(1, MailManager.GetAllMailsNum());
 							} else if (e == 53) {
 								Assert.True(h.Shows(h.Data.characters_[4].name_));
+							} else if (e == 61 || e == 62) {
+								// Its event, once the menu is closed.
+								string name = e == 61 ? h.Data.chipModels_[0].name_ : h.Data.carModels_[0].name_;
+								FormManager.GetInstance().Pop();
+								Assert.True(h.RunUntil(() => Type(h) == 3 && h.Shows(name), 3000), "entry " + e + ": no event; top: " + h.Top);
 							}
 						}
 					}
