@@ -291,6 +291,8 @@ namespace tests
 				h.Key("ENTER");
 				Assert.Equal(15, ((SubForm)h.Top).type_);
 				Assert.Equal(1, map.GetFloorState(second));
+				// A floor that can be added is chosen at first.
+				Assert.Equal(1, map.GetFloorState(map.GetFloorsMaxNum() - 1 - ((SubForm)h.Top).select_));
 				h.TapArea(0x20001);
 				h.Key("ENTER");
 				h.Key("ENTER");

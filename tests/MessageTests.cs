@@ -181,6 +181,7 @@ namespace tests
 				Assert.True(h.Shows(h.Data.save_.strs[main.AppData.SAVES_NAME]));
 				// First place: its bonus (56) pays the prizes of the rank the score reached, and the map's car comes with a get event.
 				RankingData r = h.Data.GetRankingData(score);
+				Assert.Equal(h.Data.rankingData_.Max(d => d.rankPoint_), r.rankPoint_);
 				int coin = h.Data.sysSave_.ints[(int)SystemData.INT.Coin];
 				long money = h.Data.GetMoney();
 				h.Key("SOFT_LEFT");

@@ -114,6 +114,8 @@ namespace tests
 			using (Harness h = new Harness()) {
 				ToGameScreen(h);
 				SetRoute(h);
+				// The tutorial's last row: "让客人乘车吧。", five riders on a train.
+				h.Data.save_.ints[(int)SaveData.INT.TutorialStep] = 3;
 				int t = h.Data.save_.ints[(int)SaveData.INT.Time];
 				h.App.Update();
 				Assert.Equal(t + h.Data.GetAddTime(), h.Data.save_.ints[(int)SaveData.INT.Time]);
@@ -129,6 +131,7 @@ namespace tests
 				}
 				Assert.True(most > 5, "no passengers came");
 				Assert.True(boarded, "nobody boarded a train");
+				Assert.Equal(4, h.Data.save_.ints[(int)SaveData.INT.TutorialStep]);
 				Assert.True(h.Data.GetMoney() > money, "no money came in");
 			}
 		}

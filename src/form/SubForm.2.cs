@@ -922,7 +922,7 @@ namespace form
                         if (apdat_.map_.GetFloorState(i + 1) == 2
                             || apdat_.map_.GetFloorState(i - 1) == 2)
                         {
-                            select_ = i;
+                            select_ = map.GetFloorsMaxNum() - 1 - i;
                             break;
                         }
                     }

@@ -641,8 +641,13 @@ namespace main
 			case Script.Type.Month:
 				return save_.ints[(int)SaveData.INT.Month] + 1 >= value;
 			case Script.Type.RideNum:
+				TrainManager.GetInstance().GetMaxPassengers();
 				return save_.ints[(int)SaveData.INT.RideNum] >= value;
 			case Script.Type.PassengerNum:
+				if (map_ != null)
+				{
+					map_.TotalCustomers();
+				}
 				return save_.ints[(int)SaveData.INT.PassengerNum] >= value;
 			case Script.Type.Population:
 				return save_.ints[(int)SaveData.INT.Population] >= value;
