@@ -547,6 +547,11 @@ namespace tests
 					h.Data.PopAllSubForms();
 					h.Frames(3);
 				}
+				// The platform select (55) with no platform on a route (as the route select opens it): deciding picks nothing.
+				h.Data.Push(new SubForm(SubForm.TYPE_PLATFORM_SELECT));
+				h.Frames(3);
+				h.Key("ENTER");
+				Assert.Equal(SubForm.TYPE_PLATFORM_SELECT, TopType(h));
 			}
 		}
 

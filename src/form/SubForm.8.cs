@@ -519,7 +519,7 @@ namespace form
 		{
 			scrollList_.Update( true );
 
-			if ( canvas_.CheckKeyPulse(CR) )
+			if ( canvas_.CheckKeyPulse(CR) && !ary1_.IsEmpty() )
 			{
 				Platform platform = ary1_.ElementAt( select_ ) as Platform;
 
