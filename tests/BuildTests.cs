@@ -7,7 +7,7 @@ using Xunit;
 
 namespace tests
 {
-	/// <summary>Jobs 6-9: build, expand, facility info and rent, fever, missions, popups and high speed; then the rules under them.</summary>
+	/// <summary>Jobs 6-9: build, expand, facility info and rent, fever, missions and popups; then the rules under them.</summary>
 	[Collection("game")]
 	public class BuildTests
 	{
@@ -215,6 +215,12 @@ namespace tests
 			using (Harness h = new Harness()) {
 				NewGame(h);
 				Map map = h.Data.map_;
+				int season = (int)data.SaveData.INT.Season;
+				// Nothing to collect: no money, and the popup says so.
+				long money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY];
+				h.Data.CollectRent();
+				Assert.Equal(money, h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
+				Assert.True(h.RunUntil(() => h.Shows("今日的租金无法回收"), 2000), "no popup");
 				// An open kiosk (moved there: no construction) and a wanted convenience store.
 				Building kiosk = map.Build(20, 1, 8, 12, false, 2, true, true);
 				Building store = map.Build(21, 1, 12, 12, false, 2, false, true);
@@ -231,13 +237,28 @@ namespace tests
 				// 23:00 collects the rent, with spring's rent bonus (120%).
 				int rent = kiosk.GetRent();
 				Assert.True(rent > 0);
-				long money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY];
+				money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY];
 				h.Data.save_.ints[(int)data.SaveData.INT.Time] = 23 * 3600 - 30;
 				Assert.True(h.RunUntil(() => h.Data.save_.lngs[main.AppData.SAVEL_MONEY] != money, 5000), "no rent");
 				Assert.Equal(money + rent + rent * 20 / 100, h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
 				CloseTalks(h);
 				Assert.True(h.RunUntil(() => h.Shows("回收了"), 3000), "no rent popup");
-				// A trader that applied is chosen from the store (51): its construction starts.
+				// Summer has no rent bonus; the rent is booked in its own row of the balance.
+				BalanceRecordManager b = BalanceRecordManager.GetInstance();
+				long booked = b.GetIncome(BalanceRecordPeriod.Daily, BalanceRecordType.Rent);
+				money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY];
+				h.Data.save_.ints[season] = 1;
+				h.Data.CollectRent();
+				Assert.Equal(money + rent, h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
+				Assert.Equal(booked + rent, b.GetIncome(BalanceRecordPeriod.Daily, BalanceRecordType.Rent));
+				// Over the limit of spring's bonus, none.
+				h.Data.SearchSeasonBonus(0, 0).effectLimit_ = rent - 1;
+				money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY];
+				h.Data.save_.ints[season] = 0;
+				h.Data.CollectRent();
+				Assert.Equal(money + rent, h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
+				// A trader that applied is chosen from the store (51), which waited for one: its construction starts.
+				Assert.False(store.IsConstructing());
 				store.appliedTraders_.Add(0);
 				CloseTalks(h);
 				CursorTo(h, 1, 12, 12);
@@ -324,7 +345,7 @@ namespace tests
 		}
 
 		[Fact]
-		public void FeverHighspeedMissionAndPopupsOnTheGameScreen()
+		public void FeverMissionAndPopupsOnTheGameScreen()
 		{
 			using (Harness h = new Harness()) {
 				NewGame(h);
@@ -341,12 +362,12 @@ namespace tests
 				Assert.True(d.game_.IsFever());
 				h.Frames(1);
 				Assert.True(h.Shows("FEVER!"));
-				// A present picked up from a facility: the item in stock, its name rising.
+				// A present over a facility, picked up by a tap on it: the item in stock, its name rising.
 				Building kiosk = d.map_.Build(20, 1, 8, 12, false, 2, true, true);
 				kiosk.present_ = 0;
 				int stock = d.itemData_[0].GetStock();
 				CursorTo(h, 1, 8, 12);
-				h.Key("ENTER");
+				h.TapArea(0x1C0000);
 				Assert.Equal(stock + 1, d.itemData_[0].GetStock());
 				CloseTalks(h);
 				Assert.True(h.RunUntil(() => h.Shows(d.itemData_[0].name_), 2000), "no present popup");
@@ -355,28 +376,14 @@ namespace tests
 				d.AddCustomerLevelUpPopup(c);
 				h.Frames(2);
 				Assert.True(h.Shows(c.name_ + " Lv"));
-				// High speed: locked, the menu's button offers it for sale; rented, it runs three updates a frame.
-				h.Key("SOFT_RIGHT");
-				h.TapArea(0x190005);
-				Assert.Equal(1, ((SubForm)h.Top).type_);
-				h.Key("SOFT_RIGHT");
-				Assert.Equal(2, ((SubForm)h.Top).type_);
-				// (The billing stand-in answers unpaid: rented as the coin payment would.)
-				d.RentHighspeedMode();
-				h.TapArea(0x190005);
-				Assert.Equal(1, d.sysSave_.ints[23]);
-				h.Key("SOFT_RIGHT");
-				CloseTalks(h);
-				int t0 = d.save_.ints[time];
-				h.Frames(1);
-				Assert.Equal(3 * d.GetAddTime(), d.save_.ints[time] - t0);
-				// The mission (its menu open from August on): started from the menu's key, its frame shows.
+				// The mission (its menu open from August on): started by the mission box's button, its frame shows.
 				d.save_.ints[(int)data.SaveData.INT.Month] = 7;
 				h.NextHour();
 				CloseTalks(h);
 				Assert.True(d.IsMenuOpen(24));
-				h.Key("SOFT_RIGHT");
-				h.Key("USER1");
+				h.TapArea(0x190002);
+				h.Frames(2);
+				h.TapArea(surface.GameView.V_BUTTON | Canvas.KEYID_USER1);
 				Assert.True(MissionManager.GetInstance().IsChallenging());
 				h.Key("SOFT_RIGHT");
 				CloseTalks(h);
@@ -388,68 +395,11 @@ namespace tests
 		// ---- the rules under the jobs -------------------------------------------------------
 
 		[Fact]
-		public void RentComesFromOpenFacilitiesWithTheSeasonBonusUpToItsLimit()
+		public void ThePlatformModesDirectionAndOkAreTakenByTaps()
 		{
 			using (Harness h = new Harness()) {
 				NewGame(h);
 				main.AppData d = h.Data;
-				Map map = d.map_;
-				int season = (int)data.SaveData.INT.Season;
-				long money = d.save_.lngs[main.AppData.SAVEL_MONEY];
-				// Nothing to collect: no money, and the popup says so.
-				Building building = map.Build(20, 1, 8, 12, false, 2, false, true);
-				d.CollectRent();
-				Assert.Equal(money, d.save_.lngs[main.AppData.SAVEL_MONEY]);
-				Assert.True(PopupShows(h, "今日的租金无法回收"));
-				// Open, in spring (rent bonus 120%, limit 1000): the rent and a fifth more.
-				map.Build(20, 1, 6, 12, false, 2, true, true);
-				Building open = map.GetMapChipAt(1, 6, 12).building_;
-				int rent = open.GetRent();
-				d.save_.ints[season] = 0;
-				d.CollectRent();
-				Assert.Equal(money + rent + rent * 20 / 100, d.save_.lngs[main.AppData.SAVEL_MONEY]);
-				// Summer has no rent bonus.
-				money = d.save_.lngs[main.AppData.SAVEL_MONEY];
-				d.save_.ints[season] = 1;
-				d.CollectRent();
-				Assert.Equal(money + rent, d.save_.lngs[main.AppData.SAVEL_MONEY]);
-				// Over the limit of spring's bonus (two open kiosks against a limit below their rent), none.
-				while (building.IsConstructing()) {
-					building.Update();
-				}
-				data.SeasonBonusData bonus = d.SearchSeasonBonus(0, 0);
-				int limit = bonus.effectLimit_;
-				bonus.effectLimit_ = 2 * rent - 1;
-				try {
-					money = d.save_.lngs[main.AppData.SAVEL_MONEY];
-					d.save_.ints[season] = 0;
-					d.CollectRent();
-					Assert.Equal(money + 2 * rent, d.save_.lngs[main.AppData.SAVEL_MONEY]);
-				} finally {
-					bonus.effectLimit_ = limit;
-				}
-			}
-		}
-
-		private static bool PopupShows(Harness h, string text)
-		{
-			return h.RunUntil(() => h.Shows(text), 2000);
-		}
-
-		[Fact]
-		public void APresentAndThePlatformModesDirectionAndOkAreTakenByTaps()
-		{
-			using (Harness h = new Harness()) {
-				NewGame(h);
-				main.AppData d = h.Data;
-				// The present over a facility is picked up by a tap on it.
-				Building kiosk = d.map_.Build(20, 1, 8, 12, false, 2, true, true);
-				kiosk.present_ = 0;
-				int stock = d.itemData_[0].GetStock();
-				CursorTo(h, 1, 8, 12);
-				h.TapArea(0x1C0000);
-				Assert.Equal(stock + 1, d.itemData_[0].GetStock());
-				CloseTalks(h);
 				// Platform mode: a tap on the other direction chooses it, its OK button decides.
 				Area band = d.map_.GetYoungestAddableArea();
 				Game(h).PlatformMode(band.id_, band.floor_, false);
@@ -460,20 +410,6 @@ namespace tests
 				h.Frames(3);
 				h.TapArea(surface.GameView.V_BUTTON | Canvas.KEYID_ENTER);
 				Assert.True(h.RunUntil(() => h.Shows("家具追加费用"), 2000), "no confirm");
-			}
-		}
-
-		[Fact]
-		public void TheMissionBoxsButtonStartsTheMission()
-		{
-			using (Harness h = new Harness()) {
-				NewGame(h);
-				// August: the missions are open.
-				h.PlayTo(8);
-				h.TapArea(0x190002);
-				h.Frames(2);
-				h.TapArea(surface.GameView.V_BUTTON | Canvas.KEYID_USER1);
-				Assert.True(MissionManager.GetInstance().IsChallenging());
 			}
 		}
 
@@ -493,16 +429,22 @@ namespace tests
 				all.Add(a);
 				all.Add(near);
 				all.Add(far);
-				for (int i = 0; i < 20; i++) {
-					// From a, the only other candidate within two cells.
+				// From a, the only other candidate within two cells; with no last one, each candidate in turn.
+				System.Collections.Generic.HashSet<Building> chosen = new System.Collections.Generic.HashSet<Building>();
+				for (int i = 0; i < 60; i++) {
 					Assert.Same(near, d.ChooseBestFacility(all, chara, a));
-					Assert.Contains(d.ChooseBestFacility(all, chara, null), new[] { a, near, far });
+					chosen.Add(d.ChooseBestFacility(all, chara, null));
 				}
-				// With no candidate around the last one, the choice is among all.
+				Assert.Equal(3, chosen.Count);
+				// With no candidate around the last one, the choice is among all, the last one too.
 				java.util.Vector<Building> two = new java.util.Vector<Building>();
 				two.Add(a);
 				two.Add(far);
-				Assert.Contains(d.ChooseBestFacility(two, chara, a), new[] { a, far });
+				chosen.Clear();
+				for (int i = 0; i < 40; i++) {
+					chosen.Add(d.ChooseBestFacility(two, chara, a));
+				}
+				Assert.Equal(2, chosen.Count);
 			}
 		}
 
@@ -524,12 +466,6 @@ namespace tests
 				Assert.False(b.IsConstructing());
 				Assert.Equal(b.GetStockMax(), b.stock_);
 				Assert.True(map.invalidBuildings_.Contains(b));
-				// A moved facility opens at once; a wanted one waits for its trader.
-				Assert.False(map.Build(20, 1, 6, 12, false, 2, true, true).IsConstructing());
-				Building wanted = map.Build(21, 1, 12, 12, false, 2, false, true);
-				wanted.Update();
-				Assert.True(wanted.IsWanted());
-				Assert.False(wanted.IsConstructing());
 				// An area's work ends after Map.CONSTRUCT_FRAME updates.
 				Platform p = map.platforms_.ElementAt(0);
 				int width = p.width_;

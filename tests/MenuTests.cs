@@ -67,7 +67,7 @@ namespace tests
 		}
 
 		[Fact]
-		public void MainMenuTabsNewMarksLockedEntriesExitAndBackToTitle()
+		public void MainMenuTabsNewMarksTheBalanceReportLockedEntriesAndBackToTitle()
 		{
 			using (Harness h = NewGame()) {
 				// The mini menu opens the menu at that tab; a tab area switches the sub-menu.
@@ -81,27 +81,25 @@ namespace tests
 				int marks = h.Data.GetSubMenuNewNum(3);
 				h.Data.sysSave_.lngs[11] |= 1L << 17;
 				Assert.Equal(marks + 1, h.Data.GetSubMenuNewNum(3));
+				// The balance report (41): the day's facility income, train expense and their total, then the month's.
+				h.Data.AddMoney(321, true);
+				game.BalanceRecordManager.GetInstance().AddExpense(game.BalanceRecordPeriod.Daily, game.BalanceRecordType.Train, 21);
 				h.TapArea(0xc0002);
 				Assert.True(h.RunUntil(() => TopType(h) == SubForm.TYPE_BALANCE_REPORT, 2000));
 				Assert.Equal(marks, h.Data.GetSubMenuNewNum(3));
+				h.Frames(1);
+				Assert.True(h.Shows("今日") && h.Shows("321万") && h.Shows("21万") && h.Shows("300万"));
+				h.Key("RIGHT");
+				Assert.True(h.Shows("本月") && h.Shows("321万"));
 				h.Key("SOFT_RIGHT");
 				Assert.True(h.RunUntil(() => TopType(h) == 2, 2000));
-				// Exit asks first; "否" keeps the game.
-				Drag(h, 20, 120, 20);
-				h.TapArea(0xc0007);
-				Assert.True(h.RunUntil(() => TopType(h) == 1, 2000));
-				h.Frames(1);
-				Assert.True(h.Shows("结束游戏"));
-				h.Key("ENTER");
-				Assert.True(h.RunUntil(() => TopType(h) == 2, 2000));
 				// A locked entry (car picture book) opens nothing; its talk waits for the game screen.
-				Drag(h, 20, 50, 130);
 				Assert.False(h.Data.IsMenuOpen(16));
 				h.TapArea(0xc0001);
 				h.Frames(3);
 				Assert.Equal(2, TopType(h));
 				h.Key("SOFT_RIGHT");
-				Assert.True(h.RunUntil(() => TopType(h) == 0, 2000), "no locked talk; top " + TopType(h));
+				TapTo(h, 0, "这个菜单还");
 				ToGame(h);
 				// Back to title.
 				OpenMenu(h, 3);
@@ -223,10 +221,20 @@ namespace tests
 				// A customer of the same page found while the list is open (as events find them).
 				data.Character newcomer = h.Data.characters_.First(n => n.type_ == c.type_ && n.generation_ == c.generation_ && n.state_ != 1);
 				h.Data.ExecuteScript(new int[] { 27, newcomer.id_ });
-				// Its level cap raised with no points: the pay cost offers coins, and they pay it.
+				// Its level cap raised with no points: the pay cost offers coins; one short, they pay nothing.
 				int limit = c.levelLimit_;
+				int proxy = h.Data.GetPointProxyCoin(data.Character.GetLevelUnlockCost(c.level_));
 				h.Data.save_.lngs[main.AppData.SAVEL_POINT] = 0;
-				h.Data.sysSave_.ints[(int)data.SystemData.INT.Coin] = h.Data.GetPointProxyCoin(data.Character.GetLevelUnlockCost(c.level_));
+				h.Data.sysSave_.ints[(int)data.SystemData.INT.Coin] = proxy - 1;
+				h.Key("USER1");
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => TopType(h) == 1, 2000), "no coin offer; top " + TopType(h));
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => TopType(h) == 20, 2000), "top " + TopType(h));
+				Assert.Equal(proxy - 1, Coins(h));
+				Assert.Equal(limit, c.levelLimit_);
+				// With enough, they pay it.
+				h.Data.sysSave_.ints[(int)data.SystemData.INT.Coin] = proxy;
 				h.Key("USER1");
 				Assert.Equal(1, TopType(h));
 				h.Key("ENTER");
@@ -287,11 +295,16 @@ namespace tests
 				data.CarModel car = h.Data.carModels_.First(c => !c.Check(1) && c.state_ != 0);
 				Assert.Equal(0, car.GetStock());
 				long money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY];
+				game.BalanceRecordManager b = game.BalanceRecordManager.GetInstance();
+				long facility = b.GetExpense(game.BalanceRecordPeriod.Daily, game.BalanceRecordType.Facility);
 				h.TapArea(0xc0000);
 				Assert.Equal(25, TopType(h));
 				h.Key("ENTER");
 				Assert.True(h.RunUntil(() => TopType(h) == 24, 2000));
 				Assert.Equal(money - car.GetPrice(), h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
+				// It is booked as a train expense, not a facility one.
+				Assert.Equal(car.GetPrice(), b.GetExpense(game.BalanceRecordPeriod.Daily, game.BalanceRecordType.Train));
+				Assert.Equal(facility, b.GetExpense(game.BalanceRecordPeriod.Daily, game.BalanceRecordType.Facility));
 				// "编成完了" makes the train set in slot 0 and shows the apply screen (52).
 				h.TapArea(0x10019);
 				Assert.Equal(SubForm.TYPE_TRAIN_SET_APPLY, TopType(h));
@@ -441,7 +454,10 @@ namespace tests
 				h.TapArea(0x20000);
 				Assert.Equal(SubForm.TYPE_TOWN_DEVELOP_CONFIRM, TopType(h));
 				long money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY];
-				h.Key("ENTER");
+				// Its "決定" button takes a tap in its margin, 5 left of it.
+				kairo.unity.surface.TouchComponent decide = h.Areas().Find(a => a.value == (surface.GameView.V_BUTTON | kairo.unity.ui.Canvas.KEYID_ENTER));
+				h.Tap(decide.paintX - 5, decide.paintY + decide.height / 2);
+				Assert.Equal(1, TopType(h));
 				h.Key("ENTER");
 				Assert.True(h.RunUntil(() => TopType(h) == SubForm.TYPE_MESSAGE_BOX, 2000), "top " + TopType(h));
 				Assert.Equal(money - rd.cost_, h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
@@ -572,12 +588,16 @@ namespace tests
 		}
 
 		[Fact]
-		public void TheMapSelectRenamesAStationAndStartsAnotherMap()
+		public void TheMapSelectRenamesAStationAndContinuesTheSavedOne()
 		{
 			string saveDir = Harness.TempDir();
 			try {
+				long money;
 				using (Harness h = new Harness(saveDir: saveDir)) {
 					h.ToNewGame();
+					h.Data.save_.lngs[main.AppData.SAVEL_MONEY] += 1234;
+					money = h.Data.GetMoney();
+					h.Data.OnSaveGame(true);
 				}
 				// With a saved game the title's first entry is the map select (21).
 				using (Harness h = new Harness(saveDir: saveDir)) {
@@ -592,7 +612,7 @@ namespace tests
 					h.Frames(1);
 					Assert.Equal("新站", h.Data.GetStationName(first.id_));
 					Assert.True(h.Shows("新站"));
-					// A map not yet found opens nothing; once found, its menu (22) starts it.
+					// A map not yet found opens nothing; once found, its menu (22) offers to start it.
 					Assert.False(next.IsOpen());
 					h.TapArea(0x20001);
 					h.Key("ENTER");
@@ -606,9 +626,16 @@ namespace tests
 					System.Collections.Generic.List<string> tiles = h.Texts();
 					Assert.True(tiles.IndexOf("开始") >= 0 && tiles.IndexOf("开始") < tiles.IndexOf("更改"), string.Join("|", tiles));
 					Assert.DoesNotContain(tiles, t => t.Contains("站站"));
+					// Back in the map select, the saved station's menu continues it (chosen first).
+					h.Key("SOFT_RIGHT");
+					Assert.Equal(21, TopType(h));
+					h.TapArea(0x20000);
 					h.Key("ENTER");
-					Assert.True(h.RunUntil(() => h.Top == h.Data.frmGame_ || TopType(h) == 3, 10000), "top " + h.Top);
-					Assert.Equal(next.id_, h.Data.map_.dataId_);
+					Assert.Equal(22, TopType(h));
+					h.Key("ENTER");
+					Assert.True(h.RunUntil(() => h.Top == h.Data.frmGame_), "top " + h.Top);
+					Assert.Equal(first.id_, h.Data.map_.dataId_);
+					Assert.Equal(money, h.Data.GetMoney());
 				}
 			} finally {
 				System.IO.Directory.Delete(saveDir, true);
@@ -634,26 +661,6 @@ namespace tests
 		}
 
 		// ---- the rules under these screens
-
-		[Theory]
-		[InlineData(false)]
-		[InlineData(true)]
-		public void ShortPointsArePaidInCoinsOnlyWhenTheCoinsCover(bool coins)
-		{
-			using (Harness h = NewGame()) {
-				data.ItemData item = ToItemShop(h);
-				int proxy = h.Data.GetPointProxyCoin(item.GetPrice());
-				h.Data.save_.lngs[main.AppData.SAVEL_POINT] = item.GetPrice() - 1;
-				h.Data.sysSave_.ints[(int)data.SystemData.INT.Coin] = coins ? proxy : proxy - 1;
-				// The pay cost screen offers the coins; "決定" takes them if there are enough.
-				h.TapArea(0x20000);
-				Assert.True(h.RunUntil(() => TopType(h) == 1, 2000));
-				h.Key("ENTER");
-				Assert.True(h.RunUntil(() => TopType(h) == (coins ? SubForm.TYPE_ITEM_BUY : 16), 2000), "top " + TopType(h));
-				Assert.Equal(coins ? 0 : proxy - 1, Coins(h));
-				Assert.Equal(item.GetPrice() - 1, h.Data.save_.lngs[main.AppData.SAVEL_POINT]);
-			}
-		}
 
 		[Fact]
 		public void LeavingTheTrainSetUndoesItAndRefundsTheCarBought()

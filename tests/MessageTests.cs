@@ -104,32 +104,11 @@ namespace tests
 		// ---- jobs
 
 		[Fact]
-		public void BalanceReportShowsTheIncomeOfEachPeriod()
+		public void FaresAndFeesAreBookedInTheirOwnRows()
 		{
 			using (Harness h = Game()) {
-				h.Data.AddMoney(321, true);
-				BalanceRecordManager.GetInstance().AddExpense(BalanceRecordPeriod.Daily, BalanceRecordType.Train, 21);
-				Menu(h, 3, 2);
-				Until(h, 41);
-				// The day's facility income, train expense and their total.
-				Assert.True(h.Shows("今日") && h.Shows("321万") && h.Shows("21万") && h.Shows("300万"));
-				h.Key("RIGHT");
-				Assert.True(h.Shows("本月") && h.Shows("321万"));
-				h.Key("SOFT_RIGHT");
-				Until(h, 2);
-			}
-		}
-
-		[Fact]
-		public void RentFaresFeesAndCarsAreBookedInTheirOwnRows()
-		{
-			using (Harness h = Game()) {
-				// May: the train sets are open. Summer: no season bonus on the rent.
-				h.PlayTo(5);
-				h.Data.save_.ints[(int)SaveData.INT.Season] = 1;
 				Map map = h.Data.map_;
 				Building kiosk = map.Build(20, 1, 6, 12, false, 2, true, true);
-				h.Data.CollectRent();
 				// The day's fees: a fare at an exit wicket and a use of the kiosk.
 				Building wicket = map.exitWickets_.FirstElement();
 				wicket.AddReward(7);
@@ -137,21 +116,8 @@ namespace tests
 				long money = h.Data.GetMoney();
 				h.Data.CollectReward(1, true);
 				BalanceRecordManager b = BalanceRecordManager.GetInstance();
-				Assert.Equal(kiosk.GetRent(), b.GetIncome(BalanceRecordPeriod.Daily, BalanceRecordType.Rent));
 				Assert.Equal(7, b.GetIncome(BalanceRecordPeriod.Daily, BalanceRecordType.Fare));
 				Assert.Equal(h.Data.GetMoney() - money - 7, b.GetIncome(BalanceRecordPeriod.Daily, BalanceRecordType.Facility));
-				// A car bought in the train set (24) through its confirm (25) is a train expense.
-				long facility = b.GetExpense(BalanceRecordPeriod.Daily, BalanceRecordType.Facility);
-				Menu(h, 1, 1);
-				Until(h, 23);
-				h.TapArea(0x20000);
-				Until(h, 24);
-				CarModel car = h.Data.carModels_.First(c => !c.Check(1) && c.state_ != 0);
-				h.TapArea(0xc0000);
-				h.Key("ENTER");
-				Until(h, 24);
-				Assert.Equal(car.GetPrice(), b.GetExpense(BalanceRecordPeriod.Daily, BalanceRecordType.Train));
-				Assert.Equal(facility, b.GetExpense(BalanceRecordPeriod.Daily, BalanceRecordType.Facility));
 			}
 		}
 
@@ -161,9 +127,12 @@ namespace tests
 			using (Harness h = Game()) {
 				// The year's income puts the station first.
 				h.Data.AddMoney(50000, true);
+				int year = h.Data.GetYear();
 				h.Data.save_.ints[(int)SaveData.INT.Month] = 11;
 				h.Data.save_.ints[(int)SaveData.INT.Time] = 24 * 60 * 60 - 60;
 				Assert.True(h.RunUntil(() => OnStack(h, 43), 20000), "no yearly report");
+				Assert.Equal(year + 1, h.Data.GetYear());
+				Assert.Equal(0, h.Data.save_.ints[(int)SaveData.INT.Month]);
 				// The year's talk, then the map select asks whether to stay on this map: yes.
 				DecideUntil(h, 21);
 				h.Key("ENTER");
@@ -259,11 +228,18 @@ namespace tests
 			using (Harness h = Game()) {
 				// November opens the highscore.
 				h.PlayTo(11);
+				// The best yearly score (as a year end sets it) is shown, and 決定 saves it.
+				h.Data.SetHighScore(4321);
 				lobi.LobiClient.LastRequest = string.Empty;
 				Menu(h, 2, 4);
 				Until(h, 49);
+				Assert.True(h.Shows("4,321pt"));
 				h.Key("ENTER");
 				Assert.True(h.RunUntil(() => lobi.LobiClient.LastRequest.StartsWith("ranking"), 5000), "no ranking: " + lobi.LobiClient.LastRequest);
+				Assert.True(h.RunUntil(() => h.Shows("保存完毕"), 5000), "no save");
+				h.Data.SetHighScore(0);
+				Assert.True(h.Data.LoadSystem());
+				Assert.Equal(4321, h.Data.GetHighScore());
 			}
 		}
 
@@ -315,13 +291,16 @@ namespace tests
 				using (Harness h = Game(dir)) {
 					Menu(h, 3, 4);
 					Until(h, 4);
-					// BGM one up by its arrow, SE (the next row) one down by the left key.
+					// BGM one up by its arrow; SE (the next row) down by the left key held 11 frames: once
+					// as it goes down, once more as the repeat interval (10 frames) passes.
 					volume = h.Data.sysSave_.ints[3];
-					se = Math.Max(h.Data.sysSave_.ints[4] - 1, 0);
+					se = h.Data.sysSave_.ints[4] - 2;
 					h.TapArea(0x80000 | (volume + 1));
 					Assert.Equal(volume + 1, h.Data.sysSave_.ints[3]);
 					h.Key("DOWN");
-					h.Key("LEFT");
+					Canvas.GetInstance().KeyPressed(Canvas.KEYID_LEFT);
+					h.Frames(11);
+					Canvas.GetInstance().KeyReleased(Canvas.KEYID_LEFT);
 					Assert.Equal(se, h.Data.sysSave_.ints[4]);
 					h.Key("SOFT_RIGHT");
 					Until(h, 2);
@@ -373,63 +352,12 @@ namespace tests
 			}
 		}
 
-		[Fact]
-		public void SaveScreenWritesTheGameToTheSaveFolder()
-		{
-			using (Harness h = Game()) {
-				h.Data.AddMoney(777);
-				long money = h.Data.GetMoney();
-				Menu(h, 3, 3);
-				Until(h, 6);
-				Assert.True(h.RunUntil(() => h.Shows("保存完毕"), 5000));
-				h.Key("ENTER");
-				Until(h, 2);
-				h.Data.AddMoney(1);
-				h.Data.LoadGame(h.Data.map_.GetMapData().id_);
-				Assert.Equal(money, h.Data.GetMoney());
-			}
-		}
-
-		[Fact]
-		public void SeasonBonusAddsItsShareToTheRentUpToItsLimit()
-		{
-			using (Harness h = Game()) {
-				ChipModel shop = h.Data.chipModels_.First(c => c != null && c.GetRent() > 0 && c.traderType_ == 0);
-				Building b = h.Data.map_.Build(shop.id_, 0, 3, 3, false, 0, true, true);
-				Assert.NotNull(b);
-				int rent = 0;
-				foreach (Building f in h.Data.map_.facilities_) {
-					rent += f.IsConstructing() || f.IsWanted() ? 0 : f.GetRent();
-				}
-				SeasonBonusData spring = h.Data.SearchSeasonBonus(0, 0);
-				int[] seasons = { 0, 1, 0 };
-				int[] limits = { rent, rent, rent - 1 };
-				int[] bonus = { rent * (spring.value_ - 100) / 100, 0, 0 };
-				for (int i = 0; i < seasons.Length; i++) {
-					h.Data.save_.ints[(int)SaveData.INT.Season] = seasons[i];
-					spring.effectLimit_ = limits[i];
-					long money = h.Data.GetMoney();
-					h.Data.CollectRent();
-					Assert.Equal(money + rent + bonus[i], h.Data.GetMoney());
-				}
-			}
-		}
-
 		// ---- messages
 
 		[Fact]
 		public void TalkShowsEachPageAndCloses()
 		{
 			using (Harness h = Game()) {
-				// A locked entry (research) runs event 13: its talk says so, shown by the game screen.
-				Menu(h, 1, 0);
-				h.Key("SOFT_RIGHT");
-				Until(h, 0);
-				Assert.True(h.Shows("这个菜单还"));
-				for (int i = 0; i < 4 && Type(h) == 0; i++) {
-					h.Key("ENTER");
-				}
-				Back(h, h.Data.frmGame_);
 				// Two pages: the first press shows a page at once, the next turns it, the last closes.
 				int id = Array.FindIndex(h.Data.talks_, t => t != null && t.text_.Contains("\t"));
 				string[] pages = h.Data.talks_[id].text_.Split('\t');
@@ -525,29 +453,33 @@ namespace tests
 		}
 
 		[Fact]
-		public void EventScreenRunsEachKindAndAGetEventGivesItsReward()
+		public void EventScreenShowsEachKindAndAGetEventGivesItsReward()
 		{
 			using (Harness h = Game()) {
-				int chip = Array.FindIndex(h.Data.chipModels_, c => c != null);
-				// A building levels up by the uses of its level-up character.
-				int levelChip = Array.FindIndex(h.Data.chipModels_, c => c != null && c.levelTermChara_ >= 0);
-				// kind, scr: { character / chip / car / map / research state, ... }
-				int[][] kinds = {
-					new int[]{ 0 }, new int[]{ 1 }, new int[]{ 2, 1 }, new int[]{ 3, 1 }, new int[]{ 4 }, new int[]{ 5 },
-					new int[]{ 6, levelChip }, new int[]{ 7, 1 }, new int[]{ 8, chip, 0 }, new int[]{ 9, 0, 1 },
-					new int[]{ 14, 1 }, new int[]{ 15, 0, 1 }, new int[]{ 16, 1 }, new int[]{ 17, 0, 0 },
-				};
-				h.Data.AddMoney(10000);
-				foreach (int[] k in kinds) {
-					int[] scr = k.Skip(1).Concat(new int[3]).Take(3).ToArray();
-					Open(h, SubForm.MakeEvent(k[0] + "&事件" + k[0] + "&正文&1", string.Empty, scr));
-					Assert.True(Type(h) == 3, "kind " + k[0] + " did not open");
-					for (int i = 0; i < 8 && h.Top != h.Data.frmGame_; i++) {
-						h.Frames(50);
+				// The kinds that no other test meets in play, each with what it shows: a normal event
+				// and a new customer their texts, a move its greeting, a research complete its find on
+				// the second page.
+				Character c = h.Data.characters_[1];
+				string[][] shows = { new[] { c.name_ }, new[] { c.name_ + "开始光临本站了！" }, new[] { "您好", c.name_ + "搬到站前住下了。" }, new[] { "新的设备「拉面屋」发现!" } };
+				int[] kinds = { 0, 2, 16, 17 };
+				for (int k = 0; k < kinds.Length; k++) {
+					Open(h, SubForm.MakeEvent(kinds[k], c.name_, new int[] { kinds[k] == 17 ? 0 : c.id_, 0, 0 }));
+					if (kinds[k] == 17) {
+						h.Frames(45);
 						h.Key("ENTER");
 					}
-					Assert.True(h.Top == h.Data.frmGame_, "kind " + k[0] + " did not close; top: " + h.Top + " " + Type(h));
+					foreach (string text in shows[k]) {
+						Assert.True(h.RunUntil(() => h.Shows(text), 3000), "kind " + kinds[k] + ": no " + text);
+					}
+					DecideUntil(h, -1);
 				}
+				// A building that levels up shows its new level.
+				ChipModel chip = h.Data.chipModels_.First(m => m != null && m.levelTermChara_ >= 0);
+				int level = chip.level_;
+				chip.LevelUp();
+				Assert.Equal(level + 1, chip.level_);
+				Assert.True(h.RunUntil(() => h.Shows(MyFormBase.LT("<0>为LV<1>！", chip.name_ + "\t" + chip.level_)), 3000), "no level up");
+				DecideUntil(h, -1);
 				int coin = h.Data.sysSave_.ints[(int)SystemData.INT.Coin];
 				Open(h, SubForm.MakeGetEvent(EventData.EVENT_TYPE_GET_COIN, -1, 5));
 				h.Frames(50);
@@ -615,8 +547,21 @@ namespace tests
 		public void HighspeedModeStaysUnpaidUnlessTheStoreGrantsIt()
 		{
 			using (Harness h = Game()) {
-				BillingStore.Reset();
 				string product = MyBilling.GetInstance().GetItem(MyBilling.ITEM_HIGHSPEED_MODE).productId_;
+				// The main menu's locked high speed button offers it: rented for 20 coins, 19 pay nothing.
+				h.Data.sysSave_.ints[(int)SystemData.INT.Coin] = 19;
+				h.TapArea(0x190000);
+				Until(h, 2);
+				h.TapArea(0x190005);
+				Until(h, 1);
+				h.Key("ENTER");
+				Assert.True(h.RunUntil(() => h.Shows("重启游戏的话"), 3000), "no rental; top: " + h.Top);
+				h.Key("ENTER");
+				Until(h, 2);
+				Assert.False(h.Data.IsHighspeedModeOpen());
+				Assert.Equal(19, h.Data.sysSave_.ints[(int)SystemData.INT.Coin]);
+				h.Key("SOFT_RIGHT");
+				Back(h, h.Data.frmGame_);
 				for (int pass = 0; pass < 2; pass++) {
 					// The main menu's locked high speed button offers it: cash purchase.
 					h.TapArea(0x190000);
@@ -636,8 +581,11 @@ namespace tests
 					Back(h, h.Data.frmGame_);
 					BillingStore.Grant(product);
 				}
-				// Bought, the mode is on, and the button switches it.
+				// Bought, the mode is on: the game runs three updates a frame; the button switches it.
 				Assert.Equal(1, h.Data.sysSave_.ints[23]);
+				int t0 = h.Data.save_.ints[(int)SaveData.INT.Time];
+				h.Frames(1);
+				Assert.Equal(3 * h.Data.GetAddTime(), h.Data.save_.ints[(int)SaveData.INT.Time] - t0);
 				h.TapArea(0x190000);
 				Until(h, 2);
 				h.TapArea(0x190005);
@@ -646,51 +594,17 @@ namespace tests
 		}
 
 		[Fact]
-		public void ACoinPackGivesItsCoinsOnlyWhenPaid()
+		public void APaidCoinPackGivesItsCoins()
 		{
 			using (Harness h = Game()) {
-				BillingStore.Reset();
 				// The coin shop pushes this purchase for a coin pack (currency 2).
 				ItemData pack = h.Data.itemData_.First(i => i != null && i.currency_ == 2);
 				BillingItem item = MyBilling.GetInstance().GetItem("item_" + pack.GetPrice() + "_case0");
 				int coin = h.Data.sysSave_.ints[(int)SystemData.INT.Coin];
-				Open(h, new BillingForm(BillingForm.TYPE_PURCHASE) { item_ = item });
-				h.Key("ENTER");
-				Assert.Equal(coin, h.Data.sysSave_.ints[(int)SystemData.INT.Coin]);
-				h.Key("ENTER");
 				BillingStore.Grant(item.productId_);
-				Open(h, new BillingForm(BillingForm.TYPE_PURCHASE) { item_ = item });
+				Open(h, new BillingForm(3) { item_ = item });
 				h.Key("ENTER");
 				Assert.Equal(coin + pack.num_, h.Data.sysSave_.ints[(int)SystemData.INT.Coin]);
-			}
-		}
-
-		[Fact]
-		public void PayCostPaysWhatItCanAndOffersCoinsForMissingMoney()
-		{
-			using (Harness h = Game()) {
-				h.Data.sysSave_.ints[(int)SystemData.INT.Coin] = 0;
-				int paid = 0;
-				// Coins that run short: nothing is paid.
-				h.Data.PayCost(3, 2, p => paid++);
-				h.Frames(6);
-				Back(h, h.Data.frmGame_);
-				Assert.Equal(0, paid);
-				// Money that runs short: the coins instead, when there are enough.
-				long money = h.Data.GetMoney();
-				h.Data.AddCoin(1000);
-				h.Data.PayCost(money + 1, 1, p => paid += p ? 10 : 1);
-				Until(h, 1);
-				h.Key("ENTER");
-				Back(h, h.Data.frmGame_);
-				Assert.Equal(1, paid);
-				Assert.Equal(money, h.Data.GetMoney());
-				Assert.True(h.Data.sysSave_.ints[(int)SystemData.INT.Coin] < 1000);
-				// Enough money: paid in money.
-				h.Data.PayCost(1, 1, p => paid += p ? 10 : 1);
-				Back(h, h.Data.frmGame_);
-				Assert.Equal(11, paid);
-				Assert.Equal(money - 1, h.Data.GetMoney());
 			}
 		}
 

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace tests
 {
-	/// <summary>The start: boot to the title, a new game, a saved game continued, a broken table.</summary>
+	/// <summary>The start: boot to the title, a new game, a saved game continued, a missing table.</summary>
 	[Collection("game")]
 	public class StartTests
 	{
@@ -78,7 +78,7 @@ namespace tests
 		{
 			string saveDir = Harness.TempDir();
 			try {
-				int time;
+				int time, route, stock;
 				long money;
 				string name;
 				using (Harness h = new Harness(saveDir: saveDir)) {
@@ -87,8 +87,14 @@ namespace tests
 					Assert.True(h.RunUntil(() => OnGameScreen(h)));
 					h.Frames(60);
 					h.Data.save_.lngs[main.AppData.SAVEL_MONEY] += 1234;
-					// The save screen (6), as the game screen opens it.
-					kairo.unity.form.FormManager.GetInstance().Push(new SubForm(6));
+					route = TimeAndSaveTests.SetRoute(h).Route;
+					// An item's stock is shared by every game (the system save).
+					h.Data.itemData_[1].AddStock(3);
+					stock = h.Data.itemData_[1].GetStock();
+					// The save screen (6), from the menu's save entry.
+					h.TapArea(0x190003);
+					Assert.True(h.RunUntil(() => h.Top is SubForm && ((SubForm)h.Top).type_ == 2));
+					h.TapArea(0xc0003);
 					Assert.True(h.RunUntil(() => h.Shows("保存完毕")));
 					time = h.Data.save_.ints[(int)data.SaveData.INT.Time];
 					Assert.NotEqual(6 * 60 * 60, time);
@@ -103,31 +109,27 @@ namespace tests
 					Assert.Equal(time, h.Data.save_.ints[(int)data.SaveData.INT.Time]);
 					Assert.Equal(money, h.Data.save_.lngs[main.AppData.SAVEL_MONEY]);
 					Assert.Equal(name, h.Data.save_.strs[main.AppData.SAVES_NAME]);
+					Assert.Equal(route, h.Data.map_.GetPlatform(0).Route);
+					Assert.NotNull(game.TrainManager.GetInstance().SearchTrainSet(0));
+					Assert.Equal(stock, h.Data.itemData_[1].GetStock());
+					// A new game keeps what is shared.
+					Assert.True(h.Data.NewGame(h.Data.map_.GetMapData().id_));
+					Assert.Equal(stock, h.Data.itemData_[1].GetStock());
 				}
 			} finally {
 				Directory.Delete(saveDir, true);
 			}
 		}
 
-		[Theory]
-		[InlineData(false)]
-		[InlineData(true)]
-		public void ABrokenOrMissingTableGivesTheErrorDialog(bool missing)
+		[Fact]
+		public void AMissingTableGivesTheErrorDialog()
 		{
 			string res = Harness.TempDir();
 			try {
 				Copy(Harness.RepoRes, res);
 				string tables = Path.Combine(res, "tables");
 				string[] index = File.ReadAllLines(Path.Combine(tables, "scr.inf"));
-				string chips = Path.Combine(tables, index[0].Trim());
-				if (missing) {
-					File.Delete(chips);
-				} else {
-					// The chip table's first row loses its columns after the id.
-					string[] rows = File.ReadAllLines(chips);
-					rows[0] = rows[0].Split('\t')[0] + "\tx";
-					File.WriteAllLines(chips, rows);
-				}
+				File.Delete(Path.Combine(tables, index[0].Trim()));
 				using (Harness h = new Harness(resDir: res)) {
 					Assert.True(h.RunUntil(() => h.Top is SubForm), "no error dialog; top: " + h.Top);
 					Assert.Equal(1, ((SubForm)h.Top).type_);

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace tests
 {
-	/// <summary>Jobs 2-5 (title, save and load, time, camera) and the rules of elevators, trains and saves under them.</summary>
+	/// <summary>Jobs 4 and 5 (time, camera) and the rules of elevators, trains and saves under them.</summary>
 	[Collection("game")]
 	public class TimeAndSaveTests
 	{
@@ -52,58 +52,6 @@ namespace tests
 		private static bool IsSub(Harness h, int type)
 		{
 			return h.Top is SubForm && ((SubForm)h.Top).type_ == type;
-		}
-
-		// ---- 2 Title
-
-		[Fact]
-		public void TitleStartWithASaveGoesThroughTheMapSelectToTheSavedStation()
-		{
-			string saveDir = Harness.TempDir();
-			try {
-				long money;
-				using (Harness h = new Harness(saveDir: saveDir)) {
-					ToGameScreen(h);
-					h.Data.save_.lngs[main.AppData.SAVEL_MONEY] += 1234;
-					money = h.Data.GetMoney();
-					h.Data.OnSaveGame(true);
-				}
-				using (Harness h = new Harness(saveDir: saveDir)) {
-					h.ToTitle();
-					h.TapArea(0x00020000);
-					Assert.True(h.RunUntil(() => IsSub(h, 21)), "no map select; top: " + h.Top);
-					h.Key("ENTER");
-					Assert.True(h.RunUntil(() => IsSub(h, 22)), "no map menu; top: " + h.Top);
-					// A saved station's menu: renew, continue (chosen first), the name.
-					h.Key("ENTER");
-					Assert.True(h.RunUntil(() => h.Top == h.Data.frmGame_), "no game screen; top: " + h.Top);
-					Assert.Equal(money, h.Data.GetMoney());
-				}
-			} finally {
-				Directory.Delete(saveDir, true);
-			}
-		}
-
-		// ---- 3 Save and load
-
-		[Fact]
-		public void TheSaveScreenAndTheMapLoadKeepTheClockRouteAndTrainSet()
-		{
-			using (Harness h = new Harness()) {
-				ToGameScreen(h);
-				Platform p = SetRoute(h);
-				Play(h, 300);
-				FormManager.GetInstance().Push(new SubForm(6));
-				Assert.True(h.RunUntil(() => h.Shows("保存完毕")));
-				Assert.True(h.RunUntil(() => h.Top == h.Data.frmGame_));
-				int time = h.Data.save_.ints[(int)SaveData.INT.Time];
-				h.Data.save_.ints[(int)SaveData.INT.Time] = 0;
-				FormManager.GetInstance().Push(SubForm.CreateMapLoad(h.Data.map_.GetMapData().id_, false, false, false));
-				Assert.True(h.RunUntil(() => h.Top == h.Data.frmGame_ && !IsSub(h, 50)));
-				Assert.Equal(time, h.Data.save_.ints[(int)SaveData.INT.Time]);
-				Assert.Equal(p.Route, h.Data.map_.GetPlatform(0).Route);
-				Assert.NotNull(TrainManager.GetInstance().SearchTrainSet(0));
-			}
 		}
 
 		// ---- 4 Time runs
@@ -151,7 +99,7 @@ namespace tests
 		}
 
 		[Fact]
-		public void TheMonthEndOpensTheMonthlyReportAndTheYearEndTheYearlyReport()
+		public void TheMonthEndOpensTheMonthlyReport()
 		{
 			using (Harness h = new Harness()) {
 				ToGameScreen(h);
@@ -161,18 +109,6 @@ namespace tests
 				Assert.Equal(month + 1, h.Data.save_.ints[(int)SaveData.INT.Month]);
 				Assert.True(h.RunUntil(() => h.Shows("销售")), "no monthly report");
 				Assert.True(h.Shows(MyFormBase.LT("<0>月", (long)(month + 1))));
-				int year = h.Data.GetYear();
-				h.Data.save_.ints[(int)SaveData.INT.Month] = 11;
-				h.Data.save_.ints[(int)SaveData.INT.Time] = 24 * 3600 - h.Data.GetAddTime();
-				Assert.True(h.RunUntil(() => FormManager.GetInstance().GetFormsNum() > 1), "no report over the game screen");
-				Assert.Equal(year + 1, h.Data.GetYear());
-				Assert.Equal(0, h.Data.save_.ints[(int)SaveData.INT.Month]);
-				bool yearly = false;
-				for (int i = 0; i < FormManager.GetInstance().GetFormsNum(); i++) {
-					FormBase f = FormManager.GetInstance().GetForm(i);
-					yearly |= f is SubForm && ((SubForm)f).type_ == 43;
-				}
-				Assert.True(yearly, "no yearly report");
 			}
 		}
 
@@ -252,31 +188,10 @@ namespace tests
 				Assert.Equal(1, h.Data.delayEvents_.Size());
 				h.Data.OnSaveGame(false);
 				Assert.Equal(saved, GameRecord(h));
-			}
-		}
-
-		[Fact]
-		public void SharedStateOutlivesARestartAndANewGame()
-		{
-			string saveDir = Harness.TempDir();
-			try {
-				int stock;
-				using (Harness h = new Harness(saveDir: saveDir)) {
-					ToGameScreen(h);
-					h.Data.ExecuteScript(new int[] { main.AppData.SCR_ITEM, 1, 3 });
-					stock = h.Data.itemData_[1].GetStock();
-					h.Data.OnSaveGame(true);
-				}
-				using (Harness h = new Harness(saveDir: saveDir)) {
-					h.ToTitle();
-					h.TapArea(0x00020001);
-					Assert.True(h.RunUntil(() => h.Top == h.Data.frmGame_), "no game screen; top: " + h.Top);
-					Assert.Equal(stock, h.Data.itemData_[1].GetStock());
-					Assert.True(h.Data.NewGame(h.Data.map_.GetMapData().id_));
-					Assert.Equal(stock, h.Data.itemData_[1].GetStock());
-				}
-			} finally {
-				Directory.Delete(saveDir, true);
+				// The record takes no more than the 512 KB that the boot gave it, and keeps the save.
+				int record = main.SaveRecorder.GetGameRecord(h.Data.map_.GetMapData().id_);
+				Assert.Throws<IOException>(() => kairo.unity.io.RecordStore.WriteRecord(0, record, new byte[512 * 1024 + 1]));
+				Assert.Equal(saved, GameRecord(h));
 			}
 		}
 
