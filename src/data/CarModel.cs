@@ -17,10 +17,6 @@ namespace data
     /// The row that stands for "no car" at the end of a train set being edited.
     /// </summary>
     public const int IdDummy = 1;
-    /// <summary>
-    /// The dummy model: not a car, skipped by every count and sum.
-    /// </summary>
-    public const int FLAG_DUMMY = 1;
     public const int FLAG_INIT_FIND = 2;
     /// <summary>
     /// A locomotive: at the tail of a set it is drawn as a middle car, and at the head it carries

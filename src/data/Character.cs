@@ -27,7 +27,6 @@ namespace data
       Stay = 2,
     }
 
-    public const int TYPE_OTHER = 0;
     public const int TYPE_CUSTOMER = 1;
     public const int TYPE_RESEARCHER = 2;
     /// <summary>

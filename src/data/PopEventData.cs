@@ -8,14 +8,6 @@ namespace data
   /// </summary>
   public class PopEventData : BaseData
   {
-    /// <summary>
-    /// The level-up opens the background load screen.
-    /// </summary>
-    public const int FLAG_BACKGROUND_LOAD = 1;
-    /// <summary>
-    /// The level-up raises the map's entrances by one level.
-    /// </summary>
-    public const int FLAG_ENTRANCE_LEVEL_UP = 2;
     public int[] population_;
 
     public PopEventData()

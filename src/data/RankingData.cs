@@ -8,7 +8,6 @@ namespace data
   /// </summary>
   public class RankingData : BaseData
   {
-    public const int ITEMS_NUM = 3;
     public string name_;
     public int rankPoint_;
     public int coin_;

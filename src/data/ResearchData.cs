@@ -36,13 +36,6 @@ namespace data
       Ok = 4,
     }
 
-    /// <summary>
-    /// Indexes of bonusValues_ that a town development uses.
-    /// </summary>
-    public const int BONUS_PROPERTY = 0;
-    public const int BONUS_CHARA = 2;
-    public const int BONUS_ROUTE_POINT = 3;
-    public const int BONUS_POPULATION = 6;
     public string name_;
     public string text_;
     public int type_;

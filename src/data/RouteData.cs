@@ -14,10 +14,6 @@ namespace data
   public class RouteData : BaseData
   {
     public const int FLAG_INIT_FIND = 1;
-    /// <summary>
-    /// An underground (metro) route.
-    /// </summary>
-    public const int FLAG_METRO = 2;
     public const int STATE_UNFINDED = 0;
     public const int STATE_FINDED = 1;
     /// <summary>

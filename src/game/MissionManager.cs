@@ -28,12 +28,10 @@ namespace game
 		/// 任務の種類 (MissionData.type_)。
 		/// </summary>
 		public const int TYPE_GET_DOWN = 0;		// 対象の客が降車する
-		public const int TYPE_OTHER_MAP_PROFIT = 2;	// 他の街からの収益
 
 		/// <summary>
 		/// 報酬の種類 (MissionData.rewardType_)。
 		/// </summary>
-		public const int REWARD_MONEY = 0;
 		public const int REWARD_COIN = 1;
 		public const int REWARD_POINT = 2;
 

@@ -5,8 +5,6 @@ namespace game
 	/// tests the same numbers directly (2 platform, 6 stair, 7 floor, 8 elevator).
 	/// </summary>
 	public static class ModelType {
-		/// <summary>Empty or ground chip: wild land, hidden ground, walls.</summary>
-		public const int GROUND = 0;
 		public const int PLATFORM = 2;
 		public const int ENTER_WICKET = 3;
 		public const int EXIT_WICKET = 4;

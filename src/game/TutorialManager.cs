@@ -15,7 +15,6 @@ namespace game
 		/// 指し示すものの種類 (TutorialData.targetType_)。
 		/// </summary>
 		public const int TARGET_TYPE_MENU = 0;			// メニュー (target_ がメニュー番号)
-		public const int TARGET_TYPE_FLOOR_BUTTON = 3;	// 階の表示ボタン
 
 		private static TutorialManager instance_;
 

@@ -16,7 +16,6 @@ namespace main
 		private IApplication app_;
 		private AppData apdat_;
 		private FormManager formMan_;
-		private SurfaceManager surfaceMan_;
 		private Canvas canvas_;
 		private Graphics g_;
 
@@ -25,7 +24,7 @@ namespace main
 			app_ = new IApplication();
 			apdat_ = AppData.GetInstance() ?? new AppData();
 			formMan_ = FormManager.GetInstance();
-			surfaceMan_ = new SurfaceManager();
+			new SurfaceManager();
 			canvas_ = Canvas.GetInstance();
 			g_ = new Graphics();
 			Application.targetFrameRate = formMan_.GetTargetFps();

@@ -17,10 +17,6 @@ namespace main
 	{
 		public const int RECORD_STORE = 0;
 		public const int RECORD_SYSTEM = 0;
-		/// <summary>
-		/// The game records, one for each map (BootForm.InitApp adds them).
-		/// </summary>
-		public const int GAME_RECORDS = 10;
 
 		private const int MARKER = 0x53415645;
 

@@ -1,6 +1,6 @@
 // Stand-in for the phone's operating system as the framework reaches it: the screen size and
 // orientation, the web browser and the platform's own dialogs. Nothing leaves this machine: an
-// opened address is only remembered, and a dialog is answered with a set or a plain answer.
+// opened address is only remembered, and a dialog is answered with its plain answer.
 using System.Collections.Generic;
 
 namespace device
@@ -18,8 +18,6 @@ namespace device
 		/// <summary>Addresses that the app asked the browser to open, oldest first.</summary>
 		public static readonly List<string> openedUrls = new List<string>();
 
-		/// <summary>The button the next platform dialog answers with; 0 means the plain answer.</summary>
-		public static int dialogAnswer = 0;
 		/// <summary>Title and text of the platform dialogs shown, oldest first.</summary>
 		public static readonly List<string> shownDialogs = new List<string>();
 
@@ -38,13 +36,11 @@ namespace device
 			return requestedOrientation != -1 ? requestedOrientation : orientation;
 		}
 
-		/// <summary>Shows a dialog: records it and gives the set answer once, else plainAnswer.</summary>
+		/// <summary>Shows a dialog: records it and gives plainAnswer.</summary>
 		public static int ShowDialog(string title, string text, int plainAnswer)
 		{
 			shownDialogs.Add(title + ": " + text);
-			int answer = dialogAnswer != 0 ? dialogAnswer : plainAnswer;
-			dialogAnswer = 0;
-			return answer;
+			return plainAnswer;
 		}
 	}
 }

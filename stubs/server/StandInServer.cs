@@ -2,8 +2,7 @@
 // kairo.unity.io.Http.Server names (http://localhost:8080 by default), so that no request leaves
 // the machine. It answers registration (/regist.cgi: the newest app id, taken to be the one
 // that asks, then a key made up here), the server time (/time.cgi: this machine's clock, ms
-// since 1970 UTC) and the maker's service (/kairo/start: "0", accepted); other parts add their
-// routes with Route.
+// since 1970 UTC) and the maker's service (/kairo/start: "0", accepted).
 using System;
 using System.Collections.Generic;
 using System.Net;

@@ -18,7 +18,6 @@ namespace system.form
 	/// </summary>
 	public class BillingForm : MyFormBase
 	{
-		public const int TYPE_PURCHASE = 3;
 		public const int TYPE_INIT = 6;
 
 		private const int STEP_CONFIRM = 0;

@@ -53,14 +53,5 @@ namespace system.billing
 		{
 			granted_.Add(productId);
 		}
-
-		/// <summary>
-		/// For tests only: forgets all grants and subscriptions.
-		/// </summary>
-		public static void Reset()
-		{
-			granted_.Clear();
-			subscribed_.Clear();
-		}
 	}
 }

@@ -15,7 +15,6 @@ namespace kairo.unity.form
 		private static FormManager instance_;
 		private List<FormBase> forms_ = new List<FormBase>();
 		private List<FormBase> tmpStack_ = new List<FormBase>();
-		private bool pause_;
 		private int targetFps_ = 30;
 		private Graphics graphics_;
 		private FormBase drawingForm_;
@@ -163,15 +162,10 @@ namespace kairo.unity.form
 			return form;
 		}
 
+		/// <summary>Nothing pauses the forms.</summary>
 		public bool IsPause()
 		{
-			return pause_;
-		}
-
-		/// <summary>While paused, Update leaves the forms as they are.</summary>
-		public void SetPause(bool pause)
-		{
-			pause_ = pause;
+			return false;
 		}
 
 		public void SetTargetFps(int fps)
@@ -197,9 +191,6 @@ namespace kairo.unity.form
 		/// </summary>
 		public void Update()
 		{
-			if (pause_) {
-				return;
-			}
 			IApplication app = IApplication.GetCurrentApp();
 			if (app != null) {
 				app.RunUiThreadTasks();

@@ -35,8 +35,6 @@ namespace kairo.unity.surface
 		public int marginBottom;
 		public int keys;
 		public bool drag;
-		public int dragX;
-		public int dragY;
 
 		/// <summary>A button of a form window, laid out by the window: no margin.</summary>
 		public static TouchOption FORM {
@@ -62,13 +60,11 @@ namespace kairo.unity.surface
 			return o;
 		}
 
-		/// <summary>An area that follows a drag; x and y say which axes move (1) or not (0).</summary>
+		/// <summary>An area that follows a drag; x and y say which axes move (1) or not (0): every caller moves both.</summary>
 		public static TouchOption Drag(int x, int y)
 		{
 			TouchOption o = new TouchOption();
 			o.drag = true;
-			o.dragX = x;
-			o.dragY = y;
 			return o;
 		}
 

@@ -6,25 +6,12 @@ namespace kairo.unity.ui
 	/// <summary>
 	/// The game's screen and keypad. Keys are numbered 0 to 31 (KEYID_) and tested as bit masks
 	/// (KEY_ = 1 &lt;&lt; KEYID_). Each frame DecideKeyState fixes what the forms see: the state (held), the
-	/// pulse (went down, or was clicked by a touch, since the last decision), the repeat (the
-	/// pulse, then every repeat interval while held) and the double (a second pulse within the
-	/// double interval).
+	/// pulse (went down, or was clicked by a touch, since the last decision) and the repeat (the
+	/// pulse, then every repeat interval while held).
 	/// </summary>
 	public class Canvas
 	{
 		// Key numbers, and the masks that CheckKeyState, CheckKeyPulse and KeyClick take.
-		public const int KEYID_0 = 0;
-		public const int KEYID_1 = 1;
-		public const int KEYID_2 = 2;
-		public const int KEYID_3 = 3;
-		public const int KEYID_4 = 4;
-		public const int KEYID_5 = 5;
-		public const int KEYID_6 = 6;
-		public const int KEYID_7 = 7;
-		public const int KEYID_8 = 8;
-		public const int KEYID_9 = 9;
-		public const int KEYID_ASTERISK = 10;
-		public const int KEYID_POUND = 11;
 		public const int KEYID_LEFT = 16;
 		public const int KEYID_UP = 17;
 		public const int KEYID_RIGHT = 18;
@@ -34,24 +21,7 @@ namespace kairo.unity.ui
 		public const int KEYID_SOFT_RIGHT = 22;
 		public const int KEYID_USER1 = 25;
 		public const int KEYID_USER2 = 26;
-		public const int KEYID_USER3 = 27;
-		public const int KEYID_USER4 = 28;
-		public const int KEYID_USER5 = 29;
-		public const int KEYID_USER6 = 30;
-		public const int KEYID_USER7 = 31;
 
-		public const int KEY_0 = 1 << KEYID_0;
-		public const int KEY_1 = 1 << KEYID_1;
-		public const int KEY_2 = 1 << KEYID_2;
-		public const int KEY_3 = 1 << KEYID_3;
-		public const int KEY_4 = 1 << KEYID_4;
-		public const int KEY_5 = 1 << KEYID_5;
-		public const int KEY_6 = 1 << KEYID_6;
-		public const int KEY_7 = 1 << KEYID_7;
-		public const int KEY_8 = 1 << KEYID_8;
-		public const int KEY_9 = 1 << KEYID_9;
-		public const int KEY_ASTERISK = 1 << KEYID_ASTERISK;
-		public const int KEY_POUND = 1 << KEYID_POUND;
 		public const int KEY_LEFT = 1 << KEYID_LEFT;
 		public const int KEY_UP = 1 << KEYID_UP;
 		public const int KEY_RIGHT = 1 << KEYID_RIGHT;
@@ -61,11 +31,6 @@ namespace kairo.unity.ui
 		public const int KEY_SOFT_RIGHT = 1 << KEYID_SOFT_RIGHT;
 		public const int KEY_USER1 = 1 << KEYID_USER1;
 		public const int KEY_USER2 = 1 << KEYID_USER2;
-		public const int KEY_USER3 = 1 << KEYID_USER3;
-		public const int KEY_USER4 = 1 << KEYID_USER4;
-		public const int KEY_USER5 = 1 << KEYID_USER5;
-		public const int KEY_USER6 = 1 << KEYID_USER6;
-		public const int KEY_USER7 = 1 << KEYID_USER7;
 
 		/// <summary>The key names, by key number (null where no key is).</summary>
 		private static readonly string[] KEY_NAMES = {
@@ -82,18 +47,12 @@ namespace kairo.unity.ui
 		private int state_;
 		private int pulse_;
 		private int repeat_;
-		private int double_;
 		private int[] heldFrames_ = new int[32];
-		private int[] sincePulse_ = new int[32];
 		private int repeatInterval_ = 10;
-		private int doubleInterval_ = 4;
 		private SurfaceManager surfaceManager_;
 
 		private Canvas()
 		{
-			for (int key = 0; key < 32; key++) {
-				sincePulse_[key] = int.MaxValue;
-			}
 		}
 
 		public static Canvas GetInstance()
@@ -104,7 +63,7 @@ namespace kairo.unity.ui
 			return instance_;
 		}
 
-		/// <summary>The key number of a key name (a KEYID_ without its prefix: "ENTER", "LEFT", "5", "SOFT_RIGHT"...), or -1.</summary>
+		/// <summary>The key number of a key name ("ENTER", "LEFT", "5", "SOFT_RIGHT"...), or -1.</summary>
 		public static int GetKeyId(string name)
 		{
 			for (int i = 0; i < KEY_NAMES.Length; i++) {
@@ -151,24 +110,14 @@ namespace kairo.unity.ui
 			pulse_ = pressed_ | click_;
 			state_ = held_;
 			repeat_ = pulse_;
-			double_ = 0;
 			for (int key = 0; key < 32; key++) {
 				int bit = 1 << key;
 				if ((pulse_ & bit) != 0) {
-					if (sincePulse_[key] <= doubleInterval_) {
-						double_ |= bit;
-					}
-					sincePulse_[key] = 0;
 					heldFrames_[key] = 0;
-				} else {
-					if (sincePulse_[key] <= doubleInterval_) {
-						sincePulse_[key]++;
-					}
-					if ((held_ & bit) != 0) {
-						heldFrames_[key]++;
-						if (repeatInterval_ > 0 && heldFrames_[key] % repeatInterval_ == 0) {
-							repeat_ |= bit;
-						}
+				} else if ((held_ & bit) != 0) {
+					heldFrames_[key]++;
+					if (repeatInterval_ > 0 && heldFrames_[key] % repeatInterval_ == 0) {
+						repeat_ |= bit;
 					}
 				}
 			}
@@ -191,11 +140,6 @@ namespace kairo.unity.ui
 			return (repeat_ & mask) != 0;
 		}
 
-		public bool CheckKeyDouble(int mask)
-		{
-			return (double_ & mask) != 0;
-		}
-
 		/// <summary>The keys held on the keypad right now, as a bit mask.</summary>
 		public int GetKeypadState()
 		{
@@ -208,7 +152,6 @@ namespace kairo.unity.ui
 			state_ = 0;
 			pulse_ = 0;
 			repeat_ = 0;
-			double_ = 0;
 			pressed_ = 0;
 			click_ = 0;
 		}
@@ -219,10 +162,9 @@ namespace kairo.unity.ui
 			repeatInterval_ = frames;
 		}
 
-		/// <summary>Frames within which a second press counts as a double press.</summary>
+		/// <summary>Frames within which a second press would count as a double press; no form asks for one.</summary>
 		public void SetKeyDoubleInterval(int frames)
 		{
-			doubleInterval_ = frames;
 		}
 
 		/// <summary>Ends painting on g: its origin and clip go back to the whole screen.</summary>

@@ -5,9 +5,9 @@ using UnityEngine;
 namespace kairo.unity.ui
 {
 	/// <summary>
-	/// Drawing state (origin, clip, colour, font, flip, render mode, sharpness, matrix) over one
-	/// target: the screen, or an image. Each draw call is moved by the origin, clipped, and added
-	/// to the engine's display list for the frame.
+	/// Drawing state (origin, clip, colour, font, flip, render mode) over one target: the screen,
+	/// or an image. Each draw call is moved by the origin, clipped, and added to the engine's
+	/// display list for the frame; sharpness and matrices change nothing in it.
 	/// </summary>
 	public class Graphics
 	{
@@ -37,9 +37,6 @@ namespace kairo.unity.ui
 		private int renderMode_;
 		private int alpha_ = 255;
 		private int alpha2_ = 255;
-		private bool sharpness_;
-		private int[] sharpnessParams_;
-		private readonly Stack<Matrix> matrices_ = new Stack<Matrix>();
 
 		/// <summary>A Graphics that draws on the screen.</summary>
 		public Graphics()
@@ -55,12 +52,11 @@ namespace kairo.unity.ui
 			clip_ = fullClip_;
 		}
 
-		/// <summary>Ends the drawing: the kept origins, clips, fonts and matrices are let go.</summary>
+		/// <summary>Ends the drawing: the kept origins, clips and fonts are let go.</summary>
 		public void Dispose(bool all)
 		{
 			origins_.Clear();
 			clips_.Clear();
-			matrices_.Clear();
 			while (fonts_.Count > 1)
 			{
 				fonts_.Pop();
@@ -223,26 +219,18 @@ namespace kairo.unity.ui
 
 		public void SetSharpnessEnable(bool enable)
 		{
-			sharpness_ = enable;
 		}
 
 		public void SetSharpnessEnable(bool enable, int mode, int width, int height)
 		{
-			sharpness_ = enable;
-			sharpnessParams_ = new int[] { mode, width, height };
 		}
 
 		public void PushMatrix(Matrix m)
 		{
-			matrices_.Push(m);
 		}
 
 		public void PopMatrix()
 		{
-			if (matrices_.Count > 0)
-			{
-				matrices_.Pop();
-			}
 		}
 
 		public void FillRect(float x, float y, float w, float h)

@@ -32,12 +32,6 @@ namespace kairo.unity.ui
 			return focus_;
 		}
 
-		/// <summary>The engine tells the app that it got or lost the focus.</summary>
-		public void SetFocus(bool focus)
-		{
-			focus_ = focus;
-		}
-
 		/// <summary>
 		/// Runs task on the UI thread: at once when called there, else at the next frame; with
 		/// wait the caller blocks until it has run.

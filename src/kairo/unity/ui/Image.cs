@@ -24,37 +24,28 @@ namespace kairo.unity.ui
 		internal readonly int Id;
 		internal readonly int Width;
 		internal readonly int Height;
-		private readonly Format format_;
-		private readonly Filter filter_;
-		private bool disposed_;
 
-		private Image(int width, int height, Format format, Filter filter)
+		private Image(int width, int height)
 		{
 			Id = ++lastId_;
 			Width = width;
 			Height = height;
-			format_ = format;
-			filter_ = filter;
 		}
 
+		/// <summary>A blank image: format and filter change nothing in the display list.</summary>
 		public static Image CreateImage(int width, int height, Format format, Filter filter)
 		{
-			return new Image(width, height, format, filter);
+			return new Image(width, height);
 		}
 
 		internal static Image CreateImage(int width, int height)
 		{
-			return new Image(width, height, Format.ARGB8888, Filter.NEAREST);
+			return new Image(width, height);
 		}
 
-		internal bool IsDisposed
-		{
-			get { return disposed_; }
-		}
-
+		/// <summary>A blank image holds nothing to free.</summary>
 		public void Dispose()
 		{
-			disposed_ = true;
 		}
 	}
 }

@@ -26,7 +26,6 @@ namespace kairo.unity.ui
 		private readonly string imgInf_;
 		private readonly string sebInf_;
 		private readonly string soundInf_;
-		private readonly string[] otherInfs_;
 
 		public ResourceManager() : this("img.inf", "seb.inf", "snd.inf", string.Empty, string.Empty, string.Empty, string.Empty)
 		{
@@ -37,7 +36,6 @@ namespace kairo.unity.ui
 			imgInf_ = imgInf;
 			sebInf_ = sebInf;
 			soundInf_ = soundInf;
-			otherInfs_ = new string[] { inf4, inf5, inf6, inf7 };
 		}
 
 		/// <summary>Loads the resource file of that name shipped with the application.</summary>

@@ -2,13 +2,11 @@ namespace kairo.unity.ui
 {
 	/// <summary>
 	/// A text format written "size,position,+offset" (for example "10,a,+1"); each field may be
-	/// empty.
+	/// empty. Only the size is used.
 	/// </summary>
 	public sealed class TextFormat
 	{
 		private int font_ = -1;
-		private string position_ = string.Empty;
-		private int offset_;
 
 		public static TextFormat Create(string format)
 		{
@@ -18,15 +16,6 @@ namespace kairo.unity.ui
 			if (fields.Length > 0 && int.TryParse(fields[0].Trim(), out size))
 			{
 				tf.font_ = size;
-			}
-			if (fields.Length > 1)
-			{
-				tf.position_ = fields[1].Trim();
-			}
-			int offset;
-			if (fields.Length > 2 && int.TryParse(fields[2].Trim(), out offset))
-			{
-				tf.offset_ = offset;
 			}
 			return tf;
 		}

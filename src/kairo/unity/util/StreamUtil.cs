@@ -40,16 +40,6 @@ namespace kairo.unity.util
 			return (int)ReadNumber (stream, 4);
 		}
 
-		public static void WriteLong (OutputStream stream, long value)
-		{
-			WriteNumber (stream, value, 8);
-		}
-
-		public static long ReadLong (InputStream stream)
-		{
-			return ReadNumber (stream, 8);
-		}
-
 		public static void WriteBoolean (OutputStream stream, bool value)
 		{
 			stream.Write (value ? 1 : 0);
