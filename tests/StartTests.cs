@@ -21,7 +21,7 @@ namespace tests
 		}
 
 		[Fact]
-		public void BootShowsTheTitleAndANewGameOpensTheGameScreen()
+		public void BootRegistersTakesTheServerTimeFillsTheGaugeAndOpensTheTitle()
 		{
 			// The server's clock a day ahead of this machine's, and what the maker's service is sent.
 			string start = null;
