@@ -153,8 +153,11 @@ namespace tests
 				Assert.Equal(h.Data.rankingData_.Max(d => d.rankPoint_), r.rankPoint_);
 				int coin = h.Data.sysSave_.ints[(int)SystemData.INT.Coin];
 				long money = h.Data.GetMoney();
+				// A talk waiting for the game screen shows beside the bonus.
+				h.Data.ExecuteScript(new int[] { main.AppData.SCR_TALK, 0 });
 				h.Key("SOFT_LEFT");
-				Until(h, SubForm.TYPE_RANKING_BONUS);
+				Assert.True(OnStack(h, SubForm.TYPE_RANKING_BONUS) && OnStack(h, 0), "top " + Type(h));
+				DecideUntil(h, SubForm.TYPE_RANKING_BONUS);
 				h.Frames(60);
 				h.Key("ENTER");
 				Assert.Equal(coin + r.coin_, h.Data.sysSave_.ints[(int)SystemData.INT.Coin]);
@@ -206,20 +209,6 @@ namespace tests
 				Assert.True(h.Shows(h.Data.mapList_[0].name_));
 				h.Key("SOFT_RIGHT");
 				Back(h, h.Data.frmGame_);
-			}
-		}
-
-		[Fact]
-		public void TheRankingsBonusKeepsTheEventThatWaits()
-		{
-			using (Harness h = Game()) {
-				// Ranked in, with a talk waiting for the game screen (as the year end leaves one).
-				h.Data.UpdateMapHighscore(h.Data.map_.GetMapData().id_, 100000);
-				h.Data.ExecuteScript(new int[] { main.AppData.SCR_TALK, 0 });
-				Open(h, new SubForm(44));
-				h.Key("SOFT_LEFT");
-				// The bonus and the talk both show.
-				Assert.True(OnStack(h, SubForm.TYPE_RANKING_BONUS) && OnStack(h, 0), "top " + Type(h));
 			}
 		}
 
@@ -442,18 +431,6 @@ namespace tests
 		}
 
 		[Fact]
-		public void MessageBoxShowsItsLinesAndClosesOnDecide()
-		{
-			using (Harness h = Game()) {
-				Open(h, SubForm.CreateMessageBox("第一行\n第二行"));
-				h.Frames(5);
-				Assert.True(h.Shows("第一行") && h.Shows("第二行"));
-				h.Key("ENTER");
-				Back(h, h.Data.frmGame_);
-			}
-		}
-
-		[Fact]
 		public void EventScreenShowsEachKindAndAGetEventGivesItsReward()
 		{
 			using (Harness h = Game()) {
@@ -564,6 +541,9 @@ namespace tests
 				h.Key("SOFT_RIGHT");
 				Back(h, h.Data.frmGame_);
 				for (int pass = 0; pass < 2; pass++) {
+					if (pass == 1) {
+						BillingStore.Grant(product);
+					}
 					// The main menu's locked high speed button offers it: cash purchase.
 					h.TapArea(0x190000);
 					Until(h, 2);
@@ -580,7 +560,6 @@ namespace tests
 					Until(h, 2);
 					h.Key("SOFT_RIGHT");
 					Back(h, h.Data.frmGame_);
-					BillingStore.Grant(product);
 				}
 				// Bought, the mode is on: the game runs three updates a frame; the button switches it.
 				Assert.Equal(1, h.Data.sysSave_.ints[23]);

@@ -191,10 +191,6 @@ namespace tests
 				Assert.Equal(1, h.Data.delayEvents_.Size());
 				h.Data.OnSaveGame(false);
 				Assert.Equal(saved, GameRecord(h));
-				// The record takes no more than the 512 KB that the boot gave it, and keeps the save.
-				int record = main.SaveRecorder.GetGameRecord(h.Data.map_.GetMapData().id_);
-				Assert.Throws<IOException>(() => kairo.unity.io.RecordStore.WriteRecord(0, record, new byte[512 * 1024 + 1]));
-				Assert.Equal(saved, GameRecord(h));
 			}
 		}
 

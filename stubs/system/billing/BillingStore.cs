@@ -53,5 +53,14 @@ namespace system.billing
 		{
 			granted_.Add(productId);
 		}
+
+		/// <summary>
+		/// For tests only: a new start, with nothing granted or subscribed.
+		/// </summary>
+		public static void Clear()
+		{
+			granted_.Clear();
+			subscribed_.Clear();
+		}
 	}
 }
