@@ -578,7 +578,10 @@ namespace tests
 				data.ResearchData rd = h.Data.researchData_[0];
 				data.ChipModel chip = h.Data.chipModels_[rd.dataId_];
 				Assert.NotEqual(rd.id_, rd.dataId_);
-				game.MailManager.AddMail(h.Data.mailData_[0], 7, rd.name_, rd);
+				// Its big success mail.
+				data.MailData big = h.Data.mailData_[rd.bigSuccessMail_];
+				int coin = h.Data.sysSave_.ints[(int)data.SystemData.INT.Coin];
+				game.MailManager.AddMail(big, 7, rd.name_, rd);
 				h.TapArea(0x190004);
 				Assert.True(h.RunUntil(() => TopType(h) == SubForm.TYPE_MAIL_BOX, 2000));
 				h.Frames(1);
@@ -589,6 +592,8 @@ namespace tests
 				h.Key("SOFT_RIGHT");
 				// After the mail box's talk.
 				Assert.True(h.RunUntil(() => { if (TopType(h) == 0) h.Key("ENTER"); return TopType(h) == 3 && h.Shows(chip.name_); }, 5000), "top " + TopType(h) + ": " + string.Join("|", h.Texts()));
+				// Coins come as the mail says.
+				Assert.Equal(big.text_.Contains("金币"), h.Data.sysSave_.ints[(int)data.SystemData.INT.Coin] > coin);
 			}
 		}
 

@@ -151,6 +151,8 @@ namespace tests
 				// First place: its bonus (56) pays the prizes of the rank the score reached, and the map's car comes with a get event.
 				RankingData r = h.Data.GetRankingData(score);
 				Assert.Equal(h.Data.rankingData_.Max(d => d.rankPoint_), r.rankPoint_);
+				// The rival below it is a station by its name (the rank stands beside it).
+				Assert.True(r.name_.EndsWith("站") && h.Shows(r.name_), r.name_);
 				int coin = h.Data.sysSave_.ints[(int)SystemData.INT.Coin];
 				long money = h.Data.GetMoney();
 				h.Key("SOFT_LEFT");
@@ -658,10 +660,10 @@ namespace tests
 				using (Harness h = Game()) {
 					// The 68 rows of DebugForm.GetText, each opened afresh by a tap on it, its index moved by
 					// RIGHT (money up, dialog types 3 and 6, event message 6 with chip 126, the map select
-					// menu with its third choices); rows 61 and 62 run the new building and new train events.
+					// menu with its third choices, the mails 0 to 3); rows 61 and 62 run the new building and new train events.
 					int[] formOf = { 17, 21, 26, 58, 30, 56, 44, 1, 45, 3, 46, 0, 47, 7, 48, 5, 49, 22, 50, 23, 51, 24, 53, 33, 55, 42, 57, 43, 58, 44, 59, 1 };
 					for (int e = 0; e < 68; e++) {
-						foreach (int right in e == 10 ? new[] { 1 } : e == 44 ? new[] { 3, 6 } : e == 45 ? new[] { 6 } : e == 49 ? new[] { 2 } : new[] { 0 }) {
+						foreach (int right in e == 10 ? new[] { 1 } : e == 44 ? new[] { 3, 6 } : e == 45 ? new[] { 6 } : e == 49 ? new[] { 2 } : e == 52 ? new[] { 0, 1, 2, 3 } : new[] { 0 }) {
 							for (int i = 0; i < 10 && h.Top != h.Data.frmGame_ && h.Top != null; i++) {
 								FormManager.GetInstance().Pop();
 								h.Frames(3);
@@ -700,7 +702,16 @@ namespace tests
 								Assert.Equal(0, h.Data.map_.GetMapData().id_);
 								Assert.True(FormManager.GetInstance().GetForm(0) == h.Data.frmGame_ && !OnStack(h, debug));
 							} else if (e == 52) {
-								Assert.Equal(1, MailManager.GetAllMailsNum());
+								// The research mail opens from the mail box, and its first button runs.
+								Assert.Same(h.Data.mailData_[right], MailManager.GetMail(0).mailData_);
+								h.TapArea(0x190004);
+								Assert.True(h.RunUntil(() => Type(h) == SubForm.TYPE_MAIL_BOX, 2000), "entry 52: no mail box; top: " + h.Top);
+								h.Frames(1);
+								h.TapArea(0x20000);
+								Assert.Equal(SubForm.TYPE_MAIL, Type(h));
+								h.Frames(2);
+								h.TapArea(0x20000);
+								h.Frames(2);
 							} else if (e == 53) {
 								Assert.True(h.Shows(h.Data.characters_[4].name_));
 							} else if (e == 61 || e == 62) {

@@ -85,6 +85,8 @@ namespace game
 				MailData mailData = args.Length > 0 ? args[0] as MailData : null;
 				ResearchData researchData = args.Length > 1 ? args[1] as ResearchData : null;
 				if (mailData != null) {
+					// 研究なしで届いた研究のメール(スクリプト、デバッグメニュー)には、そのメールを送る研究を付ける。
+					researchData = researchData ?? System.Array.Find(apdat_.researchData_, r => r.successMail_ == mailData.id_ || r.bigSuccessMail_ == mailData.id_ || r.delaydMail_ == mailData.id_);
 					MailManager.AddMail(mailData, id, messageArgs, researchData);
 				}
 				text = AppData.LT(message, messageArgs);
