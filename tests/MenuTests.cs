@@ -70,19 +70,29 @@ namespace tests
 		public void MainMenuTabsNewMarksTheBalanceReportLockedEntriesAndBackToTitle()
 		{
 			using (Harness h = NewGame()) {
+				// A person in the station, a facility and the day's facility income (321万).
+				h.Data.CreateHuman(h.Data.map_, 1);
+				game.Building kiosk = h.Data.map_.Build(20, 1, 8, 12, false, 2, true, true);
+				h.Data.AddMoney(321, true);
 				// The mini menu opens the menu at that tab; a tab area switches the sub-menu.
 				OpenMenu(h, 0);
 				Assert.True(h.Shows("建设") && h.Shows("? ? ? ?"));
 				h.TapArea(0x20003);
 				h.Frames(1);
 				Assert.True(h.Shows("顾客一览") && h.Shows("决算报告"));
+				// Its station info shows what the game counts: the people in the station now, the
+				// customers' property (万), the facilities' average quality and the month's sales (万).
+				var texts = h.Texts();
+				Assert.Contains(h.Data.map_.allHumans_.Size() + "人", texts);
+				Assert.Contains(main.AppData.Comma(h.Data.TotalProperty()) + "万", texts);
+				Assert.Contains("" + kiosk.GetQuality(), texts);
+				Assert.Contains("321万", texts);
 				// A new mark counts on its tab and goes when the entry is opened.
 				h.Data.sysSave_.lngs[11] &= ~(1L << 17);
 				int marks = h.Data.GetSubMenuNewNum(3);
 				h.Data.sysSave_.lngs[11] |= 1L << 17;
 				Assert.Equal(marks + 1, h.Data.GetSubMenuNewNum(3));
 				// The balance report (41): the day's facility income, train expense and their total, then the month's.
-				h.Data.AddMoney(321, true);
 				game.BalanceRecordManager.GetInstance().AddExpense(game.BalanceRecordPeriod.Daily, game.BalanceRecordType.Train, 21);
 				h.TapArea(0xc0002);
 				Assert.True(h.RunUntil(() => TopType(h) == SubForm.TYPE_BALANCE_REPORT, 2000));

@@ -458,11 +458,10 @@ namespace tests
 		{
 			using (Harness h = Game()) {
 				// The kinds that no other test meets in play, each with what it shows: a normal event
-				// and a new customer their texts, a move its greeting, a research complete its find on
-				// the second page.
+				// and a new customer their texts, a research complete its find on the second page.
 				Character c = h.Data.characters_[1];
-				string[][] shows = { new[] { c.name_ }, new[] { c.name_ + "开始光临本站了！" }, new[] { "您好", c.name_ + "搬到站前住下了。" }, new[] { "新的设备「拉面屋」发现!" } };
-				int[] kinds = { 0, 2, 16, 17 };
+				string[][] shows = { new[] { c.name_ }, new[] { c.name_ + "开始光临本站了！" }, new[] { "新的设备「拉面屋」发现!" } };
+				int[] kinds = { 0, 2, 17 };
 				for (int k = 0; k < kinds.Length; k++) {
 					Open(h, SubForm.MakeEvent(kinds[k], c.name_, new int[] { kinds[k] == 17 ? 0 : c.id_, 0, 0 }));
 					if (kinds[k] == 17) {
@@ -491,7 +490,7 @@ namespace tests
 		}
 
 		[Fact]
-		public void PlayBringsACustomersPresentAndARemovalRequest()
+		public void PlayBringsACustomersPresentARemovalRequestAndItsMove()
 		{
 			using (Harness h = Game()) {
 				// A customer reaching level 5 (as its exits do): its present event (3), the item, then its level-up bar.
@@ -519,6 +518,25 @@ namespace tests
 				h.Key("ENTER");
 				Back(h, h.Data.frmGame_);
 				Assert.Equal(money - 100, h.Data.GetMoney());
+				// Level 50, its cap raised as the unlocks do: it moves in (16) and wears the resident icon in the customer list.
+				for (int i = 0; i < 4; i++) {
+					c.UnlockLevel();
+				}
+				c.level_ = 49;
+				c.LevelUp(true, true);
+				Until(h, 3);
+				Assert.True(h.RunUntil(() => h.Shows("您好"), 2000), "no greeting");
+				Assert.True(h.RunUntil(() => h.Shows(c.name_ + "搬到站前住下了。"), 2000), "no move");
+				DecideUntil(h, -1);
+				Assert.Equal(1, h.Data.CountResidents());
+				Menu(h, 3, 0);
+				Until(h, 20);
+				for (int i = 0; i < 8 && !h.Shows(c.name_); i++) {
+					h.Key("RIGHT");
+				}
+				lock (UnityEngine.DisplayList.Items) {
+					Assert.Contains(UnityEngine.DisplayList.Items, item => item.Kind == "image" && item.Text != null && item.Text.StartsWith("seb 114 "));
+				}
 			}
 		}
 

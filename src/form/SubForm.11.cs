@@ -287,6 +287,7 @@ namespace form
 		{
 			int index = array1_[0];
 			chara_ = apdat_.characters_[index];
+			chara_.isResidents_ = true;
 			// Starting pose and character set for the move-in scene; the update loop changes them
 			// at fixed frames.
 			value2_ = 6;

@@ -530,6 +530,15 @@ namespace form {
 				.SetListAreaHeightMax(196);
 			AddSubMenu(SUB_MENU[select_], true);
 			UpdateSoftLabel();
+			// ステージ情報: 現在利用、合計財産 (万)、品質平均、今月売上 (万)
+			value1_ = apdat_.map_.TotalCustomers();
+			value2_ = apdat_.TotalProperty();
+			int quality = 0;
+			foreach (Building facility in apdat_.map_.facilities_) {
+				quality += facility.GetQuality();
+			}
+			value3_ = quality / AppData.ClampMin(apdat_.map_.facilities_.Size(), 1);
+			longValue1_ = BalanceRecordManager.GetInstance().ComputeIncomeSubtotal(BalanceRecordPeriod.Monthly);
 		}
 
 		/** サブメニューを並べ替える。reset なら選択とスクロールを先頭に戻す */

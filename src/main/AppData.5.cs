@@ -371,7 +371,7 @@ namespace main
 		//スクリプトの命令 (1行は { 命令, 引数... })
 		/// <summary>{ 0, talk } a talk, spoken by the character that runs the script (value) if any.</summary>
 		public const int SCR_TALK = 0;
-		/// <summary>{ 1, event message } the event screen of a message.</summary>
+		/// <summary>{ 1, event message } the event screen of a message, about the character that runs the script (value) if any.</summary>
 		public const int SCR_EVENT = 1;
 		/// <summary>{ 2, sound } a sound effect.</summary>
 		public const int SCR_SE = 2;
@@ -524,7 +524,7 @@ namespace main
 				eventForms_.Add(value < 0 ? SubForm.MakeTalkForm(scr[1], arg) : SubForm.MakeTalkForm(scr[1], value, arg));
 				break;
 			case SCR_EVENT:
-				eventForms_.Add(SubForm.MakeEvent(scr[1], arg, scr));
+				eventForms_.Add(SubForm.MakeEvent(scr[1], arg, value < 0 ? scr : new int[] {value}));
 				break;
 			case SCR_SE:
 				PlaySe(scr[1]);
