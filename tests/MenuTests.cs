@@ -91,14 +91,16 @@ namespace tests
 				Assert.True(h.Shows("今日") && h.Shows("321万") && h.Shows("21万") && h.Shows("300万"));
 				h.Key("RIGHT");
 				Assert.True(h.Shows("本月") && h.Shows("321万"));
-				h.Key("SOFT_RIGHT");
+				h.TapArea(surface.GameView.V_BUTTON | kairo.unity.ui.Canvas.KEYID_SOFT_RIGHT);
 				Assert.True(h.RunUntil(() => TopType(h) == 2, 2000));
 				// A locked entry (car picture book) opens nothing; its talk waits for the game screen.
 				Assert.False(h.Data.IsMenuOpen(16));
 				h.TapArea(0xc0001);
 				h.Frames(3);
 				Assert.Equal(2, TopType(h));
-				h.Key("SOFT_RIGHT");
+				// The menu's right soft label shows; a tap on 返回 leaves it.
+				Assert.Contains("返回", h.Texts());
+				h.TapArea(surface.GameView.V_BUTTON | kairo.unity.ui.Canvas.KEYID_SOFT_RIGHT);
 				TapTo(h, 0, "这个菜单还");
 				ToGame(h);
 				// Back to title.
@@ -419,8 +421,15 @@ namespace tests
 		{
 			using (Harness h = NewGame()) {
 				ToResearchMenu(h);
+				// LV提升 opens the researcher level up (33); a tap on 返回 leaves it before any level-up.
+				h.TapArea(0x20003);
+				h.TapArea(0x20003);
+				Assert.Equal(SubForm.TYPE_RESEARCHER_LEVEL_UP, TopType(h));
+				h.TapArea(surface.GameView.V_BUTTON | kairo.unity.ui.Canvas.KEYID_SOFT_RIGHT);
+				Assert.Equal(SubForm.TYPE_RESEARCH_MENU, TopType(h));
 				// Train develop (34): the express, its confirm (35), paid in money, and the research runs.
 				data.ResearchData rd = h.Data.researchData_[2];
+				h.TapArea(0x20000);
 				h.TapArea(0x20000);
 				Assert.Equal(34, TopType(h));
 				h.Frames(1);

@@ -173,7 +173,7 @@ namespace tests
 		}
 
 		[Fact]
-		public void TheRankingIsLeftByATapOnItsBar()
+		public void TheRankingIsLeftByATapOnItsBonusLabel()
 		{
 			using (Harness h = Game()) {
 				Open(h, new SubForm(44));

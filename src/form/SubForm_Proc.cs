@@ -146,8 +146,6 @@ public partial class SubForm : MyFormBase {
 		                    x, y,
 		                    apdat_.resCom_.seb[DLGID_TRAIN_SET_CONFIRM], 0,
 		                    view_.GetGameWidth(), 25);
-		// The bar is the touch area of the left soft label (奖励): a tap clicks that key.
-		surface.GameView.AddTouch(g, 5, x, y, view_.GetGameWidth(), 25, V_BUTTON | Canvas.KEYID_SOFT_LEFT);
 
 		g.PushFont(10);
 		g.SetColor(AppData.ColorYellow);

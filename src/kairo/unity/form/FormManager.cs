@@ -12,6 +12,13 @@ namespace kairo.unity.form
 	/// </summary>
 	public class FormManager
 	{
+		// A soft label's box at a bottom corner of the view, clear of what the screens draw
+		// lowest (the game screen's building info: its buttons end 13 pixels above the bottom,
+		// its text starts 39 pixels from the left).
+		private const int SOFT_LABEL_WIDTH = 36;
+		private const int SOFT_LABEL_HEIGHT = 12;
+		private const int SOFT_LABEL_FONT = 10;
+
 		private static FormManager instance_;
 		private List<FormBase> forms_ = new List<FormBase>();
 		private List<FormBase> tmpStack_ = new List<FormBase>();
@@ -205,7 +212,7 @@ namespace kairo.unity.form
 			}
 		}
 
-		/// <summary>Draws every form, the bottom one first, and the touch effects over them.</summary>
+		/// <summary>Draws every form, the bottom one first, the top form's soft labels and the touch effects over them.</summary>
 		public void Draw(Graphics g)
 		{
 			graphics_ = g;
@@ -229,6 +236,35 @@ namespace kairo.unity.form
 				}
 			}
 			g.SetOrigin(0, 0);
+			DrawSoftLabels(g);
+		}
+
+		/// <summary>
+		/// The top form's left and right soft labels, when not empty, at the bottom corners of the
+		/// view; a tap on one presses its soft key.
+		/// </summary>
+		private void DrawSoftLabels(Graphics g)
+		{
+			FormBase top = GetTopForm();
+			if (top == null || SurfaceManager.view_ == null) {
+				return;
+			}
+			string[] labels = { top.GetLeftSoftLabel(), top.GetRightSoftLabel() };
+			int[] keyIds = { Canvas.KEYID_SOFT_LEFT, Canvas.KEYID_SOFT_RIGHT };
+			int y = SurfaceManager.view_.GetGameHeight() - SOFT_LABEL_HEIGHT;
+			for (int i = 0; i < labels.Length; i++) {
+				if (string.IsNullOrEmpty(labels[i])) {
+					continue;
+				}
+				int x = i * (SurfaceManager.view_.GetGameWidth() - SOFT_LABEL_WIDTH);
+				g.SetColor(Graphics.GetColorOfRGB(0, 0, 0, 160));
+				g.FillRect(x, y, SOFT_LABEL_WIDTH, SOFT_LABEL_HEIGHT);
+				g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
+				g.PushFont(SOFT_LABEL_FONT);
+				g.DrawString(labels[i], x + SOFT_LABEL_WIDTH / 2, y + 1, Graphics.HCENTER);
+				g.PopFont();
+				GameView.AddTouch(g, 5, x, y, SOFT_LABEL_WIDTH, SOFT_LABEL_HEIGHT, GameView.V_BUTTON | keyIds[i]);
+			}
 		}
 
 		/// <summary>
