@@ -51,7 +51,7 @@ namespace tests
 			// What a new process would not have: the forms and cameras of an earlier start.
 			FormManager.GetInstance().RemoveAllForms();
 			DisplayList.Clear();
-			system.billing.BillingStore.Clear();
+			system.billing.BillingStore.Reset();
 			// One AppData a process, as in the game (its classes keep it in static fields): made fresh in place.
 			main.AppData data = main.AppData.GetInstance();
 			if (data != null) {

@@ -55,9 +55,9 @@ namespace system.billing
 		}
 
 		/// <summary>
-		/// For tests only: a new start, with nothing granted or subscribed.
+		/// For tests only: forgets all grants and subscriptions.
 		/// </summary>
-		public static void Clear()
+		public static void Reset()
 		{
 			granted_.Clear();
 			subscribed_.Clear();
