@@ -99,7 +99,8 @@ namespace tests
 				Assert.Equal(marks, h.Data.GetSubMenuNewNum(3));
 				h.Frames(1);
 				Assert.True(h.Shows("今日") && h.Shows("321万") && h.Shows("21万") && h.Shows("300万"));
-				h.Key("RIGHT");
+				h.TapArea(surface.GameView.V_BUTTON | kairo.unity.ui.Canvas.KEYID_RIGHT);
+				h.Frames(1);
 				Assert.True(h.Shows("本月") && h.Shows("321万"));
 				h.TapArea(surface.GameView.V_BUTTON | kairo.unity.ui.Canvas.KEYID_SOFT_RIGHT);
 				Assert.True(h.RunUntil(() => TopType(h) == 2, 2000));
@@ -435,6 +436,9 @@ namespace tests
 				h.TapArea(0x20003);
 				h.TapArea(0x20003);
 				Assert.Equal(SubForm.TYPE_RESEARCHER_LEVEL_UP, TopType(h));
+				// With items in stock the researcher asks for one.
+				h.Frames(8);
+				Assert.True(h.Shows("用道具能提升我的等级") || h.Shows("请选择要用的道具吧"));
 				h.TapArea(surface.GameView.V_BUTTON | kairo.unity.ui.Canvas.KEYID_SOFT_RIGHT);
 				Assert.Equal(SubForm.TYPE_RESEARCH_MENU, TopType(h));
 				// Train develop (34): the express, its confirm (35), paid in money, and the research runs.

@@ -147,6 +147,8 @@ namespace tests
 				Assert.True(h.Shows("合计财产"));
 				h.Key("ENTER");
 				Until(h, 44);
+				// Its bar names the player's own station, though the map select named the other maps.
+				Assert.Equal(h.Data.GetCurrentStationName(), h.Data.save_.strs[main.AppData.SAVES_NAME]);
 				Assert.True(h.Shows(h.Data.save_.strs[main.AppData.SAVES_NAME]));
 				// First place: its bonus (56) pays the prizes of the rank the score reached, and the map's car comes with a get event.
 				RankingData r = h.Data.GetRankingData(score);
@@ -182,6 +184,8 @@ namespace tests
 		{
 			using (Harness h = Game()) {
 				Open(h, new SubForm(44));
+				// Its only label is 奖励: 返回 would do nothing here.
+				Assert.False(h.Shows("返回"));
 				h.TapArea(surface.GameView.V_BUTTON | Canvas.KEYID_SOFT_LEFT);
 				Back(h, h.Data.frmGame_);
 			}
@@ -657,10 +661,11 @@ namespace tests
 				using (Harness h = Game()) {
 					// The 68 rows of DebugForm.GetText, each opened afresh by a tap on it, its index moved by
 					// RIGHT (money up, dialog types 3 and 6, event message 6 with chip 126, the map select
-					// menu with its third choices, the mails 0 to 3); rows 61 and 62 run the new building and new train events.
+					// menu with its third choices, the mails 0 to 3); rows 61 and 62 run the new building and new train events,
+					// and row 61 at a null entry (15) runs nothing.
 					int[] formOf = { 17, 21, 26, 58, 30, 56, 44, 1, 45, 3, 46, 0, 47, 7, 48, 5, 49, 22, 50, 23, 51, 24, 53, 33, 55, 42, 57, 43, 58, 44, 59, 1 };
 					for (int e = 0; e < 68; e++) {
-						foreach (int right in e == 10 ? new[] { 1 } : e == 44 ? new[] { 3, 6 } : e == 45 ? new[] { 6 } : e == 49 ? new[] { 2 } : e == 52 ? new[] { 0, 1, 2, 3 } : new[] { 0 }) {
+						foreach (int right in e == 10 ? new[] { 1 } : e == 44 ? new[] { 3, 6 } : e == 45 ? new[] { 6 } : e == 49 ? new[] { 2 } : e == 52 ? new[] { 0, 1, 2, 3 } : e == 61 ? new[] { 0, 15 } : new[] { 0 }) {
 							for (int i = 0; i < 10 && h.Top != h.Data.frmGame_ && h.Top != null; i++) {
 								FormManager.GetInstance().Pop();
 								h.Frames(3);
@@ -711,6 +716,9 @@ namespace tests
 								h.Frames(2);
 							} else if (e == 53) {
 								Assert.True(h.Shows(h.Data.characters_[4].name_));
+							} else if (e == 61 && right > 0) {
+								Assert.Null(h.Data.chipModels_[right]);
+								Assert.True(h.Top is DebugForm);
 							} else if (e == 61 || e == 62) {
 								// Its event, once the menu is closed.
 								string name = e == 61 ? h.Data.chipModels_[0].name_ : h.Data.carModels_[0].name_;

@@ -614,6 +614,10 @@ namespace main
 			case SCR_CHIP:
 				{
 					ChipModel chipModel = chipModels_[scr[1]];
+					if (chipModel == null)
+					{
+						break;
+					}
 					int msg = chipModel.state_ == 1 ? EventMessage.EVENT_MSG_ADD_BUILDING : EventMessage.EVENT_MSG_NEW_BUILDING;
 					chipModel.ChangeState(1);
 					chipModel.AddBuildStock(1);

@@ -965,7 +965,7 @@ namespace main
 			{
 				return;
 			}
-			if(save_ != null)
+			if(save_ != null && mapDataId == currentSaveSlot_)
 			{
 				save_.strs[SAVES_NAME] = name;
 			}

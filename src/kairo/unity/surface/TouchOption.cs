@@ -9,8 +9,8 @@ namespace kairo.unity.surface
 		/// <summary>Anchors that screens use when they place their own touch areas.</summary>
 		public static class AnchorType
 		{
-			public const int FORM_CENTER = 1;
-			public const int FULL_HEIGHT = 2;
+			public const int FORM_CENTER = 16;
+			public const int FULL_HEIGHT = 32;
 		}
 
 		/// <summary>
