@@ -74,10 +74,10 @@ namespace tests
 				h.Data.CreateHuman(h.Data.map_, 1);
 				game.Building kiosk = h.Data.map_.Build(20, 1, 8, 12, false, 2, true, true);
 				h.Data.AddMoney(321, true);
-				// The mini menu opens the menu at that tab; a tab area switches the sub-menu.
+				// The mini menu opens the menu at that tab; a tap on a tab's name (其他) switches the sub-menu.
 				OpenMenu(h, 0);
 				Assert.True(h.Shows("建设") && h.Shows("? ? ? ?"));
-				h.TapArea(0x20003);
+				h.Tap(30, 204);
 				h.Frames(1);
 				Assert.True(h.Shows("顾客一览") && h.Shows("决算报告"));
 				// Its station info shows what the game counts: the people in the station now, the
@@ -116,7 +116,7 @@ namespace tests
 				ToGame(h);
 				// Back to title.
 				OpenMenu(h, 3);
-				Drag(h, 20, 120, 20);
+				Drag(h, 130, 120, 20);
 				h.TapArea(0xc0006);
 				Assert.True(h.RunUntil(() => h.Top is TitleForm), "no title; top " + h.Top);
 			}
@@ -432,13 +432,36 @@ namespace tests
 		{
 			using (Harness h = NewGame()) {
 				ToResearchMenu(h);
-				// LV提升 opens the researcher level up (33); a tap on 返回 leaves it before any level-up.
+				// LV提升 opens the researcher level up (33).
 				h.TapArea(0x20003);
 				h.TapArea(0x20003);
 				Assert.Equal(SubForm.TYPE_RESEARCHER_LEVEL_UP, TopType(h));
 				// With items in stock the researcher asks for one.
 				h.Frames(8);
 				Assert.True(h.Shows("用道具能提升我的等级") || h.Shows("请选择要用的道具吧"));
+				// Six drinks in two uses, the exp that Lv 2 needs, lift the researcher one level.
+				game.Researcher lr = game.ResearchManager.GetInstance().GetResearcher(0);
+				data.ItemData drink = h.Data.itemData_[7];
+				Assert.Equal(lr.GetLevelExp(), 6 * drink.exp_);
+				drink.AddStock(6);
+				int row = System.Array.IndexOf(h.Data.MakeItemList(false).ToArray(), drink);
+				int decide = surface.GameView.V_BUTTON | kairo.unity.ui.Canvas.KEYID_USER1;
+				foreach (int n in new[] { 5, 1 }) {
+					Assert.True(h.RunUntil(() => h.Areas().Exists(a => a.value == 0x20000), 3000));
+					h.TapArea(0x20000);
+					// The first tap picks the drinks' row, each next one puts a drink in a slot.
+					for (int k = 0; k <= n; k++) {
+						h.TapArea(0xc0000 | row);
+					}
+					h.TapArea(decide);
+					h.TapArea(decide);
+				}
+				Assert.True(h.RunUntil(() => h.Shows("我会更加努力的"), 3000));
+				Assert.Equal(2, lr.GetLevel());
+				h.Frames(12);
+				h.TapArea(decide);
+				Assert.True(h.RunUntil(() => h.Areas().Exists(a => a.value == 0x20000), 3000));
+				// A tap on 返回 leaves it.
 				h.TapArea(surface.GameView.V_BUTTON | kairo.unity.ui.Canvas.KEYID_SOFT_RIGHT);
 				Assert.Equal(SubForm.TYPE_RESEARCH_MENU, TopType(h));
 				// Train develop (34): the express, its confirm (35), paid in money, and the research runs.

@@ -68,14 +68,24 @@ namespace tests
 		/// <summary>Drags the main menu's entry list up by dy.</summary>
 		static void DragList(Harness h, int dy)
 		{
-			surface.SurfaceManager.view_.TouchDown(20, 130);
+			surface.SurfaceManager.view_.TouchDown(130, 130);
 			h.Frames(1);
 			for (int i = 1; i <= 4; i++) {
-				surface.SurfaceManager.view_.TouchMove(20, 130 - dy * i / 4);
+				surface.SurfaceManager.view_.TouchMove(130, 130 - dy * i / 4);
 				h.Frames(1);
 			}
-			surface.SurfaceManager.view_.TouchUp(20, 130 - dy);
+			surface.SurfaceManager.view_.TouchUp(130, 130 - dy);
 			h.Frames(20);
+		}
+
+		/// <summary>The texts drawn after this label in its row (a report's figure, then its points).</summary>
+		static string[] Row(string label)
+		{
+			lock (UnityEngine.DisplayList.Items) {
+				var items = UnityEngine.DisplayList.Items.Where(i => i.Kind == "text").ToList();
+				int at = items.FindIndex(i => i.Text == label);
+				return items.Skip(at + 1).Where(i => Math.Abs(i.Y - items[at].Y) < 8).Select(i => i.Text).ToArray();
+			}
 		}
 
 		/// <summary>Points, money, coins (the currencies 0, 1, 2).</summary>
@@ -125,6 +135,16 @@ namespace tests
 		public void TheYearEndShowsTheYearlyReportTheRankingItsBonusAndANewMap()
 		{
 			using (Harness h = Game()) {
+				// Passengers served by an open kiosk are satisfied, and the year counts it.
+				TimeAndSaveTests.SetRoute(h);
+				h.Data.map_.Build(20, 1, 8, 12, false, 2, true, true);
+				int satisfied = (int)SaveData.INT.SatisfactionYear;
+				Assert.True(h.RunUntil(() => {
+					if (Type(h) != -1) {
+						h.Key("ENTER");
+					}
+					return h.Data.save_.ints[satisfied] > 0;
+				}, 60000), "nobody satisfied");
 				// The year's income puts the station first.
 				h.Data.AddMoney(50000, true);
 				int year = h.Data.GetYear();
@@ -142,8 +162,12 @@ namespace tests
 				h.Key("ENTER");
 				Until(h, 43);
 				int score = h.Data.GetHighScore();
+				// The report shows the year's satisfaction and users; the passengers came and were satisfied.
+				int satisfaction = int.Parse(Row("合计满足")[0].Replace(",", ""));
+				int users = int.Parse(Row("站利用")[0].Replace(",", "").TrimEnd('人'));
+				Assert.True(satisfaction > 0 && users > 0, "satisfaction " + satisfaction + ", users " + users);
 				// The score: the profit, 1 point a 10 users, a person, 100 satisfaction, 100 of assets, at least 1 each.
-				Assert.Equal(50000 + 1 + 1 + 1 + Math.Max(h.Data.TotalProperty() / 100, 1), score);
+				Assert.Equal(50000 + Math.Max(users / 10, 1) + 1 + Math.Max(satisfaction / 100, 1) + Math.Max(h.Data.TotalProperty() / 100, 1), score);
 				Assert.True(h.Shows("合计财产"));
 				h.Key("ENTER");
 				Until(h, 44);

@@ -19,6 +19,7 @@ namespace data
       PopulationMonth = 20,  // 今月の人口増加
       TownLv = 22,         // 街レベル
       CustomerMonth = 26,  // 今月の駅利用(降車)人数
+      SatisfactionYear = 28, // 今年の合計満足
       RideNum = 30,        // 電車の最大乗車人数
       PassengerNum = 31,   // 駅の最大同時利用人数
       FoundCharaNum = 32,  // 発見した客の人数

@@ -219,7 +219,7 @@ namespace form
 									{
 										this.@frame2_ = 0;
 									}
-									if (this.@frame_ > 20 && this.@frame2_ == -1)
+									if (this.@frame_ > 30 && this.@frame2_ == -1)
 									{
 										this.@frame_ = 0;
 										if (this.@researcher_.GetLevel() > this.@value4_)

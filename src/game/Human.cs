@@ -162,6 +162,7 @@ namespace game
 			}
 			value = value * GetCharacter().satisfactionRate_ / 100;
 			satisfaction_ = main.AppData.ClampMax(satisfaction_ + value, 100);
+			apdat_.save_.ints[(int)SaveData.INT.SatisfactionYear] += value;
 			int toExp = GetCharacter().GetSatisfactionToExp();
 			satisfied_ = satisfaction_ >= (toExp > 0 ? toExp : 100);
 			satisfactionAddBuffer_.Add(value);
