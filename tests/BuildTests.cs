@@ -324,6 +324,8 @@ namespace tests
 				Assert.Equal(GameForm.STATE_PLATFORM, Game(h).state_);
 				h.Key("ENTER");
 				h.Frames(3);
+				// The dialog asks for the floor's cost with the platform's, as it is paid.
+				Assert.True(h.Shows("费用 " + main.AppData.Comma(map.GetAddAreaCost() + map.GetAddFloorCost()) + "万"));
 				h.Key("ENTER");
 				h.Frames(3);
 				// The floor opens, the mail goes, and the camera shows the new floor with its talk.

@@ -448,9 +448,14 @@ namespace tests
 					h.Key("0");
 					Assert.True(h.RunUntil(() => h.Top is DebugForm, 3000), "no debug menu; top: " + h.Top);
 					Assert.False(h.Data.mapList_.All(m => m.IsOpen()));
-					// The row "全发现 地图", then 決定.
+					// UP on the first row goes to the last, DOWN back; the row "全发现 地图" by UP and DOWN, then 決定.
+					h.Key("UP");
+					Assert.True(h.Shows("人捕捉"));
+					h.Key("DOWN");
 					h.TapArea(0x20009);
 					h.Frames(2);
+					h.Key("UP");
+					h.Key("DOWN");
 					h.TapArea(Canvas.KEY_ENTER);
 					h.Frames(2);
 					Assert.True(h.Data.mapList_.All(m => m.IsOpen()));

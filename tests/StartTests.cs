@@ -83,6 +83,8 @@ namespace tests
 				string name;
 				using (Harness h = new Harness(saveDir: saveDir)) {
 					h.ToNewGame();
+					// Ads are off on the first start alone.
+					Assert.False(kairo.common.cfg.Config.ADMOB_ENABLE);
 					h.Tap(120, 160);
 					Assert.True(h.RunUntil(() => OnGameScreen(h)));
 					h.Frames(60);
@@ -101,8 +103,11 @@ namespace tests
 					money = h.Data.save_.lngs[main.AppData.SAVEL_MONEY];
 					name = h.Data.save_.strs[main.AppData.SAVES_NAME];
 				}
+				// A new process.
+				kairo.common.cfg.Config.ADMOB_ENABLE = true;
 				using (Harness h = new Harness(saveDir: saveDir)) {
 					BootToTitle(h);
+					Assert.True(kairo.common.cfg.Config.ADMOB_ENABLE);
 					Assert.True(h.Shows("继续游戏"));
 					h.TapArea(0x00020001);
 					Assert.True(h.RunUntil(() => OnGameScreen(h)), "no game screen; top: " + h.Top);

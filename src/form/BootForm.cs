@@ -94,7 +94,7 @@ namespace form
 	{
 		base.Init();
 
-		bool initApp = true;
+		bool initApp = false;
 		if (!apdat_.LoadSystem())
 		{
 			initApp = true;
@@ -323,7 +323,7 @@ namespace form
 		}
 		else
 		{
-			// This is the gauge percentage. For example, 11 of 33 gives 33.
+			// This is the gauge percentage. For example, 17 of 34 gives 50.
 			data = loadCnt_ * 100 / loadMax_;
 		}
 
@@ -396,7 +396,7 @@ namespace form
 	{
 		long startTimeMs;
 
-		loadMax_ = 33;
+		loadMax_ = 34;
 		loadCnt_ = 0;
 
 		// 画像リソースをロード
@@ -615,19 +615,24 @@ namespace form
 						if (apdat_.hideChip_ == -1) {
 							apdat_.hideChip_ = 0;
 							Log.Println("[BootForm.Load] 未開拓床チップが見つかりません。");
-						} else if (apdat_.wildChip_ == -1) {
+						}
+						if (apdat_.wildChip_ == -1) {
 							apdat_.wildChip_ = 0;
 							Log.Println("[BootForm.Load] 未開拓チップが見つかりません。");
-						} else if (apdat_.expandableChip_ == -1) {
+						}
+						if (apdat_.expandableChip_ == -1) {
 							apdat_.expandableChip_ = 0;
 							Log.Println("[BootForm.Load] 拡張可能チップが見つかりません。");
-						} else if (apdat_.floorChip_ == -1) {
+						}
+						if (apdat_.floorChip_ == -1) {
 							apdat_.floorChip_ = 0;
 							Log.Println("[BootForm.Load] 床チップが見つかりません。");
-						} else if (apdat_.atriumChip_ == -1) {
+						}
+						if (apdat_.atriumChip_ == -1) {
 							apdat_.atriumChip_ = 0;
 							Log.Println("[BootForm.Load] 吹き抜けチップが見つかりません。");
-						} else if (apdat_.destructChip_ == -1) {
+						}
+						if (apdat_.destructChip_ == -1) {
 							apdat_.destructChip_ = 0;
 							Log.Println("[BootForm.Load] 撤去チップが見つかりません。");
 						}

@@ -143,9 +143,8 @@ namespace form {
 
 			if(state_ == STATE_MAIN) {
 				int i = 0;
-				// Each branch compares select_ with the post-incremented i. After the whole chain
-				// runs, i equals the number of rows, and the selection and scroll code below
-				// depends on that count.
+				// Each branch compares select_ with the post-incremented i. The chain stops at the
+				// selected row, so the selection and scroll code below takes the row count anew.
 				if(select_ == i++) {
 					if(canvas_.CheckKeyPulse(KEY.ENTER)) {
 						// 芯片 lv max.
@@ -1084,11 +1083,12 @@ namespace form {
 		}
 
 		/// <summary>
-		/// Changing screens always resets the cursor to the first row. scrollValue_ is kept.
+		/// Changing screens always resets the cursor to the first row, and the window to the top.
 		/// </summary>
 		private void ChangeState(int state) {
 			state_ = state;
 			select_ = 0;
+			scrollValue_ = 0;
 		}
 		
 		public override int GetTouchValue(int type, int index) {

@@ -133,12 +133,12 @@ namespace form
 					}
 				}
 
-				// Only state 1 pays for and uses up stock. In other states the build comes from
-				// placement, and map.Build is told so through isBuildFromStock.
-				bool isBuildFromStock = true;
+				// Only state 1 pays for and uses up stock, and map.Build is told so through
+				// isBuildFromStock. In other states the build comes from placement.
+				bool isBuildFromStock = false;
 				if (state_ == 1)
 				{
-					isBuildFromStock = false;
+					isBuildFromStock = true;
 					if (model.GetBuildStock() == 0)
 					{
 						PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, LT("<0>并未持有", model.name_), false, string.Empty, new object[0]);
@@ -324,7 +324,7 @@ namespace form
 				// The building data is copied onto the target before the source chip is destroyed,
 				// and the selection is cleared afterwards.
 				selectedMapChip_.building_.Copy(sel.building_);
-				selectedMapChip_.UpdateAroundBonusParam();
+				sel.UpdateAroundBonusParam();
 				Destruct(selectedMapChip_);
 				selectedMapChip_ = null;
 			}

@@ -419,12 +419,11 @@ namespace form
 							global::game.MapChip neighbor3 = map.GetNeighborChip(chip, 3);
 							// A side gets a fence when the neighbour is missing, or when it is
 							// neither flag-32 nor type 7. Fence frames 4 and 6 are corner pieces,
-							// used when the next side round has no flag-32 tile either. neighbor1
-							// and neighbor3 are read without a null check there.
+							// used when the next side round has no flag-32 tile either.
 							if (neighbor0 == null || (!neighbor0.GetModel(false).Check(32) && neighbor0.GetModelType(false) != 7))
 							{
 								int fenceFrame = 0;
-								if (!neighbor1.GetModel(false).Check(32))
+								if (neighbor1 == null || !neighbor1.GetModel(false).Check(32))
 								{
 									fenceFrame = 4;
 								}
@@ -447,7 +446,7 @@ namespace form
 									parentDepth = chip.GetParent().depth_;
 								}
 								int fenceFrame = 2;
-								if (!neighbor3.GetModel(false).Check(32))
+								if (neighbor3 == null || !neighbor3.GetModel(false).Check(32))
 								{
 									fenceFrame = 6;
 								}

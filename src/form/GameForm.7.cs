@@ -837,7 +837,7 @@ namespace form
                 this.fpsAve_[this.fpsAveFocus_] = this.skipFps_;
                 this.fpsAveFocus_ = (this.fpsAveFocus_ + 1) % this.fpsAve_.Length;
 
-                this.aveFps_ = 1;
+                this.aveFps_ = 0;
                 int dataN = 0;
                 for (int i = 0; i < this.fpsAve_.Length; i++)
                 {

@@ -232,7 +232,11 @@ public partial class GameForm : MyFormBase
 		if (this.blur_ == null)
 		{
 			global::UnityEngine.Camera camera = GameForm.offscreen_.gameObject.GetComponent<global::UnityEngine.Camera>();
-			this.blur_ = camera.gameObject.AddComponent<Blur>();
+			this.blur_ = camera.gameObject.GetComponent<Blur>();
+			if (this.blur_ == null)
+			{
+				this.blur_ = camera.gameObject.AddComponent<Blur>();
+			}
 			this.blur_.blurShader = global::UnityEngine.Shader.Find("Hidden/BlurEffectConeTap");
 			this.blur_.blurSpread = 1f;
 			this.blur_.iterations = 1;
@@ -740,7 +744,7 @@ public partial class GameForm : MyFormBase
 				Map map = this.apdat_.maps_[0];
 				this.dialog_ = SubForm.MakeDialog(MyFormBase.LT("家具追加费用\n费用 <0>万", new object[]
 				{
-					MyFormBase.Comma(map.GetAddAreaCost())
+					MyFormBase.Comma(map.GetAddAreaCost() + (this.platformAddFloor_ ? map.GetAddFloorCost() : 0))
 				}), "決定", 0, "确认");
 				this.dialog_.dialogId_ = 96;
 				base.Push(this.dialog_);

@@ -626,7 +626,7 @@ namespace form
 					GameView.AddTouch(g, 3, x, y, w, h, command[1], TouchOption.Create().Margin (20, 20, 10, 10));
 				}
 			} else if (command[0] == 12) {
-				GameView.AddTouch(g, command[0], x, y, w, h, command[1], touchCommand[2] == Lib.YES ? TouchOption.Create(0x10) : null);
+				GameView.AddTouch(g, command[0], x, y, w, h, command[1], command[2] == Lib.YES ? TouchOption.Create(0x10) : null);
 			} else if (command[0] == 0x22) {
 				GameView.AddTouch(g, command[0], x, y, w, h, command[1]);
 			} else if (command[0] == 0x24) {

@@ -801,7 +801,7 @@ namespace form
                 }
                 else if (select_ == 1)
                 {
-                    dialog_ = MakeDialog(LT("扩建需要\n费用 <0>万", Comma(map.GetAddAreaCost())), "決定", 0, "确认");
+                    dialog_ = MakeDialog(LT("扩建需要\n费用 <0>万", Comma(map.GetAddAreaCost() + (bool1_ ? map.GetAddFloorCost() : 0))), "決定", 0, "确认");
                     return Push(dialog_);
                 }
             }
