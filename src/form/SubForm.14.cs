@@ -236,10 +236,10 @@ namespace form {
 			int sh = view_.GetGameHeight() + 32;
 			offscreen_ = Image.CreateImage(sw, sh, Image.Format.IMG_RGBA_8888, unchecked((Image.Filter)(-1)));
 			Offscreen.Render(offscreen_, delegate(Graphics g, Offscreen offscreen) {
-				// One more tile than the size divided by 33 covers the width; for a width of 512
-				// that is 16 tiles of 32 px, reaching exactly 512.
-				int u1 = sw / 33 + 1;
-				int v1 = sh / 33 + 1;
+				// One more tile than the size divided by 32 covers the width; for a width of 592
+				// that is 19 tiles of 32 px, reaching 608.
+				int u1 = sw / 32 + 1;
+				int v1 = sh / 32 + 1;
 				for (int v2 = 0; v2 < v1; v2++) {
 					for (int u2 = 0; u2 < u1; u2++) {
 						apdat_.resCom_.DrawSeb(g, u2 * 32, v2 * 32, 94);

@@ -444,7 +444,7 @@ namespace form
 			TextLayout.Draw (g, str, x, y + 4, w, h - 8, color, 2, 34);
 
 			if (touchId != 0) {
-				GameView.AddTouch (g, touchId, x, y, w, 24, touchValue, touchOption);
+				GameView.AddTouch (g, touchId, x, y, w, h, touchValue, touchOption);
 			}
 		}
 

@@ -256,7 +256,7 @@ namespace form{
 				apdat_.frmGame_.blur_.enabled = true;
 			}
 		}
-		else{
+		else if (apdat_.frmGame_.blur_ != null){
 			apdat_.frmGame_.blur_.enabled = false;
 		}
 
@@ -483,6 +483,7 @@ namespace form{
 		view_.BeginWindow(g); //移动在菜单画面
 		// The main menu is drawn only while it is the top form.
 		if (type_ == 2 && !apdat_.IsTopForm(this) ){
+			view_.EndWindow();
 			return; //笨拙的对处理。管菜单画面的下方放置事件画面的情况与第2层的情况不能描绘
 		}
 		
