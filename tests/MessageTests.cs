@@ -533,6 +533,9 @@ namespace tests
 				c.LevelUp(true, true);
 				Until(h, 3);
 				Assert.True(h.RunUntil(() => h.Shows("您好"), 2000), "no greeting");
+				// The greeting's bubble goes before the move is told.
+				Assert.True(h.RunUntil(() => !h.Shows("您好"), 2000), "greeting stays");
+				Assert.False(h.Shows("移居了!"));
 				Assert.True(h.RunUntil(() => h.Shows(c.name_ + "搬到站前住下了。"), 2000), "no move");
 				DecideUntil(h, -1);
 				Assert.Equal(1, h.Data.CountResidents());

@@ -325,7 +325,7 @@ namespace form
 				{
 					text_ = "您好";
 				}
-				else if(frame_ >= TYPE_TRAIN_DEVELOP_CONFIRM && frame_ <= 40)
+				else if(frame_ >= TYPE_TRAIN_DEVELOP_CONFIRM && frame_ < 40)
 				{
 					value4_ = 0;
 				}
