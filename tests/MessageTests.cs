@@ -299,6 +299,21 @@ namespace tests
 				h.Frames(80);
 				h.Key("ENTER");
 				Assert.True(h.RunUntil(() => Type(h) != 59, 5000));
+				// Two chosen that the money pays each alone but not together: nothing is paid.
+				SeasonEventData other = h.Data.seasonEventData_.First(e => e != ev && e.costType_ == ev.costType_);
+				other.month_ = ev.month_;
+				other.state_ = Math.Max(other.state_, 1);
+				SeasonEventManager manager = SeasonEventManager.GetInstance();
+				h.Data.save_.lngs[main.AppData.SAVEL_MONEY] = Math.Max(manager.GetCost(ev), manager.GetCost(other));
+				purse = Purse(h);
+				Open(h, new SubForm(58));
+				Assert.True(h.Shows(ev.name_) && h.Shows(other.name_));
+				h.Key("ENTER");
+				h.TapArea(0x20001);
+				h.Frames(2);
+				h.Key("ENTER");
+				h.TapArea(surface.GameView.V_BUTTON | Canvas.KEYID_USER2);
+				Assert.Equal(purse, Purse(h));
 			}
 		}
 

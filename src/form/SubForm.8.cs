@@ -808,12 +808,14 @@ namespace form
 				SeasonEventManager manager = SeasonEventManager.GetInstance();
 
 				// 全部が買えるかチェック
+				long[] costs = new long[3];
 				for ( int i = 0; i < array1_.Length; i++ )
 				{
 					if ( array1_[i] == 0 )
 					{
 						SeasonEventData eventData = ary1_.ElementAt( i ) as SeasonEventData;
-						if ( apdat_.CheckCost( manager.GetCost(eventData), eventData.costType_ ) == false )
+						costs[eventData.costType_] += manager.GetCost(eventData);
+						if ( apdat_.CheckCost( costs[eventData.costType_], eventData.costType_ ) == false )
 						{
 							apdat_.ExecNotEnoughEvent( eventData.costType_ );
 							return true;
