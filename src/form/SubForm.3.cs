@@ -756,8 +756,8 @@ namespace form
 							apdat_.resCom_.DrawSebAnchor(g, cx + 111 - num2Width - 3, cy - 1, 34, 4);
 						}
 					}
+					g.PopFont();
 				}
-				g.PopFont();
 
 				x = 4;
 				y = 115;

@@ -379,11 +379,11 @@ namespace form
 				{
 					int iconX = x + 19;
 					int iconY = y + 63 * 2;
+					g.PushFont(10);
+					g.ClipRect(x + 4, y + 1, 218f, 168f, true);
 					if (this.@processStep_ != 5)
 					{
 						bool touchable = this.@processStep_ == 0;
-						g.PushFont(10);
-						g.ClipRect(x + 4, y + 1, 218f, 168f, true);
 						for (int i = 0; i < this.@array1_.Length; i++)
 						{
 							int drawX = iconX + i * 37;
