@@ -92,8 +92,9 @@ namespace tests
 				int marks = h.Data.GetSubMenuNewNum(3);
 				h.Data.sysSave_.lngs[11] |= 1L << 17;
 				Assert.Equal(marks + 1, h.Data.GetSubMenuNewNum(3));
-				// The balance report (41): the day's facility income, train expense and their total, then the month's.
+				// The balance report (41): the day's facility income, train expense and their total, then the month's with an earlier day's facility expense.
 				game.BalanceRecordManager.GetInstance().AddExpense(game.BalanceRecordPeriod.Daily, game.BalanceRecordType.Train, 21);
+				game.BalanceRecordManager.GetInstance().AddExpense(game.BalanceRecordPeriod.Monthly, game.BalanceRecordType.Facility, 56);
 				h.TapArea(0xc0002);
 				Assert.True(h.RunUntil(() => TopType(h) == SubForm.TYPE_BALANCE_REPORT, 2000));
 				Assert.Equal(marks, h.Data.GetSubMenuNewNum(3));
@@ -101,7 +102,7 @@ namespace tests
 				Assert.True(h.Shows("今日") && h.Shows("321万") && h.Shows("21万") && h.Shows("300万"));
 				h.TapArea(surface.GameView.V_BUTTON | kairo.unity.ui.Canvas.KEYID_RIGHT);
 				h.Frames(1);
-				Assert.True(h.Shows("本月") && h.Shows("321万"));
+				Assert.True(h.Shows("本月") && h.Shows("321万") && h.Shows("244万"));
 				h.TapArea(surface.GameView.V_BUTTON | kairo.unity.ui.Canvas.KEYID_SOFT_RIGHT);
 				Assert.True(h.RunUntil(() => TopType(h) == 2, 2000));
 				// A locked entry (car picture book) opens nothing; its talk waits for the game screen.
