@@ -299,6 +299,21 @@ namespace tests
 				h.Frames(80);
 				h.Key("ENTER");
 				Assert.True(h.RunUntil(() => Type(h) != 59, 5000));
+				// Two chosen that the money pays each alone but not together: nothing is paid.
+				SeasonEventData other = h.Data.seasonEventData_.First(e => e != ev && e.costType_ == ev.costType_);
+				other.month_ = ev.month_;
+				other.state_ = Math.Max(other.state_, 1);
+				SeasonEventManager manager = SeasonEventManager.GetInstance();
+				h.Data.save_.lngs[main.AppData.SAVEL_MONEY] = Math.Max(manager.GetCost(ev), manager.GetCost(other));
+				purse = Purse(h);
+				Open(h, new SubForm(58));
+				Assert.True(h.Shows(ev.name_) && h.Shows(other.name_));
+				h.Key("ENTER");
+				h.TapArea(0x20001);
+				h.Frames(2);
+				h.Key("ENTER");
+				h.TapArea(surface.GameView.V_BUTTON | Canvas.KEYID_USER2);
+				Assert.Equal(purse, Purse(h));
 			}
 		}
 
@@ -538,6 +553,9 @@ namespace tests
 				c.LevelUp(true, true);
 				Until(h, 3);
 				Assert.True(h.RunUntil(() => h.Shows("您好"), 2000), "no greeting");
+				// The greeting's bubble goes before the move is told.
+				Assert.True(h.RunUntil(() => !h.Shows("您好"), 2000), "greeting stays");
+				Assert.False(h.Shows("移居了!"));
 				Assert.True(h.RunUntil(() => h.Shows(c.name_ + "搬到站前住下了。"), 2000), "no move");
 				DecideUntil(h, -1);
 				Assert.Equal(1, h.Data.CountResidents());
