@@ -225,6 +225,23 @@ namespace tests
 				Update(e, 3 + 3 + 20 + 3);
 				Assert.Equal(1, e.GetCurrentFloor());
 				Assert.Equal(Elevator.STATE_STAY, e.GetState());
+				// A rider whose way goes on down a stair from floor 2 (to a building on floor 1) gets off at floor 2.
+				Building b = h.Data.map_.buildings_.FirstElement();
+				Human rider = new Human(h.Data.map_, 0);
+				rider.stairRoute_.Add(new StairNode(new Stair(h.Data.map_, b), 1));
+				rider.targetFloor_ = b.mapchip_.floor_;
+				rider.targetXi_ = b.mapchip_.xi_;
+				rider.targetYi_ = b.mapchip_.yi_;
+				rider.targetModel_ = b.model_;
+				rider.floor_ = 2;
+				rider.queueXi_ = 1;
+				rider.queueYi_ = 1;
+				e.OnRequest(2);
+				Update(e, 1 + 3 + 3);
+				Assert.True(e.TakeHuman(rider));
+				Update(e, 20 + 3 + 3);
+				Assert.Equal(2, e.GetCurrentFloor());
+				Assert.False(e.IsRiding(rider));
 			}
 		}
 

@@ -198,7 +198,7 @@ namespace game
 				} else {
 					// 経路の先頭が同じ => エレベータで着いた場合
 					var sn = h.stairRoute_.FirstElement();
-					if (sn.stair_.downStairEndChip_.floor_ == currentFloor_) {
+					if ((sn.dir_ == 0 ? sn.stair_.downStairStartChip_ : sn.stair_.upStairStartChip_).floor_ == currentFloor_) {
 						downHumans.Add(h);
 						removeHumans.Add(h);
 					}
