@@ -431,22 +431,22 @@ namespace tests
 				all.Add(a);
 				all.Add(near);
 				all.Add(far);
-				// From a, the only other candidate within two cells; with no last one, each candidate in turn.
+				// From a, the only other candidate within two cells; with no last one, the best score: far's
+				// quality (20, to a's 30 and near's 40) never wins.
 				System.Collections.Generic.HashSet<Building> chosen = new System.Collections.Generic.HashSet<Building>();
 				for (int i = 0; i < 60; i++) {
 					Assert.Same(near, d.ChooseBestFacility(all, chara, a));
 					chosen.Add(d.ChooseBestFacility(all, chara, null));
 				}
-				Assert.Equal(3, chosen.Count);
-				// With no candidate around the last one, the choice is among all, the last one too.
+				Assert.Contains(near, chosen);
+				Assert.DoesNotContain(far, chosen);
+				// With no candidate around the last one, the best among all, the last one too.
 				java.util.Vector<Building> two = new java.util.Vector<Building>();
 				two.Add(a);
 				two.Add(far);
-				chosen.Clear();
 				for (int i = 0; i < 40; i++) {
-					chosen.Add(d.ChooseBestFacility(two, chara, a));
+					Assert.Same(a, d.ChooseBestFacility(two, chara, a));
 				}
-				Assert.Equal(2, chosen.Count);
 			}
 		}
 

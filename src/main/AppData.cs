@@ -444,8 +444,7 @@ namespace main
 				return null;
 			}
 
-			int size = facilityIndices.Size();
-			int index = facilityIndices.ElementAt(Lib.Random(size));
+			int index = facilityIndices.FirstElement();
 			return facilities.ElementAt(index);
 		}
 
