@@ -493,6 +493,7 @@ namespace tests
 				rm.AddResearcher(0, 6);
 				Researcher r = rm.GetResearcher(0);
 				Assert.False(r.IsRunning());
+				rd.delayRatio_ = 100;
 				rm.StartResearch(0, rd.id_);
 				Assert.True(r.IsRunning());
 				Assert.Equal((int)data.ResearchData.State.Under, rd.state_);
@@ -502,14 +503,18 @@ namespace tests
 				rm.StartResearch(0, 1);
 				Assert.Same(rd, r.GetResearch());
 				int elapsed = 0;
-				bool delayed = false;
+				int delayedAt = -1;
 				while (r.IsRunning()) {
 					rm.ProgressAllResearches(600);
 					elapsed += 600;
-					delayed |= r.IsDelay();
+					if (delayedAt < 0 && r.IsDelay()) {
+						delayedAt = elapsed;
+					}
 				}
-				// The delay, if it struck (at half the way), adds its hours once.
-				Assert.InRange(elapsed - period - (delayed ? rd.delayPeriodHour_ * 3600 : 0), 0, 599);
+				// The delay (certain at a delay ratio of 100) strikes at half the way, the researcher's speed
+				// counted, and adds its hours once.
+				Assert.InRange(delayedAt - period / 2, 0, 599);
+				Assert.InRange(elapsed - period - rd.delayPeriodHour_ * 3600, 0, 599);
 				Assert.Equal((int)data.ResearchData.State.Complete, rd.state_);
 			}
 		}

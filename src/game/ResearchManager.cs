@@ -747,7 +747,7 @@ namespace game {
                 carModel.capacityRate_ = 100;
             }
             apdat_.game_.InitCostRates();
-            delayDownRate_ = 100;
+            delayDownRate_ = 0;
             Lib.InitArray(researchSpeedRates_, 100);
         }
 

@@ -172,7 +172,7 @@ namespace game {
         /// </summary>
         /// <returns>進行率(%)。</returns>
         public int GetProgressRatio() {
-            int totalPeriodTime = Lib.ConvertHourToTime(GetResearch().periodHour_);
+            int totalPeriodTime = Lib.ConvertHourToTime(GetResearch().periodHour_) * 100 / ResearchManager.GetInstance().GetResearchSpeedRate(GetResearch().type_);
             return 100 - Lib.GetRatio(remainingTime_, totalPeriodTime);
         }
 
