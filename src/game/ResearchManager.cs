@@ -850,7 +850,7 @@ namespace game {
             int generation = skill.targets_[0], gender = skill.targets_[1];
             if (gender == -1) {
                 foreach (Character c in apdat_.characters_) {
-                    if (c.generation_ == generation) {
+                    if (generation == -1 || c.generation_ == generation) {
                         characters.Add(c);
                     }
                 }
