@@ -433,22 +433,22 @@ namespace tests
 				all.Add(a);
 				all.Add(near);
 				all.Add(far);
-				// From a, the only other candidate within two cells; with no last one, each candidate in turn.
+				// From a, the only other candidate within two cells; with no last one, the best score: far's
+				// quality (20, to a's 30 and near's 40) never wins.
 				System.Collections.Generic.HashSet<Building> chosen = new System.Collections.Generic.HashSet<Building>();
 				for (int i = 0; i < 60; i++) {
 					Assert.Same(near, d.ChooseBestFacility(all, chara, a));
 					chosen.Add(d.ChooseBestFacility(all, chara, null));
 				}
-				Assert.Equal(3, chosen.Count);
-				// With no candidate around the last one, the choice is among all, the last one too.
+				Assert.Contains(near, chosen);
+				Assert.DoesNotContain(far, chosen);
+				// With no candidate around the last one, the best among all, the last one too.
 				java.util.Vector<Building> two = new java.util.Vector<Building>();
 				two.Add(a);
 				two.Add(far);
-				chosen.Clear();
 				for (int i = 0; i < 40; i++) {
-					chosen.Add(d.ChooseBestFacility(two, chara, a));
+					Assert.Same(a, d.ChooseBestFacility(two, chara, a));
 				}
-				Assert.Equal(2, chosen.Count);
 			}
 		}
 
@@ -495,6 +495,7 @@ namespace tests
 				rm.AddResearcher(0, 6);
 				Researcher r = rm.GetResearcher(0);
 				Assert.False(r.IsRunning());
+				rd.delayRatio_ = 100;
 				rm.StartResearch(0, rd.id_);
 				Assert.True(r.IsRunning());
 				Assert.Equal((int)data.ResearchData.State.Under, rd.state_);
@@ -504,14 +505,18 @@ namespace tests
 				rm.StartResearch(0, 1);
 				Assert.Same(rd, r.GetResearch());
 				int elapsed = 0;
-				bool delayed = false;
+				int delayedAt = -1;
 				while (r.IsRunning()) {
 					rm.ProgressAllResearches(600);
 					elapsed += 600;
-					delayed |= r.IsDelay();
+					if (delayedAt < 0 && r.IsDelay()) {
+						delayedAt = elapsed;
+					}
 				}
-				// The delay, if it struck (at half the way), adds its hours once.
-				Assert.InRange(elapsed - period - (delayed ? rd.delayPeriodHour_ * 3600 : 0), 0, 599);
+				// The delay (certain at a delay ratio of 100) strikes at half the way, the researcher's speed
+				// counted, and adds its hours once.
+				Assert.InRange(delayedAt - period / 2, 0, 599);
+				Assert.InRange(elapsed - period - rd.delayPeriodHour_ * 3600, 0, 599);
 				Assert.Equal((int)data.ResearchData.State.Complete, rd.state_);
 			}
 		}

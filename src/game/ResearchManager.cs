@@ -747,7 +747,7 @@ namespace game {
                 carModel.capacityRate_ = 100;
             }
             apdat_.game_.InitCostRates();
-            delayDownRate_ = 100;
+            delayDownRate_ = 0;
             Lib.InitArray(researchSpeedRates_, 100);
         }
 
@@ -850,7 +850,7 @@ namespace game {
             int generation = skill.targets_[0], gender = skill.targets_[1];
             if (gender == -1) {
                 foreach (Character c in apdat_.characters_) {
-                    if (c.generation_ == generation) {
+                    if (generation == -1 || c.generation_ == generation) {
                         characters.Add(c);
                     }
                 }
