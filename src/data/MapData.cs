@@ -100,7 +100,7 @@ namespace data
       if (prop.ints[0] == STATE_UNFINDED && state == STATE_FINDED)
       {
         new_ = true;
-        prop.ints[0] = 1;
+        prop.ints[0] = STATE_FINDED;
         // Maps flagged FLAG_INIT_FIND are excluded from the discovered-map counter.
         if (!Check(FLAG_INIT_FIND)) apdat_.save_.ints[37]++;
       }
