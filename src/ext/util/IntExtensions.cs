@@ -113,9 +113,9 @@ namespace ext.util
 				vector.Add (value);
 			}
 			for (var n = count - 1; 0 < n; n--) {
-				var num = Lib.Random (n + 1);
-				var tmp = vector.ElementAt (num);
-				vector.SetElementAt (vector.ElementAt (n), num);
+				var swapIndex = Lib.Random (n + 1);
+				var tmp = vector.ElementAt (swapIndex);
+				vector.SetElementAt (vector.ElementAt (n), swapIndex);
 				vector.SetElementAt (tmp, n);
 			}
 			return vector;
