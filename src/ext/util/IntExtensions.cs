@@ -121,13 +121,13 @@ namespace ext.util
 			return vector;
 		}
 
-		public static Vector<T> Concat<T> (this Vector<T> source, Vector<T> dst)
+		public static Vector<T> Concat<T> (this Vector<T> source, Vector<T> other)
 		{
 			var vector = new Vector<T> ();
 			foreach (var value in source) {
 				vector.Add (value);
 			}
-			foreach (var value in dst) {
+			foreach (var value in other) {
 				vector.Add (value);
 			}
 			return vector;
