@@ -210,27 +210,27 @@ namespace ext.util
 					continue;
 				}
 		
-				int Width = sl [(int)ImageData.Width] * scale / 100;
-				int Height = sl [(int)ImageData.Height] * scale / 100;
+				int scaledWidth = sl [(int)ImageData.Width] * scale / 100;
+				int scaledHeight = sl [(int)ImageData.Height] * scale / 100;
 			
-				int Width2 = Width;
-				int Height2 = Height;
+				int drawWidth = scaledWidth;
+				int drawHeight = scaledHeight;
 			
-				if (Width2 == -1) {
-					Width2 = sl [(int)ImageData.Width];
+				if (drawWidth == -1) {
+					drawWidth = sl [(int)ImageData.Width];
 				}
-				if (Height2 == -1) {
-					Height2 = sl [(int)ImageData.Height];
+				if (drawHeight == -1) {
+					drawHeight = sl [(int)ImageData.Height];
 				}
 			
-				int xscale = Width * 100 / sl [(int)ImageData.Width];
-				int yscale = Height * 100 / sl [(int)ImageData.Height];
+				int xscale = scaledWidth * 100 / sl [(int)ImageData.Width];
+				int yscale = scaledHeight * 100 / sl [(int)ImageData.Height];
 			
 				var img = source.img [sl [(int)ImageData.ImgNo]];
 			
 				g.DrawScaledImage (img,
 				                   x + (sl [(int)ImageData.DstX_add] * xscale) / 100, y + (sl [(int)ImageData.DstY_add] * yscale) / 100,
-				                   Width2, Height2,
+				                   drawWidth, drawHeight,
 				                   sl [(int)ImageData.SrcX], sl [(int)ImageData.SrcY],
 				                   sl [(int)ImageData.Width], sl [(int)ImageData.Height], "seb " + seb + " frame " + frame + " layer " + layerno);
 			}
