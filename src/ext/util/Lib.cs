@@ -372,12 +372,12 @@ namespace ext.util
 
 		public static T[][] CreateDoubleArray<T>(int n, int m, T value)
 		{
-			T[][] array = new T[n][];
+			T[][] rows = new T[n][];
 			for (int i = 0; i < n; i++)
 			{
-				array[i] = CreateArray(m, value);
+				rows[i] = CreateArray(m, value);
 			}
-			return array;
+			return rows;
 		}
 
 		public static int[] CreateIntArray(int n, int value)
@@ -392,12 +392,12 @@ namespace ext.util
 
 		public static long[][][] CreateLongTripleArray(int n, int m, int l, long value)
 		{
-			long[][][] array = new long[n][][];
+			long[][][] tables = new long[n][][];
 			for (int i = 0; i < n; i++)
 			{
-				array[i] = CreateDoubleArray(m, l, value);
+				tables[i] = CreateDoubleArray(m, l, value);
 			}
-			return array;
+			return tables;
 		}
 
 		public static Vector<T>[] CreateVectorArray<T>(int n)
@@ -411,15 +411,15 @@ namespace ext.util
 		}
 
 		/// <summary>An int[][] as its length (-1 for null), then each row's length and values.</summary>
-		public static void WriteIntDoubleArray(OutputStream stream, int[][] array)
+		public static void WriteIntDoubleArray(OutputStream stream, int[][] rows)
 		{
-			if (array == null)
+			if (rows == null)
 			{
 				StreamUtil.WriteInt(stream, -1);
 				return;
 			}
-			StreamUtil.WriteInt(stream, array.Length);
-			foreach (int[] row in array)
+			StreamUtil.WriteInt(stream, rows.Length);
+			foreach (int[] row in rows)
 			{
 				StreamUtil.WriteInt(stream, row.Length);
 				foreach (int v in row)
@@ -436,16 +436,16 @@ namespace ext.util
 			{
 				return null;
 			}
-			int[][] array = new int[n][];
+			int[][] rows = new int[n][];
 			for (int i = 0; i < n; i++)
 			{
-				array[i] = new int[StreamUtil.ReadInt(stream)];
-				for (int j = 0; j < array[i].Length; j++)
+				rows[i] = new int[StreamUtil.ReadInt(stream)];
+				for (int j = 0; j < rows[i].Length; j++)
 				{
-					array[i][j] = StreamUtil.ReadInt(stream);
+					rows[i][j] = StreamUtil.ReadInt(stream);
 				}
 			}
-			return array;
+			return rows;
 		}
 
 		public static int ConvertHourToTime(int hours)
