@@ -16,10 +16,10 @@ namespace ext.util
 	{
 		private const int TOUCH_SCROLL_AREA = 19;
 		private const int TOUCH_ELEMENT = 0xb;
-		private const int KEY_LEFT = 1 << 16;
-		private const int KEY_UP = 1 << 17;
-		private const int KEY_RIGHT = 1 << 18;
-		private const int KEY_DOWN = 1 << 19;
+		private const int KEY_LEFT = Canvas.KEY_LEFT;
+		private const int KEY_UP = Canvas.KEY_UP;
+		private const int KEY_RIGHT = Canvas.KEY_RIGHT;
+		private const int KEY_DOWN = Canvas.KEY_DOWN;
 		private const int SCROLL_BAR_W = 3;
 
 		private readonly int width_;
