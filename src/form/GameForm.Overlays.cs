@@ -22,27 +22,27 @@ namespace form
 		{
 			Map map = apdat_.map_;
 			data.MapData mapData = apdat_.mapList_[map.dataId_];
-			int num = mapData.bottomFloor_ + floor - -2;
-			bool flag = visibleFloor_[floor];
-			apdat_.resGame_.DrawSeb(g, x, y, 12, num, flag ? 1 : 0);
+			int floorFrame = mapData.bottomFloor_ + floor - -2;
+			bool isVisible = visibleFloor_[floor];
+			apdat_.resGame_.DrawSeb(g, x, y, 12, floorFrame, isVisible ? 1 : 0);
 			// State 5 adds a badge beside the toggle. It counts expandable areas when expandMode_
 			// is 0 and addable areas when it is 1.
 			if (state_ == 5)
 			{
-				int num2 = (flag ? 25 : 18);
+				int toggleWidth = (isVisible ? 25 : 18);
 				// The badge sits left of the toggle. The on and off sprites differ in width (25
 				// and 18), so the badge position follows the toggle state. It also moves by 1px
 				// every 10 frames to bob.
-				int num3 = x - num2 + 4 + loopCounter_ / 10 % 2;
-				int num4 = y;
-				apdat_.resGame_.DrawSebAnchor(g, num3, num4, 57, 4);
+				int badgeX = x - toggleWidth + 4 + loopCounter_ / 10 % 2;
+				int badgeY = y;
+				apdat_.resGame_.DrawSebAnchor(g, badgeX, badgeY, 57, 4);
 				if (expandMode_ == 0)
 				{
-					apdat_.DrawNumImage(g, map.GetExpandableAreaNum(floor), 26, num3 - 9, num4 + 2, 4, false, 100);
+					apdat_.DrawNumImage(g, map.GetExpandableAreaNum(floor), 26, badgeX - 9, badgeY + 2, 4, false, 100);
 				}
 				else if (expandMode_ == 1)
 				{
-					apdat_.DrawNumImage(g, map.GetAddableAreaNum(floor), 26, num3 - 9, num4 + 2, 4, false, 100);
+					apdat_.DrawNumImage(g, map.GetAddableAreaNum(floor), 26, badgeX - 9, badgeY + 2, 4, false, 100);
 				}
 			}
 			TutorialManager instance = TutorialManager.GetInstance();
@@ -66,21 +66,21 @@ namespace form
 			g.PushOrigin(0, 0);
 			Seb seb = apdat_.resGame_.seb[2];
 			int maxFrame = seb.GetMaxFrame();
-			int[] array = new int[seb.GetMaxFrame()];
-			int[] array2 = new int[seb.GetMaxFrame()];
+			int[] widths = new int[seb.GetMaxFrame()];
+			int[] heights = new int[seb.GetMaxFrame()];
 			for (int i = 0; i < maxFrame; i++)
 			{
-				array[i] = seb.GetSprite(i, 0)[4] / 2;
-				array2[i] = seb.GetSprite(i, 0)[5] / 2;
+				widths[i] = seb.GetSprite(i, 0)[4] / 2;
+				heights[i] = seb.GetSprite(i, 0)[5] / 2;
 			}
-			int num = 0;
+			int totalWidth = 0;
 			for (int j = 0; j < maxFrame; j++)
 			{
-				num += array[j];
+				totalWidth += widths[j];
 			}
-			int num2 = (VIEW_W - num) / 2;
-			int num3 = VIEW_H - array2[0] - 25;
-			int[][] array3 = new int[3][]
+			int buttonX = (VIEW_W - totalWidth) / 2;
+			int buttonY = VIEW_H - heights[0] - 25;
+			int[][] shortcuts = new int[3][]
 			{
 				new int[2] { 0, 21 },
 				new int[2] { 1, 1 },
@@ -89,17 +89,16 @@ namespace form
 			data.ChipModel chipModel = apdat_.chipModels_[buildNo_];
 			for (int k = 0; k < maxFrame; k++)
 			{
-				int num4 = array[k];
-				int num5 = array2[k];
-				Shortcut.Type type = (Shortcut.Type)array3[k][0];
+				int width = widths[k];
+				Shortcut.Type type = (Shortcut.Type)shortcuts[k][0];
 				// PAD entries only reserve space. They advance x without registering a shortcut.
 				if (type == Shortcut.Type.PAD)
 				{
-					num2 += num4;
+					buttonX += width;
 					continue;
 				}
-				Shortcut.AddShortcut(g, type, num2, num3, array3[k][1]);
-				num2 += num4;
+				Shortcut.AddShortcut(g, type, buttonX, buttonY, shortcuts[k][1]);
+				buttonX += width;
 			}
 			g.PopOrigin();
 		}
@@ -111,16 +110,16 @@ namespace form
 			// the mission frame.
 			if (apdat_.IsTopForm(this))
 			{
-				int num = VIEW_H;
+				int popupBottom = VIEW_H;
 				if (IsBuildingInfoShow())
 				{
-					num += GetBuildingInfoOffsetY();
+					popupBottom += GetBuildingInfoOffsetY();
 				}
 				if (state_ == 0 && MissionManager.GetInstance().IsChallenging())
 				{
-					num -= 32;
+					popupBottom -= 32;
 				}
-				PopupSystem.GetInstance().Draw(g, num);
+				PopupSystem.GetInstance().Draw(g, popupBottom);
 			}
 		}
 
@@ -138,21 +137,21 @@ namespace form
 			int x = 8;
 			// The mission frame is 32px tall and sits at the bottom of the game view. It shifts by
 			// the same building-info offset that DrawPopup applies.
-			int num = view_.GetGameHeight() - 32;
+			int y = view_.GetGameHeight() - 32;
 			if (IsBuildingInfoShow())
 			{
-				num += GetBuildingInfoOffsetY();
+				y += GetBuildingInfoOffsetY();
 			}
-			apdat_.resCom_.DrawSeb(g, x, num, 131);
+			apdat_.resCom_.DrawSeb(g, x, y, 131);
 			g.PushFont(10);
-			instance.DrawProgressGauge(g, x + 15, num + 4);
-			int num2 = apdat_.DrawNumImage(g, apdat_.GetRealMonth() + "/" + apdat_.GetRealDay(), 133, x + 5, num + 1);
-			apdat_.resCom_.DrawSeb(g, x + 5 + num2 + 1, num + 1, 132);
+			instance.DrawProgressGauge(g, x + 15, y + 4);
+			int dateWidth = apdat_.DrawNumImage(g, apdat_.GetRealMonth() + "/" + apdat_.GetRealDay(), 133, x + 5, y + 1);
+			apdat_.resCom_.DrawSeb(g, x + 5 + dateWidth + 1, y + 1, 132);
 			g.SetColor(AppData.ColorWhite);
-			g.DrawString(instance.MakeTodayMissionTermText(), x + 113, num + 18, 2);
+			g.DrawString(instance.MakeTodayMissionTermText(), x + 113, y + 18, 2);
 			g.PopFont();
-			apdat_.resCom_.DrawSeb(g, x + 222, num - 3, 134);
-			surface.GameView.AddTouch(g, 39, x + 222, num - 3, 7, 7, 1966080, TouchOption.Create(134));
+			apdat_.resCom_.DrawSeb(g, x + 222, y - 3, 134);
+			surface.GameView.AddTouch(g, 39, x + 222, y - 3, 7, 7, 1966080, TouchOption.Create(134));
 		}
 
 		private void DrawTutorialFrame(Graphics g)
@@ -198,13 +197,13 @@ namespace form
 		public void DrawFeverButton(Graphics g)
 		{
 			int x = view_.GetGameWidth() - 58 + 7;
-			int num = 65 + apdat_.map_.GetFloorsNum() * 14 + 10;
+			int y = 65 + apdat_.map_.GetFloorsNum() * 14 + 10;
 			if (apdat_.game_.IsFeverTimeZone())
 			{
 				// During the fever time zone the button bobs 1px every 10 frames.
-				num += loopCounter_ / 10 % 2;
+				y += loopCounter_ / 10 % 2;
 			}
-			apdat_.game_.DrawFeverButton(g, x, num);
+			apdat_.game_.DrawFeverButton(g, x, y);
 		}
 
 		public void DrawFeverMeter(Graphics g)
@@ -271,8 +270,8 @@ namespace form
 			}
 			// VIEW_W and VIEW_H are overwritten with the game size for this frame. The finally
 			// block restores them and ends the paint even if drawing throws.
-			int vIEW_W = VIEW_W;
-			int vIEW_H = VIEW_H;
+			int savedViewW = VIEW_W;
+			int savedViewH = VIEW_H;
 			try
 			{
 				VIEW_W = GetGameWidth();
@@ -289,8 +288,8 @@ namespace form
 					// Frames and buttons then anchor to the building, not to the touched cell.
 					mapChip = building.mapchip_;
 				}
-				bool flag = mapChip != null;
-				if (flag && state_ == 1)
+				bool hasCursorChip = mapChip != null;
+				if (hasCursorChip && state_ == 1)
 				{
 					// Both counters wrap every 20 frames only in build state. The preview sprite
 					// is drawn while buildBlinkWait_ is below 10, so it blinks 10 frames on and 10
@@ -307,20 +306,20 @@ namespace form
 				{
 					data.ChipModel model = mapChip.GetModel();
 					int floor = mapChip.floor_;
-					int num = model.sizeWidth_;
-					int num2 = model.sizeHeight_;
+					int footprintWidth = model.sizeWidth_;
+					int footprintHeight = model.sizeHeight_;
 					if (mapChip.building_ != null)
 					{
 						// A placed building's footprint comes from its chip grid rather than the
 						// model size. mapchips_ is indexed [row][column].
-						num = mapChip.building_.mapchips_[0].Length;
-						num2 = mapChip.building_.mapchips_.Length;
+						footprintWidth = mapChip.building_.mapchips_[0].Length;
+						footprintHeight = mapChip.building_.mapchips_.Length;
 					}
 					// The chip's xi_/yi_ is the far corner of the footprint, so the frame starts
 					// size-1 cells back. For example, a 2x3 building at (5,7) starts at (4,5).
-					int start_x = mapChip.xi_ - num + 1;
-					int start_y = mapChip.yi_ - num2 + 1;
-					DrawSelectFrame(g, floor, start_x, start_y, num, num2, flag, x, y);
+					int start_x = mapChip.xi_ - footprintWidth + 1;
+					int start_y = mapChip.yi_ - footprintHeight + 1;
+					DrawSelectFrame(g, floor, start_x, start_y, footprintWidth, footprintHeight, hasCursorChip, x, y);
 				}
 				MakeZObjects(g);
 				apdat_.Zsort();
@@ -340,16 +339,16 @@ namespace form
 				else if ((state_ == 1 || state_ == 7) && mapChip != null)
 				{
 					data.ChipModel chipModel = apdat_.chipModels_[buildNo_];
-					int num3 = global::main.AppData.ClampMin(buildDir_, 0);
+					int previewFrame = global::main.AppData.ClampMin(buildDir_, 0);
 					if (chipModel.type_ == 6)
 					{
 						// Stairs (type 6) use two frames per direction. The lower part uses
 						// buildDir_*2 and the upper-floor part uses the next frame.
-						num3 = buildDir_ * 2;
+						previewFrame = buildDir_ * 2;
 					}
 					else if (chipModel.type_ == 7)
 					{
-						num3 = map.GetFloorChipFrame(mapChip.floor_);
+						previewFrame = map.GetFloorChipFrame(mapChip.floor_);
 					}
 					int height = mapChip.GetModel(false).height_;
 					// The first pass draws the effect of each nearby building on the model being
@@ -376,7 +375,7 @@ namespace form
 					// The second pass collects the effect of the placed model on its neighbours as
 					// bits: 1 for positive and 2 for negative. A marker over the cursor then shows
 					// 12 for both, 11 for positive only and 8 for negative only.
-					int num4 = 0;
+					int effectBits = 0;
 					foreach (Building item2 in aroundBuildings)
 					{
 						if (state_ == 7 && item2 == replaceBuilding_)
@@ -386,27 +385,27 @@ namespace form
 						data.AffinityData affinityData2 = apdat_.SearchChipModelAffinity(chipModel.id_, item2.model_.id_);
 						if (affinityData2 != null)
 						{
-							bool flag2 = global::data.AffinityData.GetValue(affinityData2, 2) > 0;
-							if (flag2)
+							bool isPositive = global::data.AffinityData.GetValue(affinityData2, 2) > 0;
+							if (isPositive)
 							{
-								num4 |= 1;
+								effectBits |= 1;
 							}
 							else
 							{
-								num4 |= 2;
+								effectBits |= 2;
 							}
 							MapChip mapChip3 = item2.mapchip_;
-							DrawBallLine(g, mapChip.drawX_ + 30, mapChip.drawY_ + 15 - height, mapChip3.drawX_ + 30, mapChip3.drawY_ + 15 - mapChip3.GetModel(false).height_, x, y, flag2 ? 0 : 2);
+							DrawBallLine(g, mapChip.drawX_ + 30, mapChip.drawY_ + 15 - height, mapChip3.drawX_ + 30, mapChip3.drawY_ + 15 - mapChip3.GetModel(false).height_, x, y, isPositive ? 0 : 2);
 						}
 					}
-					if (num4 != 0)
+					if (effectBits != 0)
 					{
 						int start_frame = 8;
-						if (BitUtil.Check(num4, 1) && BitUtil.Check(num4, 2))
+						if (BitUtil.Check(effectBits, 1) && BitUtil.Check(effectBits, 2))
 						{
 							start_frame = 12;
 						}
-						else if (BitUtil.Check(num4, 1))
+						else if (BitUtil.Check(effectBits, 1))
 						{
 							start_frame = 11;
 						}
@@ -428,8 +427,8 @@ namespace form
 					{
 						if (chipModel.type_ == 8)
 						{
-							apdat_.resChip_.DrawSeb(g, mapChip.drawX_ + x, mapChip.drawY_ + y - height, chipModel.seb_, num3, 0);
-							apdat_.resChip_.DrawSeb(g, mapChip.drawX_ + x, mapChip.drawY_ + y - height, chipModel.seb_, num3, 2);
+							apdat_.resChip_.DrawSeb(g, mapChip.drawX_ + x, mapChip.drawY_ + y - height, chipModel.seb_, previewFrame, 0);
+							apdat_.resChip_.DrawSeb(g, mapChip.drawX_ + x, mapChip.drawY_ + y - height, chipModel.seb_, previewFrame, 2);
 						}
 						else
 						{
@@ -437,36 +436,36 @@ namespace form
 							int layersNum = seb.GetLayersNum();
 							for (int i = 0; i < layersNum; i++)
 							{
-								int[] array = seb.GetSprite(num3, i);
+								int[] sprite = seb.GetSprite(previewFrame, i);
 								// Layers whose sprite entry [1] is negative are treated as empty
 								// and skipped.
-								if (array[1] >= 0)
+								if (sprite[1] >= 0)
 								{
-									apdat_.resChip_.DrawSeb(g, mapChip.drawX_ + x, mapChip.drawY_ + y - height, chipModel.seb_, num3, i);
+									apdat_.resChip_.DrawSeb(g, mapChip.drawX_ + x, mapChip.drawY_ + y - height, chipModel.seb_, previewFrame, i);
 								}
 							}
 						}
 					}
 					int start_frame2 = 9;
 					int[] buildArea = GetBuildArea(mapChip, chipModel);
-					bool flag3 = false;
+					bool isBuildPossible = false;
 					if (chipModel.type_ == 8)
 					{
-						flag3 = IsBuildElevatorPossible(mapChip.floor_, buildArea);
+						isBuildPossible = IsBuildElevatorPossible(mapChip.floor_, buildArea);
 					}
 					else
 					{
-						flag3 = IsBuildPossible(buildNo_, mapChip.floor_, buildArea);
+						isBuildPossible = IsBuildPossible(buildNo_, mapChip.floor_, buildArea);
 						// Stairs also need room on the floor above, in the area shifted by the
 						// stair offset. If that area is blocked, the footprint is marked with
 						// frame 10 instead of 9.
-						if (flag3 && chipModel.type_ == 6)
+						if (isBuildPossible && chipModel.type_ == 6)
 						{
 							int[] buildArea2 = GetBuildArea(mapChip, chipModel, true);
-							flag3 = IsBuildPossible(buildNo_, mapChip.floor_ + 1, buildArea2);
+							isBuildPossible = IsBuildPossible(buildNo_, mapChip.floor_ + 1, buildArea2);
 						}
 					}
-					if (!flag3)
+					if (!isBuildPossible)
 					{
 						start_frame2 = 10;
 					}
@@ -474,26 +473,26 @@ namespace form
 					if (chipModel.type_.IsAny(6, 8))
 					{
 						int[] upFloorStairOffset = Map.GetUpFloorStairOffset(chipModel, buildDir_);
-						int num5 = upFloorStairOffset[0];
-						int num6 = upFloorStairOffset[1];
-						int[] cellCenter = map.GetCellCenter(mapChip.xi_ + num5, mapChip.yi_ + num6);
+						int stairOffsetX = upFloorStairOffset[0];
+						int stairOffsetY = upFloorStairOffset[1];
+						int[] cellCenter = map.GetCellCenter(mapChip.xi_ + stairOffsetX, mapChip.yi_ + stairOffsetY);
 						if (buildBlinkWait_ < 10)
 						{
 							if (chipModel.type_ == 6)
 							{
-								apdat_.resChip_.DrawSeb(g, cellCenter[0] - 30 + x, cellCenter[1] - 15 + y - Map.floorHeight_ * (mapChip.floor_ + 1) + (12 - height), chipModel.seb_, num3 + 1);
+								apdat_.resChip_.DrawSeb(g, cellCenter[0] - 30 + x, cellCenter[1] - 15 + y - Map.floorHeight_ * (mapChip.floor_ + 1) + (12 - height), chipModel.seb_, previewFrame + 1);
 							}
 							else if (chipModel.type_ == 8)
 							{
-								apdat_.resChip_.DrawSeb(g, cellCenter[0] - 30 + x, cellCenter[1] - 15 + y - Map.floorHeight_ * (mapChip.floor_ + 1) + (12 - height), chipModel.seb_, num3, 0);
-								apdat_.resChip_.DrawSeb(g, cellCenter[0] - 30 + x, cellCenter[1] - 15 + y - Map.floorHeight_ * (mapChip.floor_ + 1) + (12 - height), chipModel.seb_, num3, 2);
+								apdat_.resChip_.DrawSeb(g, cellCenter[0] - 30 + x, cellCenter[1] - 15 + y - Map.floorHeight_ * (mapChip.floor_ + 1) + (12 - height), chipModel.seb_, previewFrame, 0);
+								apdat_.resChip_.DrawSeb(g, cellCenter[0] - 30 + x, cellCenter[1] - 15 + y - Map.floorHeight_ * (mapChip.floor_ + 1) + (12 - height), chipModel.seb_, previewFrame, 2);
 							}
 						}
 						buildArea = GetBuildArea(mapChip, chipModel, true);
 						DrawSelectFramesInArea(g, buildArea, mapChip.floor_ + 1, start_frame2, x, y - height);
 					}
 					DrawFloorLabel(g, mapChip.floor_, mapChip.drawX_ + 30 + x, mapChip.drawY_ + 29 - mapChip.GetModel(false).height_ - 5 + y);
-					DrawBuildingButtons(g, mapChip, flag3, x, y);
+					DrawBuildingButtons(g, mapChip, isBuildPossible, x, y);
 					if (state_ == 1 && !chipModel.IsInifinity())
 					{
 						int buildStock = chipModel.GetBuildStock();
@@ -505,43 +504,43 @@ namespace form
 					}
 					if (!chipModel.Check(8192))
 					{
-						int num7 = mapChip.drawX_ + 30;
-						int num8 = mapChip.drawY_ + 15;
+						int arrowX = mapChip.drawX_ + 30;
+						int arrowY = mapChip.drawY_ + 15;
 						// The direction arrow moves 15px x 7px toward the facing side. It then
 						// moves further for larger models: 15px per extra column, and 22px or
 						// 7.5px per extra row depending on direction.
 						if (buildDir_ == 0)
 						{
-							num7 += 15;
-							num8 -= 7;
-							num7 += (chipModel.sizeWidth_ - 1) * 30 / 2;
-							num8 -= (chipModel.sizeHeight_ - 1) * 22;
+							arrowX += 15;
+							arrowY -= 7;
+							arrowX += (chipModel.sizeWidth_ - 1) * 30 / 2;
+							arrowY -= (chipModel.sizeHeight_ - 1) * 22;
 						}
 						else if (buildDir_ == 1)
 						{
-							num7 += 15;
-							num8 += 7;
-							num7 += (chipModel.sizeWidth_ - 1) * 30 / 2;
-							num8 -= (chipModel.sizeHeight_ - 1) * 15 / 2;
+							arrowX += 15;
+							arrowY += 7;
+							arrowX += (chipModel.sizeWidth_ - 1) * 30 / 2;
+							arrowY -= (chipModel.sizeHeight_ - 1) * 15 / 2;
 						}
 						else if (buildDir_ == 2)
 						{
-							num7 -= 15;
-							num8 += 7;
-							num7 -= (chipModel.sizeWidth_ - 1) * 30 / 2;
-							num8 -= (chipModel.sizeHeight_ - 1) * 15 / 2;
+							arrowX -= 15;
+							arrowY += 7;
+							arrowX -= (chipModel.sizeWidth_ - 1) * 30 / 2;
+							arrowY -= (chipModel.sizeHeight_ - 1) * 15 / 2;
 						}
 						else if (buildDir_ == 3)
 						{
-							num7 -= 15;
-							num8 -= 7;
-							num7 -= (chipModel.sizeWidth_ - 1) * 30 / 2;
-							num8 -= (chipModel.sizeHeight_ - 1) * 22;
+							arrowX -= 15;
+							arrowY -= 7;
+							arrowX -= (chipModel.sizeWidth_ - 1) * 30 / 2;
+							arrowY -= (chipModel.sizeHeight_ - 1) * 22;
 						}
-						num7 += x;
-						num8 += y;
-						num8 -= mapChip.GetModel(false).height_;
-						apdat_.resGame_.DrawSeb(g, num7, num8, 55, buildDir_);
+						arrowX += x;
+						arrowY += y;
+						arrowY -= mapChip.GetModel(false).height_;
+						apdat_.resGame_.DrawSeb(g, arrowX, arrowY, 55, buildDir_);
 					}
 				}
 				DrawRouteSelectionMessage(g, x, y);
@@ -563,8 +562,8 @@ namespace form
 			finally
 			{
 				canvas_.EndPaint(g);
-				VIEW_W = vIEW_W;
-				VIEW_H = vIEW_H;
+				VIEW_W = savedViewW;
+				VIEW_H = savedViewH;
 			}
 			return true;
 		}
@@ -576,100 +575,100 @@ namespace form
 			for (int i = 0; i < 6; i++)
 			{
 				// Six balls are placed at easing steps 0 to 5, which include both end points.
-				int num3 = Graph.Easing(sx, ex, 5, i);
-				int num4 = Graph.Easing(sy, ey, 5, i);
-				apdat_.resGame_.DrawSeb(g, num3 + offX, num4 + offY, 59, frame);
+				int ballX = Graph.Easing(sx, ex, 5, i);
+				int ballY = Graph.Easing(sy, ey, 5, i);
+				apdat_.resGame_.DrawSeb(g, ballX + offX, ballY + offY, 59, frame);
 			}
 		}
 
 		private int[] GetBuildArea(MapChip chip, data.ChipModel model, bool isUpFloor = false)
 		{
-			int num = chip.xi_;
-			int num2 = chip.yi_;
-			int num3 = model.sizeWidth_;
-			int num4 = model.sizeHeight_;
+			int xi = chip.xi_;
+			int yi = chip.yi_;
+			int width = model.sizeWidth_;
+			int height = model.sizeHeight_;
 			// Stairs take one extra cell along their facing direction. For directions 1 and 2 the
 			// origin also shifts one cell, because areas extend toward lower indices.
 			if (model.type_ == 6)
 			{
 				if (buildDir_ == 0)
 				{
-					num4++;
+					height++;
 				}
 				else if (buildDir_ == 1)
 				{
-					num++;
-					num3++;
+					xi++;
+					width++;
 				}
 				else if (buildDir_ == 2)
 				{
-					num2++;
-					num4++;
+					yi++;
+					height++;
 				}
 				else if (buildDir_ == 3)
 				{
-					num3++;
+					width++;
 				}
 				// The upper-floor area starts at the stair offset and moves one cell back toward
 				// the lower part. Models with flag 262144 are limited there to a depth of 2 cells.
 				if (isUpFloor)
 				{
 					int[] upFloorStairOffset = Map.GetUpFloorStairOffset(model, buildDir_);
-					num += upFloorStairOffset[0];
-					num2 += upFloorStairOffset[1];
+					xi += upFloorStairOffset[0];
+					yi += upFloorStairOffset[1];
 					if (buildDir_ == 0)
 					{
-						num2++;
+						yi++;
 					}
 					else if (buildDir_ == 1)
 					{
-						num--;
+						xi--;
 					}
 					else if (buildDir_ == 2)
 					{
-						num2--;
+						yi--;
 					}
 					else if (buildDir_ == 3)
 					{
-						num++;
+						xi++;
 					}
 					if (model.Check(262144))
 					{
 						if (buildDir_ == 0)
 						{
-							num4 = 2;
+							height = 2;
 						}
 						else if (buildDir_ == 1)
 						{
-							num3 = 2;
+							width = 2;
 						}
 						else if (buildDir_ == 2)
 						{
-							num4 = 2;
+							height = 2;
 						}
 						else if (buildDir_ == 3)
 						{
-							num3 = 2;
+							width = 2;
 						}
 					}
 				}
 			}
-			return new int[4] { num, num2, num3, num4 };
+			return new int[4] { xi, yi, width, height };
 		}
 
 		private void DrawSelectFramesInArea(Graphics g, int[] area, int floor, int selectFrame, int offX, int offY)
 		{
-			int num = area[0];
-			int num2 = area[1];
-			int num3 = area[2];
-			int num4 = area[3];
+			int xi = area[0];
+			int yi = area[1];
+			int width = area[2];
+			int height = area[3];
 			// Areas are walked from their origin toward lower x and y. The origin is the far
 			// corner, just as in the cursor footprint.
-			for (int num5 = num2; num5 > num2 - num4; num5--)
+			for (int cellY = yi; cellY > yi - height; cellY--)
 			{
-				for (int num6 = num; num6 > num - num3; num6--)
+				for (int cellX = xi; cellX > xi - width; cellX--)
 				{
-					DrawSelectFrame(g, floor, num6, num5, selectFrame, offX, offY);
+					DrawSelectFrame(g, floor, cellX, cellY, selectFrame, offX, offY);
 				}
 			}
 		}
@@ -713,7 +712,7 @@ namespace form
 			if (selChip != null && state_ != 1 && state_ != 6 && state_ != 4 && state_ != 5 && state_ != 7 && drawsSelectFrame && (state_ == 3 || cursorHideWait_ > 0) && (state_ == 3 || state_ == 8 || IsSelectable(selChip)))
 			{
 				data.ChipModel model = selChip.GetModel(false);
-				int num = selChip.drawY_ - model.height_;
+				int frameY = selChip.drawY_ - model.height_;
 				int draw_frame = 1;
 				if (state_ == 3)
 				{
@@ -721,7 +720,7 @@ namespace form
 				}
 				// A depth of parent depth + 999 makes the frame sort in front of the parent
 				// object.
-				apdat_.InsertZSortObject(0, 9, selChip.GetParent().depth_ + 999, 0, draw_frame, selChip.drawX_ + offX, num + offY);
+				apdat_.InsertZSortObject(0, 9, selChip.GetParent().depth_ + 999, 0, draw_frame, selChip.drawX_ + offX, frameY + offY);
 			}
 		}
 
@@ -757,8 +756,8 @@ namespace form
 		{
 			Map map = apdat_.maps_[0];
 			data.MapData mapData = apdat_.mapList_[map.dataId_];
-			int num = mapData.bottomFloor_ + floor - -2;
-			apdat_.resGame_.DrawSebAnchor(g, x, y, 11, num, 2);
+			int floorFrame = mapData.bottomFloor_ + floor - -2;
+			apdat_.resGame_.DrawSebAnchor(g, x, y, 11, floorFrame, 2);
 		}
 
 		private void DrawBuildingButtons(Graphics g, MapChip selChip, bool isBuildPossible, int offX, int offY)
@@ -778,41 +777,41 @@ namespace form
 			}
 			// All buttons share one row above the model. The row rises by 29px per cell of the
 			// larger model side.
-			int num = Math.Max(chipModel.sizeWidth_, chipModel.sizeHeight_);
+			int modelSize = Math.Max(chipModel.sizeWidth_, chipModel.sizeHeight_);
 			if (state_ == 1)
 			{
-				int num2 = selChip.drawX_ + 30 - 43 + offX;
-				int num3 = selChip.drawY_ - num * 29 - 20 + offY;
-				apdat_.resGame_.DrawSeb(g, num2, num3, 13, 2);
-				AddTouch(g, 5, num2, num3, 24, 24, 65558, TouchOption.Create().Margin(10, 10, 10, 10));
+				int buttonX = selChip.drawX_ + 30 - 43 + offX;
+				int buttonY = selChip.drawY_ - modelSize * 29 - 20 + offY;
+				apdat_.resGame_.DrawSeb(g, buttonX, buttonY, 13, 2);
+				AddTouch(g, 5, buttonX, buttonY, 24, 24, 65558, TouchOption.Create().Margin(10, 10, 10, 10));
 			}
 			if (isBuildPossible)
 			{
-				int num4 = selChip.drawX_ + 30 - 12 + offX;
-				int num5 = selChip.drawY_ - num * 29 - 20 + offY;
-				apdat_.resGame_.DrawSeb(g, num4, num5, 13, 0);
-				AddTouch(g, 5, num4, num5, 24, 24, 65556, TouchOption.Create().Margin(10, 10, 10, 10));
+				int buttonX = selChip.drawX_ + 30 - 12 + offX;
+				int buttonY = selChip.drawY_ - modelSize * 29 - 20 + offY;
+				apdat_.resGame_.DrawSeb(g, buttonX, buttonY, 13, 0);
+				AddTouch(g, 5, buttonX, buttonY, 24, 24, 65556, TouchOption.Create().Margin(10, 10, 10, 10));
 			}
 			if ((state_ == 1 || state_ == 7) && !chipModel.Check(8192))
 			{
-				int num6 = selChip.drawX_ + 30 + 19 + offX;
-				int num7 = selChip.drawY_ - num * 29 - 20 + offY;
-				apdat_.resGame_.DrawSeb(g, num6, num7, 13, 3);
-				AddTouch(g, 5, num6, num7, 24, 24, 65566, TouchOption.Create().Margin(10, 10, 10, 10));
+				int buttonX = selChip.drawX_ + 30 + 19 + offX;
+				int buttonY = selChip.drawY_ - modelSize * 29 - 20 + offY;
+				apdat_.resGame_.DrawSeb(g, buttonX, buttonY, 13, 3);
+				AddTouch(g, 5, buttonX, buttonY, 24, 24, 65566, TouchOption.Create().Margin(10, 10, 10, 10));
 			}
 			if (state_ == 0 && IsSelectable(selChip) && !selChip.IsConstructing() && !chipModel.Check(8388608) && cursorHideWait_ > 0)
 			{
-				int num8 = selChip.drawX_ + 30 + 9 + offX;
-				int num9 = selChip.drawY_ - num * 29 - 20 + offY;
-				apdat_.resGame_.DrawSeb(g, num8, num9, 13, 4);
-				AddTouch(g, 5, num8, num9, 24, 24, 65561, TouchOption.Create().Margin(10, 10, 10, 10));
+				int buttonX = selChip.drawX_ + 30 + 9 + offX;
+				int buttonY = selChip.drawY_ - modelSize * 29 - 20 + offY;
+				apdat_.resGame_.DrawSeb(g, buttonX, buttonY, 13, 4);
+				AddTouch(g, 5, buttonX, buttonY, 24, 24, 65561, TouchOption.Create().Margin(10, 10, 10, 10));
 			}
 			if (state_ == 0 && IsSelectable(selChip) && chipModel.Check(512) && chipModel.Check(2048) && cursorHideWait_ > 0)
 			{
-				int num10 = selChip.drawX_ + 30 - 33 + offX;
-				int num11 = selChip.drawY_ - num * 29 - 20 + offY;
-				apdat_.resGame_.DrawSeb(g, num10, num11, 13, 1);
-				AddTouch(g, 5, num10, num11, 24, 24, 65562, TouchOption.Create().Margin(10, 10, 10, 10));
+				int buttonX = selChip.drawX_ + 30 - 33 + offX;
+				int buttonY = selChip.drawY_ - modelSize * 29 - 20 + offY;
+				apdat_.resGame_.DrawSeb(g, buttonX, buttonY, 13, 1);
+				AddTouch(g, 5, buttonX, buttonY, 24, 24, 65562, TouchOption.Create().Margin(10, 10, 10, 10));
 			}
 		}
 
@@ -828,17 +827,17 @@ namespace form
 				if (platform.Route == -1 && visibleFloor_[platform.floor_])
 				{
 					int[] areaCenter = map.GetAreaCenter(platform.floor_, new Rect(platform.xi_, platform.yi_, platform.width_, platform.height_));
-					int num = areaCenter[0] + offX;
-					int num2 = areaCenter[1] + offY;
-					if (KairoMath.CheckHitRect(num - 44, num2 - 12, 88, 24, 0, 0, VIEW_W, VIEW_H))
+					int centerX = areaCenter[0] + offX;
+					int centerY = areaCenter[1] + offY;
+					if (KairoMath.CheckHitRect(centerX - 44, centerY - 12, 88, 24, 0, 0, VIEW_W, VIEW_H))
 					{
-						apdat_.resGame_.DrawSebAnchor(g, num, num2, 14, 34);
+						apdat_.resGame_.DrawSebAnchor(g, centerX, centerY, 14, 34);
 						g.SetColor(AppData.ColorBlack);
-						g.DrawString("路线选择", num - 1, num2 - 3, 34);
+						g.DrawString("路线选择", centerX - 1, centerY - 3, 34);
 						// The touch id holds areaId_ + floor_*1000 in its low bits. For example,
 						// area 15 on floor 2 gives 2015. Since + binds tighter than |, the sum is
 						// computed first.
-						AddTouch(g, 3, num - 44, num2 - 12, 88, 23, 1769472 | platform.areaId_ + platform.floor_ * 1000);
+						AddTouch(g, 3, centerX - 44, centerY - 12, 88, 23, 1769472 | platform.areaId_ + platform.floor_ * 1000);
 					}
 				}
 			}
