@@ -570,8 +570,6 @@ namespace form
 
 		private void DrawBallLine(Graphics g, int sx, int sy, int ex, int ey, int offX, int offY, int frame)
 		{
-			int num = ex - sx;
-			int num2 = ey - sy;
 			for (int i = 0; i < 6; i++)
 			{
 				// Six balls are placed at easing steps 0 to 5, which include both end points.
@@ -748,7 +746,6 @@ namespace form
 		private void DrawOverlayTopAlpha(Graphics g)
 		{
 			Seb seb = apdat_.resGame_.seb[24];
-			int num = seb.GetSprite(0, 0)[5];
 			apdat_.DrawSebScale(g, 0, 0, seb, 0, VIEW_W, VIEW_H);
 		}
 
