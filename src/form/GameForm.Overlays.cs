@@ -22,7 +22,7 @@ namespace form
 		{
 			Map map = apdat_.map_;
 			data.MapData mapData = apdat_.mapList_[map.dataId_];
-			int floorFrame = mapData.bottomFloor_ + floor - -2;
+			int floorFrame = mapData.bottomFloor_ + floor + 2;
 			bool isVisible = visibleFloor_[floor];
 			apdat_.resGame_.DrawSeb(g, x, y, 12, floorFrame, isVisible ? 1 : 0);
 			// State 5 adds a badge beside the toggle. It counts expandable areas when expandMode_
@@ -753,7 +753,7 @@ namespace form
 		{
 			Map map = apdat_.maps_[0];
 			data.MapData mapData = apdat_.mapList_[map.dataId_];
-			int floorFrame = mapData.bottomFloor_ + floor - -2;
+			int floorFrame = mapData.bottomFloor_ + floor + 2;
 			apdat_.resGame_.DrawSebAnchor(g, x, y, 11, floorFrame, 2);
 		}
 
