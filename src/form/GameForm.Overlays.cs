@@ -190,14 +190,14 @@ namespace form
 			int gameWidth = view_.GetGameWidth();
 			// The fever gauge and button sit below the floor toggles, which stack 14px per floor
 			// from y 65. With 3 floors the gauge is at y 107 and the button at y 117.
-			int y = 65 + apdat_.map_.GetFloorsNum() * 14;
+			int y = VISIBLE_FLOOR_BUTTON_Y + apdat_.map_.GetFloorsNum() * VISIBLE_FLOOR_BUTTON_STEP;
 			apdat_.game_.DrawFeverGauge(g, gameWidth, y);
 		}
 
 		public void DrawFeverButton(Graphics g)
 		{
 			int x = view_.GetGameWidth() - 58 + 7;
-			int y = 65 + apdat_.map_.GetFloorsNum() * 14 + 10;
+			int y = VISIBLE_FLOOR_BUTTON_Y + apdat_.map_.GetFloorsNum() * VISIBLE_FLOOR_BUTTON_STEP + 10;
 			if (apdat_.game_.IsFeverTimeZone())
 			{
 				// During the fever time zone the button bobs 1px every 10 frames.
