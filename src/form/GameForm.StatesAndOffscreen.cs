@@ -82,7 +82,7 @@ namespace form
 							// ground still shows.
 							if (mapChip.groundModel_ != -1)
 							{
-								model = this.apdat_.chipModels_[(int)mapChip.groundModel_];
+								model = this.apdat_.chipModels_[mapChip.groundModel_];
 								chipSeb = this.apdat_.resChip_.seb[model.seb_];
 								rect = this.apdat_.GetBRectSeb(chipSeb, drawX, drawY, mapChip.groundFrame_);
 								height += rect[3];
@@ -204,7 +204,7 @@ namespace form
 				{
 					color = chip.color_;
 				}
-				bool drawGround = !chipModel.IsEmptyChip() && visibleFloor_[(int)chip.floor_];
+				bool drawGround = !chipModel.IsEmptyChip() && visibleFloor_[chip.floor_];
 				if (drawGround)
 				{
 					int floor = chip.floor_;
@@ -254,18 +254,18 @@ namespace form
 					}
 					if (global::kairo.common.cfg.Config.DEBUG && global::cfg.MyConfig.DEBUG_GAME_FORM)
 					{
-						this.apdat_.InsertZSortObject((int)chip.landId_, 3, chip.depth_ + 1, 77, (int)chip.landId_, x + 30, y - 15, 0, alpha, color);
+						this.apdat_.InsertZSortObject(chip.landId_, 3, chip.depth_ + 1, 77, chip.landId_, x + 30, y - 15, 0, alpha, color);
 						if (global::kairo.unity.util.BitUtil.Check(chip.flag_, 2))
 						{
 							color = global::form.MyFormBase.Color(255, 0, 0, 255);
 						}
 					}
-					this.apdat_.InsertZSortObject((int)chip.landId_, 4, chip.depth_, seb, frame, x, y, 0, alpha, color);
+					this.apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_, seb, frame, x, y, 0, alpha, color);
 					if (this.apdat_.GetPriority() == 0 && drawLight && chipModel.sebLight_ != -1 && this.lightAlpha_ > 0)
 					{
 						// Adding 1000 to the alpha marks the light layer for a different blend.
 						// The light is drawn only at priority 0 while lightAlpha_ is positive.
-						this.apdat_.InsertZSortObject((int)chip.landId_, 4, chip.depth_ + 1, chipModel.sebLight_, frame, x, y, 0, this.lightAlpha_ + 1000);
+						this.apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, chipModel.sebLight_, frame, x, y, 0, this.lightAlpha_ + 1000);
 					}
 					// Walls and fences are drawn only while save slot 47 is zero.
 					if (apdat_.save_.ints[47] == 0)
@@ -284,7 +284,7 @@ namespace form
 							global::game.MapChip neighbor = map.GetMapChipAt(floor, chip.xi_, chip.yi_ - 1);
 							if (apdat_.CheckWall(chip, neighbor, 0))
 							{
-								apdat_.InsertZSortObject((int)chip.landId_, 4, chip.depth_ + 1, wallSeb, 0, x, y);
+								apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, wallSeb, 0, x, y);
 							}
 							else if (neighbor.GetModelId(false) == 0 && neighbor.GetModelType() == 6)
 							{
@@ -295,11 +295,11 @@ namespace form
 								}
 								if (neighbor.GetParent().xi_ - 1 == chip.xi_)
 								{
-									apdat_.InsertZSortObject((int)chip.landId_, 4, parentDepth + 1, wallSeb, 8, x, y);
+									apdat_.InsertZSortObject(chip.landId_, 4, parentDepth + 1, wallSeb, 8, x, y);
 								}
 								else
 								{
-									apdat_.InsertZSortObject((int)chip.landId_, 4, parentDepth + 1, wallSeb, 9, x, y);
+									apdat_.InsertZSortObject(chip.landId_, 4, parentDepth + 1, wallSeb, 9, x, y);
 								}
 							}
 							neighbor = map.GetMapChipAt(floor, chip.xi_ - 1, chip.yi_);
@@ -311,17 +311,17 @@ namespace form
 								{
 									wallFrame = 16;
 								}
-								apdat_.InsertZSortObject((int)chip.landId_, 4, chip.depth_ + 1, wallSeb, wallFrame, x, y);
+								apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, wallSeb, wallFrame, x, y);
 							}
 							else if (neighbor.GetModelId(false) == 0 && neighbor.GetModelType() == 6)
 							{
 								if (neighbor.GetParent().yi_ == chip.yi_)
 								{
-									apdat_.InsertZSortObject((int)chip.landId_, 4, chip.depth_ + 1, wallSeb, 10, x, y);
+									apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, wallSeb, 10, x, y);
 								}
 								else
 								{
-									apdat_.InsertZSortObject((int)chip.landId_, 4, chip.depth_ + 1, wallSeb, 11, x, y);
+									apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, wallSeb, 11, x, y);
 								}
 							}
 							neighbor = map.GetMapChipAt(floor, chip.xi_, chip.yi_ + 1);
@@ -332,7 +332,7 @@ namespace form
 								{
 									parentDepth = chip.GetParent().depth_;
 								}
-								apdat_.InsertZSortObject((int)chip.landId_, 4, parentDepth + 999, wallSeb, 2, x, y);
+								apdat_.InsertZSortObject(chip.landId_, 4, parentDepth + 999, wallSeb, 2, x, y);
 							}
 							else if (neighbor.GetModelId(false) == 0 && neighbor.GetModelType() == 6)
 							{
@@ -343,11 +343,11 @@ namespace form
 								}
 								if (neighbor.GetParent().xi_ - 1 == chip.xi_)
 								{
-									apdat_.InsertZSortObject((int)chip.landId_, 4, parentDepth + 999, wallSeb, 12, x, y);
+									apdat_.InsertZSortObject(chip.landId_, 4, parentDepth + 999, wallSeb, 12, x, y);
 								}
 								else
 								{
-									apdat_.InsertZSortObject((int)chip.landId_, 4, parentDepth + 999, wallSeb, 13, x, y);
+									apdat_.InsertZSortObject(chip.landId_, 4, parentDepth + 999, wallSeb, 13, x, y);
 								}
 							}
 							neighbor = map.GetMapChipAt(floor, chip.xi_ + 1, chip.yi_);
@@ -363,7 +363,7 @@ namespace form
 								{
 									wallFrame = 16;
 								}
-								apdat_.InsertZSortObject((int)chip.landId_, 4, parentDepth + 999, wallSeb, wallFrame, x, y);
+								apdat_.InsertZSortObject(chip.landId_, 4, parentDepth + 999, wallSeb, wallFrame, x, y);
 							}
 							else if (neighbor.GetModelId(false) == 0 && neighbor.GetModelType() == 6)
 							{
@@ -374,11 +374,11 @@ namespace form
 								}
 								if (neighbor.GetParent().yi_ == chip.yi_)
 								{
-									apdat_.InsertZSortObject((int)chip.landId_, 4, parentDepth + 999, wallSeb, 14, x, y);
+									apdat_.InsertZSortObject(chip.landId_, 4, parentDepth + 999, wallSeb, 14, x, y);
 								}
 								else
 								{
-									apdat_.InsertZSortObject((int)chip.landId_, 4, parentDepth + 999, wallSeb, 15, x, y);
+									apdat_.InsertZSortObject(chip.landId_, 4, parentDepth + 999, wallSeb, 15, x, y);
 								}
 							}
 						}
@@ -395,13 +395,13 @@ namespace form
 									parentDepth = chip.GetParent().depth_;
 								}
 								int fenceSeb = (!underground) ? 302 : 304;
-								apdat_.InsertZSortObject((int)chip.landId_, 4, parentDepth + 998, fenceSeb, 1, x, y);
+								apdat_.InsertZSortObject(chip.landId_, 4, parentDepth + 998, fenceSeb, 1, x, y);
 							}
 							fenceNeighbor = map.GetMapChipAt(floor, chip.xi_ - 1, chip.yi_);
 							if (CheckPlatformFence(fenceNeighbor))
 							{
 								int fenceSeb = (!underground) ? 302 : 304;
-								apdat_.InsertZSortObject((int)chip.landId_, 4, chip.depth_ + 1, fenceSeb, 3, x, y);
+								apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, fenceSeb, 3, x, y);
 							}
 						}
 						// Only chips whose model has both flag 4 and flag 32 get fences. Frame 1
@@ -427,7 +427,7 @@ namespace form
 								{
 									fenceFrame = 4;
 								}
-								apdat_.InsertZSortObject((int)chip.landId_, 4, chip.depth_ + 1, fenceSeb, fenceFrame, x, y);
+								apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, fenceSeb, fenceFrame, x, y);
 							}
 							if (neighbor1 == null || !neighbor1.GetModel(false).Check(32))
 							{
@@ -436,7 +436,7 @@ namespace form
 								{
 									parentDepth = chip.GetParent().depth_;
 								}
-								apdat_.InsertZSortObject((int)chip.landId_, 4, parentDepth + 998, fenceSeb, 1, x, y);
+								apdat_.InsertZSortObject(chip.landId_, 4, parentDepth + 998, fenceSeb, 1, x, y);
 							}
 							if (neighbor2 == null || (!neighbor2.GetModel(false).Check(32) && neighbor2.GetModelType(false) != 7))
 							{
@@ -450,11 +450,11 @@ namespace form
 								{
 									fenceFrame = 6;
 								}
-								apdat_.InsertZSortObject((int)chip.landId_, 4, parentDepth + 997, fenceSeb, fenceFrame, x, y);
+								apdat_.InsertZSortObject(chip.landId_, 4, parentDepth + 997, fenceSeb, fenceFrame, x, y);
 							}
 							if (neighbor3 == null || !neighbor3.GetModel(false).Check(32))
 							{
-								apdat_.InsertZSortObject((int)chip.landId_, 4, chip.depth_ + 2, fenceSeb, 3, x, y);
+								apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 2, fenceSeb, 3, x, y);
 							}
 						}
 					}
@@ -477,12 +477,12 @@ namespace form
 					{
 						for (int m = 0; m < buildingModel.sizeWidth_; m++)
 						{
-							global::game.MapChip partChip = chip.map_.floor_[(int)chip.floor_].mapchips_[chip.yi_ - (buildingModel.sizeHeight_ - 1) + l][chip.xi_ - (buildingModel.sizeWidth_ - 1) + m];
+							global::game.MapChip partChip = chip.map_.floor_[chip.floor_].mapchips_[chip.yi_ - (buildingModel.sizeHeight_ - 1) + l][chip.xi_ - (buildingModel.sizeWidth_ - 1) + m];
 							x = partChip.drawX_ + offsetX;
 							y = partChip.drawY_ + offsetY - chipModel.height_;
-							this.apdat_.InsertZSortObject((int)chip.landId_, 4, chip.depth_ + l * 10 + m + 2 - 1, 400, buildFrame, x, y, 0);
-							this.apdat_.InsertZSortObject((int)chip.landId_, 4, chip.depth_ + l * 10 + m + 2, 400, buildFrame, x, y, 1);
-							this.apdat_.InsertZSortObject((int)chip.landId_, 4, chip.depth_ + l * 10 + m + 2 + 1, 400, buildFrame, x, y, 2);
+							this.apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + l * 10 + m + 2 - 1, 400, buildFrame, x, y, 0);
+							this.apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + l * 10 + m + 2, 400, buildFrame, x, y, 1);
+							this.apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + l * 10 + m + 2 + 1, 400, buildFrame, x, y, 2);
 						}
 					}
 				}
@@ -502,7 +502,7 @@ namespace form
 					{
 						continue;
 					}
-					this.apdat_.InsertZSortObject((int)chip.landId_, 4, chip.depth_ + 1, buildingModel.seb_, 0, x, y, 0, alpha, color);
+					this.apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, buildingModel.seb_, 0, x, y, 0, alpha, color);
 					global::game.Building building = chip.building_;
 					int labelX = x - 11;
 					int labelY = y - 36 - 18 * (buildingModel.sizeHeight_ - 1);
@@ -589,8 +589,8 @@ namespace form
 						{
 							layer = loopCounter_ / 2 % 4;
 						}
-						apdat_.InsertZSortObject((int)chip.landId_, 4, depth + 500, buildingSeb, buildingFrame, x, y, 4, alpha, color);
-						apdat_.InsertZSortObject((int)chip.landId_, 4, depth + 996, buildingSeb, buildingFrame, x, y, 5, alpha, color);
+						apdat_.InsertZSortObject(chip.landId_, 4, depth + 500, buildingSeb, buildingFrame, x, y, 4, alpha, color);
+						apdat_.InsertZSortObject(chip.landId_, 4, depth + 996, buildingSeb, buildingFrame, x, y, 5, alpha, color);
 					}
 					// Elevator layers are stacked in order: shaft, cage, then two front layers.
 					// State 1 hides the cage. State 2 uses the sheet one above the door sheet.
@@ -598,7 +598,7 @@ namespace form
 					{
 						// depth++ moves on after every layer, so each layer keeps a distinct
 						// depth.
-						apdat_.InsertZSortObject((int)chip.landId_, 4, depth++, buildingSeb, buildingFrame, x, y, 0, alpha, color);
+						apdat_.InsertZSortObject(chip.landId_, 4, depth++, buildingSeb, buildingFrame, x, y, 0, alpha, color);
 						depth++;
 						int doorFrame = buildingFrame;
 						int cageFrame = 0;
@@ -622,14 +622,14 @@ namespace form
 						}
 						if (cageSeb != -1)
 						{
-							apdat_.InsertZSortObject((int)chip.landId_, 4, depth++, cageSeb, cageFrame, x, y, layer, alpha, color);
+							apdat_.InsertZSortObject(chip.landId_, 4, depth++, cageSeb, cageFrame, x, y, layer, alpha, color);
 						}
-						apdat_.InsertZSortObject((int)chip.landId_, 4, depth++, buildingSeb, buildingFrame, x, y, 2, alpha, color);
-						apdat_.InsertZSortObject((int)chip.landId_, 4, depth, buildingSeb, buildingFrame, x, y, 3, alpha, color);
+						apdat_.InsertZSortObject(chip.landId_, 4, depth++, buildingSeb, buildingFrame, x, y, 2, alpha, color);
+						apdat_.InsertZSortObject(chip.landId_, 4, depth, buildingSeb, buildingFrame, x, y, 3, alpha, color);
 					}
 					else
 					{
-						apdat_.InsertZSortObject((int)chip.landId_, 4, depth, buildingSeb, buildingFrame, x, y, layer, alpha, color);
+						apdat_.InsertZSortObject(chip.landId_, 4, depth, buildingSeb, buildingFrame, x, y, layer, alpha, color);
 					}
 					if (buildingModel.id_ == 172)
 					{
@@ -649,7 +649,7 @@ namespace form
 					{
 						if (buildingFrame == 0 || buildingFrame == 3)
 						{
-							apdat_.InsertZSortObject((int)chip.landId_, 4, depth + 4, 303, buildingFrame, x, y, 0, alpha, color);
+							apdat_.InsertZSortObject(chip.landId_, 4, depth + 4, 303, buildingFrame, x, y, 0, alpha, color);
 						}
 					}
 					if (buildingModel.id_ == 60)
@@ -660,14 +660,14 @@ namespace form
 						{
 							if (platform.floor_ == chip.floor_ && platform.RectLeftUpBase.Contains(chip.xi_, chip.yi_))
 							{
-								apdat_.InsertZSortObject((int)chip.landId_, 9, depth + 1, 34, platform.platformNo_ + 1, x + 23, y - 12, 0, alpha, color);
+								apdat_.InsertZSortObject(chip.landId_, 9, depth + 1, 34, platform.platformNo_ + 1, x + 23, y - 12, 0, alpha, color);
 								break;
 							}
 						}
 					}
 					if (this.apdat_.GetPriority() == 0 && drawBuildingLight && buildingModel.sebLight_ != -1 && this.lightAlpha_ > 0)
 					{
-						this.apdat_.InsertZSortObject((int)chip.landId_, 4, depth + 3, buildingModel.sebLight_, buildingFrame, x, y, 0, this.lightAlpha_ + 1000);
+						this.apdat_.InsertZSortObject(chip.landId_, 4, depth + 3, buildingModel.sebLight_, buildingFrame, x, y, 0, this.lightAlpha_ + 1000);
 					}
 					DrawItemLabel(chip, x, y);
 					// Save slot 50 being non-zero hides reward gauges and the status icons below.
@@ -682,7 +682,7 @@ namespace form
 					{
 						int presentX = x + 30;
 						// The present bobs 6 pixels up and down along a sine of loopCounter_*6.
-						int presentY = y - 20 - 13 * (buildingModel.sizeHeight_ - 1) + (int)(global::kairo.unity.m3d4.util3d.FastMath.Sin((float)(loopCounter_ * 6)) * 6f);
+						int presentY = y - 20 - 13 * (buildingModel.sizeHeight_ - 1) + (int)(global::kairo.unity.m3d4.util3d.FastMath.Sin(loopCounter_ * 6) * 6f);
 						if (apdat_.GetPriority() == 0)
 						{
 							apdat_.InsertZSortObject(0, 9, chip.depth_ + 998, 10, 0, presentX, presentY);
