@@ -200,7 +200,7 @@ namespace form
 					{
 						int x = sel.xi_ - j;
 						int y = sel.yi_ - i;
-						MapChip under = map.floor_[(int)sel.floor_].mapchips_[y][x];
+						MapChip under = map.floor_[sel.floor_].mapchips_[y][x];
 						if (under.Check(4) &&
 							!model.Check(16384) &&
 							!under.CheckEqualUnderStack(under.GetModelId()))
@@ -528,7 +528,7 @@ namespace form
 						}
 						i = (int)this.touchCameraDecimal_.GetX();
 						j = (int)this.touchCameraDecimal_.GetZ();
-						this.touchCameraDecimal_.Add((float)(-i), 0f, (float)(-j));
+						this.touchCameraDecimal_.Add(-i, 0f, -j);
 						if (this.state_ == 1 || this.state_ == 2 || this.state_ == 3 || this.state_ == 5 || this.state_ == 7 || this.state_ == 8)
 						{
 							this.SetCursor(this.apdat_.save_.ints[1] + i, this.apdat_.save_.ints[2] + j);
