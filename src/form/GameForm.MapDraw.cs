@@ -327,7 +327,7 @@ namespace form
 		private void DrawElevatorCars(Map map, int offX, int offY) {
 			int count = map.elevators_.Count;
 			for (int i = 0; i < count; ++i) {
-				Elevator ele = (Elevator)map.elevators_[i];
+				Elevator ele = map.elevators_[i];
 				// State 3 elevators are not drawn.
 				if (ele.GetState() == 3) {
 					continue;
@@ -359,7 +359,7 @@ namespace form
 		private void DrawHumans(Map map, int offX, int offY) {
 			int count = map.allHumans_.Count;
 			for (int i = 0; i < count; ++i) {
-				Human human = (Human)map.allHumans_[i];
+				Human human = map.allHumans_[i];
 				// The floor index is range-checked before indexing visibleFloor_, since humans may
 				// sit outside valid floors.
 				if (human.floor_ < 0 || human.floor_ >= map.floor_.Length || !visibleFloor_[human.floor_]) {
@@ -377,7 +377,7 @@ namespace form
 				if (human.overwriteSeb_ != -1) {
 					seb = human.overwriteSeb_;
 				}
-				Seb sprite = (Seb)apdat_.resBody_.seb[seb];
+				Seb sprite = apdat_.resBody_.seb[seb];
 				int[] bounds = apdat_.GetBRectSeb(sprite, x, y, frame);
 				// Culls on the sprite's real bounding rect for this frame rather than a fixed box.
 				if (!KairoMath.CheckHitRect(bounds[0], bounds[1], bounds[2], bounds[3],
