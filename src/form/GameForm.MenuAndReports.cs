@@ -459,7 +459,7 @@ namespace form
                 g.SetColor(AppData.ColorWhite);
                 int month = apdat_.save_.ints[10];
                 month = month == 0 ? 12 : month;
-                g.DrawString(LT("<0>月", (long)month), x + 95, y - 9, 2);
+                g.DrawString(LT("<0>月", month), x + 95, y - 9, 2);
 
                 int[] repos = this.monthlyReports_;
                 int totalSaleReport = repos[0];
@@ -719,7 +719,7 @@ namespace form
 
             string floorText = apdat_.MakeFloorStr(apdat_.maps_[0], this.selectedMapChip_.floor_, "B", "F");
             string nameText = model.name_;
-            string buildIdText = LT("<0>号", (long)building.GetBuildNo());
+            string buildIdText = LT("<0>号", building.GetBuildNo());
 
             Font font = g.GetFont();
             int floorTextWidth = font.StringWidth(floorText);
@@ -730,7 +730,7 @@ namespace form
             g.DrawString(buildIdText, x + 39 + floorTextWidth + 8 + nameTextWidth + 8, y + 4);
 
             g.DrawString("使用", x + 39, y + 16);
-            g.DrawString(LT("<0>人", (long)building.GetVisitorCount()), x + 39 + 58, y + 16, 4);
+            g.DrawString(LT("<0>人", building.GetVisitorCount()), x + 39 + 58, y + 16, 4);
 
             int[] p3 = building.equipmentSlots_;
             for (int i = 0; i < building.GetEquipmentMax(); i++)
