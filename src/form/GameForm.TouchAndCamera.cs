@@ -555,7 +555,7 @@ using Rect=ext.util.Rect;
 						arr = new int[]{((int)dx   ),((int)dy   )};
 					}
 					else {
-						arr = (int[])touchCameraPoint_.LastElement();
+						arr = touchCameraPoint_.LastElement();
 						arr[0] = (int)dx;
 						arr[1] = (int)dy;
 						touchCameraPoint_.RemoveElementAt(touchCameraPoint_.Size()-1);
@@ -695,7 +695,7 @@ using Rect=ext.util.Rect;
 					if(touchCameraPoint_.Size() > 0) {
 
 						if(touchDragCamera_) {
-							int[] first = (int[])touchCameraPoint_.FirstElement();
+							int[] first = touchCameraPoint_.FirstElement();
 							// On release the flick speed is the last delta minus the newest stored
 							// one; the y delta goes into the z component.
 							touchCameraSpeed_.Set((int)dx-first[0],0.0f,(int)dy-first[1]);
