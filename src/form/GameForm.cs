@@ -699,7 +699,7 @@ public partial class GameForm : MyFormBase
 				int modelId = cursorChip.GetModelId(false);
 				Map map = cursorChip.map_;
 				// Expansion is only offered on an expandable area of a floor whose state is not 0.
-				if (map.IsExpandableArea(cursorChip.expandableAreaId_, (int)cursorChip.floor_) && map.GetFloorState((int)cursorChip.floor_) != 0)
+				if (map.IsExpandableArea(cursorChip.expandableAreaId_, cursorChip.floor_) && map.GetFloorState(cursorChip.floor_) != 0)
 				{
 					if (this.expandMode_ == 0 && modelId.IsAny(new int[]
 					{
@@ -720,7 +720,7 @@ public partial class GameForm : MyFormBase
 							return base.Push(this.dialog_);
 						}
 					}
-					else if (this.expandMode_ == 1 && modelId == this.apdat_.expandableChip_ && (int)cursorChip.expandableAreaId_ < map.floor_[(int)cursorChip.floor_].openedAreasNum_)
+					else if (this.expandMode_ == 1 && modelId == this.apdat_.expandableChip_ && cursorChip.expandableAreaId_ < map.floor_[cursorChip.floor_].openedAreasNum_)
 					{
 						return base.Push(SubForm.CreateExpand(cursorChip));
 					}
@@ -842,7 +842,7 @@ public partial class GameForm : MyFormBase
 			}
 			else
 			{
-				this.SetCursor((int)this.focus_.x_, (int)(this.focus_.y_ - (float)this.focus_.GetHeight() - 10f));
+				this.SetCursor((int)this.focus_.x_, (int)(this.focus_.y_ - this.focus_.GetHeight() - 10f));
 			}
 		}
 		if (this.canvas_.CheckKeyPulse(1048576))
