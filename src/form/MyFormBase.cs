@@ -596,11 +596,11 @@ namespace form
 		/// </summary>
 		public static string UNI (string text, long value, bool comma) {
 			if (Jp ()) {
-				return java.lang.JString.ValueOf((object)(comma?Comma(value):string.Empty + value)) + text;
+				return java.lang.JString.ValueOf(comma?Comma(value):string.Empty + value) + text;
 			} else if (text.Contains ("万")) {
 				return (comma?Comma(value * 10):string.Empty + value * 10) + "k";
 			} else {
-				return java.lang.JString.ValueOf((object)(comma?Comma(value):string.Empty + value));
+				return java.lang.JString.ValueOf(comma?Comma(value):string.Empty + value);
 			}
 		}
 		
