@@ -946,21 +946,21 @@ namespace form
 
 		public void SetStateSoftLabel(int state)
 		{
-			int[] array = global::form.GameForm.softLabels_[state];
-			if (array != null)
+			int[] labelIds = global::form.GameForm.softLabels_[state];
+			if (labelIds != null)
 			{
-				int num = array[0];
-				int num2 = array[1];
+				int leftLabel = labelIds[0];
+				int rightLabel = labelIds[1];
 				// In the build state, models with flag 8192 use soft label 0 for the left label.
 				if (state == 1)
 				{
 					global::data.ChipModel chipModel = this.apdat_.chipModels_[this.buildNo_];
 					if (chipModel.Check(8192))
 					{
-						num = 0;
+						leftLabel = 0;
 					}
 				}
-				this.SetSoftLabel(global::main.AppData.softLabels_[num], global::main.AppData.softLabels_[num2], null, null);
+				this.SetSoftLabel(global::main.AppData.softLabels_[leftLabel], global::main.AppData.softLabels_[rightLabel], null, null);
 			}
 		}
 
