@@ -430,13 +430,13 @@ namespace form
 					speed = 12;
 					speed2 = 10;
 				}
-				bool b = key && this.canvas_.CheckKeyState(131072);
-				bool b2 = key && this.canvas_.CheckKeyState(524288);
-				bool b3 = key && this.canvas_.CheckKeyState(65536);
-				bool b4 = key && this.canvas_.CheckKeyState(262144);
-				bool flag = false;
+				bool moveUp = key && this.canvas_.CheckKeyState(131072);
+				bool moveDown = key && this.canvas_.CheckKeyState(524288);
+				bool moveLeft = key && this.canvas_.CheckKeyState(65536);
+				bool moveRight = key && this.canvas_.CheckKeyState(262144);
+				bool isEdgeScroll = false;
 				//上下左右のキー動いていなかったらキー入力以外で動いているかチェック
-				if (!b && !b2 && !b3 && !b4)
+				if (!moveUp && !moveDown && !moveLeft && !moveRight)
 				{
 					if (this.state_ == 1 || this.state_ == 2 || this.state_ == 3 || this.state_ == 5 || this.state_ == 7 || this.state_ == 8)
 					{
@@ -445,69 +445,69 @@ namespace form
 						// held.
 						if (this.view_.CheckFirstTouch(19) && !this.isBuildTrack_ && this.touchBuildDrag_)
 						{
-							int num4 = this.view_.lastTouchX;
-							int num5 = this.view_.lastTouchY;
+							int touchX = this.view_.lastTouchX;
+							int touchY = this.view_.lastTouchY;
 							int viewW = VIEW_W;
 							// The usable view height leaves out the 22 pixels of the bottom bar.
 							int viewH = VIEW_H - 22;
-							if (num5 < VIEW_Y + 24)
+							if (touchY < VIEW_Y + 24)
 							{
-								b = true;
+								moveUp = true;
 							}
-							if (num4 > VIEW_X + viewW - 24)
+							if (touchX > VIEW_X + viewW - 24)
 							{
-								b4 = true;
+								moveRight = true;
 							}
-							if (num5 > VIEW_Y + viewH - 24)
+							if (touchY > VIEW_Y + viewH - 24)
 							{
-								b2 = true;
+								moveDown = true;
 							}
-							if (num4 < VIEW_X + 24)
+							if (touchX < VIEW_X + 24)
 							{
-								b3 = true;
+								moveLeft = true;
 							}
-							flag = (b || b4 || b2 || b3);
+							isEdgeScroll = (moveUp || moveRight || moveDown || moveLeft);
 						}
 					}
 				}
-				if (b4 && b)
+				if (moveRight && moveUp)
 				{
 					i = speed2 / 1;
 					j = -(speed2 / 2);
 				}
-				else if (b4 && b2)
+				else if (moveRight && moveDown)
 				{
 					i = speed2 / 1;
 					j = speed2 / 2;
 				}
-				else if (b3 && b)
+				else if (moveLeft && moveUp)
 				{
 					i = -(speed2 / 1);
 					j = -(speed2 / 2);
 				}
-				else if (b3 && b2)
+				else if (moveLeft && moveDown)
 				{
 					i = -(speed2 / 1);
 					j = speed2 / 2;
 				}
-				else if (b)
+				else if (moveUp)
 				{
 					j = -speed;
 				}
-				else if (b2)
+				else if (moveDown)
 				{
 					j = speed;
 				}
-				else if (b4)
+				else if (moveRight)
 				{
 					i = speed;
 				}
-				else if (b3)
+				else if (moveLeft)
 				{
 					i = -speed;
 				}
-				int n = this.apdat_.save_.ints[1];
-				int num6 = this.apdat_.save_.ints[2];
+				int startCursorX = this.apdat_.save_.ints[1];
+				int startCursorY = this.apdat_.save_.ints[2];
 				// With no direction input, the leftover touch fling keeps scrolling. Its speed is
 				// divided by 1.75 each frame, and an axis stops once it falls below 0.5. Fractions
 				// build up in touchCameraDecimal_ and are used only as whole steps.
@@ -551,7 +551,7 @@ namespace form
 				else
 				{
 					this.cursorPressCnt_++;
-					if (flag)
+					if (isEdgeScroll)
 					{
 						//プレイヤーカーソルの位置をセットする
 						global::game.Map currentMap = apdat_.maps_[0];
@@ -582,7 +582,7 @@ namespace form
 				}
 				// The return value compares the cursor with its position at entry, so a move that
 				// is clamped away counts as no move.
-				bool result = n != this.apdat_.save_.ints[1] || num6 != this.apdat_.save_.ints[2];
+				bool result = startCursorX != this.apdat_.save_.ints[1] || startCursorY != this.apdat_.save_.ints[2];
 				if (result)
 				{
 					this.cursorHideWait_ = 40;
@@ -843,9 +843,9 @@ namespace form
 				errLine_ = 0;
 				// The scale may go up to 40 beyond the normal maximum; any value outside that
 				// range is pulled back in.
-				int num = AppData.Clamp(scale_, GetScaleMin(), GetScaleMax() + 40);
-				if (num != scale_) {
-					SetScale(num);
+				int clampedScale = AppData.Clamp(scale_, GetScaleMin(), GetScaleMax() + 40);
+				if (clampedScale != scale_) {
+					SetScale(clampedScale);
 				}
 				try {
 					_draw(g);
