@@ -193,19 +193,19 @@ namespace form
                 ChipModel model = apdat_.chipModels_[buildNo_];
                 int w = model.sizeWidth_;
                 int h = model.sizeHeight_;
-                int[][] array = new int[w * h][];
+                int[][] cells = new int[w * h][];
                 for (int i = 0; i < h; i++)
                 {
                     for (int j = 0; j < w; j++)
                     {
                         int index = j + i * w;
-                        array[index] = new int[3];
-                        array[index][0] = chip.xi_ - j;
-                        array[index][1] = chip.yi_ - i;
-                        array[index][2] = chip.floor_;
+                        cells[index] = new int[3];
+                        cells[index][0] = chip.xi_ - j;
+                        cells[index][1] = chip.yi_ - i;
+                        cells[index][2] = chip.floor_;
                     }
                 }
-                return array;
+                return cells;
             }
             return null;
         }
@@ -309,10 +309,10 @@ namespace form
                 int dy = i * 48;
                 apdat_.DrawSebScale(g, dx, dy, seb, i, pw / 2, ph / 2);
 
-                int num = apdat_.GetSubMenuNewNum(i);
-                if (num > 0)
+                int newNum = apdat_.GetSubMenuNewNum(i);
+                if (newNum > 0)
                 {
-                    apdat_.DrawNumberCircle(g, dx, dy - 4, num);
+                    apdat_.DrawNumberCircle(g, dx, dy - 4, newNum);
                 }
 
                 if (apdat_.IsMainMenuNew(i))
