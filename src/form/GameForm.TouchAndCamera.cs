@@ -470,7 +470,7 @@ using Rect=ext.util.Rect;
 						if(mc != null) {
 							int xi = mc.xi_;
 							int yi = mc.yi_;
-							bool flag=false;
+							bool touchedLastRoad=false;
 							
 							int[][] lastCell=GetBuildRoadLastLocation();
 							
@@ -480,7 +480,7 @@ using Rect=ext.util.Rect;
 									//前回置かれた座標
 									if((xi == last[0] && yi == last[1]) ||
 										CheckTouchCell(last[2], last[0], last[1], vx, vy)) {
-										flag = true;
+										touchedLastRoad = true;
 										//オフセット保存
 										touchOffsetXi_ = lastCell[0][0] - last[0];
 										touchOffsetYi_ = lastCell[0][1] - last[1];
@@ -488,7 +488,7 @@ using Rect=ext.util.Rect;
 									}
 								}
 							}
-							if(flag) {
+							if(touchedLastRoad) {
 								touchBuildDrag_ = true;
 								touchDragCamera_ = false;
 							}
@@ -1000,11 +1000,11 @@ using Rect=ext.util.Rect;
 				}
 				//原点の建造物を調べる
 				mc2 = mc2.building_.mapchip_;
-				int f2=mc2.GetFrame();
-				int dir=f2/2;
+				int frame=mc2.GetFrame();
+				int dir=frame/2;
 				// Even frames give the direction the bridge faces, so the facing neighbour is the
 				// opposite one; odd frames match the neighbour index directly.
-				if(f2 % 2 == 0) {
+				if(frame % 2 == 0) {
 					//陸橋から見た方向
 					if((j == 0 && dir == 2) || (j == 1 && dir == 3) || (j == 2 && dir == 0) || (j == 3 && dir == 1)) {
 						return true;
