@@ -62,14 +62,14 @@ namespace form
 			{
 				return true;
 			}
-			int num = CanContinue() ? MENU_STRS.Length : 1;
+			int menuCount = CanContinue() ? MENU_STRS.Length : 1;
 			if (canvas_.CheckKeyRepeat(Canvas.KEY_DOWN))
 			{
-				select_ = (select_ + 1) % num;
+				select_ = (select_ + 1) % menuCount;
 			}
 			else if (canvas_.CheckKeyRepeat(Canvas.KEY_UP))
 			{
-				select_ = (select_ - 1 + num) % num;
+				select_ = (select_ - 1 + menuCount) % menuCount;
 			}
 			else if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
 			{
@@ -95,8 +95,8 @@ namespace form
 			Lib.FillBox(g, 0, 0, w, h, new int[] { Color(120, 200, 255), Color(230, 246, 255) });
 			g.SetOrigin((w - 240) / 2, (h - 240) / 2);
 
-			int num = CanContinue() ? MENU_STRS.Length : 1;
-			for (int i = 0; i < num; i++)
+			int menuCount = CanContinue() ? MENU_STRS.Length : 1;
+			for (int i = 0; i < menuCount; i++)
 			{
 				int x = 120 - MENU_W / 2;
 				int y = 130 + i * (MENU_H + 8);
