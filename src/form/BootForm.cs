@@ -646,12 +646,12 @@ namespace form
 				// the ids of AffinityData whose chipModel1_ equals that chip's id. Null chip slots
 				// get an empty array, so no entry is ever null.
 				apdat_.affinityTable_ = new int[apdat_.chipModels_.Length][];
-				for (int i2 = 0; i2 < apdat_.affinityTable_.Length; ++i2)
+				for (int chipIndex = 0; chipIndex < apdat_.affinityTable_.Length; ++chipIndex)
 				{
-					ChipModel chip = apdat_.chipModels_[i2];
+					ChipModel chip = apdat_.chipModels_[chipIndex];
 					if (null == chip)
 					{
-						apdat_.affinityTable_[i2] = new int[0];
+						apdat_.affinityTable_[chipIndex] = new int[0];
 						continue;
 					}
 					vector.RemoveAllElements();
@@ -662,7 +662,7 @@ namespace form
 							vector.Add(aff.id_);
 						}
 					}
-					apdat_.affinityTable_[i2] = vector.ToArray();
+					apdat_.affinityTable_[chipIndex] = vector.ToArray();
 				}
 			}
 			catch (Exception e)
