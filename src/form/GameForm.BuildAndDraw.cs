@@ -539,7 +539,7 @@ namespace form
 						}
 						if (this.touchCameraSpeed_.GetX() == 0f && this.touchCameraSpeed_.GetZ() == 0f)
 						{
-							this.cursorHideWait_ = 40;
+							this.cursorHideWait_ = CURSOR_HIDE_WAIT;
 						}
 						else if (this.state_ == 0 || this.state_ == 4)
 						{
@@ -585,7 +585,7 @@ namespace form
 				bool result = startCursorX != this.apdat_.save_.ints[1] || startCursorY != this.apdat_.save_.ints[2];
 				if (result)
 				{
-					this.cursorHideWait_ = 40;
+					this.cursorHideWait_ = CURSOR_HIDE_WAIT;
 					this.apdat_.save_.ints[(int)SaveData.INT.CameraMove]++;
 				}
 				else

@@ -419,7 +419,7 @@ using Rect=ext.util.Rect;
 					touchBuildDrag_ = false;
 					// 40 is the frame count the cursor stays shown after a touch; state 0 drags
 					// set it to 0 so it hides.
-					cursorHideWait_ = 40;
+					cursorHideWait_ = CURSOR_HIDE_WAIT;
 					buildDownX_ = e.x;
 					buildDownY_ = e.y;
 					isBuildTrack_ = false;
@@ -545,7 +545,7 @@ using Rect=ext.util.Rect;
 					}
 
 					if(state_ == 1 || state_ == 2 || state_ == 3 || state_ == 5 || state_ == 7 || state_ == 8) {
-						cursorHideWait_ = 40;
+						cursorHideWait_ = CURSOR_HIDE_WAIT;
 					}
 					
 					arr=null;

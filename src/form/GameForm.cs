@@ -584,7 +584,7 @@ public partial class GameForm : MyFormBase
 			cursorX = Graph.Easing(this.catchStartCursorX_, cursorX, 5, this.catchFrame_, 0);
 			cursorY = Graph.Easing(this.catchStartCursorY_, cursorY, 5, this.catchFrame_, 0);
 			this.SetCursor(cursorX, cursorY);
-			this.cursorHideWait_ = 40;
+			this.cursorHideWait_ = CURSOR_HIDE_WAIT;
 			if (++this.catchFrame_ >= 6)
 			{
 				if (this.state_ == 4)
