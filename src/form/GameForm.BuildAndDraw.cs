@@ -843,7 +843,7 @@ namespace form
 				errLine_ = 0;
 				// The scale may go up to 40 beyond the normal maximum; any value outside that
 				// range is pulled back in.
-				int clampedScale = AppData.Clamp(scale_, GetScaleMin(), GetScaleMax() + 40);
+				int clampedScale = AppData.Clamp(scale_, GetScaleMin(), GetScaleMax() + PINCH_SACLE_PADDING);
 				if (clampedScale != scale_) {
 					SetScale(clampedScale);
 				}

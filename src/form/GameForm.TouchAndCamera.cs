@@ -712,7 +712,7 @@ using Rect=ext.util.Rect;
 					touchBuildDrag_ = false;
 					// The pinch value may go 40 past the maximum; values above 100 lose 40 (not
 					// below 100), giving a dead band where the scale rests at 100.
-					pinchScaleValue_ = AppData.Clamp(pinchScaleValue_ + e.pinch, GetScaleMin(), GetScaleMax()+40);
+					pinchScaleValue_ = AppData.Clamp(pinchScaleValue_ + e.pinch, GetScaleMin(), GetScaleMax()+PINCH_SACLE_PADDING);
 					int sv = pinchScaleValue_;
 					if(sv > 100) {
 						sv = AppData.ClampMin(sv-40, 100);
