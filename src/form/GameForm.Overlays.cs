@@ -226,7 +226,7 @@ namespace form
 
 		private void DrawPinchScaleForDebug(Graphics g)
 		{
-			if (!formMan_.IsPause() && !GamePad.GetInstance().hide_ && kairo.common.cfg.Config.DEBUG && (isPinch_ || pinchScaleFrame_ < 40))
+			if (!formMan_.IsPause() && !GamePad.GetInstance().hide_ && kairo.common.cfg.Config.DEBUG && (isPinch_ || pinchScaleFrame_ < PinchScaleHideFrame))
 			{
 				// The flag is cleared on every draw. The overlay therefore stays only while
 				// pinching sets it again, or while pinchScaleFrame_ is below 40.

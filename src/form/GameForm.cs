@@ -379,7 +379,7 @@ public partial class GameForm : MyFormBase
 				break;
 			}
 		}
-		if (!this.isPinch_ && this.pinchScaleFrame_ < 40)
+		if (!this.isPinch_ && this.pinchScaleFrame_ < PinchScaleHideFrame)
 		{
 			this.pinchScaleFrame_++;
 		}
