@@ -203,7 +203,7 @@ using Rect=ext.util.Rect;
 			case 0x180000:
 				// A value of 0 means the mini menu is hidden; any other value shows it. The frame
 				// counter restarts so the menu animation replays from the start.
-				hideMiniMenu_ = value == 0 ? true : false;
+				hideMiniMenu_ = value == 0;
 				miniMenuFrame_ = 0;
 				break;
 			case 0x190000:
