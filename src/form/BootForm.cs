@@ -589,7 +589,7 @@ namespace form
 						apdat_.atriumChip_ = -1;
 						apdat_.destructChip_ = -1;
 						foreach (ChipModel chip in apdat_.chipModels_) {
-							if (null == chip) {
+							if (chip == null) {
 								continue;
 							}
 							if (chip.type_ == 11) {
@@ -649,7 +649,7 @@ namespace form
 				for (int chipIndex = 0; chipIndex < apdat_.affinityTable_.Length; ++chipIndex)
 				{
 					ChipModel chip = apdat_.chipModels_[chipIndex];
-					if (null == chip)
+					if (chip == null)
 					{
 						apdat_.affinityTable_[chipIndex] = new int[0];
 						continue;
