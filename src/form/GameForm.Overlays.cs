@@ -367,10 +367,10 @@ namespace form
 						{
 							continue;
 						}
-						int right = AffinityData.GetValue(affinityData, 2);
+						int affinityValue = AffinityData.GetValue(affinityData, 2);
 						MapChip mapChip2 = item.mapchip_;
-						DrawSelectFrame(g, mapChip2.floor_, mapChip2.xi_, mapChip2.yi_, right > 0 ? 3 : 4, x, y - mapChip2.GetModel(false).height_);
-						DrawBallLine(g, mapChip.drawX_ + 30, mapChip.drawY_ + 15 - height, mapChip2.drawX_ + 30, mapChip2.drawY_ + 15 - mapChip2.GetModel(false).height_, x, y, right > 0 ? 1 : 2);
+						DrawSelectFrame(g, mapChip2.floor_, mapChip2.xi_, mapChip2.yi_, affinityValue > 0 ? 3 : 4, x, y - mapChip2.GetModel(false).height_);
+						DrawBallLine(g, mapChip.drawX_ + 30, mapChip.drawY_ + 15 - height, mapChip2.drawX_ + 30, mapChip2.drawY_ + 15 - mapChip2.GetModel(false).height_, x, y, affinityValue > 0 ? 1 : 2);
 					}
 					// The second pass collects the effect of the placed model on its neighbours as
 					// bits: 1 for positive and 2 for negative. A marker over the cursor then shows
