@@ -496,11 +496,11 @@ namespace form
 					if (state_ == 1 && !chipModel.IsInifinity())
 					{
 						int buildStock = chipModel.GetBuildStock();
-						int x2 = mapChip.drawX_ - 7 + 60 + x;
+						int stockX = mapChip.drawX_ - 7 + 60 + x;
 						// The stock count rises by 29px for each extra row of the model, so it
 						// stays above tall footprints.
-						int y2 = mapChip.drawY_ - 8 - mapChip.GetModel(false).height_ - (chipModel.sizeHeight_ - 1) * 29 + y;
-						apdat_.DrawNumImage(g, LT("×<0>", buildStock), 78, x2, y2, 2);
+						int stockY = mapChip.drawY_ - 8 - mapChip.GetModel(false).height_ - (chipModel.sizeHeight_ - 1) * 29 + y;
+						apdat_.DrawNumImage(g, LT("×<0>", buildStock), 78, stockX, stockY, 2);
 					}
 					if (!chipModel.Check(8192))
 					{
