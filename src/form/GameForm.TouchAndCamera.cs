@@ -203,7 +203,7 @@ using Rect=ext.util.Rect;
 			case 0x180000:
 				// A value of 0 means the mini menu is hidden; any other value shows it. The frame
 				// counter restarts so the menu animation replays from the start.
-				hideMiniMenu_ = value == 0 ? true : false;
+				hideMiniMenu_ = value == 0;
 				miniMenuFrame_ = 0;
 				break;
 			case 0x190000:
@@ -419,7 +419,7 @@ using Rect=ext.util.Rect;
 					touchBuildDrag_ = false;
 					// 40 is the frame count the cursor stays shown after a touch; state 0 drags
 					// set it to 0 so it hides.
-					cursorHideWait_ = 40;
+					cursorHideWait_ = CURSOR_HIDE_WAIT;
 					buildDownX_ = e.x;
 					buildDownY_ = e.y;
 					isBuildTrack_ = false;
@@ -470,7 +470,7 @@ using Rect=ext.util.Rect;
 						if(mc != null) {
 							int xi = mc.xi_;
 							int yi = mc.yi_;
-							bool flag=false;
+							bool touchedLastRoad=false;
 							
 							int[][] lastCell=GetBuildRoadLastLocation();
 							
@@ -480,7 +480,7 @@ using Rect=ext.util.Rect;
 									//前回置かれた座標
 									if((xi == last[0] && yi == last[1]) ||
 										CheckTouchCell(last[2], last[0], last[1], vx, vy)) {
-										flag = true;
+										touchedLastRoad = true;
 										//オフセット保存
 										touchOffsetXi_ = lastCell[0][0] - last[0];
 										touchOffsetYi_ = lastCell[0][1] - last[1];
@@ -488,7 +488,7 @@ using Rect=ext.util.Rect;
 									}
 								}
 							}
-							if(flag) {
+							if(touchedLastRoad) {
 								touchBuildDrag_ = true;
 								touchDragCamera_ = false;
 							}
@@ -545,7 +545,7 @@ using Rect=ext.util.Rect;
 					}
 
 					if(state_ == 1 || state_ == 2 || state_ == 3 || state_ == 5 || state_ == 7 || state_ == 8) {
-						cursorHideWait_ = 40;
+						cursorHideWait_ = CURSOR_HIDE_WAIT;
 					}
 					
 					arr=null;
@@ -555,7 +555,7 @@ using Rect=ext.util.Rect;
 						arr = new int[]{((int)dx   ),((int)dy   )};
 					}
 					else {
-						arr = (int[])touchCameraPoint_.LastElement();
+						arr = touchCameraPoint_.LastElement();
 						arr[0] = (int)dx;
 						arr[1] = (int)dy;
 						touchCameraPoint_.RemoveElementAt(touchCameraPoint_.Size()-1);
@@ -695,7 +695,7 @@ using Rect=ext.util.Rect;
 					if(touchCameraPoint_.Size() > 0) {
 
 						if(touchDragCamera_) {
-							int[] first = (int[])touchCameraPoint_.FirstElement();
+							int[] first = touchCameraPoint_.FirstElement();
 							// On release the flick speed is the last delta minus the newest stored
 							// one; the y delta goes into the z component.
 							touchCameraSpeed_.Set((int)dx-first[0],0.0f,(int)dy-first[1]);
@@ -712,7 +712,7 @@ using Rect=ext.util.Rect;
 					touchBuildDrag_ = false;
 					// The pinch value may go 40 past the maximum; values above 100 lose 40 (not
 					// below 100), giving a dead band where the scale rests at 100.
-					pinchScaleValue_ = AppData.Clamp(pinchScaleValue_ + e.pinch, GetScaleMin(), GetScaleMax()+40);
+					pinchScaleValue_ = AppData.Clamp(pinchScaleValue_ + e.pinch, GetScaleMin(), GetScaleMax()+PINCH_SACLE_PADDING);
 					int sv = pinchScaleValue_;
 					if(sv > 100) {
 						sv = AppData.ClampMin(sv-40, 100);
@@ -1000,11 +1000,11 @@ using Rect=ext.util.Rect;
 				}
 				//原点の建造物を調べる
 				mc2 = mc2.building_.mapchip_;
-				int f2=mc2.GetFrame();
-				int dir=f2/2;
+				int frame=mc2.GetFrame();
+				int dir=frame/2;
 				// Even frames give the direction the bridge faces, so the facing neighbour is the
 				// opposite one; odd frames match the neighbour index directly.
-				if(f2 % 2 == 0) {
+				if(frame % 2 == 0) {
 					//陸橋から見た方向
 					if((j == 0 && dir == 2) || (j == 1 && dir == 3) || (j == 2 && dir == 0) || (j == 3 && dir == 1)) {
 						return true;
