@@ -439,8 +439,8 @@ namespace game
 			StreamUtil.WriteInt(stream, this.floor_);
 			StreamUtil.WriteInt(stream, this.mapchips_.Length);
 			foreach (var mc in this.mapchips_) {
-				StreamUtil.WriteInt(stream, (int)mc.xi_);
-				StreamUtil.WriteInt(stream, (int)mc.yi_);
+				StreamUtil.WriteInt(stream, mc.xi_);
+				StreamUtil.WriteInt(stream, mc.yi_);
 			}
 		}
 
