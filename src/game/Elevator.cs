@@ -262,7 +262,7 @@ namespace game
 				}
 				map_.OnElevatorClosed(this);
 				foreach (Human human in humans_) {
-					human.BitOn(0x8);
+					human.BitOn(Human.HIDDEN);
 				}
 			}
 		}
@@ -285,7 +285,7 @@ namespace game
 				// Riders change floor only on arrival; flag 0x8 is set on them while the doors are
 				// closed and cleared here.
 				h.floor_ = currentFloor_;
-				h.BitOff(0x8);
+				h.BitOff(Human.HIDDEN);
 			}
 		}
 
