@@ -60,11 +60,11 @@ namespace game
 
 		private int GetLocalHeight() {
 			if (state_ == Elevator.STATE_MOVE) {
-				var srcY = Map.floorHeight_;
+				var floorHeight = Map.floorHeight_;
 				// moveDir_ 0 means upward and 2 downward; the eased offset slides the cabin across
 				// one floor height.
-				var dir = moveDir_ == 0 ? srcY : -srcY;
-				return Graph.Easing(0, dir, 10, frame_, 80);
+				var offset = moveDir_ == 0 ? floorHeight : -floorHeight;
+				return Graph.Easing(0, offset, 10, frame_, 80);
 			}
 			return 0;
 		}
@@ -146,15 +146,15 @@ namespace game
 		}
 
 		private void DownHuman(Human h, int wait) {
-			var currentMap = map_.GetMapChipAt(baseFloor_, xi_, yi_);
+			var baseChip = map_.GetMapChipAt(baseFloor_, xi_, yi_);
 			if (!h.MoveTarget()) {
 				h.ChangeState(Human.STATUS_MOVE);
 				h.ClearQueue();
 				h.ClearScript();
-				h.GoToNextFacility(currentMap);
+				h.GoToNextFacility(baseChip);
 			}
 
-			var dir = currentMap.GetFrame();
+			var dir = baseChip.GetFrame();
 			h.InsertCommandWait(wait);
 			if (dir == 1) {
 				h.InsertCommandMove((int)h.x_ + 30, (int)h.y_ + 15, 0);
