@@ -276,14 +276,14 @@ namespace game
 		/// Direction flips the ends: going up, the first car is drawn as the rear. A pulling last
 		/// car is drawn as a middle car either way.
 		/// </summary>
-		public static int GetPlaceInTrainSet(int index, int num, int dir, bool isPull) {
+		public static int GetPlaceInTrainSet(int index, int carsNum, int dir, bool isPull) {
 			if (index == 0) {
 				if (dir == DIR.UP) {
 					return REAR;
 				}
 				return FRONT;
 			}
-			if (index == num - 1) {
+			if (index == carsNum - 1) {
 				if (dir == DIR.UP) {
 					return isPull ? 1 : 0;
 				}
