@@ -285,11 +285,11 @@ namespace game
 			}
 			if (index == carsNum - 1) {
 				if (dir == DIR.UP) {
-					return isPull ? 1 : 0;
+					return isPull ? MIDDLE : FRONT;
 				}
-				return isPull ? 1 : 2;
+				return isPull ? MIDDLE : REAR;
 			}
-			return 1;
+			return MIDDLE;
 		}
 
 	    public void Serialize(OutputStream stream) {
