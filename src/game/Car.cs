@@ -173,13 +173,13 @@ namespace game
 
 			// 乗降客を降ろす
 			var chara = -1;
-			var flag = 0;
+			var humanFlag = 0;
 			// The last passenger to leave may be a season special or, one time in ten, a special
 			// character; only the first car carries season characters.
 			if (passengersNum_[PASSENGER_GET_OFF] == 1) {
 				if (index_ == 0 && train_.seasonEventSpecialCharaId_ != -1) {
 					chara = train_.seasonEventSpecialCharaId_;
-					flag = Human.NO_RUSH;
+					humanFlag = Human.NO_RUSH;
 				} else if (Lib.Hits(10)) {
 					chara = apdat_.ChooseSpecialCharacter();
 				}
@@ -188,7 +188,7 @@ namespace game
 				// the first car.
 				if (index_ == 0 && train_.seasonEventCharaId_ != -1 && passengersNum_[PASSENGER_GET_OFF] <= train_.seasonEventCharasNum_ + 1) {
 					chara = train_.seasonEventCharaId_;
-					flag = Human.NO_RUSH;
+					humanFlag = Human.NO_RUSH;
 				} else {
 					var pl = map.GetPlatform(train_.platformNo_);
 					chara = apdat_.ChooseCharacter(pl.Route);
@@ -211,7 +211,7 @@ namespace game
 			human.SetPosition(x, y, 2);
 			human.floor_ = floor;
 			human.platformNo_ = train_.platformNo_;
-			human.flag_ = flag;
+			human.flag_ = humanFlag;
 
 			if (human.Check(Human.NO_RUSH)) {
 				human.RaiseHp(150);
