@@ -105,12 +105,12 @@ namespace game
 		}
 
 		private int VisibleCheck(int offX, int offY) {
-			var num = 0;
+			var visibleCount = 0;
 
 			foreach (var e in effects_) {
 				// At most EFFECT_MAX effects are drawn per frame; the rest are dropped with a log
 				// line.
-				if (num >= EFFECT_MAX) {
+				if (visibleCount >= EFFECT_MAX) {
 					kairo.unity.util.Log.Println("[EffectManager.Draw] visibleCount >= EFFECT_MAX");
 					break;
 				}
@@ -124,12 +124,12 @@ namespace game
 				var screenY = e.y_ + offY;
 				// Keeps an effect if any part of its bounding box overlaps the view.
 				if (screenX <= GameForm.VIEW_W && screenX + e.width_ >= 0 && screenY <= GameForm.VIEW_H && screenY + e.height_ >= 0) {
-					visibleEffects_[num] = e;
-					num++;
+					visibleEffects_[visibleCount] = e;
+					visibleCount++;
 				}
 			}
 
-			return num;
+			return visibleCount;
 		}
 	}
 }
