@@ -128,10 +128,10 @@ namespace game {
 
                 // もし装置開発で、その装置が無限に供給されてるのなら、無視。
                 if (researchData.type_ == (int)ResearchData.Type.Device) {
-                    int charaDataId = researchData.dataId_;
-                    ChipModel carModel = apdat_.chipModels_[charaDataId];
+                    int chipModelId = researchData.dataId_;
+                    ChipModel chipModel = apdat_.chipModels_[chipModelId];
 
-                    if (carModel.state_ == (int)ChipModel.State.Exist && carModel.IsInifinity()) continue;
+                    if (chipModel.state_ == (int)ChipModel.State.Exist && chipModel.IsInifinity()) continue;
                 }
 
                 // もし、状態が ロック 且つ 研究条件を確認するオプションが有効で、
