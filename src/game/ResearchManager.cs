@@ -183,20 +183,20 @@ namespace game {
         /// </summary>
         public void AssignResearchNumbers() {
             // 研究は、タイプ毎のListに一旦格納する。
-            Vector<ResearchData>[] list = Lib.CreateVectorArray<ResearchData>(3);
+            Vector<ResearchData>[] typeLists = Lib.CreateVectorArray<ResearchData>(3);
             for (int t = 0; t < 3; t++) {
                 foreach (var researchData in apdat_.researchData_) {
                     // 指定の条件に該当する場合、無視。
                     if (researchData.Check((int)ResearchData.State.Ok)) continue;
 
                     if (researchData.type_ == t) {
-                        list[t].Add(researchData);
+                        typeLists[t].Add(researchData);
                     }
                 }
             }
 
             // 上記リストの先頭から、番号を割り当てる。
-            foreach (Vector<ResearchData> researchList in list) {
+            foreach (Vector<ResearchData> researchList in typeLists) {
                 int count = 1;
 
                 foreach (ResearchData researchData in researchList) {
