@@ -243,11 +243,11 @@ namespace game {
         /// <returns>文字列。配列の添字が 研究開発名と その条件設定に対応している。</returns>
         private string[][] MakeTermTexts(ResearchData research) {
             int[][] scrs = research.termScript_;
-            string[][] temp = new string[scrs.Length][];
+            string[][] texts = new string[scrs.Length][];
             for (int i = 0; i < scrs.Length; i++) {
-                temp[i] = MakeTermTexts(scrs[i]);
+                texts[i] = MakeTermTexts(scrs[i]);
             }
-            return temp;
+            return texts;
         }
 
         private string[] MakeTermTexts(int[] scr) {
