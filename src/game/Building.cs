@@ -292,7 +292,7 @@ namespace game
 			if (type < 0 || type >= main.AppData.REWARD_SEASON_BONUS_TYPES.Length) {
 				return 0;
 			}
-			SeasonBonusData sb = apdat_.SearchSeasonBonus(apdat_.save_.ints[9], main.AppData.REWARD_SEASON_BONUS_TYPES[type]);
+			SeasonBonusData sb = apdat_.SearchSeasonBonus(apdat_.save_.ints[(int)SaveData.INT.Season], main.AppData.REWARD_SEASON_BONUS_TYPES[type]);
 			if (sb == null) {
 				return 0;
 			}
