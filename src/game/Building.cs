@@ -196,7 +196,7 @@ namespace game
 				mapchip_.map_.invalidBuildings_.Add(this);
 			}
 			// Open, its fare counts in the station's fare range (GameForm updates it).
-			if (model_.GetParam(3) > 0) {
+			if (model_.GetParam((int)ChipModel.PARAM.Fare) > 0) {
 				mapchip_.map_.updatesFareRangeBuildings_.Add(this);
 			}
 		}
@@ -243,7 +243,7 @@ namespace game
 		}
 
 		public int GetQuality() {
-			return ApplyRate(model_.GetQuality(), 0) + GetSeasonBonus();
+			return ApplyRate(model_.GetQuality(), (int)ChipModel.PARAM.Quality) + GetSeasonBonus();
 		}
 
 		public int GetStockMax() {
@@ -251,22 +251,22 @@ namespace game
 			if (max <= 0) {
 				return 0;
 			}
-			return max + GetEquipmentParam(1) + GetTradersParam(1);
+			return max + GetEquipmentParam((int)ChipModel.PARAM.Stock) + GetTradersParam((int)ChipModel.PARAM.Stock);
 		}
 
 		public int GetCharge() {
-			return ApplyRate(model_.GetParam(2), 2);
+			return ApplyRate(model_.GetParam((int)ChipModel.PARAM.Charge), (int)ChipModel.PARAM.Charge);
 		}
 
 		public int GetFare() {
-			return ApplyRate(model_.GetParam(3), 3);
+			return ApplyRate(model_.GetParam((int)ChipModel.PARAM.Fare), (int)ChipModel.PARAM.Fare);
 		}
 
 		public int GetRent() {
 			if (!IsRent()) {
 				return 0;
 			}
-			return ApplyRate(model_.GetRent(), 5);
+			return ApplyRate(model_.GetRent(), (int)ChipModel.PARAM.Rent);
 		}
 
 		public int GetEquipmentMax() {
