@@ -1043,7 +1043,7 @@ namespace game
 			}
 			if (updateBonus) {
 				root.UpdateAroundBonusParam();
-				if (model.GetParam(3) > 0) {
+				if (model.GetParam((int)ChipModel.PARAM.Fare) > 0) {
 					updatesFareRangeBuildings_.Add(b);
 				}
 			}
@@ -1096,7 +1096,7 @@ namespace game
 					h.GoToNextFacility(parent);
 				}
 			}
-			if (b.model_.GetParam(3) > 0) {
+			if (b.model_.GetParam((int)ChipModel.PARAM.Fare) > 0) {
 				updatesFareRangeBuildings_.Add(b);
 			}
 			return b;
