@@ -81,7 +81,7 @@ namespace game
     /// </summary>
     public void Update()
     {
-      frame_ = (frame_ + 1) % 2147483647;
+      frame_ = (frame_ + 1) % int.MaxValue;
     }
 
     /// <summary>
