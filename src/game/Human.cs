@@ -463,9 +463,9 @@ namespace game
 				b.AddReward(GetFare(b));
 				apdat_.save_.ints[(int)SaveData.INT.ExitPeopleNum]++;
 				GainExp();
-				var out_ = map_.humanAppearChips_.Where(c => c.landId_ == mc.landId_ && c.floor_ == mc.floor_).Random();
-				if (out_ != null) {
-					var p = out_.GetCenter();
+				var appearChip = map_.humanAppearChips_.Where(c => c.landId_ == mc.landId_ && c.floor_ == mc.floor_).Random();
+				if (appearChip != null) {
+					var p = appearChip.GetCenter();
 					AddCommandMove(p[0], p[1], 0);
 				}
 				AddCommandRemove();
