@@ -50,13 +50,13 @@ namespace game
 		/// </summary>
 		public static int GetMailsNumTypeOf(int type)
 		{
-			int num = 0;
+			int unreadNum = 0;
 			foreach (Mail mail in mails_) {
 				if (mail.mailData_.type_ == type && !mail.read_) {
-					num++;
+					unreadNum++;
 				}
 			}
-			return num;
+			return unreadNum;
 		}
 
 		public static void RemoveMail(Mail mail)
@@ -129,8 +129,8 @@ namespace game
 		public static void Deserialize(InputStream stream)
 		{
 			Init();
-			int num = StreamUtil.ReadInt(stream);
-			for (int i = 0; i < num; i++) {
+			int mailsNum = StreamUtil.ReadInt(stream);
+			for (int i = 0; i < mailsNum; i++) {
 				Mail mail = new Mail();
 				mail.Deserialize(stream);
 				mails_.Add(mail);
