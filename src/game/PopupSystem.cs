@@ -92,8 +92,8 @@ namespace game
 				text = AppData.LT(message, messageArgs);
 				break;
 			case Popup.Type.NewFindResearch:
-				int num = args.Length > 0 && args[0] is int ? (int)args[0] : 0;
-				text = AppData.LT("发现了<0>个新的研究开发", num);
+				int foundNum = args.Length > 0 && args[0] is int ? (int)args[0] : 0;
+				text = AppData.LT("发现了<0>个新的研究开发", foundNum);
 				id = 28;
 				break;
 			default:
