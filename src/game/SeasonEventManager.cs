@@ -104,8 +104,8 @@ namespace game
 		public void Deserialize(InputStream stream)
 		{
 			Init();
-			int num = StreamUtil.ReadInt(stream);
-			for (int i = 0; i < num; i++) {
+			int reservedNum = StreamUtil.ReadInt(stream);
+			for (int i = 0; i < reservedNum; i++) {
 				reserved_.Add(StreamUtil.ReadInt(stream));
 			}
 		}
