@@ -689,7 +689,7 @@ namespace game
 		/// Runs the current command; false when the human is to be removed from the map.
 		/// </summary>
 		public bool Update() {
-			if (GetCharacter().state_ == 0) {
+			if (GetCharacter().state_ == (int)Character.State.Unfinded) {
 				BitOn(NOT_FOUND);
 			} else {
 				BitOff(NOT_FOUND);
