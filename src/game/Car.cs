@@ -218,7 +218,7 @@ namespace game
 				human.RaiseMoney(150);
 
 				// 降り客用人形の設定
-				if (character.state_ == 0
+				if (character.state_ == (int)data.Character.State.Unfinded
 						&& character.generation_ == Generation.COUPE) {
 					// 表示するフロアを設定
 					if (!apdat_.frmGame_.IsVisible(floor)) {
