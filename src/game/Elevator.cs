@@ -93,15 +93,15 @@ namespace game
 			var mc = map_.GetMapChipAt(h.floor_, xi_, yi_);
 			// The chip frame tells which side the elevator faces, and riders step onto the
 			// matching spot in the cabin.
-			var type = mc.GetFrame();
-			if (type == 1) {
+			var dir = mc.GetFrame();
+			if (dir == 1) {
 				// 上に行くのでエレベータ内で右のマップチップに移動
 				var point = apdat_.GetCellCenter(xi_ - 1, yi_ - 1);
 				var xpos = point[0] + 14;
 				var ypos = point[1] + 18;
 				h.AddCommandMove(xpos, ypos, 0);
 				h.AddCommandRotate(1);
-			} else if (type == 2) {
+			} else if (dir == 2) {
 				// 下に行くのでエレベータ内で左のマップチップに移動
 				var point = apdat_.GetCellCenter(xi_ - 1, yi_ - 1);
 				var xpos = point[0] - 15;
