@@ -173,13 +173,13 @@ namespace game
 
 			// 乗降客を降ろす
 			var chara = -1;
-			var flag = 0;
+			var humanFlag = 0;
 			// The last passenger to leave may be a season special or, one time in ten, a special
 			// character; only the first car carries season characters.
 			if (passengersNum_[PASSENGER_GET_OFF] == 1) {
 				if (index_ == 0 && train_.seasonEventSpecialCharaId_ != -1) {
 					chara = train_.seasonEventSpecialCharaId_;
-					flag = Human.NO_RUSH;
+					humanFlag = Human.NO_RUSH;
 				} else if (Lib.Hits(10)) {
 					chara = apdat_.ChooseSpecialCharacter();
 				}
@@ -188,7 +188,7 @@ namespace game
 				// the first car.
 				if (index_ == 0 && train_.seasonEventCharaId_ != -1 && passengersNum_[PASSENGER_GET_OFF] <= train_.seasonEventCharasNum_ + 1) {
 					chara = train_.seasonEventCharaId_;
-					flag = Human.NO_RUSH;
+					humanFlag = Human.NO_RUSH;
 				} else {
 					var pl = map.GetPlatform(train_.platformNo_);
 					chara = apdat_.ChooseCharacter(pl.Route);
@@ -211,14 +211,14 @@ namespace game
 			human.SetPosition(x, y, 2);
 			human.floor_ = floor;
 			human.platformNo_ = train_.platformNo_;
-			human.flag_ = flag;
+			human.flag_ = humanFlag;
 
 			if (human.Check(Human.NO_RUSH)) {
 				human.RaiseHp(150);
 				human.RaiseMoney(150);
 
 				// 降り客用人形の設定
-				if (character.state_ == 0
+				if (character.state_ == (int)data.Character.State.Unfinded
 						&& character.generation_ == Generation.COUPE) {
 					// 表示するフロアを設定
 					if (!apdat_.frmGame_.IsVisible(floor)) {
@@ -276,20 +276,20 @@ namespace game
 		/// Direction flips the ends: going up, the first car is drawn as the rear. A pulling last
 		/// car is drawn as a middle car either way.
 		/// </summary>
-		public static int GetPlaceInTrainSet(int index, int num, int dir, bool isPull) {
+		public static int GetPlaceInTrainSet(int index, int carsNum, int dir, bool isPull) {
 			if (index == 0) {
 				if (dir == DIR.UP) {
 					return REAR;
 				}
 				return FRONT;
 			}
-			if (index == num - 1) {
+			if (index == carsNum - 1) {
 				if (dir == DIR.UP) {
-					return isPull ? 1 : 0;
+					return isPull ? MIDDLE : FRONT;
 				}
-				return isPull ? 1 : 2;
+				return isPull ? MIDDLE : REAR;
 			}
-			return 1;
+			return MIDDLE;
 		}
 
 	    public void Serialize(OutputStream stream) {

@@ -60,11 +60,11 @@ namespace game
 
 		private int GetLocalHeight() {
 			if (state_ == Elevator.STATE_MOVE) {
-				var srcY = Map.floorHeight_;
+				var floorHeight = Map.floorHeight_;
 				// moveDir_ 0 means upward and 2 downward; the eased offset slides the cabin across
 				// one floor height.
-				var dir = moveDir_ == 0 ? srcY : -srcY;
-				return Graph.Easing(0, dir, 10, frame_, 80);
+				var offset = moveDir_ == 0 ? floorHeight : -floorHeight;
+				return Graph.Easing(0, offset, 10, frame_, 80);
 			}
 			return 0;
 		}
@@ -93,15 +93,15 @@ namespace game
 			var mc = map_.GetMapChipAt(h.floor_, xi_, yi_);
 			// The chip frame tells which side the elevator faces, and riders step onto the
 			// matching spot in the cabin.
-			var type = mc.GetFrame();
-			if (type == 1) {
+			var dir = mc.GetFrame();
+			if (dir == 1) {
 				// 上に行くのでエレベータ内で右のマップチップに移動
 				var point = apdat_.GetCellCenter(xi_ - 1, yi_ - 1);
 				var xpos = point[0] + 14;
 				var ypos = point[1] + 18;
 				h.AddCommandMove(xpos, ypos, 0);
 				h.AddCommandRotate(1);
-			} else if (type == 2) {
+			} else if (dir == 2) {
 				// 下に行くのでエレベータ内で左のマップチップに移動
 				var point = apdat_.GetCellCenter(xi_ - 1, yi_ - 1);
 				var xpos = point[0] - 15;
@@ -146,15 +146,15 @@ namespace game
 		}
 
 		private void DownHuman(Human h, int wait) {
-			var currentMap = map_.GetMapChipAt(baseFloor_, xi_, yi_);
+			var baseChip = map_.GetMapChipAt(baseFloor_, xi_, yi_);
 			if (!h.MoveTarget()) {
 				h.ChangeState(Human.STATUS_MOVE);
 				h.ClearQueue();
 				h.ClearScript();
-				h.GoToNextFacility(currentMap);
+				h.GoToNextFacility(baseChip);
 			}
 
-			var dir = currentMap.GetFrame();
+			var dir = baseChip.GetFrame();
 			h.InsertCommandWait(wait);
 			if (dir == 1) {
 				h.InsertCommandMove((int)h.x_ + 30, (int)h.y_ + 15, 0);
@@ -262,7 +262,7 @@ namespace game
 				}
 				map_.OnElevatorClosed(this);
 				foreach (Human human in humans_) {
-					human.BitOn(0x8);
+					human.BitOn(Human.HIDDEN);
 				}
 			}
 		}
@@ -285,7 +285,7 @@ namespace game
 				// Riders change floor only on arrival; flag 0x8 is set on them while the doors are
 				// closed and cleared here.
 				h.floor_ = currentFloor_;
-				h.BitOff(0x8);
+				h.BitOff(Human.HIDDEN);
 			}
 		}
 
@@ -439,8 +439,8 @@ namespace game
 			StreamUtil.WriteInt(stream, this.floor_);
 			StreamUtil.WriteInt(stream, this.mapchips_.Length);
 			foreach (var mc in this.mapchips_) {
-				StreamUtil.WriteInt(stream, (int)mc.xi_);
-				StreamUtil.WriteInt(stream, (int)mc.yi_);
+				StreamUtil.WriteInt(stream, mc.xi_);
+				StreamUtil.WriteInt(stream, mc.yi_);
 			}
 		}
 

@@ -128,10 +128,10 @@ namespace game {
 
                 // もし装置開発で、その装置が無限に供給されてるのなら、無視。
                 if (researchData.type_ == (int)ResearchData.Type.Device) {
-                    int charaDataId = researchData.dataId_;
-                    ChipModel carModel = apdat_.chipModels_[charaDataId];
+                    int chipModelId = researchData.dataId_;
+                    ChipModel chipModel = apdat_.chipModels_[chipModelId];
 
-                    if (carModel.state_ == (int)ChipModel.State.Exist && carModel.IsInifinity()) continue;
+                    if (chipModel.state_ == (int)ChipModel.State.Exist && chipModel.IsInifinity()) continue;
                 }
 
                 // もし、状態が ロック 且つ 研究条件を確認するオプションが有効で、
@@ -183,20 +183,20 @@ namespace game {
         /// </summary>
         public void AssignResearchNumbers() {
             // 研究は、タイプ毎のListに一旦格納する。
-            Vector<ResearchData>[] list = Lib.CreateVectorArray<ResearchData>(3);
+            Vector<ResearchData>[] typeLists = Lib.CreateVectorArray<ResearchData>(3);
             for (int t = 0; t < 3; t++) {
                 foreach (var researchData in apdat_.researchData_) {
                     // 指定の条件に該当する場合、無視。
                     if (researchData.Check((int)ResearchData.State.Ok)) continue;
 
                     if (researchData.type_ == t) {
-                        list[t].Add(researchData);
+                        typeLists[t].Add(researchData);
                     }
                 }
             }
 
             // 上記リストの先頭から、番号を割り当てる。
-            foreach (Vector<ResearchData> researchList in list) {
+            foreach (Vector<ResearchData> researchList in typeLists) {
                 int count = 1;
 
                 foreach (ResearchData researchData in researchList) {
@@ -243,11 +243,11 @@ namespace game {
         /// <returns>文字列。配列の添字が 研究開発名と その条件設定に対応している。</returns>
         private string[][] MakeTermTexts(ResearchData research) {
             int[][] scrs = research.termScript_;
-            string[][] temp = new string[scrs.Length][];
+            string[][] texts = new string[scrs.Length][];
             for (int i = 0; i < scrs.Length; i++) {
-                temp[i] = MakeTermTexts(scrs[i]);
+                texts[i] = MakeTermTexts(scrs[i]);
             }
-            return temp;
+            return texts;
         }
 
         private string[] MakeTermTexts(int[] scr) {
