@@ -26,17 +26,17 @@ namespace form {
 
     private void DialogRankingBonusRender(Graphics g, int x, int y) {
       text_ = LT(text_, (string)arg_);
-      string[] array = StringUtil.Split(text_, "\t");
-      string s1 = array[0];
-      string s2 = array[1];
+      string[] parts = StringUtil.Split(text_, "\t");
+      string title = parts[0];
+      string reward = parts[1];
       ext.util.Lib.FillBox(g, x + 32, y + 11, 150, 23, new int[]{
         Color(187, 238, 108, 255),
         Color(0xd5, 0xf5, 0xa5, 255)});
-      DrawStringBold(g, s1, x + 32, y + 11, 150, 23, AppData.ColorWhite, 34, Color(62, 92, 64, 255));
+      DrawStringBold(g, title, x + 32, y + 11, 150, 23, AppData.ColorWhite, 34, Color(62, 92, 64, 255));
       ext.util.Lib.FillBox(g, x + 32, y + 36, 150, 23, new int[]{
         Color(0xc7, 0xc7, 0xc7, 255),
         Color(219, 219, 0xdf, 255)});
-      DrawString(g, s2, x + 32, y + 36, 150, 23, 34, Color(80, 80, 80, 255));
+      DrawString(g, reward, x + 32, y + 36, 150, 23, 34, Color(80, 80, 80, 255));
       apdat_.DrawChara(g, x + 15, y + 71, 0x29, loopCounter_, 34, 100);
       apdat_.DrawChara(g, x + 197, y + 71, 0x29, loopCounter_, 28, 100);
     }
@@ -69,11 +69,11 @@ namespace form {
 
     private bool UpdateEventNormal() {
       apdat_.resCom_.seb[47].Frame();
-      int num = 1;
+      int steps = 1;
       if (canvas_.CheckKeyState(1048576)) {
-        num = 4;
+        steps = 4;
       }
-      for (int i = 0; i < num; i++) {
+      for (int i = 0; i < steps; i++) {
         frame_ = frame_ + 1;
         if (frame_ > 40) {
           frame_ = 40;
@@ -90,8 +90,8 @@ namespace form {
       y = y + 132;
       g.SetColor(255, 255, 255);
       ext.util.Lib.FillBox(g, x, y, 228, 76, -1);
-      int num = kairo.unity.graph.Graph.Easing(0, 76, 40, frame_);
-      g.PushClip(x, y, 228, (float)num);
+      int clipHeight = kairo.unity.graph.Graph.Easing(0, 76, 40, frame_);
+      g.PushClip(x, y, 228, (float)clipHeight);
       global::kairo.unity.ui.TextLayout.Draw(g, eventText_, x, y, 228, 76, ext.util.Lib.GetColorOfRGB(30, 30, 30), 6, 34);
       g.PopClip();
       if (frame_ < 40) {
@@ -186,27 +186,27 @@ namespace form {
       }
       apdat_.resBody_.DrawSeb(g, (float)(x + 199), (float)(y + 117), 6, loopCounter_);
       apdat_.DrawFukidashi(g, "既往支持", ext.util.Lib.GetColorOfRGB(0x2c, 0x18, 15), ((x + 199) - 28), ((y + 117) - 30) - 16, 50, 20, 20, 34, false, 0);
-      int num = x + 23;
-      int num2 = y + 7 + 120 + 32;
-      g.PushClip((float)(num - 15), (float)(num2 - 27), 30, 17);
-      apdat_.DrawChara(g, num, num2, 0x26, 0, 28, 100);
+      int posX = x + 23;
+      int posY = y + 7 + 120 + 32;
+      g.PushClip((float)(posX - 15), (float)(posY - 27), 30, 17);
+      apdat_.DrawChara(g, posX, posY, 0x26, 0, 28, 100);
       g.PopClip();
       string s = "费用" + ": " + Comma(RemovalRequestCost);
       Font font = g.GetFont();
       int width = font.StringWidth(s);
       g.SetColor(45, 45, 45);
-      num = x + 115;
-      num2 = y + 134;
-      g.DrawString(s, num, num2, 2);
-      num = x + 1;
-      num2 = y + 151;
-      ext.util.Lib.FillBox(g, num, num2, 228, 57, ext.util.Lib.GetColorOfRGB(0xed, 0xed, 0xed));
+      posX = x + 115;
+      posY = y + 134;
+      g.DrawString(s, posX, posY, 2);
+      posX = x + 1;
+      posY = y + 151;
+      ext.util.Lib.FillBox(g, posX, posY, 228, 57, ext.util.Lib.GetColorOfRGB(0xed, 0xed, 0xed));
       g.SetColor(45, 45, 45);
-      g.DrawString("放弃委托", num + 114, num2 + 8, 2);
-      int x3 = num + 114 - 47;
-      int y3 = num2 + 29;
-      DrawButton(g, "決定", x3, y3, 94, 0, 0, (kairo.unity.surface.TouchOption)null);
-      GameView.AddTouch(g, 3, x3, y3, 94, 24, 131072);
+      g.DrawString("放弃委托", posX + 114, posY + 8, 2);
+      int buttonX = posX + 114 - 47;
+      int buttonY = posY + 29;
+      DrawButton(g, "決定", buttonX, buttonY, 94, 0, 0, (kairo.unity.surface.TouchOption)null);
+      GameView.AddTouch(g, 3, buttonX, buttonY, 94, 24, 131072);
     }
 
     // ----
@@ -215,11 +215,11 @@ namespace form {
 
     private bool UpdateEventResearchComplete() {
       apdat_.resCom_.seb[47].Frame();
-      int num = 1;
+      int steps = 1;
       if (canvas_.CheckKeyState(1048576)) {
-        num = 4;
+        steps = 4;
       }
-      for (int i = 0; i < num; i++) {
+      for (int i = 0; i < steps; i++) {
         if (array1_[0] == 0) {
           frame_ = frame_ + 1;
           if (frame_ > 40) {
@@ -263,12 +263,12 @@ namespace form {
         if (array1_[1] == 0) {
           resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 9), 4);
           chipModel_ = apdat_.chipModels_[172];
-          int num = 100;
+          int scale = 100;
           if (chipModel_.sizeWidth_ > 1 || chipModel_.sizeHeight_ > 1) {
-            num = 50;
+            scale = 50;
           }
           g.ClipRect((float)(x + 115 - 32), (float)(9 + 3 + y), 64, 64, true);
-          DrawScaledChipModel(g, chipModel_, (x + 115) - 15*2*num/100, ((9 + 3) + y + 64) - 29*num/100, num);
+          DrawScaledChipModel(g, chipModel_, (x + 115) - 15*2*scale/100, ((9 + 3) + y + 64) - 29*scale/100, scale);
           g.PopClip();
           apdat_.DrawFukidashi(g, "新发现", AppData.ColorBlack, (x + 115) - 40, (((9 + y) + 5) - 13) + loopCounter_ / 10 % 2, 0x52, 0x15, 0x31, 34, true, 0);
           apdat_.DrawChara(g, x + 35, y + 126, 0x29, loopCounter_, 34, 200);
@@ -277,9 +277,9 @@ namespace form {
         }
         if (array1_[1] == 1) {
           for (int k = 0; k < 10; k++) {
-            int num3 = (x + 35) + ((k % 5) * 33);
-            int num4 = y + (27 + ((k / 5) * 0x23));
-            DrawItemIcon(g, apdat_.itemData_[k], num3, num4, false, true, false, true);
+            int iconX = (x + 35) + ((k % 5) * 33);
+            int iconY = y + (27 + ((k / 5) * 0x23));
+            DrawItemIcon(g, apdat_.itemData_[k], iconX, iconY, false, true, false, true);
           }
         }
       }
@@ -293,26 +293,26 @@ namespace form {
       gameObjects_ = new GameObject[128];
       for (int i = 0; i < gameObjects_.Length; i++) {
         gameObjects_[i] = new GameObject();
-        GameObject obj2 = gameObjects_[i];
-        obj2.x_ = AppData.Random(1064960) - 40960;
-        obj2.y_ = AppData.Random(30) - 163840;
-        obj2.speed_ = AppData.Random(24576) + 4096;
-        obj2.sebLine_ = AppData.Random(5);
-        obj2.sebFrame_ = AppData.Random(resEvent_.seb[3].GetMaxFrame());
+        GameObject piece = gameObjects_[i];
+        piece.x_ = AppData.Random(1064960) - 40960;
+        piece.y_ = AppData.Random(30) - 163840;
+        piece.speed_ = AppData.Random(24576) + 4096;
+        piece.sebLine_ = AppData.Random(5);
+        piece.sebFrame_ = AppData.Random(resEvent_.seb[3].GetMaxFrame());
       }
     }
 
     private bool UpdateEventOpening() {
       int gameHeight = view_.GetGameHeight();
       for (int i = 0; i < gameObjects_.Length; i++) {
-        GameObject obj2 = gameObjects_[i];
-        if ((obj2.y_ / 0x1000) <= gameHeight) {
-          float num3 = FastMath.Sin(obj2.sebFrame_ * 8 * 2);
-          obj2.y_ += (int)((obj2.speed_ * num3) * num3);
-          obj2.sebFrame_ += (obj2.speed_ / 0x1000) / 2 + 1;
-          int num4 = resEvent_.seb[3].GetMaxFrame() - 1;
-          if (obj2.sebFrame_ > num4) {
-            obj2.sebFrame_ -= num4;
+        GameObject piece = gameObjects_[i];
+        if ((piece.y_ / 0x1000) <= gameHeight) {
+          float sin = FastMath.Sin(piece.sebFrame_ * 8 * 2);
+          piece.y_ += (int)((piece.speed_ * sin) * sin);
+          piece.sebFrame_ += (piece.speed_ / 0x1000) / 2 + 1;
+          int lastFrame = resEvent_.seb[3].GetMaxFrame() - 1;
+          if (piece.sebFrame_ > lastFrame) {
+            piece.sebFrame_ -= lastFrame;
           }
         }
       }
@@ -330,11 +330,11 @@ namespace form {
       g.SetColor(127, 0xd5, 0xff);
       g.FillRect((float)x, (float)y, (float)gameWidth, (float)(gameHeight - 80));
       resEvent_.DrawSebAnchor(g, (float)x, (float)gameHeight, 11, 0x40);
-      int num3 = x + 24;
-      int num4 = y + 0x13;
-      resEvent_.DrawSeb(g, (float)num3, (float)num4, 10);
+      int titleX = x + 24;
+      int titleY = y + 0x13;
+      resEvent_.DrawSeb(g, (float)titleX, (float)titleY, 10);
       g.SetColor(0x75, 0x52, 0x73);
-      g.DrawString(eventText_, num3 + 97, num4 + 0x15, 0x22);
+      g.DrawString(eventText_, titleX + 97, titleY + 0x15, 0x22);
       apdat_.DrawChara(g, x + 100, gameHeight - 67, 0x2b, loopCounter_, 28, 100);
       apdat_.DrawChara(g, x + 0x7b, gameHeight - 67, 0x26, loopCounter_, 0x25, 100);
       apdat_.DrawChara(g, x + 0x92, gameHeight - 67, 0x26, loopCounter_, 0x26, 100);
@@ -344,13 +344,13 @@ namespace form {
       }
       resEvent_.DrawSeb(g, (float)(x + (gameWidth / 2)), (float)(gameHeight - 0x41), 9);
       for (int j = 0; j < gameObjects_.Length; j++) {
-        GameObject obj2 = gameObjects_[j];
-        if ((obj2.y_ / 0x1000) <= gameHeight) {
-          float num8 = FastMath.Sin(obj2.sebFrame_ * 8 * 2);
-          float num9 = FastMath.Cos(obj2.sebFrame_ * 8 * 2);
-          int num10 = (obj2.x_ / 0x1000) + (int)(-num9 * (((4 - (obj2.speed_ / 0x1000)) + 1) * 5));
-          int num11 = (obj2.y_ / 0x1000) + (int)((num8 * num8) * 5f);
-          ext.util.Lib.DrawSebLine(g, resEvent_, num10, num11, 3, obj2.sebFrame_, obj2.sebLine_);
+        GameObject piece = gameObjects_[j];
+        if ((piece.y_ / 0x1000) <= gameHeight) {
+          float sin = FastMath.Sin(piece.sebFrame_ * 8 * 2);
+          float cos = FastMath.Cos(piece.sebFrame_ * 8 * 2);
+          int pieceX = (piece.x_ / 0x1000) + (int)(-cos * (((4 - (piece.speed_ / 0x1000)) + 1) * 5));
+          int pieceY = (piece.y_ / 0x1000) + (int)((sin * sin) * 5f);
+          ext.util.Lib.DrawSebLine(g, resEvent_, pieceX, pieceY, 3, piece.sebFrame_, piece.sebLine_);
         }
       }
       GameView.AddTouch(2);
@@ -362,16 +362,16 @@ namespace form {
     // ----
 
     private void InitEventBuildingLevelUp() {
-      int num = array1_[0];
-      ChipModel model = apdat_.chipModels_[num];
+      int modelIndex = array1_[0];
+      ChipModel model = apdat_.chipModels_[modelIndex];
       ary1_ = new Vector();
       for (int i = 0; i < 6; i++) {
         if (i != 2 || model.rewardType_ == 1) {
-          int param = model.GetParam(i, model.level_ - 1);
-          int num3 = model.GetParam(i);
-          int num4 = num3 - param;
-          if (num4 > 0) {
-            ary1_.Add(new string[] { ChipModel.PARAM_NAMES[i], Comma((long)num3), ChipModel.PARAM_UNITS[i], "+" + num4 });
+          int prevValue = model.GetParam(i, model.level_ - 1);
+          int newValue = model.GetParam(i);
+          int increase = newValue - prevValue;
+          if (increase > 0) {
+            ary1_.Add(new string[] { ChipModel.PARAM_NAMES[i], Comma((long)newValue), ChipModel.PARAM_UNITS[i], "+" + increase });
           }
         }
       }
@@ -379,55 +379,55 @@ namespace form {
 
     private void DrawEventBuildingLevelUp(Graphics g, int x, int y) {
       resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 9), 4);
-      int num = array1_[0];
-      chipModel_ = apdat_.chipModels_[num];
-      int num2 = 100;
+      int modelIndex = array1_[0];
+      chipModel_ = apdat_.chipModels_[modelIndex];
+      int scale = 100;
       if (chipModel_.sizeWidth_ > 1 || chipModel_.sizeHeight_ > 1) {
-        num2 = 50;
+        scale = 50;
       }
       g.ClipRect((float)(x + 115 - 32), (float)(9 + 3 + y), 64, 64, true);
-      DrawScaledChipModel(g, chipModel_, (x + 115) - 15*2*num2/100, ((9 + 3) + y + 64) - 29*num2/100, num2);
+      DrawScaledChipModel(g, chipModel_, (x + 115) - 15*2*scale/100, ((9 + 3) + y + 64) - 29*scale/100, scale);
       g.PopClip();
       apdat_.resCom_.DrawSebAnchor(g, (float)(x + 115), (float)(2 + y-4), 87, 2);
-      int num3 = x + 75;
-      int num4 = y + 83;
-      ext.util.Lib.FillBox(g, num3, num4, 80, 20, new int[] { Color(55, 0x56, 15, 255), Color(0xb6, 0xe8, 120, 255), Color(0x8a, 0xc6, 88, 255) });
+      int levelX = x + 75;
+      int levelY = y + 83;
+      ext.util.Lib.FillBox(g, levelX, levelY, 80, 20, new int[] { Color(55, 0x56, 15, 255), Color(0xb6, 0xe8, 120, 255), Color(0x8a, 0xc6, 88, 255) });
       g.SetColor(AppData.ColorBlack);
-      g.DrawString(LT("Lv<0>", chipModel_.level_), (float)(num3 + 40), (float)(num4 + 10), 34);
-      int levelTermChara_ = chipModel_.levelTermChara_;
-      apdat_.DrawHuman(g, x + 27, y + 126, 1, loopCounter_, levelTermChara_);
+      g.DrawString(LT("Lv<0>", chipModel_.level_), (float)(levelX + 40), (float)(levelY + 10), 34);
+      int levelTermChara = chipModel_.levelTermChara_;
+      apdat_.DrawHuman(g, x + 27, y + 126, 1, loopCounter_, levelTermChara);
       DrawFukidashi(g, "很好用", x + 36, (y + 100) + loopCounter_ / 10 % 2, Color(39, 0x51, 0x81, 255));
       apdat_.DrawChara(g, (x + 230) - 35, y + 126, 0x29, loopCounter_, 28, 100);
     }
 
     private void DrawEventBuildingLevelUpText(Graphics g, int x, int y) {
-      int num = array1_[0];
-      ChipModel model = apdat_.chipModels_[num];
+      int modelIndex = array1_[0];
+      ChipModel model = apdat_.chipModels_[modelIndex];
       x = x + 1;
       y = y + 132;
       ext.util.Lib.FillBox(g, x, y, 228, 76, AppData.ColorWhite);
-      int num2 = kairo.unity.graph.Graph.Easing(0, 76, 40, frame_);
-      g.PushClip(x, y, 228, num2);
+      int clipHeight = kairo.unity.graph.Graph.Easing(0, 76, 40, frame_);
+      g.PushClip(x, y, 228, clipHeight);
       g.PushFont(10);
       g.SetColor(AppData.ColorBlack);
       g.DrawString(LT("<0>为LV<1>！", model.name_ + "\t" + model.level_), x + 114, y + 8, 2);
-      int num3 = 25;
-      int num4 = y + 28;
+      int listX = 25;
+      int listY = y + 28;
       for (int i = 0; i < ary1_.Size(); i++) {
-        string[] strArray = ary1_.ElementAt(i) as string[];
-        string str = strArray[0];
-        string str2 = strArray[1];
-        string str3 = strArray[2];
-        string str4 = strArray[3];
-        int num5 = num3 + ((i % 2) * 105);
-        int num6 = num4 + ((i / 2) * 14);
+        string[] row = ary1_.ElementAt(i) as string[];
+        string paramName = row[0];
+        string valueText = row[1];
+        string unit = row[2];
+        string increaseText = row[3];
+        int cellX = listX + ((i % 2) * 105);
+        int cellY = listY + ((i / 2) * 14);
         g.SetColor(AppData.ColorBlue);
-        g.DrawString(str, num5, num6);
+        g.DrawString(paramName, cellX, cellY);
         g.SetColor(AppData.ColorBlack);
-        g.DrawString(str2, num5 + 0x42, num6, 4);
-        g.DrawString(str3, num5 + 0x42, num6);
+        g.DrawString(valueText, cellX + 0x42, cellY, 4);
+        g.DrawString(unit, cellX + 0x42, cellY);
         g.SetColor(AppData.ColorYellow);
-        g.DrawStringBold(str4, num5 + 90, num6, AppData.ColorBlack, 2);
+        g.DrawStringBold(increaseText, cellX + 90, cellY, AppData.ColorBlack, 2);
       }
       g.PopFont();
       g.PopClip();
@@ -465,11 +465,11 @@ namespace form {
         apdat_.resCom_.DrawSeb(g, (float)((x + 0x55) + 0x11), (float)((y + 12) + 3), 0x41);
         g.SetColor(89, 0xac, 0xd8);
         g.DrawLine((float)(x + 0x55), (float)(y + 12), (float)(x + 0x55), (float)((y + 12) + 0x54), 1);
-        int num = x;
-        int y3 = y + 0x67;
-        ext.util.Lib.FillAlpha(g, ext.util.Lib.BLACK, num, y3, 230, 0x13);
+        int barX = x;
+        int barY = y + 0x67;
+        ext.util.Lib.FillAlpha(g, ext.util.Lib.BLACK, barX, barY, 230, 0x13);
         g.SetColor(AppData.ColorWhite);
-        g.DrawStringBold(MyFormBase.LT("新的地图 <0>", mapData_.name_), num + 0x73, y3 + 3, AppData.ColorBlack, 2);
+        g.DrawStringBold(MyFormBase.LT("新的地图 <0>", mapData_.name_), barX + 0x73, barY + 3, AppData.ColorBlack, 2);
       }
     }
 
@@ -484,11 +484,11 @@ namespace form {
 
     private bool UpdateEventNewBuilding() {
       apdat_.resCom_.seb[47].Frame();
-      int num = 1;
+      int steps = 1;
       if (canvas_.CheckKeyState(1048576)) {
-        num = 4;
+        steps = 4;
       }
-      for (int i = 0; i < num; i++) {
+      for (int i = 0; i < steps; i++) {
         frame_ = frame_ + 1;
         if (frame_ > 40) {
           frame_ = 40;
@@ -502,12 +502,12 @@ namespace form {
 
     private void DrawEventNewBuilding(Graphics g, int x, int y) {
       resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 9), 4);
-      int num = 100;
+      int scale = 100;
       if (chipModel_.sizeWidth_ > 1 || chipModel_.sizeHeight_ > 1) {
-        num = 50;
+        scale = 50;
       }
       g.ClipRect((float)(x + 115 - 32), (float)(9 + 3 + y), 64, 64, true);
-      DrawScaledChipModel(g, chipModel_, (x + 115) - 15*2*num/100, ((9 + 3) + y + 64) - 29*num/100, num);
+      DrawScaledChipModel(g, chipModel_, (x + 115) - 15*2*scale/100, ((9 + 3) + y + 64) - 29*scale/100, scale);
       g.PopClip();
       string s = ((array1_[1] == 0) ? "新发现" : "追加!");
       apdat_.DrawFukidashi(g, s, AppData.ColorBlack, (x + 115) - 40, (((9 + y) + 5) - 13) + loopCounter_ / 10 % 2, 0x52, 0x15, 0x31, 34, true, 0);
@@ -525,11 +525,11 @@ namespace form {
 
     private bool UpdateEventNewTrain() {
       apdat_.resCom_.seb[47].Frame();
-      int num = 1;
+      int steps = 1;
       if (canvas_.CheckKeyState(1048576)) {
-        num = 4;
+        steps = 4;
       }
-      for (int i = 0; i < num; i++) {
+      for (int i = 0; i < steps; i++) {
         frame_ = frame_ + 1;
         if (frame_ > 40) {
           frame_ = 40;
