@@ -91,14 +91,14 @@ namespace form {
       g.SetColor(255, 255, 255);
       ext.util.Lib.FillBox(g, x, y, 228, 76, -1);
       int clipHeight = kairo.unity.graph.Graph.Easing(0, 76, 40, frame_);
-      g.PushClip(x, y, 228, (float)clipHeight);
+      g.PushClip(x, y, 228, clipHeight);
       global::kairo.unity.ui.TextLayout.Draw(g, eventText_, x, y, 228, 76, ext.util.Lib.GetColorOfRGB(30, 30, 30), 6, 34);
       g.PopClip();
       if (frame_ < 40) {
         GameView.AddTouch(6);
         return;
       }
-      apdat_.resCom_.DrawSeb(g, (float)(x + 214), (float)(y + 68), 47);
+      apdat_.resCom_.DrawSeb(g, x + 214, y + 68, 47);
       GameView.AddTouch(2);
     }
 
@@ -107,8 +107,8 @@ namespace form {
     // ----
 
     private void DrawEventHappy(Graphics g, int x, int y) {
-      resEvent_.DrawSeb(g, (float)(x + 50), (float)(y + 130), 0, 0);
-      resEvent_.DrawSeb(g, (float)(x + 230 - 50), (float)(y + 130), 0, 1);
+      resEvent_.DrawSeb(g, x + 50, y + 130, 0, 0);
+      resEvent_.DrawSeb(g, x + 230 - 50, y + 130, 0, 1);
     }
 
     // ----
@@ -132,7 +132,7 @@ namespace form {
     }
 
     private void DrawEventNewCustomer(Graphics g, int x, int y) {
-      resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 9), 4);
+      resEvent_.DrawSeb(g, x + 115, y + 9, 4);
       apdat_.DrawHuman(g, x + 115, y + 9 + 50, 6, loopCounter_, chara_, 100);
       apdat_.DrawChara(g, x + 35, y + 126, 0x29, loopCounter_, 34, 200);
       apdat_.DrawChara(g, (x + 230) - 35, y + 126, 0x29, loopCounter_, 28, 200);
@@ -147,8 +147,8 @@ namespace form {
     }
 
     private void DrawEventPresent(Graphics g, int x, int y) {
-      apdat_.resGame_.DrawSeb(g, (float)(x + 115), (float)(y + 35), 8);
-      resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 0), 6);
+      apdat_.resGame_.DrawSeb(g, x + 115, y + 35, 8);
+      resEvent_.DrawSeb(g, x + 115, y + 0, 6);
       apdat_.DrawChara(g, x + 45, y + 116, 0x2b, loopCounter_, 28, 100);
       apdat_.DrawChara(g, x + 90, y + 116, 0x26, loopCounter_, 37, 100);
       apdat_.DrawHuman(g, x + 133, y + 116, 2, loopCounter_, chara_,100);
@@ -178,17 +178,17 @@ namespace form {
     }
 
     private void DrawEventRemovalRequest(Graphics g, int x, int y) {
-      resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 9), 4);
+      resEvent_.DrawSeb(g, x + 115, y + 9, 4);
       if (chipModel_ != null) {
-        g.ClipRect((float)(x + 115 - 32 + 3), (float)(9 + 3 + y), 64, 64, true);
+        g.ClipRect(x + 115 - 32 + 3, 9 + 3 + y, 64, 64, true);
         DrawScaledChipModel(g, chipModel_, (x + 115) - 15, ((9 + 3) + y + 64) - 15 - 1, 50);
         g.PopClip();
       }
-      apdat_.resBody_.DrawSeb(g, (float)(x + 199), (float)(y + 117), 6, loopCounter_);
+      apdat_.resBody_.DrawSeb(g, x + 199, y + 117, 6, loopCounter_);
       apdat_.DrawFukidashi(g, "既往支持", ext.util.Lib.GetColorOfRGB(0x2c, 0x18, 15), ((x + 199) - 28), ((y + 117) - 30) - 16, 50, 20, 20, 34, false, 0);
       int posX = x + 23;
       int posY = y + 7 + 120 + 32;
-      g.PushClip((float)(posX - 15), (float)(posY - 27), 30, 17);
+      g.PushClip(posX - 15, posY - 27, 30, 17);
       apdat_.DrawChara(g, posX, posY, 0x26, 0, 28, 100);
       g.PopClip();
       string s = "费用" + ": " + Comma(RemovalRequestCost);
@@ -205,7 +205,7 @@ namespace form {
       g.DrawString("放弃委托", posX + 114, posY + 8, 2);
       int buttonX = posX + 114 - 47;
       int buttonY = posY + 29;
-      DrawButton(g, "決定", buttonX, buttonY, 94, 0, 0, (kairo.unity.surface.TouchOption)null);
+      DrawButton(g, "決定", buttonX, buttonY, 94, 0, 0, null);
       GameView.AddTouch(g, 3, buttonX, buttonY, 94, 24, 131072);
     }
 
@@ -252,7 +252,7 @@ namespace form {
 
     private void DrawEventResearchCompelte(Graphics g, int x, int y) {
       if (array1_[0] == 0) {
-        resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 9), 4);
+        resEvent_.DrawSeb(g, x + 115, y + 9, 4);
         apdat_.DrawChara(g, x + 115, y + 9 + 51, 0x26, loopCounter_, 34, 100);
         apdat_.DrawFukidashi(g, "成功做到了", AppData.ColorBlack, (x + 115) - 40, (((9 + y) + 5) + loopCounter_ / 10 % 2), 0x52, 0x15, 0x31, 34, true, 0);
         apdat_.DrawChara(g, x + 35, y + 126, 0x29, loopCounter_, 34, 200);
@@ -261,13 +261,13 @@ namespace form {
       }
       if (array1_[0] == 1) {
         if (array1_[1] == 0) {
-          resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 9), 4);
+          resEvent_.DrawSeb(g, x + 115, y + 9, 4);
           chipModel_ = apdat_.chipModels_[172];
           int scale = 100;
           if (chipModel_.sizeWidth_ > 1 || chipModel_.sizeHeight_ > 1) {
             scale = 50;
           }
-          g.ClipRect((float)(x + 115 - 32), (float)(9 + 3 + y), 64, 64, true);
+          g.ClipRect(x + 115 - 32, 9 + 3 + y, 64, 64, true);
           DrawScaledChipModel(g, chipModel_, (x + 115) - 15*2*scale/100, ((9 + 3) + y + 64) - 29*scale/100, scale);
           g.PopClip();
           apdat_.DrawFukidashi(g, "新发现", AppData.ColorBlack, (x + 115) - 40, (((9 + y) + 5) - 13) + loopCounter_ / 10 % 2, 0x52, 0x15, 0x31, 34, true, 0);
@@ -328,11 +328,11 @@ namespace form {
       int gameWidth = view_.GetGameWidth();
       int gameHeight = view_.GetGameHeight();
       g.SetColor(127, 0xd5, 0xff);
-      g.FillRect((float)x, (float)y, (float)gameWidth, (float)(gameHeight - 80));
-      resEvent_.DrawSebAnchor(g, (float)x, (float)gameHeight, 11, 0x40);
+      g.FillRect(x, y, gameWidth, gameHeight - 80);
+      resEvent_.DrawSebAnchor(g, x, gameHeight, 11, 0x40);
       int titleX = x + 24;
       int titleY = y + 0x13;
-      resEvent_.DrawSeb(g, (float)titleX, (float)titleY, 10);
+      resEvent_.DrawSeb(g, titleX, titleY, 10);
       g.SetColor(0x75, 0x52, 0x73);
       g.DrawString(eventText_, titleX + 97, titleY + 0x15, 0x22);
       apdat_.DrawChara(g, x + 100, gameHeight - 67, 0x2b, loopCounter_, 28, 100);
@@ -342,7 +342,7 @@ namespace form {
         apdat_.DrawChara(g, (x + 11) + (i * 0x11), gameHeight - 56, 0x2b, loopCounter_ + ((i % 2) * 10), 34, 100);
         apdat_.DrawChara(g, (x + 0xb2) + (i * 0x11), gameHeight - 56, 0x2c, loopCounter_ + ((i % 2) * 10), 34, 100);
       }
-      resEvent_.DrawSeb(g, (float)(x + (gameWidth / 2)), (float)(gameHeight - 0x41), 9);
+      resEvent_.DrawSeb(g, x + (gameWidth / 2), gameHeight - 0x41, 9);
       for (int j = 0; j < gameObjects_.Length; j++) {
         GameObject piece = gameObjects_[j];
         if ((piece.y_ / 0x1000) <= gameHeight) {
@@ -371,29 +371,29 @@ namespace form {
           int newValue = model.GetParam(i);
           int increase = newValue - prevValue;
           if (increase > 0) {
-            ary1_.Add(new string[] { ChipModel.PARAM_NAMES[i], Comma((long)newValue), ChipModel.PARAM_UNITS[i], "+" + increase });
+            ary1_.Add(new string[] { ChipModel.PARAM_NAMES[i], Comma(newValue), ChipModel.PARAM_UNITS[i], "+" + increase });
           }
         }
       }
     }
 
     private void DrawEventBuildingLevelUp(Graphics g, int x, int y) {
-      resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 9), 4);
+      resEvent_.DrawSeb(g, x + 115, y + 9, 4);
       int modelIndex = array1_[0];
       chipModel_ = apdat_.chipModels_[modelIndex];
       int scale = 100;
       if (chipModel_.sizeWidth_ > 1 || chipModel_.sizeHeight_ > 1) {
         scale = 50;
       }
-      g.ClipRect((float)(x + 115 - 32), (float)(9 + 3 + y), 64, 64, true);
+      g.ClipRect(x + 115 - 32, 9 + 3 + y, 64, 64, true);
       DrawScaledChipModel(g, chipModel_, (x + 115) - 15*2*scale/100, ((9 + 3) + y + 64) - 29*scale/100, scale);
       g.PopClip();
-      apdat_.resCom_.DrawSebAnchor(g, (float)(x + 115), (float)(2 + y-4), 87, 2);
+      apdat_.resCom_.DrawSebAnchor(g, x + 115, 2 + y-4, 87, 2);
       int levelX = x + 75;
       int levelY = y + 83;
       ext.util.Lib.FillBox(g, levelX, levelY, 80, 20, new int[] { Color(55, 0x56, 15, 255), Color(0xb6, 0xe8, 120, 255), Color(0x8a, 0xc6, 88, 255) });
       g.SetColor(AppData.ColorBlack);
-      g.DrawString(LT("Lv<0>", chipModel_.level_), (float)(levelX + 40), (float)(levelY + 10), 34);
+      g.DrawString(LT("Lv<0>", chipModel_.level_), levelX + 40, levelY + 10, 34);
       int levelTermChara = chipModel_.levelTermChara_;
       apdat_.DrawHuman(g, x + 27, y + 126, 1, loopCounter_, levelTermChara);
       DrawFukidashi(g, "很好用", x + 36, (y + 100) + loopCounter_ / 10 % 2, Color(39, 0x51, 0x81, 255));
@@ -434,7 +434,7 @@ namespace form {
       if (frame_ < 40) {
         GameView.AddTouch(6);
       } else {
-        apdat_.resCom_.DrawSeb(g, (float)(x + 214), (float)(y + 68), 47);
+        apdat_.resCom_.DrawSeb(g, x + 214, y + 68, 47);
         GameView.AddTouch(2);
       }
     }
@@ -458,13 +458,13 @@ namespace form {
       apdat_.DrawHuman(g,x+0x8a, y + 0x66, 2, loopCounter_, 8);
       apdat_.DrawHuman(g,x+ 0x45, y + 0x6b, 1, loopCounter_, 8);
       apdat_.DrawHuman(g, x + 0xa1, y + 0x6b, 2, loopCounter_, 8);
-      resEvent_.DrawSeb(g, (float)(x + 0x32), (float)((y + 0x82)), 0, 0);
-      resEvent_.DrawSeb(g, (float)(x + (230 - 0x32)), (float)(y + 0x82), 0, 1);
+      resEvent_.DrawSeb(g, x + 0x32, (y + 0x82), 0, 0);
+      resEvent_.DrawSeb(g, x + (230 - 0x32), y + 0x82, 0, 1);
       if (mapData_ != null) {
         ext.util.IntExtensions.DrawSebImg(apdat_.resCom_, g, x + 0x55, y + 12, 64, mapData_.imgId_, 0, -1);
-        apdat_.resCom_.DrawSeb(g, (float)((x + 0x55) + 0x11), (float)((y + 12) + 3), 0x41);
+        apdat_.resCom_.DrawSeb(g, (x + 0x55) + 0x11, (y + 12) + 3, 0x41);
         g.SetColor(89, 0xac, 0xd8);
-        g.DrawLine((float)(x + 0x55), (float)(y + 12), (float)(x + 0x55), (float)((y + 12) + 0x54), 1);
+        g.DrawLine(x + 0x55, y + 12, x + 0x55, (y + 12) + 0x54, 1);
         int barX = x;
         int barY = y + 0x67;
         ext.util.Lib.FillAlpha(g, ext.util.Lib.BLACK, barX, barY, 230, 0x13);
@@ -501,12 +501,12 @@ namespace form {
     }
 
     private void DrawEventNewBuilding(Graphics g, int x, int y) {
-      resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 9), 4);
+      resEvent_.DrawSeb(g, x + 115, y + 9, 4);
       int scale = 100;
       if (chipModel_.sizeWidth_ > 1 || chipModel_.sizeHeight_ > 1) {
         scale = 50;
       }
-      g.ClipRect((float)(x + 115 - 32), (float)(9 + 3 + y), 64, 64, true);
+      g.ClipRect(x + 115 - 32, 9 + 3 + y, 64, 64, true);
       DrawScaledChipModel(g, chipModel_, (x + 115) - 15*2*scale/100, ((9 + 3) + y + 64) - 29*scale/100, scale);
       g.PopClip();
       string s = ((array1_[1] == 0) ? "新发现" : "追加!");
@@ -542,7 +542,7 @@ namespace form {
     }
 
     private void DrawEventNewTrain(Graphics g, int x, int y) {
-      resEvent_.DrawSeb(g, (float)(x + 115), (float)(y + 9), 4);
+      resEvent_.DrawSeb(g, x + 115, y + 9, 4);
       apdat_.DrawCar(g, ((x + 9 + 49) + 72), ((y + 3 + 62) - 4 + 6), carModel_.seb_, 2, carModel_, 50);
       string s = ((array1_[1] == 0) ? "新发现" : "追加!");
       apdat_.DrawFukidashi(g, s, AppData.ColorBlack, (x + 115) - 40, (((9 + y) + 5) - 13) + loopCounter_ / 10 % 2, 0x52, 0x15, 0x31, 34, true, 0);
