@@ -112,7 +112,7 @@ namespace form
 			// flash-in.
 			if(bool1_)
 			{
-				int value = (int) Graph.Easing(255,0,10,frame_,-100);
+				int value = Graph.Easing(255,0,10,frame_,-100);
 
 				Lib.FillAlpha(g,AppData.ColorWhite,x,y,EventBgWidth,EventBgHeight,value);
 			}
@@ -263,7 +263,7 @@ namespace form
 			apdat_.DrawChara(g,x + 163,y + 112,TYPE_CAMERA_MOVE,loopCounter_,TYPE_TARGET_CUSTOMER_SELECT,SHOP_SELECT_MENU_SIZE);
 
 			// The icon starts rising at frame 15 and moves up 24 pixels over 20 frames.
-			int itemy = (int) Graph.Easing(0,-24,20,frame_ - 15,SHOP_SELECT_MENU_SIZE);
+			int itemy = Graph.Easing(0,-24,20,frame_ - 15,SHOP_SELECT_MENU_SIZE);
 
 			// The icon is solid before frame 30, then blinks on even frames until the effect takes
 			// over.
@@ -278,7 +278,7 @@ namespace form
 			}
 
 			// The white fade-out over the scene starts later and takes 20 frames.
-			int value = (int) Graph.Easing(0,255,20,frame_ - TYPE_PLATFORM_SELECT,SHOP_SELECT_MENU_SIZE);
+			int value = Graph.Easing(0,255,20,frame_ - TYPE_PLATFORM_SELECT,SHOP_SELECT_MENU_SIZE);
 
 			Lib.FillAlpha(g,AppData.ColorWhite,x,y,EventBgWidth,131,value);
 		}
@@ -315,7 +315,7 @@ namespace form
 				if(frame_ < 20)
 				{
 					// The newcomer walks in from x 220 to 147 during the first 20 frames.
-					value1_ = (int) Graph.Easing(220,147,20,frame_,80);
+					value1_ = Graph.Easing(220,147,20,frame_,80);
 				}
 				else if(frame_ == 20)
 				{
@@ -385,7 +385,7 @@ namespace form
 			g.SetColor(255,255,255);
 			Lib.FillBox(g,x,y,228,76,-1);
 			// Reveals the text top-down, 76 pixels over 40 frames.
-			int value = (int) Graph.Easing(0,76,40,frame_,0);
+			int value = Graph.Easing(0,76,40,frame_,0);
 			g.PushClip(x,y,228,value);
 			TextLayout.Draw(g,eventText_,x,y,228,76,Lib.GetColorOfRGB(30,30,30),6,34);
 			g.PopClip();
@@ -444,7 +444,7 @@ namespace form
 		{
 			// aryList_ holds one list of chip model indices per tab, and select_ picks the current
 			// tab.
-			int imodel = (int) ((Vector<object>) aryList_[select_]).ElementAt(index);
+			int imodel = (int) aryList_[select_].ElementAt(index);
 			ChipModel model = apdat_.chipModels_[imodel];
 
 			apdat_.resCom_.DrawSeb(g,x,y,18);
@@ -724,7 +724,7 @@ namespace form
 					continue;
 				}
 
-				((Vector) ary1_).Add(new string[]{
+				ary1_.Add(new string[]{
 					AffinityData.GetMark(data),
 					AffinityData.GetModelName(data),
 					AffinityData.GetEffect(data),
@@ -747,7 +747,7 @@ namespace form
 
 					if(param <= 0) continue;
 
-					((Vector) ary1_).Add(new string[]{
+					ary1_.Add(new string[]{
 						"○",
 						model.name_,ChipModel.PARAM_NAMES[k],
 						"+" + param + "%",
@@ -770,7 +770,7 @@ namespace form
 						continue;
 					}
 
-					((Vector) ary1_).Add(new string[]{
+					ary1_.Add(new string[]{
 						"×",
 						"难过街",ChipModel.PARAM_NAMES[l],
 						"-" + DLGID_RENEW + "%",
@@ -792,7 +792,7 @@ namespace form
 						continue;
 					}
 
-					((Vector) ary1_).Add(new string[]{
+					ary1_.Add(new string[]{
 						"×",
 						building_.model_.goodLocation_ == 0 ? "站点相性" : "候车厅相性",
 						ChipModel.PARAM_NAMES[l],"-" + 30 + "%",
@@ -802,7 +802,7 @@ namespace form
 
 			if(building_.GetSeasonBonus() > 0)
 			{
-				((Vector) ary1_).Add(new string[]{
+				ary1_.Add(new string[]{
 					"○","季节奖励",ChipModel.PARAM_NAMES[0],
 					"+" + building_.GetSeasonBonus(),
 				});
@@ -814,7 +814,7 @@ namespace form
 
 				if(param == 0) continue;
 
-				((Vector) ary1_).Add(new string[]{
+				ary1_.Add(new string[]{
 					"○","业者奖励",ChipModel.PARAM_NAMES[i],
 					"+" + LT(ChipModel.PARAM_RATE_FORMATS[i],param),
 				});
@@ -825,7 +825,7 @@ namespace form
 
 				if(param > 0)
 				{
-					((Vector) ary1_).Add(new string[]{
+					ary1_.Add(new string[]{
 						string.Empty,LT("<0>の<1>值",apdat_.map_.GetMapData().name_ + "\t" + AppData.AttributeStrs[building_.model_.attribute_]),string.Empty,
 						"+" + param,
 					});
@@ -849,7 +849,7 @@ namespace form
 
 			if(quality > 0)
 			{
-				((Vector) ary2_).Add(new string[]{
+				ary2_.Add(new string[]{
 					"品质",
 					LT("+<0>%",quality),
 				});
@@ -857,7 +857,7 @@ namespace form
 
 			if(stock > 0 && building_.GetStockMax() > 0)
 			{
-				((Vector) ary2_).Add(new string[]{
+				ary2_.Add(new string[]{
 					"库存",
 					LT("+<0>",stock),
 				});
@@ -865,7 +865,7 @@ namespace form
 
 			if(charge > 0 && building_.GetCharge() > 0)
 			{
-				((Vector) ary2_).Add(new string[]{
+				ary2_.Add(new string[]{
 					"使用",
 					LT("+<0>%",charge),
 				});
@@ -873,7 +873,7 @@ namespace form
 
 			if(rent > 0 && building_.GetRent() > 0)
 			{
-				((Vector) ary2_).Add(new string[]{
+				ary2_.Add(new string[]{
 					"租金",
 					LT("+<0>%",rent),
 				});
@@ -901,7 +901,7 @@ namespace form
 
 			if(quality > 0)
 			{
-				((Vector) ary3_).Add(new string[]{
+				ary3_.Add(new string[]{
 					ChipModel.PARAM_NAMES[0],
 					LT("+<0>%",quality),
 				});
@@ -909,7 +909,7 @@ namespace form
 
 			if(stock > 0)
 			{
-				((Vector) ary3_).Add(new string[]{
+				ary3_.Add(new string[]{
 					ChipModel.PARAM_NAMES[1],
 					LT("+<0>",stock),
 				});
@@ -917,7 +917,7 @@ namespace form
 
 			if(charge > 0)
 			{
-				((Vector) ary3_).Add(new string[]{
+				ary3_.Add(new string[]{
 					ChipModel.PARAM_NAMES[2],
 					LT("+<0>%",charge),
 				});
@@ -925,7 +925,7 @@ namespace form
 
 			if(rent > 0)
 			{
-				((Vector) ary3_).Add(new string[]{
+				ary3_.Add(new string[]{
 					ChipModel.PARAM_NAMES[5],
 					LT("+<0>%",rent),
 				});
@@ -950,7 +950,7 @@ namespace form
 		{
 			// Row layout follows UpdateBuildInfoCombinationStrs: mark, source, parameter name,
 			// value right-aligned.
-			string[] s = ((Vector) ary1_).ElementAt(index) as string[];
+			string[] s = ary1_.ElementAt(index) as string[];
 
 			g.SetColor(TYPE_MAP_LOAD,TYPE_MAP_LOAD,TYPE_MAP_LOAD);
 			g.DrawString(s[0],x,y);
