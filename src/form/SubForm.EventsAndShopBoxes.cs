@@ -27,13 +27,13 @@ namespace form
 
 			// Holding the confirm key runs four steps per call, so the animation plays at four
 			// times speed.
-			int num = 1;
+			int steps = 1;
 			if(canvas_.CheckKeyState(1048576))
 			{
-				num = 4;
+				steps = 4;
 			}
 
-			for(int i = 0;i < num;i ++)
+			for(int i = 0;i < steps;i ++)
 			{
 				frame_ ++;
 			// Frame is clamped at 40, so once there, every later call repeats the pulse check
@@ -212,15 +212,15 @@ namespace form
 
 		private bool UpdateEventUseItem()
 		{
-			int num = 1;
+			int steps = 1;
 			if(canvas_.CheckKeyState(1048576))
 			{
-				num = 4;
+				steps = 4;
 			}
 
 			Seb seb = apdat_.resCom_.seb[123];
 
-			for(int i = 0;i < num;i++)
+			for(int i = 0;i < steps;i++)
 			{
 				// The effect only advances after a delay and stops on its last frame instead of
 				// looping.
@@ -300,13 +300,13 @@ namespace form
 		/// </summary>
 		private bool UpdateEventMove()
 		{
-			int num = 1;
+			int steps = 1;
 			if(canvas_.CheckKeyState(1048576))
 			{
-				num = 4;
+				steps = 4;
 			}
 
-			for(int i = 0;i < num;i++)
+			for(int i = 0;i < steps;i++)
 			{
 				frame_ ++;
 				// Wraps before int overflow; value4_ drives the background characters' animation.
