@@ -306,11 +306,11 @@ namespace form
         private void BuildInvestListBoxRender(Graphics g, int index, int x, int y) {
             if (page_ == 0) {
                 ResearchData research =
-                    ((Vector<System.Object>)ary1_).ElementAt(index) as ResearchData;
+                    ary1_.ElementAt(index) as ResearchData;
                 DrawBuildInvestBox(g, x, y, research);
             } else {
                 ResearchData research =
-                    ((Vector<System.Object>)ary2_).ElementAt(index) as ResearchData;
+                    ary2_.ElementAt(index) as ResearchData;
                 DrawInvestTermBox(g, index, x, y, research);
             }
         }
@@ -391,7 +391,7 @@ namespace form
 
         private void UnlockResearch() {
             ResearchData research = (ResearchData)
-                ((Vector<System.Object>)ary2_).ElementAt(select_);
+                ary2_.ElementAt(select_);
             if (apdat_.CheckCoin(research.unlockCost_)) {
                 apdat_.SubCoin(research.unlockCost_);
                 ResearchManager.GetInstance().UnlockResearch(research);
@@ -403,9 +403,9 @@ namespace form
                     InitBuildInvest();
                 }
                 scrollList_.SetElementsNum(
-                    ((Vector<System.Object>)ary2_).Size());
+                    ary2_.Size());
                 scrollList_.SetElementsMaxNum(
-                    ((Vector<System.Object>)ary2_).Size());
+                    ary2_.Size());
                 scrollList_.ResetScroll();
                 Push(CreateMessageBox("#" + research.number_ + " " +
                     research.name_ + " 已解锁!\n现在可以研究"));
@@ -578,18 +578,18 @@ namespace form
 
         private void ResearcherLevelUpItemListBoxRender(Graphics g, int index, 
                 int x, int y) {
-            ItemData item = ((Vector<System.Object>)ary1_).ElementAt(index) as ItemData;
+            ItemData item = ary1_.ElementAt(index) as ItemData;
             DrawItemIcon(g, item, x, y, true, true, false, true);
         }
 
         private void TrainDevelopListBoxRender(Graphics g, int index, int x, int y) {
             if (page_ == 0) {
                 ResearchData research =
-                    ((Vector<System.Object>)ary1_).ElementAt(index) as ResearchData;
+                    ary1_.ElementAt(index) as ResearchData;
                 DrawTrainDevelopBox(g, x, y, research);
             } else {
                 ResearchData research =
-                    ((Vector<System.Object>)ary2_).ElementAt(index) as ResearchData;
+                    ary2_.ElementAt(index) as ResearchData;
                 DrawInvestTermBox(g, index, x, y, research);
             }
         }
