@@ -168,7 +168,7 @@ namespace form
 
 				data.MapData mdata = apdat_.map_.GetMapData ();
 
-				g.DrawString (LT("Lv<0>", (long)apdat_.save_.ints[(int)SaveData.INT.TownLv]), x + 7, y);
+				g.DrawString (LT("Lv<0>", apdat_.save_.ints[(int)SaveData.INT.TownLv]), x + 7, y);
 				g.DrawString (mdata.name_, x + 66, y, 2);
 				g.DrawString (apdat_.GetStationName (mdata.id_), x + 136, y, 2);
 				int rank1 = apdat_.GetMapRank (mdata.id_);
@@ -180,13 +180,13 @@ namespace form
 				g.SetColor (main.AppData.ColorBlack);
 				g.DrawString ("人口", x + 9, y + 17);
 				g.DrawString (":", x + TYPE_TRAIN_SET_APPLY, y + 17);
-				g.DrawString (LT("<0>人", (long)apdat_.save_.ints[(int)SaveData.INT.Population]), x + TYPE_SEASON_EVENT, y + 17);
+				g.DrawString (LT("<0>人", apdat_.save_.ints[(int)SaveData.INT.Population]), x + TYPE_SEASON_EVENT, y + 17);
 				g.DrawString ("合计财产", x + 9, y + TYPE_RESEARCH_MENU);
 				g.DrawString (":", x + TYPE_TRAIN_SET_APPLY, y + TYPE_RESEARCH_MENU);
 				g.DrawString (LT("<0>万", Comma(value2_)), x + TYPE_SEASON_EVENT, y + TYPE_RESEARCH_MENU);
 				g.DrawString ("品质平均", x + 9, y + TYPE_BALANCE_REPORT);
 				g.DrawString (":", x + TYPE_TRAIN_SET_APPLY, y + TYPE_BALANCE_REPORT);
-				g.DrawString (LT("<0>", (long)value3_), x + TYPE_SEASON_EVENT, y + TYPE_BALANCE_REPORT);
+				g.DrawString (LT("<0>", value3_), x + TYPE_SEASON_EVENT, y + TYPE_BALANCE_REPORT);
 
 				x += 30;
 				g.DrawString ("现在利用", x + DLGID_PURCHASE_HIGHSPEED_MODE, y + 17);
