@@ -20,13 +20,13 @@ public partial class SubForm : MyFormBase {
 		            4, 70, 232, 200,
 		            new int[] { Color(140, 140, 140, 255), Color(255, 255, 255, 255) });
 
-		int num = textTable_[0].Length;
-		DrawLines(g, num, 5,
+		int rowCount = textTable_[0].Length;
+		DrawLines(g, rowCount, 5,
 		          DLGID_HIGHSPEED_MODE_RENTAL, EventBgWidth, 16,
 		          Color(213, 245, 255, 255));
 		DrawStringArray(g, textTable_[0], 10, 76, 16, AppData.ColorBlue, 1, 10);
 		DrawStringArray(g, textTable_[1], 174, DialogBoxHeight, 16, array1_, 4, 12);
-		for(int i=0; i<num; i++) {
+		for(int i=0; i<rowCount; i++) {
 			if (textTable_[2][i].Length == 0) {
 				continue;
 			}
@@ -75,9 +75,9 @@ public partial class SubForm : MyFormBase {
 		value2_ = apdat_.GetCurrentMapHighscore();
 		ranking_ = apdat_.GetRankingData(value2_);
 
-		int num = apdat_.ranking_.Length;
-		textTable_ = Lib.CreateDoubleArray<string>(3, num, null);
-		for(int i=0; i<num; i++) {
+		int rankCount = apdat_.ranking_.Length;
+		textTable_ = Lib.CreateDoubleArray<string>(3, rankCount, null);
+		for(int i=0; i<rankCount; i++) {
 			int[] ary = apdat_.ranking_[i];
 			int rank = ary[3];
 			int subId = ary[1];
@@ -280,9 +280,9 @@ public partial class SubForm : MyFormBase {
 		g.SetColor(AppData.ColorWhite);
 		g.DrawString("获得", x + 7, y + 9, TYPE_MAIL);
 		g.PopFont();
-		int num = apdat_.DrawNumImage(g, LT("<0>万", Comma(chara.recruitCost_)),
+		int costWidth = apdat_.DrawNumImage(g, LT("<0>万", Comma(chara.recruitCost_)),
 						  TYPE_TRAIN_PLACE, x + 107, y + 9, TYPE_TOWN_DEVELOP, false, SHOP_SELECT_MENU_SIZE);
-		apdat_.resCom_.DrawSebAnchor(g, x + 107 - num - 3, y + 9, 34, TYPE_TOWN_DEVELOP);
+		apdat_.resCom_.DrawSebAnchor(g, x + 107 - costWidth - 3, y + 9, 34, TYPE_TOWN_DEVELOP);
 		
 		// 文字箱
 		x = 11;
@@ -745,14 +745,14 @@ public partial class SubForm : MyFormBase {
 		g.SetColor(AppData.ColorWhite);
 		g.DrawStringBold(LT("<0> 设置", item_.name_), 112, x + 8, AppData.ColorBlack, 2);
 
-		int num = ary1_.Size();
-		if(num == 0) {
+		int effectCount = ary1_.Size();
+		if(effectCount == 0) {
 			g.DrawStringBold("没有效果", 112, x + 25, AppData.ColorBlack, 2);
 		}else{
 			int i = 0;
-			for(; i < num; i++) {
+			for(; i < effectCount; i++) {
 				string[] strs = ary1_.ElementAt(i) as string[];
-				int sx = 112 - (num - 1) * DLGID_RENEW / 2 + i * DLGID_RENEW - i * 10;
+				int sx = 112 - (effectCount - 1) * DLGID_RENEW / 2 + i * DLGID_RENEW - i * 10;
 				int sy = x + 25;
 				g.SetColor(AppData.ColorWhite);
 				g.DrawStringBold(strs[0], sx, sy, AppData.ColorBlack, 4);
