@@ -171,9 +171,9 @@ namespace form
 				g.DrawString (LT("Lv<0>", apdat_.save_.ints[(int)SaveData.INT.TownLv]), x + 7, y);
 				g.DrawString (mdata.name_, x + 66, y, 2);
 				g.DrawString (apdat_.GetStationName (mdata.id_), x + 136, y, 2);
-				int rank1 = apdat_.GetMapRank (mdata.id_);
-				String rank2 = rank1 <= SHOP_SELECT_MENU_SIZE ? "" + rank1 : "---";
-				g.DrawString (LT("(<0>位)", rank2), x + 172, y);
+				int rank = apdat_.GetMapRank (mdata.id_);
+				String rankStr = rank <= SHOP_SELECT_MENU_SIZE ? "" + rank : "---";
+				g.DrawString (LT("(<0>位)", rankStr), x + 172, y);
 
 				y -= 5;
 
@@ -358,10 +358,10 @@ namespace form
 		 */
 		private void UpdateResearcherLevelUpTexts() {
 
-			bool hasItem = true;
+			bool noItem = true;
 			foreach (ItemData item in ary1_) {
 				if (item.GetStock () > 0) {
-					hasItem = false;
+					noItem = false;
 					break;
 				}
 			}
@@ -371,7 +371,7 @@ namespace form
 			if (researcher_.IsLevelMax()) {
 				// マックス
 				typeOfMax = 1; // [1]
-			} else if (hasItem) {
+			} else if (noItem) {
 				// アイテムを持ってない
 				typeOfMax = 2; // [2]
 			} else {
