@@ -23,7 +23,7 @@ namespace form
 		/// </summary>
 		private bool UpdateEventGet()
 		{
-			apdat_.resCom_.seb[TYPE_ITEM_BOX].Frame();
+			apdat_.resCom_.seb[47].Frame();
 
 			// Holding the confirm key runs four steps per call, so the animation plays at four
 			// times speed.
@@ -105,8 +105,8 @@ namespace form
 
 			DrawGetObj(g,type,index,x + 115,y + 9);
 
-			apdat_.DrawChara(g,x + TYPE_TRAIN_DEVELOP_CONFIRM,y + 126,TYPE_BALANCE_REPORT,loopCounter_,34,200);
-			apdat_.DrawChara(g,x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM,y + 126,TYPE_BALANCE_REPORT,loopCounter_,TYPE_RESEARCH,200);
+			apdat_.DrawChara(g,x + 35,y + 126,41,loopCounter_,34,200);
+			apdat_.DrawChara(g,x + EventBgWidth - 35,y + 126,41,loopCounter_,28,200);
 
 			// With bool1_ set, a white overlay fades from 255 to 0 over the first 10 frames as a
 			// flash-in.
@@ -126,21 +126,21 @@ namespace form
 		{
 			if(type == 0)
 			{
-				apdat_.resCom_.DrawSebAnchor(g,x,y + TYPE_TRAIN_DEVELOP_CONFIRM,34,34);
+				apdat_.resCom_.DrawSebAnchor(g,x,y + 35,34,34);
 			}
 			else if(type == 1)
 			{
-				apdat_.resCom_.DrawSebAnchor(g,x,y + TYPE_TRAIN_DEVELOP_CONFIRM,TYPE_PLATFORM_SELECT,34);
+				apdat_.resCom_.DrawSebAnchor(g,x,y + 35,55,34);
 			}
 			else if(type == 2)
 			{
-				apdat_.resCom_.DrawSebAnchor(g,x,y + TYPE_TRAIN_DEVELOP_CONFIRM,TYPE_MAP_LOAD,34);
+				apdat_.resCom_.DrawSebAnchor(g,x,y + 35,50,34);
 			}
 			else if(type == 3)
 			{
 				CarModel model = apdat_.carModels_[value];
 
-				apdat_.DrawCar(g,x + 15,y + 57,model.seb_,2,model,TYPE_MAP_LOAD);
+				apdat_.DrawCar(g,x + 15,y + 57,model.seb_,2,model,50);
 			}
 			else if(type == 4)
 			{
@@ -153,7 +153,7 @@ namespace form
 				ItemData model = apdat_.itemData_[value];
 
 				int ax = x - 16;
-				int ay = y + TYPE_TRAIN_DEVELOP_CONFIRM - 16;
+				int ay = y + 35 - 16;
 
 				DrawItemIcon(g,model,ax,ay,false,false,false,false);
 			}
@@ -167,15 +167,15 @@ namespace form
 		/// </summary>
 		private void DrawChipModel(Graphics g,int x,int y,ChipModel model)
 		{
-			int scale = SHOP_SELECT_MENU_SIZE;
+			int scale = 100;
 
 			if(model.sizeWidth_ > 1 || model.sizeHeight_ > 1)
 			{
-				scale = TYPE_MAP_LOAD;
+				scale = 50;
 			}
 
-			g.ClipRect(x - TYPE_MAIL,y + 3,64,64,true);
-			DrawScaledChipModel(g,model,x - 30 * scale / SHOP_SELECT_MENU_SIZE,y + 3 + 64 - TYPE_RESEARCH_MENU * scale / SHOP_SELECT_MENU_SIZE,scale);
+			g.ClipRect(x - 32,y + 3,64,64,true);
+			DrawScaledChipModel(g,model,x - 30 * scale / 100,y + 3 + 64 - 29 * scale / 100,scale);
 			// Pops the clip set by ClipRect above; the two calls must stay paired.
 			g.PopClip();
 		}
@@ -189,17 +189,17 @@ namespace form
 		private void DrawEventRecruit(Graphics g,int x,int y)
 		{
 			resEvent_.DrawSeb(g,x + 115,y + 9,4);
-			apdat_.DrawHuman(g,x + 115 + 25,y + 9 + TYPE_PAY_COST,2,loopCounter_,chara_,200,-1);
+			apdat_.DrawHuman(g,x + 115 + 25,y + 9 + 62,2,loopCounter_,chara_,200,-1);
 			apdat_.DrawFukidashi(
 				g,"雇佣",AppData.ColorBlack,
-				x + 115 - TYPE_MAP_LEVEL_UP,
+				x + 115 - 42,
 				y - 1 + loopCounter_ / 10 % 2,
-				DLGID_HIGHSPEED_MODE_RENTAL,20,
-				TYPE_ITEM_BOX,34,
+				88,20,
+				47,34,
 				false,0
 			);
-			apdat_.DrawChara(g,x + TYPE_RECRUIT_SELECT,y + 112,TYPE_YEARLY_REPORT,loopCounter_,TYPE_RESEARCH,SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g,x + 185,y + 112,44,loopCounter_,34,SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g,x + 45,y + 112,43,loopCounter_,28,100);
+			apdat_.DrawChara(g,x + 185,y + 112,44,loopCounter_,34,100);
 		}
 
 		private void InitEventUseItem()
@@ -224,18 +224,18 @@ namespace form
 			{
 				// The effect only advances after a delay and stops on its last frame instead of
 				// looping.
-				if(frame_ > TYPE_RECRUIT_SELECT && seb.GetCurFrame() < seb.GetMaxFrame() - 1)
+				if(frame_ > 45 && seb.GetCurFrame() < seb.GetMaxFrame() - 1)
 				{
 					seb.Frame();
 				}
 
 				frame_ ++;
 
-				// The dialog closes by itself once frame_ reaches DialogBoxHeight. No key press is
+				// The dialog closes by itself once frame_ reaches 75. No key press is
 				// needed.
-				if(frame_ >= DialogBoxHeight)
+				if(frame_ >= 75)
 				{
-					frame_ = DialogBoxHeight;
+					frame_ = 75;
 
 					return Pop();
 				}
@@ -257,28 +257,28 @@ namespace form
 
 		private void DrawEventUseItem(Graphics g,int x,int y)
 		{
-			apdat_.DrawChara(g,x + 67,y + 112,TYPE_TARGET_CUSTOMER_SELECT,loopCounter_,TYPE_RESEARCH,SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g,x + 85,y + 112,TYPE_TARGET_CUSTOMER_SELECT,loopCounter_,34,SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g,x + 144,y + 112,TYPE_CAMERA_MOVE,loopCounter_,TYPE_TOWN_DEVELOP_CONFIRM,SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g,x + 163,y + 112,TYPE_CAMERA_MOVE,loopCounter_,TYPE_TARGET_CUSTOMER_SELECT,SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g,x + 67,y + 112,38,loopCounter_,28,100);
+			apdat_.DrawChara(g,x + 85,y + 112,38,loopCounter_,34,100);
+			apdat_.DrawChara(g,x + 144,y + 112,39,loopCounter_,37,100);
+			apdat_.DrawChara(g,x + 163,y + 112,39,loopCounter_,38,100);
 
 			// The icon starts rising at frame 15 and moves up 24 pixels over 20 frames.
-			int itemy = Graph.Easing(0,-24,20,frame_ - 15,SHOP_SELECT_MENU_SIZE);
+			int itemy = Graph.Easing(0,-24,20,frame_ - 15,100);
 
 			// The icon is solid before frame 30, then blinks on even frames until the effect takes
 			// over.
-			if(frame_ < 30 || frame_ < TYPE_RECRUIT_SELECT && frame_ % 2 == 0)
+			if(frame_ < 30 || frame_ < 45 && frame_ % 2 == 0)
 			{
-				DrawItemIcon(g,item_,x + SHOP_SELECT_MENU_SIZE + 1,y + TYPE_BACKGROUND_LOAD + itemy,false,false,false,false);
+				DrawItemIcon(g,item_,x + 100 + 1,y + 63 + itemy,false,false,false,false);
 			}
 
-			if(frame_ >= TYPE_RECRUIT_SELECT)
+			if(frame_ >= 45)
 			{
-				apdat_.resCom_.DrawSeb(g,x + 115,y + TYPE_BACKGROUND_LOAD + itemy,123);
+				apdat_.resCom_.DrawSeb(g,x + 115,y + 63 + itemy,123);
 			}
 
 			// The white fade-out over the scene starts later and takes 20 frames.
-			int value = Graph.Easing(0,255,20,frame_ - TYPE_PLATFORM_SELECT,SHOP_SELECT_MENU_SIZE);
+			int value = Graph.Easing(0,255,20,frame_ - 55,100);
 
 			Lib.FillAlpha(g,AppData.ColorWhite,x,y,EventBgWidth,131,value);
 		}
@@ -325,30 +325,30 @@ namespace form
 				{
 					text_ = "您好";
 				}
-				else if(frame_ >= TYPE_TRAIN_DEVELOP_CONFIRM && frame_ < 40)
+				else if(frame_ >= 35 && frame_ < 40)
 				{
 					value4_ = 0;
 				}
 				else if(frame_ == 40)
 				{
 					text_ = string.Empty;
-					value3_ = TYPE_CAMERA_MOVE;
+					value3_ = 39;
 				}
-				else if(frame_ == TYPE_RECRUIT_SELECT)
+				else if(frame_ == 45)
 				{
 					value3_ = 127;
 				}
-				else if(frame_ == TYPE_MAP_LOAD)
+				else if(frame_ == 50)
 				{
-					value3_ = TYPE_TARGET_CUSTOMER_SELECT;
+					value3_ = 38;
 				}
-				else if(frame_ == TYPE_LOBI)
+				else if(frame_ == 60)
 				{
 					text_ = "移居了!";
 				}
 				else if(frame_ == 80)
 				{
-					value3_ = TYPE_YEARLY_REPORT;
+					value3_ = 43;
 				}
 
 				// The skip check sits inside the loop, so with the key held it runs on each of the
@@ -364,16 +364,16 @@ namespace form
 
 		private void DrawEventMove(Graphics g,int x,int y)
 		{
-			apdat_.DrawChara(g,x + TYPE_TRAIN_SET_APPLY,y + DLGID_HIGHSPEED_MODE_RENTAL,value3_,value4_,TYPE_RESEARCH,SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g,x + 72,y + DLGID_HIGHSPEED_MODE_RENTAL,value3_,value4_,TYPE_TARGET_CUSTOMER_SELECT,SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g,x + DLGID_LAYOFF,y + DLGID_HIGHSPEED_MODE_RENTAL,value3_,value4_,TYPE_TOWN_DEVELOP_CONFIRM,SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g,x + 52,y + 88,value3_,value4_,28,100);
+			apdat_.DrawChara(g,x + 72,y + 88,value3_,value4_,38,100);
+			apdat_.DrawChara(g,x + 92,y + 88,value3_,value4_,37,100);
 
-			apdat_.DrawHuman(g,x + value1_,y + DLGID_HIGHSPEED_MODE_RENTAL,value2_,loopCounter_,chara_,SHOP_SELECT_MENU_SIZE,-1);
+			apdat_.DrawHuman(g,x + value1_,y + 88,value2_,loopCounter_,chara_,100,-1);
 
 			// An empty text_ hides the speech bubble between lines.
 			if(text_.Length > 0)
 			{
-				DrawFukidashi(g,text_,x + value1_,y + TYPE_TOWN_DEVELOP_COMPLETE + loopCounter_ / 10 % 2,AppData.ColorBlue);
+				DrawFukidashi(g,text_,x + value1_,y + 61 + loopCounter_ / 10 % 2,AppData.ColorBlue);
 			}
 		}
 
@@ -398,7 +398,7 @@ namespace form
 			}
 			else
 			{
-				apdat_.resCom_.DrawSeb(g,x + DialogBoxWidth,y + 68,TYPE_ITEM_BOX);
+				apdat_.resCom_.DrawSeb(g,x + 214,y + 68,47);
 				GameView.AddTouch(2);
 			}
 		}
