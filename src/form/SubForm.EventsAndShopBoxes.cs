@@ -542,7 +542,7 @@ namespace form
 			apdat_.resCom_.DrawSeb(g,x + TYPE_TRAIN_DEVELOP_CONFIRM,y + 18,SHOP_SELECT_MENU_SIZE,item.dayOfWeek_);
 
 			// The price color switches when points are not enough.
-			int priceColor = apdat_.CheckPoint(item.GetPrice()) ? TYPE_TRAIN_PLACE : 220 * 1 - 108;
+			int priceColor = apdat_.CheckPoint(item.GetPrice()) ? NUM_COLOR_ENOUGH : NUM_COLOR_SHORT;
 
 			int swidth = apdat_.DrawNumImage(g,Comma(item.GetPrice()),priceColor,x + BUILD_BUTTON_WIDTH,y + 21,4,false,SHOP_SELECT_MENU_SIZE);
 
