@@ -172,32 +172,32 @@ namespace form
 				g.DrawString (mdata.name_, x + 66, y, 2);
 				g.DrawString (apdat_.GetStationName (mdata.id_), x + 136, y, 2);
 				int rank = apdat_.GetMapRank (mdata.id_);
-				String rankStr = rank <= SHOP_SELECT_MENU_SIZE ? "" + rank : "---";
+				String rankStr = rank <= 100 ? "" + rank : "---";
 				g.DrawString (LT("(<0>位)", rankStr), x + 172, y);
 
 				y -= 5;
 
 				g.SetColor (main.AppData.ColorBlack);
 				g.DrawString ("人口", x + 9, y + 17);
-				g.DrawString (":", x + TYPE_TRAIN_SET_APPLY, y + 17);
-				g.DrawString (LT("<0>人", apdat_.save_.ints[(int)SaveData.INT.Population]), x + TYPE_SEASON_EVENT, y + 17);
-				g.DrawString ("合计财产", x + 9, y + TYPE_RESEARCH_MENU);
-				g.DrawString (":", x + TYPE_TRAIN_SET_APPLY, y + TYPE_RESEARCH_MENU);
-				g.DrawString (LT("<0>万", Comma(value2_)), x + TYPE_SEASON_EVENT, y + TYPE_RESEARCH_MENU);
-				g.DrawString ("品质平均", x + 9, y + TYPE_BALANCE_REPORT);
-				g.DrawString (":", x + TYPE_TRAIN_SET_APPLY, y + TYPE_BALANCE_REPORT);
-				g.DrawString (LT("<0>", value3_), x + TYPE_SEASON_EVENT, y + TYPE_BALANCE_REPORT);
+				g.DrawString (":", x + 52, y + 17);
+				g.DrawString (LT("<0>人", apdat_.save_.ints[(int)SaveData.INT.Population]), x + 59, y + 17);
+				g.DrawString ("合计财产", x + 9, y + 29);
+				g.DrawString (":", x + 52, y + 29);
+				g.DrawString (LT("<0>万", Comma(value2_)), x + 59, y + 29);
+				g.DrawString ("品质平均", x + 9, y + 41);
+				g.DrawString (":", x + 52, y + 41);
+				g.DrawString (LT("<0>", value3_), x + 59, y + 41);
 
 				x += 30;
-				g.DrawString ("现在利用", x + DLGID_PURCHASE_HIGHSPEED_MODE, y + 17);
+				g.DrawString ("现在利用", x + 96, y + 17);
 				g.DrawString (":", x + 142, y + 17);
 				g.DrawString (LT("<0>人", Comma(value1_)), x + 149, y + 17);
-				g.DrawString ("今月利用", x + DLGID_PURCHASE_HIGHSPEED_MODE, y + TYPE_RESEARCH_MENU);
-				g.DrawString (":", x + 142, y + TYPE_RESEARCH_MENU);
-				g.DrawString (LT("<0>人", Comma(apdat_.save_.ints[(int)SaveData.INT.CustomerMonth])), x + 149, y + TYPE_RESEARCH_MENU);
-				g.DrawString ("今月销售", x + DLGID_PURCHASE_HIGHSPEED_MODE, y + TYPE_BALANCE_REPORT);
-				g.DrawString (":", x + 142, y + TYPE_BALANCE_REPORT);
-				g.DrawString (LT("<0>万", Comma(longValue1_)), x + 149, y + TYPE_BALANCE_REPORT);
+				g.DrawString ("今月利用", x + 96, y + 29);
+				g.DrawString (":", x + 142, y + 29);
+				g.DrawString (LT("<0>人", Comma(apdat_.save_.ints[(int)SaveData.INT.CustomerMonth])), x + 149, y + 29);
+				g.DrawString ("今月销售", x + 96, y + 41);
+				g.DrawString (":", x + 142, y + 41);
+				g.DrawString (LT("<0>万", Comma(longValue1_)), x + 149, y + 41);
 				g.PopFont();
 			}
 		}
