@@ -271,18 +271,18 @@ public partial class SubForm : MyFormBase {
 		                 200, -1);
 
 		x = 64;
-		y = ItemShopBoxWidth;
+		y = 108;
 		Lib.FillBox(g, x, y, 113, 18,
 		            new int[]{
 			AppData.ColorWhite,
 			Color(5, 9, 128, 255)});
 		g.PushFont(10);
 		g.SetColor(AppData.ColorWhite);
-		g.DrawString("获得", x + 7, y + 9, TYPE_MAIL);
+		g.DrawString("获得", x + 7, y + 9, 32);
 		g.PopFont();
 		int costWidth = apdat_.DrawNumImage(g, LT("<0>万", Comma(chara.recruitCost_)),
-						  TYPE_TRAIN_PLACE, x + 107, y + 9, TYPE_TOWN_DEVELOP, false, SHOP_SELECT_MENU_SIZE);
-		apdat_.resCom_.DrawSebAnchor(g, x + 107 - costWidth - 3, y + 9, 34, TYPE_TOWN_DEVELOP);
+						  26, x + 107, y + 9, 36, false, 100);
+		apdat_.resCom_.DrawSebAnchor(g, x + 107 - costWidth - 3, y + 9, 34, 36);
 		
 		// 文字箱
 		x = 11;
@@ -752,7 +752,7 @@ public partial class SubForm : MyFormBase {
 			int i = 0;
 			for(; i < effectCount; i++) {
 				string[] strs = ary1_.ElementAt(i) as string[];
-				int sx = 112 - (effectCount - 1) * DLGID_RENEW / 2 + i * DLGID_RENEW - i * 10;
+				int sx = 112 - (effectCount - 1) * 90 / 2 + i * 90 - i * 10;
 				int sy = x + 25;
 				g.SetColor(AppData.ColorWhite);
 				g.DrawStringBold(strs[0], sx, sy, AppData.ColorBlack, 4);
