@@ -369,15 +369,15 @@ namespace form
 				{
 					continue;
 				}
-				int uga = apdat_.GetGroundUnderAffinity(model.id_, trainSet == null ? -1 : trainSet.platformNo_);
+				int groundUnderAffinity = apdat_.GetGroundUnderAffinity(model.id_, trainSet == null ? -1 : trainSet.platformNo_);
 
-				maxSpeed += model.GetSpeed(uga);
-				maxCapacity += model.GetCapacity(true, uga);
+				maxSpeed += model.GetSpeed(groundUnderAffinity);
+				maxCapacity += model.GetCapacity(true, groundUnderAffinity);
 				for (int i = 0; i < affinities.Length; i++)
 				{
 					for (int j = 0; j < affinities[i].Length; j++)
 					{
-						affinities[i][j] += model.GetCustomerAffinity(uga)[i][j];
+						affinities[i][j] += model.GetCustomerAffinity(groundUnderAffinity)[i][j];
 					}
 				}
 			}
@@ -404,15 +404,15 @@ namespace form
 			for (int k = 0; k < trainSet.Length; k++)
 			{
 				CarModel model = trainSet[k];
-				int uga = apdat_.GetGroundUnderAffinity(model.id_, trainSet == null ? -1 : trainSet.platformNo_);
+				int groundUnderAffinity = apdat_.GetGroundUnderAffinity(model.id_, trainSet == null ? -1 : trainSet.platformNo_);
 
-				maxSpeed += model.GetSpeed(uga);
-				maxCapacity += model.GetCapacity(true, uga);
+				maxSpeed += model.GetSpeed(groundUnderAffinity);
+				maxCapacity += model.GetCapacity(true, groundUnderAffinity);
 				for (int i = 0; i < affinities.Length; i++)
 				{
 					for (int j = 0; j < affinities[i].Length; j++)
 					{
-						affinities[i][j] += model.GetCustomerAffinity(uga)[i][j];
+						affinities[i][j] += model.GetCustomerAffinity(groundUnderAffinity)[i][j];
 					}
 				}
 			}
