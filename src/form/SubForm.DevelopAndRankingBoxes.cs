@@ -238,11 +238,11 @@ namespace form {
 			Offscreen.Render(offscreen_, delegate(Graphics g, Offscreen offscreen) {
 				// One more tile than the size divided by 32 covers the width; for a width of 592
 				// that is 19 tiles of 32 px, reaching 608.
-				int u1 = sw / 32 + 1;
-				int v1 = sh / 32 + 1;
-				for (int v2 = 0; v2 < v1; v2++) {
-					for (int u2 = 0; u2 < u1; u2++) {
-						apdat_.resCom_.DrawSeb(g, u2 * 32, v2 * 32, 94);
+				int cols = sw / 32 + 1;
+				int rows = sh / 32 + 1;
+				for (int row = 0; row < rows; row++) {
+					for (int col = 0; col < cols; col++) {
+						apdat_.resCom_.DrawSeb(g, col * 32, row * 32, 94);
 					}
 				}
 				return true;
@@ -407,11 +407,11 @@ namespace form {
 			// DrawTraderBox reads both lists by the same index.
 			ary2_ = new Vector();
 			foreach (TraderData trader in ary1_) {
-				int[] a = trader.params_;
-				int safety = a[0];
-				int satis = a[1];
-				int fare = a[2];
-				int railroad = a[5];
+				int[] traderParams = trader.params_;
+				int safety = traderParams[0];
+				int satis = traderParams[1];
+				int fare = traderParams[2];
+				int railroad = traderParams[5];
 				Vector<String[]> it = new Vector<String[]>();
 				// Only positive bonuses become lines, so a trader's list may be empty;
 				// DrawTraderBox then draws no parameter text.
@@ -495,9 +495,9 @@ namespace form {
 				for (int i = 0; i < it.Size(); i++) {
 					int x2 = x + 39 + i * 70;
 					int y2 = y + 22;
-					String[] a = it.ElementAt(i);
-					g.DrawString(a[0], x2, y2);
-					g.DrawString(a[1], x2 + 30, y2);
+					String[] entry = it.ElementAt(i);
+					g.DrawString(entry[0], x2, y2);
+					g.DrawString(entry[1], x2 + 30, y2);
 				}
 			} else {
 				g.SetColor(AppData.ColorWhite);
