@@ -23,17 +23,17 @@ namespace form
 		/// </summary>
 		private bool UpdateEventGet()
 		{
-			apdat_.resCom_.seb[TYPE_ITEM_BOX].Frame();
+			apdat_.resCom_.seb[47].Frame();
 
 			// Holding the confirm key runs four steps per call, so the animation plays at four
 			// times speed.
-			int num = 1;
+			int steps = 1;
 			if(canvas_.CheckKeyState(1048576))
 			{
-				num = 4;
+				steps = 4;
 			}
 
-			for(int i = 0;i < num;i ++)
+			for(int i = 0;i < steps;i ++)
 			{
 				frame_ ++;
 			// Frame is clamped at 40, so once there, every later call repeats the pulse check
@@ -105,14 +105,14 @@ namespace form
 
 			DrawGetObj(g,type,index,x + 115,y + 9);
 
-			apdat_.DrawChara(g,x + TYPE_TRAIN_DEVELOP_CONFIRM,y + 126,TYPE_BALANCE_REPORT,loopCounter_,34,200);
-			apdat_.DrawChara(g,x + EventBgWidth - TYPE_TRAIN_DEVELOP_CONFIRM,y + 126,TYPE_BALANCE_REPORT,loopCounter_,TYPE_RESEARCH,200);
+			apdat_.DrawChara(g,x + 35,y + 126,41,loopCounter_,34,200);
+			apdat_.DrawChara(g,x + EventBgWidth - 35,y + 126,41,loopCounter_,28,200);
 
 			// With bool1_ set, a white overlay fades from 255 to 0 over the first 10 frames as a
 			// flash-in.
 			if(bool1_)
 			{
-				int value = (int) Graph.Easing(255,0,10,frame_,-100);
+				int value = Graph.Easing(255,0,10,frame_,-100);
 
 				Lib.FillAlpha(g,AppData.ColorWhite,x,y,EventBgWidth,EventBgHeight,value);
 			}
@@ -126,21 +126,21 @@ namespace form
 		{
 			if(type == 0)
 			{
-				apdat_.resCom_.DrawSebAnchor(g,x,y + TYPE_TRAIN_DEVELOP_CONFIRM,34,34);
+				apdat_.resCom_.DrawSebAnchor(g,x,y + 35,34,34);
 			}
 			else if(type == 1)
 			{
-				apdat_.resCom_.DrawSebAnchor(g,x,y + TYPE_TRAIN_DEVELOP_CONFIRM,TYPE_PLATFORM_SELECT,34);
+				apdat_.resCom_.DrawSebAnchor(g,x,y + 35,55,34);
 			}
 			else if(type == 2)
 			{
-				apdat_.resCom_.DrawSebAnchor(g,x,y + TYPE_TRAIN_DEVELOP_CONFIRM,TYPE_MAP_LOAD,34);
+				apdat_.resCom_.DrawSebAnchor(g,x,y + 35,50,34);
 			}
 			else if(type == 3)
 			{
 				CarModel model = apdat_.carModels_[value];
 
-				apdat_.DrawCar(g,x + 15,y + 57,model.seb_,2,model,TYPE_MAP_LOAD);
+				apdat_.DrawCar(g,x + 15,y + 57,model.seb_,2,model,50);
 			}
 			else if(type == 4)
 			{
@@ -153,7 +153,7 @@ namespace form
 				ItemData model = apdat_.itemData_[value];
 
 				int ax = x - 16;
-				int ay = y + TYPE_TRAIN_DEVELOP_CONFIRM - 16;
+				int ay = y + 35 - 16;
 
 				DrawItemIcon(g,model,ax,ay,false,false,false,false);
 			}
@@ -167,15 +167,15 @@ namespace form
 		/// </summary>
 		private void DrawChipModel(Graphics g,int x,int y,ChipModel model)
 		{
-			int scale = SHOP_SELECT_MENU_SIZE;
+			int scale = 100;
 
 			if(model.sizeWidth_ > 1 || model.sizeHeight_ > 1)
 			{
-				scale = TYPE_MAP_LOAD;
+				scale = 50;
 			}
 
-			g.ClipRect(x - TYPE_MAIL,y + 3,64,64,true);
-			DrawScaledChipModel(g,model,x - 30 * scale / SHOP_SELECT_MENU_SIZE,y + 3 + 64 - TYPE_RESEARCH_MENU * scale / SHOP_SELECT_MENU_SIZE,scale);
+			g.ClipRect(x - 32,y + 3,64,64,true);
+			DrawScaledChipModel(g,model,x - 30 * scale / 100,y + 3 + 64 - 29 * scale / 100,scale);
 			// Pops the clip set by ClipRect above; the two calls must stay paired.
 			g.PopClip();
 		}
@@ -189,17 +189,17 @@ namespace form
 		private void DrawEventRecruit(Graphics g,int x,int y)
 		{
 			resEvent_.DrawSeb(g,x + 115,y + 9,4);
-			apdat_.DrawHuman(g,x + 115 + 25,y + 9 + TYPE_PAY_COST,2,loopCounter_,chara_,200,-1);
+			apdat_.DrawHuman(g,x + 115 + 25,y + 9 + 62,2,loopCounter_,chara_,200,-1);
 			apdat_.DrawFukidashi(
 				g,"雇佣",AppData.ColorBlack,
-				x + 115 - TYPE_MAP_LEVEL_UP,
+				x + 115 - 42,
 				y - 1 + loopCounter_ / 10 % 2,
-				DLGID_HIGHSPEED_MODE_RENTAL,20,
-				TYPE_ITEM_BOX,34,
+				88,20,
+				47,34,
 				false,0
 			);
-			apdat_.DrawChara(g,x + TYPE_RECRUIT_SELECT,y + 112,TYPE_YEARLY_REPORT,loopCounter_,TYPE_RESEARCH,SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g,x + 185,y + 112,44,loopCounter_,34,SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g,x + 45,y + 112,43,loopCounter_,28,100);
+			apdat_.DrawChara(g,x + 185,y + 112,44,loopCounter_,34,100);
 		}
 
 		private void InitEventUseItem()
@@ -212,30 +212,30 @@ namespace form
 
 		private bool UpdateEventUseItem()
 		{
-			int num = 1;
+			int steps = 1;
 			if(canvas_.CheckKeyState(1048576))
 			{
-				num = 4;
+				steps = 4;
 			}
 
 			Seb seb = apdat_.resCom_.seb[123];
 
-			for(int i = 0;i < num;i++)
+			for(int i = 0;i < steps;i++)
 			{
 				// The effect only advances after a delay and stops on its last frame instead of
 				// looping.
-				if(frame_ > TYPE_RECRUIT_SELECT && seb.GetCurFrame() < seb.GetMaxFrame() - 1)
+				if(frame_ > 45 && seb.GetCurFrame() < seb.GetMaxFrame() - 1)
 				{
 					seb.Frame();
 				}
 
 				frame_ ++;
 
-				// The dialog closes by itself once frame_ reaches DialogBoxHeight. No key press is
+				// The dialog closes by itself once frame_ reaches 75. No key press is
 				// needed.
-				if(frame_ >= DialogBoxHeight)
+				if(frame_ >= 75)
 				{
-					frame_ = DialogBoxHeight;
+					frame_ = 75;
 
 					return Pop();
 				}
@@ -257,28 +257,28 @@ namespace form
 
 		private void DrawEventUseItem(Graphics g,int x,int y)
 		{
-			apdat_.DrawChara(g,x + 67,y + 112,TYPE_TARGET_CUSTOMER_SELECT,loopCounter_,TYPE_RESEARCH,SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g,x + 85,y + 112,TYPE_TARGET_CUSTOMER_SELECT,loopCounter_,34,SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g,x + 144,y + 112,TYPE_CAMERA_MOVE,loopCounter_,TYPE_TOWN_DEVELOP_CONFIRM,SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g,x + 163,y + 112,TYPE_CAMERA_MOVE,loopCounter_,TYPE_TARGET_CUSTOMER_SELECT,SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g,x + 67,y + 112,38,loopCounter_,28,100);
+			apdat_.DrawChara(g,x + 85,y + 112,38,loopCounter_,34,100);
+			apdat_.DrawChara(g,x + 144,y + 112,39,loopCounter_,37,100);
+			apdat_.DrawChara(g,x + 163,y + 112,39,loopCounter_,38,100);
 
 			// The icon starts rising at frame 15 and moves up 24 pixels over 20 frames.
-			int itemy = (int) Graph.Easing(0,-24,20,frame_ - 15,SHOP_SELECT_MENU_SIZE);
+			int itemy = Graph.Easing(0,-24,20,frame_ - 15,100);
 
 			// The icon is solid before frame 30, then blinks on even frames until the effect takes
 			// over.
-			if(frame_ < 30 || frame_ < TYPE_RECRUIT_SELECT && frame_ % 2 == 0)
+			if(frame_ < 30 || frame_ < 45 && frame_ % 2 == 0)
 			{
-				DrawItemIcon(g,item_,x + SHOP_SELECT_MENU_SIZE + 1,y + TYPE_BACKGROUND_LOAD + itemy,false,false,false,false);
+				DrawItemIcon(g,item_,x + 100 + 1,y + 63 + itemy,false,false,false,false);
 			}
 
-			if(frame_ >= TYPE_RECRUIT_SELECT)
+			if(frame_ >= 45)
 			{
-				apdat_.resCom_.DrawSeb(g,x + 115,y + TYPE_BACKGROUND_LOAD + itemy,123);
+				apdat_.resCom_.DrawSeb(g,x + 115,y + 63 + itemy,123);
 			}
 
 			// The white fade-out over the scene starts later and takes 20 frames.
-			int value = (int) Graph.Easing(0,255,20,frame_ - TYPE_PLATFORM_SELECT,SHOP_SELECT_MENU_SIZE);
+			int value = Graph.Easing(0,255,20,frame_ - 55,100);
 
 			Lib.FillAlpha(g,AppData.ColorWhite,x,y,EventBgWidth,131,value);
 		}
@@ -300,13 +300,13 @@ namespace form
 		/// </summary>
 		private bool UpdateEventMove()
 		{
-			int num = 1;
+			int steps = 1;
 			if(canvas_.CheckKeyState(1048576))
 			{
-				num = 4;
+				steps = 4;
 			}
 
-			for(int i = 0;i < num;i++)
+			for(int i = 0;i < steps;i++)
 			{
 				frame_ ++;
 				// Wraps before int overflow; value4_ drives the background characters' animation.
@@ -315,7 +315,7 @@ namespace form
 				if(frame_ < 20)
 				{
 					// The newcomer walks in from x 220 to 147 during the first 20 frames.
-					value1_ = (int) Graph.Easing(220,147,20,frame_,80);
+					value1_ = Graph.Easing(220,147,20,frame_,80);
 				}
 				else if(frame_ == 20)
 				{
@@ -325,30 +325,30 @@ namespace form
 				{
 					text_ = "您好";
 				}
-				else if(frame_ >= TYPE_TRAIN_DEVELOP_CONFIRM && frame_ < 40)
+				else if(frame_ >= 35 && frame_ < 40)
 				{
 					value4_ = 0;
 				}
 				else if(frame_ == 40)
 				{
 					text_ = string.Empty;
-					value3_ = TYPE_CAMERA_MOVE;
+					value3_ = 39;
 				}
-				else if(frame_ == TYPE_RECRUIT_SELECT)
+				else if(frame_ == 45)
 				{
 					value3_ = 127;
 				}
-				else if(frame_ == TYPE_MAP_LOAD)
+				else if(frame_ == 50)
 				{
-					value3_ = TYPE_TARGET_CUSTOMER_SELECT;
+					value3_ = 38;
 				}
-				else if(frame_ == TYPE_LOBI)
+				else if(frame_ == 60)
 				{
 					text_ = "移居了!";
 				}
 				else if(frame_ == 80)
 				{
-					value3_ = TYPE_YEARLY_REPORT;
+					value3_ = 43;
 				}
 
 				// The skip check sits inside the loop, so with the key held it runs on each of the
@@ -364,16 +364,16 @@ namespace form
 
 		private void DrawEventMove(Graphics g,int x,int y)
 		{
-			apdat_.DrawChara(g,x + TYPE_TRAIN_SET_APPLY,y + DLGID_HIGHSPEED_MODE_RENTAL,value3_,value4_,TYPE_RESEARCH,SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g,x + 72,y + DLGID_HIGHSPEED_MODE_RENTAL,value3_,value4_,TYPE_TARGET_CUSTOMER_SELECT,SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g,x + DLGID_LAYOFF,y + DLGID_HIGHSPEED_MODE_RENTAL,value3_,value4_,TYPE_TOWN_DEVELOP_CONFIRM,SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g,x + 52,y + 88,value3_,value4_,28,100);
+			apdat_.DrawChara(g,x + 72,y + 88,value3_,value4_,38,100);
+			apdat_.DrawChara(g,x + 92,y + 88,value3_,value4_,37,100);
 
-			apdat_.DrawHuman(g,x + value1_,y + DLGID_HIGHSPEED_MODE_RENTAL,value2_,loopCounter_,chara_,SHOP_SELECT_MENU_SIZE,-1);
+			apdat_.DrawHuman(g,x + value1_,y + 88,value2_,loopCounter_,chara_,100,-1);
 
 			// An empty text_ hides the speech bubble between lines.
 			if(text_.Length > 0)
 			{
-				DrawFukidashi(g,text_,x + value1_,y + TYPE_TOWN_DEVELOP_COMPLETE + loopCounter_ / 10 % 2,AppData.ColorBlue);
+				DrawFukidashi(g,text_,x + value1_,y + 61 + loopCounter_ / 10 % 2,AppData.ColorBlue);
 			}
 		}
 
@@ -385,7 +385,7 @@ namespace form
 			g.SetColor(255,255,255);
 			Lib.FillBox(g,x,y,228,76,-1);
 			// Reveals the text top-down, 76 pixels over 40 frames.
-			int value = (int) Graph.Easing(0,76,40,frame_,0);
+			int value = Graph.Easing(0,76,40,frame_,0);
 			g.PushClip(x,y,228,value);
 			TextLayout.Draw(g,eventText_,x,y,228,76,Lib.GetColorOfRGB(30,30,30),6,34);
 			g.PopClip();
@@ -398,7 +398,7 @@ namespace form
 			}
 			else
 			{
-				apdat_.resCom_.DrawSeb(g,x + DialogBoxWidth,y + 68,TYPE_ITEM_BOX);
+				apdat_.resCom_.DrawSeb(g,x + 214,y + 68,47);
 				GameView.AddTouch(2);
 			}
 		}
@@ -444,7 +444,7 @@ namespace form
 		{
 			// aryList_ holds one list of chip model indices per tab, and select_ picks the current
 			// tab.
-			int imodel = (int) ((Vector<object>) aryList_[select_]).ElementAt(index);
+			int imodel = (int) aryList_[select_].ElementAt(index);
 			ChipModel model = apdat_.chipModels_[imodel];
 
 			apdat_.resCom_.DrawSeb(g,x,y,18);
@@ -542,7 +542,7 @@ namespace form
 			apdat_.resCom_.DrawSeb(g,x + TYPE_TRAIN_DEVELOP_CONFIRM,y + 18,SHOP_SELECT_MENU_SIZE,item.dayOfWeek_);
 
 			// The price color switches when points are not enough.
-			int priceColor = apdat_.CheckPoint(item.GetPrice()) ? TYPE_TRAIN_PLACE : 220 * 1 - 108;
+			int priceColor = apdat_.CheckPoint(item.GetPrice()) ? NUM_COLOR_ENOUGH : NUM_COLOR_SHORT;
 
 			int swidth = apdat_.DrawNumImage(g,Comma(item.GetPrice()),priceColor,x + BUILD_BUTTON_WIDTH,y + 21,4,false,SHOP_SELECT_MENU_SIZE);
 
@@ -724,7 +724,7 @@ namespace form
 					continue;
 				}
 
-				((Vector) ary1_).Add(new string[]{
+				ary1_.Add(new string[]{
 					AffinityData.GetMark(data),
 					AffinityData.GetModelName(data),
 					AffinityData.GetEffect(data),
@@ -747,7 +747,7 @@ namespace form
 
 					if(param <= 0) continue;
 
-					((Vector) ary1_).Add(new string[]{
+					ary1_.Add(new string[]{
 						"○",
 						model.name_,ChipModel.PARAM_NAMES[k],
 						"+" + param + "%",
@@ -770,7 +770,7 @@ namespace form
 						continue;
 					}
 
-					((Vector) ary1_).Add(new string[]{
+					ary1_.Add(new string[]{
 						"×",
 						"难过街",ChipModel.PARAM_NAMES[l],
 						"-" + DLGID_RENEW + "%",
@@ -792,7 +792,7 @@ namespace form
 						continue;
 					}
 
-					((Vector) ary1_).Add(new string[]{
+					ary1_.Add(new string[]{
 						"×",
 						building_.model_.goodLocation_ == 0 ? "站点相性" : "候车厅相性",
 						ChipModel.PARAM_NAMES[l],"-" + 30 + "%",
@@ -802,7 +802,7 @@ namespace form
 
 			if(building_.GetSeasonBonus() > 0)
 			{
-				((Vector) ary1_).Add(new string[]{
+				ary1_.Add(new string[]{
 					"○","季节奖励",ChipModel.PARAM_NAMES[0],
 					"+" + building_.GetSeasonBonus(),
 				});
@@ -814,7 +814,7 @@ namespace form
 
 				if(param == 0) continue;
 
-				((Vector) ary1_).Add(new string[]{
+				ary1_.Add(new string[]{
 					"○","业者奖励",ChipModel.PARAM_NAMES[i],
 					"+" + LT(ChipModel.PARAM_RATE_FORMATS[i],param),
 				});
@@ -825,7 +825,7 @@ namespace form
 
 				if(param > 0)
 				{
-					((Vector) ary1_).Add(new string[]{
+					ary1_.Add(new string[]{
 						string.Empty,LT("<0>の<1>值",apdat_.map_.GetMapData().name_ + "\t" + AppData.AttributeStrs[building_.model_.attribute_]),string.Empty,
 						"+" + param,
 					});
@@ -849,7 +849,7 @@ namespace form
 
 			if(quality > 0)
 			{
-				((Vector) ary2_).Add(new string[]{
+				ary2_.Add(new string[]{
 					"品质",
 					LT("+<0>%",quality),
 				});
@@ -857,7 +857,7 @@ namespace form
 
 			if(stock > 0 && building_.GetStockMax() > 0)
 			{
-				((Vector) ary2_).Add(new string[]{
+				ary2_.Add(new string[]{
 					"库存",
 					LT("+<0>",stock),
 				});
@@ -865,7 +865,7 @@ namespace form
 
 			if(charge > 0 && building_.GetCharge() > 0)
 			{
-				((Vector) ary2_).Add(new string[]{
+				ary2_.Add(new string[]{
 					"使用",
 					LT("+<0>%",charge),
 				});
@@ -873,7 +873,7 @@ namespace form
 
 			if(rent > 0 && building_.GetRent() > 0)
 			{
-				((Vector) ary2_).Add(new string[]{
+				ary2_.Add(new string[]{
 					"租金",
 					LT("+<0>%",rent),
 				});
@@ -901,7 +901,7 @@ namespace form
 
 			if(quality > 0)
 			{
-				((Vector) ary3_).Add(new string[]{
+				ary3_.Add(new string[]{
 					ChipModel.PARAM_NAMES[0],
 					LT("+<0>%",quality),
 				});
@@ -909,7 +909,7 @@ namespace form
 
 			if(stock > 0)
 			{
-				((Vector) ary3_).Add(new string[]{
+				ary3_.Add(new string[]{
 					ChipModel.PARAM_NAMES[1],
 					LT("+<0>",stock),
 				});
@@ -917,7 +917,7 @@ namespace form
 
 			if(charge > 0)
 			{
-				((Vector) ary3_).Add(new string[]{
+				ary3_.Add(new string[]{
 					ChipModel.PARAM_NAMES[2],
 					LT("+<0>%",charge),
 				});
@@ -925,7 +925,7 @@ namespace form
 
 			if(rent > 0)
 			{
-				((Vector) ary3_).Add(new string[]{
+				ary3_.Add(new string[]{
 					ChipModel.PARAM_NAMES[5],
 					LT("+<0>%",rent),
 				});
@@ -950,7 +950,7 @@ namespace form
 		{
 			// Row layout follows UpdateBuildInfoCombinationStrs: mark, source, parameter name,
 			// value right-aligned.
-			string[] s = ((Vector) ary1_).ElementAt(index) as string[];
+			string[] s = ary1_.ElementAt(index) as string[];
 
 			g.SetColor(TYPE_MAP_LOAD,TYPE_MAP_LOAD,TYPE_MAP_LOAD);
 			g.DrawString(s[0],x,y);
