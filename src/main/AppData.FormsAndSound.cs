@@ -133,7 +133,7 @@ namespace main
 		/// Depth added over a chip so that the numbers of a collect bubble come above the bubble
 		/// itself (depth + 998).
 		/// </summary>
-		public const int RESCOM_SEB_NUM18 = 999;
+		public const int COLLECT_NUMBER_DEPTH = 999;
 		/// <summary>
 		/// The percentage at which a map's profit counts when its profit has doubled since the
 		/// start of the year (75 when it has not grown).

@@ -348,8 +348,8 @@ namespace main
 					imageType = 4;
 				}
 				int textWidth = 16 + Lib.MeasureNumImageWidth(text, 26);
-				InsertZSortObject(0, 9, mapchip.depth_ + RESCOM_SEB_NUM18, 36, imageType, fX - textWidth / 2 - 1, fY - 21);
-				InsertZSortNum(0, 3, mapchip.depth_ + RESCOM_SEB_NUM18, 26, fX + textWidth / 2, fY - 19, text, 4);
+				InsertZSortObject(0, 9, mapchip.depth_ + COLLECT_NUMBER_DEPTH, 36, imageType, fX - textWidth / 2 - 1, fY - 21);
+				InsertZSortNum(0, 3, mapchip.depth_ + COLLECT_NUMBER_DEPTH, 26, fX + textWidth / 2, fY - 19, text, 4);
 			}
 		}
 
