@@ -135,10 +135,10 @@ namespace main
 		/// </summary>
 		public const int COLLECT_NUMBER_DEPTH = 999;
 		/// <summary>
-		/// The percentage at which a map's profit counts when its profit has doubled since the
-		/// start of the year (75 when it has not grown).
+		/// The percentage at which a map's profit counts at most, when all of its profit was made
+		/// since the start of the year (75 when it has not grown).
 		/// </summary>
-		public const int RESCOM_SEB_EFFECT_00 = 125;
+		public const int PROFIT_EFFECT_MAX = 125;
 
 		//色
 		public static readonly int ColorBlack = Graphics.GetColorOfRGB(0, 0, 0, 255);

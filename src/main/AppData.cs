@@ -642,7 +642,7 @@ namespace main
 				{
 					ratioRate = 100 - ((profitStart * 100) / profitNow);
 				}
-				int ratioEffect = Graph.Easing(75, RESCOM_SEB_EFFECT_00, 100, ratioRate, 0);
+				int ratioEffect = Graph.Easing(75, PROFIT_EFFECT_MAX, 100, ratioRate, 0);
 				ratio = (ratio * ratioEffect / 100);
 				ratio = ratio / 12;
 				return ClampMin((ratio * concessionRate / 100), 1);
