@@ -56,7 +56,7 @@ namespace main
 
 			int seasonBonus = 0;
 
-			SeasonBonusData sbData = SearchSeasonBonus(save_.ints[9], 0);
+			SeasonBonusData sbData = SearchSeasonBonus(save_.ints[(int)SaveData.INT.Season], 0);
 			if(sbData != null && collectRentSum <= sbData.effectLimit_)
 			{
 				seasonBonus = GetSeasonBonusGain(sbData, collectRentSum);
@@ -84,7 +84,7 @@ namespace main
 			msg += "\n<pic=money><co=0000ff>" + LT("<0>万", Comma(collectRentSum)) + "</co> " + LT("回收了！");
 			if(seasonBonus > 0)
 			{
-				msg += "\n" + LT("还有<0>奖金<1>% <2>GET!", SEASON_STRS[save_.ints[9]]+"\t"+(sbData.value_-100)+"\t"+"<co=0000ff>"+LT("<0>万", Comma(seasonBonus))+"</co>");
+				msg += "\n" + LT("还有<0>奖金<1>% <2>GET!", SEASON_STRS[save_.ints[(int)SaveData.INT.Season]]+"\t"+(sbData.value_-100)+"\t"+"<co=0000ff>"+LT("<0>万", Comma(seasonBonus))+"</co>");
 			}
 			game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, 28, msg);
 		}
@@ -150,7 +150,7 @@ namespace main
 			int collectNum = targetBuildings.Select((Building b) => { return b.GetRewardNum(); }).Sum();
 			if(type == 4)
 			{
-				collectNum = save_.ints[20];
+				collectNum = save_.ints[(int)SaveData.INT.PopulationMonth];
 			} else
 			{
 				collectNum = targetBuildings.Select((Building b) => { return b.GetRewardNum(); }).Sum();
@@ -160,7 +160,7 @@ namespace main
 			//シーズンボーナス
 			int seasonBonus = 0;
 			
-			SeasonBonusData sbData = SearchSeasonBonus(save_.ints[9], REWARD_SEASON_BONUS_TYPES[type]);
+			SeasonBonusData sbData = SearchSeasonBonus(save_.ints[(int)SaveData.INT.Season], REWARD_SEASON_BONUS_TYPES[type]);
 			if(sbData != null && collectNum <= sbData.effectLimit_)
 			{
 				seasonBonus = GetSeasonBonusGain(sbData, collectNum);
@@ -245,7 +245,7 @@ namespace main
 						bonusStr += (LT("person<0>", seasonBonus));
 					}
 					bonusStr += "</co>";
-					msg += ("\n" + LT("还有<0>奖金<1>% <2>GET!", SEASON_STRS[save_.ints[9]]+"\t"+(sbData.value_-100)+"\t"+bonusStr));
+					msg += ("\n" + LT("还有<0>奖金<1>% <2>GET!", SEASON_STRS[save_.ints[(int)SaveData.INT.Season]]+"\t"+(sbData.value_-100)+"\t"+bonusStr));
 				}
 				game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, 28, msg);
 			}
@@ -751,7 +751,7 @@ namespace main
 
 		public int GetNextPopulation()
 		{
-			int townLevel = save_.ints[22];
+			int townLevel = save_.ints[(int)SaveData.INT.TownLv];
 			if(townLevel >= 99)
 			{
 				return 0;
@@ -763,7 +763,7 @@ namespace main
 
 		public int GetPopulationRate()
 		{
-			int townLevel = save_.ints[22];
+			int townLevel = save_.ints[(int)SaveData.INT.TownLv];
 			if(townLevel >= 99)
 			{
 				return 100;
@@ -771,7 +771,7 @@ namespace main
 			int mapDataId = map_.GetMapData().id_;
 			PopEventData peData = popEventData_[townLevel - 1];
 
-			int population = save_.ints[18];
+			int population = save_.ints[(int)SaveData.INT.Population];
 			int nextPopulation = peData.population_[mapDataId];
 			int currentPopulation = map_.GetMapData().population_;
 			int difPopulationNext = nextPopulation - currentPopulation;
@@ -790,7 +790,7 @@ namespace main
 
 		public int GetPopulationToTownLevelUp()
 		{
-			int townLevel = save_.ints[22];
+			int townLevel = save_.ints[(int)SaveData.INT.TownLv];
 			if(townLevel >= 99)
 			{
 				return 0;
@@ -798,7 +798,7 @@ namespace main
 			int mapDataId = map_.GetMapData().id_;
 			PopEventData peData = popEventData_[townLevel - 1];
 
-			int population = save_.ints[18];
+			int population = save_.ints[(int)SaveData.INT.Population];
 			int nextPopulation = peData.population_[mapDataId];
 			int currentPopulation = map_.GetMapData().population_;
 			int difPopulationNext = nextPopulation - currentPopulation;
@@ -816,7 +816,7 @@ namespace main
 
 		public void LevelTownUp()
 		{
-			int townLevel = save_.ints[22];
+			int townLevel = save_.ints[(int)SaveData.INT.TownLv];
 			if(townLevel >= 99)
 			{
 				return;
@@ -824,11 +824,11 @@ namespace main
 			int mapDataId = map_.GetMapData().id_;
 			PopEventData peData = popEventData_[townLevel - 1];
 			
-			if(save_.ints[18] < peData.population_[mapDataId])
+			if(save_.ints[(int)SaveData.INT.Population] < peData.population_[mapDataId])
 			{
 				return;
 			}
-			save_.ints[22] = Clamp(townLevel + 1, 1, 99);
+			save_.ints[(int)SaveData.INT.TownLv] = Clamp(townLevel + 1, 1, 99);
 			int chipStockNum = AddChipModelStocks(1);
 			if(peData.Check(1))
 			{
@@ -860,7 +860,7 @@ namespace main
 				{
 					continue;
 				}
-				if(save_.ints[22] % model.addNumLevelInterval_ != 0)
+				if(save_.ints[(int)SaveData.INT.TownLv] % model.addNumLevelInterval_ != 0)
 				{
 					continue;
 				}
@@ -926,7 +926,7 @@ namespace main
 
 		public bool IsSeason(int season)
 		{
-			return season == save_.ints[9];
+			return season == save_.ints[(int)SaveData.INT.Season];
 		}
 
 		public bool IsRankIn(int rank)
@@ -1183,7 +1183,7 @@ namespace main
 
 		public int GetSeason()
 		{
-			return GetSeason(save_.ints[10] + 1);
+			return GetSeason(save_.ints[(int)SaveData.INT.Month] + 1);
 		}
 
 		public int GetSeason(int month)
@@ -1426,7 +1426,7 @@ namespace main
 
 		public int GetTownLevel()
 		{
-			return save_.ints[22];
+			return save_.ints[(int)SaveData.INT.TownLv];
 		}
 
 		/** サブメニューが属するメインメニューを返す */
