@@ -358,7 +358,7 @@ namespace main
 			int count = 0;
 			foreach(RouteData rouD in routeData_)
 			{
-				if(rouD.state_ == 1)
+				if(rouD.state_ == RouteData.STATE_FINDED)
 				{
 					count++;
 				}
@@ -714,7 +714,7 @@ namespace main
 			int count = 0;
 			foreach(ItemData item in itemData_)
 			{
-				if(item.state_ == 1)
+				if(item.state_ == ItemData.STATE_FINDED)
 				{
 					count++;
 				}
@@ -732,7 +732,7 @@ namespace main
 			foreach(RouteData rtD in routeData_)
 			{
 				// 発見済みの路線はスルー
-				if(rtD.state_ == 1)
+				if(rtD.state_ == RouteData.STATE_FINDED)
 				{
 					continue;
 				}
@@ -881,7 +881,7 @@ namespace main
 			int characterLevel = 1;
 			foreach(Character c in characters_)
 			{
-				if(c.type_ != 1)
+				if(c.type_ != Character.TYPE_CUSTOMER)
 				{
 					continue;
 				}
@@ -1094,7 +1094,7 @@ namespace main
 			{
 				foreach(RouteData rtD in routeData_)
 				{
-					if(rtD.new_ && rtD.state_ == 1)
+					if(rtD.new_ && rtD.state_ == RouteData.STATE_FINDED)
 					{
 						return true;
 					}
@@ -1104,7 +1104,7 @@ namespace main
 			{
 				foreach(ItemData item in itemData_)
 				{
-					if(item.new_ && item.state_ == 1)
+					if(item.new_ && item.state_ == ItemData.STATE_FINDED)
 					{
 						return true;
 					}
@@ -1114,7 +1114,7 @@ namespace main
 			{
 				foreach(Character chara in characters_)
 				{
-					if(chara.new_ && chara.type_ == 1 && chara.state_ == 1)
+					if(chara.new_ && chara.type_ == Character.TYPE_CUSTOMER && chara.state_ == 1)
 					{
 						return true;
 					}
@@ -1124,7 +1124,7 @@ namespace main
 			{
 				foreach(CarModel carModel in carModels_)
 				{
-					if(carModel.new_ && carModel.state_ == 1)
+					if(carModel.new_ && carModel.state_ == CarModel.STATE_FINDED)
 					{
 						return true;
 					}
