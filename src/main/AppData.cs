@@ -745,7 +745,7 @@ namespace main
 				{
 					continue;
 				}
-				ExecuteScript(new int[] { 18, rtD.id_ });
+				ExecuteScript(new int[] { SCR_ROUTE, rtD.id_ });
 			}
 		}
 
@@ -832,7 +832,7 @@ namespace main
 			int chipStockNum = AddChipModelStocks(1);
 			if(peData.Check(1))
 			{
-				Push(new SubForm(63));
+				Push(new SubForm(SubForm.TYPE_BACKGROUND_LOAD));
 			}
 			if(peData.Check(2))
 			{
