@@ -206,7 +206,7 @@ namespace main
 			//リザルト
 			if(!quiet)
 			{
-				string strMsg = IsNight() ? "夜" : "昼";
+				string timeOfDay = IsNight() ? "夜" : "昼";
 				string title = string.Empty;
 				if(type == 1)
 				{
@@ -219,7 +219,7 @@ namespace main
 					title = "人口増加数";
 				}
 				string msg = "";
-				msg += LT("<0>收集<1>集计中…", strMsg+"\t"+title);
+				msg += LT("<0>收集<1>集计中…", timeOfDay+"\t"+title);
 				if(type == 1)
 				{
 					msg += "\n<pic=money><co=0000ff>" + LT("<0>万", Comma(collectNum)) + "</co> " + LT("回收了！");
