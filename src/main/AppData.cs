@@ -629,12 +629,12 @@ namespace main
 		{
 			if(SaveDataExists(mapDataId))
 			{
-				int[] liss = GetSysGame(mapDataId).ints;
+				int[] sysGameInts = GetSysGame(mapDataId).ints;
 
-				int ratio = liss[6];
-				int concessionRate = liss[7];
-				int profitNow = liss[10];
-				int profitStart = liss[9];
+				int ratio = sysGameInts[6];
+				int concessionRate = sysGameInts[7];
+				int profitNow = sysGameInts[10];
+				int profitStart = sysGameInts[9];
 
 				
 				int ratioRate = 0;
