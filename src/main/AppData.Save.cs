@@ -279,8 +279,8 @@ namespace main
 			MailManager.Deserialize(stream);
 			SeasonEventManager.GetInstance().Deserialize(stream);
 			delayEvents_ = new Vector<DelayEvent>();
-			int num = StreamUtil.ReadInt(stream);
-			for (int i = 0; i < num; i++)
+			int delayEventNum = StreamUtil.ReadInt(stream);
+			for (int i = 0; i < delayEventNum; i++)
 			{
 				DelayEvent delayEvent = new DelayEvent();
 				delayEvent.Deserialize(stream);
