@@ -517,7 +517,7 @@ namespace main
 			{
 				return;
 			}
-			int num = scr.Length > 2 ? scr[2] : 1;
+			int itemNum = scr.Length > 2 ? scr[2] : 1;
 			switch (scr[0])
 			{
 			case SCR_TALK:
@@ -563,7 +563,7 @@ namespace main
 				break;
 			case SCR_PRESENT:
 				eventForms_.Add(SubForm.MakeEvent(3, arg, new int[] {ClampMin(value, 0)}));
-				ExecuteScript(new int[] {SCR_ITEM, scr[1], num});
+				ExecuteScript(new int[] {SCR_ITEM, scr[1], itemNum});
 				break;
 			case SCR_MAP:
 				{
@@ -576,7 +576,7 @@ namespace main
 				{
 					ItemData item = itemData_[scr[1]];
 					item.ChangeState(ItemData.STATE_FINDED);
-					eventForms_.Add(SubForm.MakeGetEvent(EventData.EVENT_TYPE_GET_ITEM, item.id_, num));
+					eventForms_.Add(SubForm.MakeGetEvent(EventData.EVENT_TYPE_GET_ITEM, item.id_, itemNum));
 				}
 				break;
 			case SCR_ROUTE:
