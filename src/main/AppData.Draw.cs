@@ -359,11 +359,11 @@ namespace main
 		/// </summary>
 		public void DrawMailIcon(Graphics g, bool inMenu)
 		{
-			int num = MailManager.GetAllMailsNum();
+			int mailNum = MailManager.GetAllMailsNum();
 			int x = GameView.GetInstance().GetGameWidth() - 30;
 			int y = 52;
 			resCom_.DrawSeb(g, x, y, SEB_MAIL_ICON, 0);
-			DrawNumberCircle(g, x + 14, y - 4, num);
+			DrawNumberCircle(g, x + 14, y - 4, mailNum);
 			if (!inMenu)
 			{
 				GameView.AddTouch(g, 5, x, y, 24, 20, TOUCH_MAIL);
