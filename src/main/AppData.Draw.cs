@@ -170,13 +170,13 @@ namespace main
 		/// <summary>
 		/// A red badge with a count (nothing when the count is 0).
 		/// </summary>
-		public void DrawNumberCircle(Graphics g, int x, int y, int num)
+		public void DrawNumberCircle(Graphics g, int x, int y, int count)
 		{
-			if (num <= 0)
+			if (count <= 0)
 			{
 				return;
 			}
-			string text = num > 99 ? "99" : num.ToString();
+			string text = count > 99 ? "99" : count.ToString();
 			g.PushFont(9);
 			int w = ClampMin(g.GetFont().StringWidth(text) + 4, 11);
 			Lib.FillBox(g, x, y, w, 11, ColorWhite, ColorRed);
@@ -309,13 +309,13 @@ namespace main
 		}
 
 		/// <summary>
-		/// num cars of a car model in a row (resTrain_ sprite seb), the first at (x, y), at scale
+		/// carNum cars of a car model in a row (resTrain_ sprite seb), the first at (x, y), at scale
 		/// percent.
 		/// </summary>
-		public void DrawCar(Graphics g, int x, int y, int seb, int num, CarModel model, int scale)
+		public void DrawCar(Graphics g, int x, int y, int seb, int carNum, CarModel model, int scale)
 		{
 			int carWidth = resTrain_.seb[seb].GetBoundingRect()[2] * scale / 100;
-			for (int i = num - 1; i >= 0; i--)
+			for (int i = carNum - 1; i >= 0; i--)
 			{
 				resTrain_.DrawSebScale(g, x - i * carWidth, y, seb, i == 0 ? 0 : 1, scale);
 			}
