@@ -841,7 +841,7 @@ namespace main
 			Push(SubForm.CreateMapLevelUp(mapDataId, peData.id_, chipStockNum));
 		}
 
-		private int AddChipModelStocks(int num)
+		private int AddChipModelStocks(int stockNum)
 		{
 			int count = 0;
 
@@ -869,7 +869,7 @@ namespace main
 				{
 					continue;
 				}
-				model.AddBuildStock(num);
+				model.AddBuildStock(stockNum);
 				count++;
 			}
 
