@@ -1415,13 +1415,13 @@ namespace main
 
 		public Image GetImage(Seb seb, int frame)
 		{
-			int[] ss = seb.GetSprite(frame);
-			int ri = ss[1];
-			if(ri == -1)
+			int[] sprite = seb.GetSprite(frame);
+			int imgNo = sprite[(int)ImageData.ImgNo];
+			if(imgNo == -1)
 			{
 				return null;
 			}
-			return seb.GetManager().img[ri];
+			return seb.GetManager().img[imgNo];
 		}
 
 		public int GetTownLevel()
