@@ -459,7 +459,7 @@ namespace main
 			int i = 0;
 			foreach(Character chara in characters_)
 			{
-				if(chara.Check(1))
+				if(chara.Check(Character.FLAG_INIT_FIND))
 				{
 					customerSlots_[0][i] = chara.id_;
 					i++;
@@ -1171,7 +1171,7 @@ namespace main
 
 		public void ChangeSeasonChip(int season)
 		{
-			if(!map_.GetMapData().Check(1))
+			if(!map_.GetMapData().Check(MapData.FLAG_SNOW))
 			{
 				if(season == 3)
 				{
