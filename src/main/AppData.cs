@@ -56,7 +56,7 @@ namespace main
 
 			int seasonBonus = 0;
 
-			SeasonBonusData sbData = SearchSeasonBonus(save_.ints[9], 0);
+			SeasonBonusData sbData = SearchSeasonBonus(save_.ints[(int)SaveData.INT.Season], 0);
 			if(sbData != null && collectRentSum <= sbData.effectLimit_)
 			{
 				seasonBonus = GetSeasonBonusGain(sbData, collectRentSum);
@@ -84,7 +84,7 @@ namespace main
 			msg += "\n<pic=money><co=0000ff>" + LT("<0>万", Comma(collectRentSum)) + "</co> " + LT("回收了！");
 			if(seasonBonus > 0)
 			{
-				msg += "\n" + LT("还有<0>奖金<1>% <2>GET!", SEASON_STRS[save_.ints[9]]+"\t"+(sbData.value_-100)+"\t"+"<co=0000ff>"+LT("<0>万", Comma(seasonBonus))+"</co>");
+				msg += "\n" + LT("还有<0>奖金<1>% <2>GET!", SEASON_STRS[save_.ints[(int)SaveData.INT.Season]]+"\t"+(sbData.value_-100)+"\t"+"<co=0000ff>"+LT("<0>万", Comma(seasonBonus))+"</co>");
 			}
 			game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, 28, msg);
 		}
@@ -150,7 +150,7 @@ namespace main
 			int collectNum = targetBuildings.Select((Building b) => { return b.GetRewardNum(); }).Sum();
 			if(type == 4)
 			{
-				collectNum = save_.ints[20];
+				collectNum = save_.ints[(int)SaveData.INT.PopulationMonth];
 			} else
 			{
 				collectNum = targetBuildings.Select((Building b) => { return b.GetRewardNum(); }).Sum();
@@ -160,7 +160,7 @@ namespace main
 			//シーズンボーナス
 			int seasonBonus = 0;
 			
-			SeasonBonusData sbData = SearchSeasonBonus(save_.ints[9], REWARD_SEASON_BONUS_TYPES[type]);
+			SeasonBonusData sbData = SearchSeasonBonus(save_.ints[(int)SaveData.INT.Season], REWARD_SEASON_BONUS_TYPES[type]);
 			if(sbData != null && collectNum <= sbData.effectLimit_)
 			{
 				seasonBonus = GetSeasonBonusGain(sbData, collectNum);
@@ -206,7 +206,7 @@ namespace main
 			//リザルト
 			if(!quiet)
 			{
-				string strMsg = IsNight() ? "夜" : "昼";
+				string timeOfDay = IsNight() ? "夜" : "昼";
 				string title = string.Empty;
 				if(type == 1)
 				{
@@ -219,7 +219,7 @@ namespace main
 					title = "人口増加数";
 				}
 				string msg = "";
-				msg += LT("<0>收集<1>集计中…", strMsg+"\t"+title);
+				msg += LT("<0>收集<1>集计中…", timeOfDay+"\t"+title);
 				if(type == 1)
 				{
 					msg += "\n<pic=money><co=0000ff>" + LT("<0>万", Comma(collectNum)) + "</co> " + LT("回收了！");
@@ -245,7 +245,7 @@ namespace main
 						bonusStr += (LT("person<0>", seasonBonus));
 					}
 					bonusStr += "</co>";
-					msg += ("\n" + LT("还有<0>奖金<1>% <2>GET!", SEASON_STRS[save_.ints[9]]+"\t"+(sbData.value_-100)+"\t"+bonusStr));
+					msg += ("\n" + LT("还有<0>奖金<1>% <2>GET!", SEASON_STRS[save_.ints[(int)SaveData.INT.Season]]+"\t"+(sbData.value_-100)+"\t"+bonusStr));
 				}
 				game.PopupSystem.GetInstance().CreatePopup(game.Popup.Type.Assist, 28, msg);
 			}
@@ -348,8 +348,8 @@ namespace main
 					imageType = 4;
 				}
 				int textWidth = 16 + Lib.MeasureNumImageWidth(text, 26);
-				InsertZSortObject(0, 9, mapchip.depth_ + RESCOM_SEB_NUM18, 36, imageType, fX - textWidth / 2 - 1, fY - 21);
-				InsertZSortNum(0, 3, mapchip.depth_ + RESCOM_SEB_NUM18, 26, fX + textWidth / 2, fY - 19, text, 4);
+				InsertZSortObject(0, 9, mapchip.depth_ + COLLECT_NUMBER_DEPTH, 36, imageType, fX - textWidth / 2 - 1, fY - 21);
+				InsertZSortNum(0, 3, mapchip.depth_ + COLLECT_NUMBER_DEPTH, 26, fX + textWidth / 2, fY - 19, text, 4);
 			}
 		}
 
@@ -358,7 +358,7 @@ namespace main
 			int count = 0;
 			foreach(RouteData rouD in routeData_)
 			{
-				if(rouD.state_ == 1)
+				if(rouD.state_ == RouteData.STATE_FINDED)
 				{
 					count++;
 				}
@@ -459,7 +459,7 @@ namespace main
 			int i = 0;
 			foreach(Character chara in characters_)
 			{
-				if(chara.Check(1))
+				if(chara.Check(Character.FLAG_INIT_FIND))
 				{
 					customerSlots_[0][i] = chara.id_;
 					i++;
@@ -629,12 +629,12 @@ namespace main
 		{
 			if(SaveDataExists(mapDataId))
 			{
-				int[] liss = GetSysGame(mapDataId).ints;
+				int[] sysGameInts = GetSysGame(mapDataId).ints;
 
-				int ratio = liss[6];
-				int concessionRate = liss[7];
-				int profitNow = liss[10];
-				int profitStart = liss[9];
+				int ratio = sysGameInts[6];
+				int concessionRate = sysGameInts[7];
+				int profitNow = sysGameInts[10];
+				int profitStart = sysGameInts[9];
 
 				
 				int ratioRate = 0;
@@ -642,7 +642,7 @@ namespace main
 				{
 					ratioRate = 100 - ((profitStart * 100) / profitNow);
 				}
-				int ratioEffect = Graph.Easing(75, RESCOM_SEB_EFFECT_00, 100, ratioRate, 0);
+				int ratioEffect = Graph.Easing(75, PROFIT_EFFECT_MAX, 100, ratioRate, 0);
 				ratio = (ratio * ratioEffect / 100);
 				ratio = ratio / 12;
 				return ClampMin((ratio * concessionRate / 100), 1);
@@ -714,7 +714,7 @@ namespace main
 			int count = 0;
 			foreach(ItemData item in itemData_)
 			{
-				if(item.state_ == 1)
+				if(item.state_ == ItemData.STATE_FINDED)
 				{
 					count++;
 				}
@@ -732,7 +732,7 @@ namespace main
 			foreach(RouteData rtD in routeData_)
 			{
 				// 発見済みの路線はスルー
-				if(rtD.state_ == 1)
+				if(rtD.state_ == RouteData.STATE_FINDED)
 				{
 					continue;
 				}
@@ -745,13 +745,13 @@ namespace main
 				{
 					continue;
 				}
-				ExecuteScript(new int[] { 18, rtD.id_ });
+				ExecuteScript(new int[] { SCR_ROUTE, rtD.id_ });
 			}
 		}
 
 		public int GetNextPopulation()
 		{
-			int townLevel = save_.ints[22];
+			int townLevel = save_.ints[(int)SaveData.INT.TownLv];
 			if(townLevel >= 99)
 			{
 				return 0;
@@ -763,7 +763,7 @@ namespace main
 
 		public int GetPopulationRate()
 		{
-			int townLevel = save_.ints[22];
+			int townLevel = save_.ints[(int)SaveData.INT.TownLv];
 			if(townLevel >= 99)
 			{
 				return 100;
@@ -771,7 +771,7 @@ namespace main
 			int mapDataId = map_.GetMapData().id_;
 			PopEventData peData = popEventData_[townLevel - 1];
 
-			int population = save_.ints[18];
+			int population = save_.ints[(int)SaveData.INT.Population];
 			int nextPopulation = peData.population_[mapDataId];
 			int currentPopulation = map_.GetMapData().population_;
 			int difPopulationNext = nextPopulation - currentPopulation;
@@ -790,7 +790,7 @@ namespace main
 
 		public int GetPopulationToTownLevelUp()
 		{
-			int townLevel = save_.ints[22];
+			int townLevel = save_.ints[(int)SaveData.INT.TownLv];
 			if(townLevel >= 99)
 			{
 				return 0;
@@ -798,7 +798,7 @@ namespace main
 			int mapDataId = map_.GetMapData().id_;
 			PopEventData peData = popEventData_[townLevel - 1];
 
-			int population = save_.ints[18];
+			int population = save_.ints[(int)SaveData.INT.Population];
 			int nextPopulation = peData.population_[mapDataId];
 			int currentPopulation = map_.GetMapData().population_;
 			int difPopulationNext = nextPopulation - currentPopulation;
@@ -816,7 +816,7 @@ namespace main
 
 		public void LevelTownUp()
 		{
-			int townLevel = save_.ints[22];
+			int townLevel = save_.ints[(int)SaveData.INT.TownLv];
 			if(townLevel >= 99)
 			{
 				return;
@@ -824,15 +824,15 @@ namespace main
 			int mapDataId = map_.GetMapData().id_;
 			PopEventData peData = popEventData_[townLevel - 1];
 			
-			if(save_.ints[18] < peData.population_[mapDataId])
+			if(save_.ints[(int)SaveData.INT.Population] < peData.population_[mapDataId])
 			{
 				return;
 			}
-			save_.ints[22] = Clamp(townLevel + 1, 1, 99);
+			save_.ints[(int)SaveData.INT.TownLv] = Clamp(townLevel + 1, 1, 99);
 			int chipStockNum = AddChipModelStocks(1);
 			if(peData.Check(1))
 			{
-				Push(new SubForm(63));
+				Push(new SubForm(SubForm.TYPE_BACKGROUND_LOAD));
 			}
 			if(peData.Check(2))
 			{
@@ -841,7 +841,7 @@ namespace main
 			Push(SubForm.CreateMapLevelUp(mapDataId, peData.id_, chipStockNum));
 		}
 
-		private int AddChipModelStocks(int num)
+		private int AddChipModelStocks(int stockNum)
 		{
 			int count = 0;
 
@@ -860,7 +860,7 @@ namespace main
 				{
 					continue;
 				}
-				if(save_.ints[22] % model.addNumLevelInterval_ != 0)
+				if(save_.ints[(int)SaveData.INT.TownLv] % model.addNumLevelInterval_ != 0)
 				{
 					continue;
 				}
@@ -869,7 +869,7 @@ namespace main
 				{
 					continue;
 				}
-				model.AddBuildStock(num);
+				model.AddBuildStock(stockNum);
 				count++;
 			}
 
@@ -881,7 +881,7 @@ namespace main
 			int characterLevel = 1;
 			foreach(Character c in characters_)
 			{
-				if(c.type_ != 1)
+				if(c.type_ != Character.TYPE_CUSTOMER)
 				{
 					continue;
 				}
@@ -926,7 +926,7 @@ namespace main
 
 		public bool IsSeason(int season)
 		{
-			return season == save_.ints[9];
+			return season == save_.ints[(int)SaveData.INT.Season];
 		}
 
 		public bool IsRankIn(int rank)
@@ -1094,7 +1094,7 @@ namespace main
 			{
 				foreach(RouteData rtD in routeData_)
 				{
-					if(rtD.new_ && rtD.state_ == 1)
+					if(rtD.new_ && rtD.state_ == RouteData.STATE_FINDED)
 					{
 						return true;
 					}
@@ -1104,7 +1104,7 @@ namespace main
 			{
 				foreach(ItemData item in itemData_)
 				{
-					if(item.new_ && item.state_ == 1)
+					if(item.new_ && item.state_ == ItemData.STATE_FINDED)
 					{
 						return true;
 					}
@@ -1114,7 +1114,7 @@ namespace main
 			{
 				foreach(Character chara in characters_)
 				{
-					if(chara.new_ && chara.type_ == 1 && chara.state_ == 1)
+					if(chara.new_ && chara.type_ == Character.TYPE_CUSTOMER && chara.state_ == 1)
 					{
 						return true;
 					}
@@ -1124,7 +1124,7 @@ namespace main
 			{
 				foreach(CarModel carModel in carModels_)
 				{
-					if(carModel.new_ && carModel.state_ == 1)
+					if(carModel.new_ && carModel.state_ == CarModel.STATE_FINDED)
 					{
 						return true;
 					}
@@ -1171,7 +1171,7 @@ namespace main
 
 		public void ChangeSeasonChip(int season)
 		{
-			if(!map_.GetMapData().Check(1))
+			if(!map_.GetMapData().Check(MapData.FLAG_SNOW))
 			{
 				if(season == 3)
 				{
@@ -1183,7 +1183,7 @@ namespace main
 
 		public int GetSeason()
 		{
-			return GetSeason(save_.ints[10] + 1);
+			return GetSeason(save_.ints[(int)SaveData.INT.Month] + 1);
 		}
 
 		public int GetSeason(int month)
@@ -1415,18 +1415,18 @@ namespace main
 
 		public Image GetImage(Seb seb, int frame)
 		{
-			int[] ss = seb.GetSprite(frame);
-			int ri = ss[1];
-			if(ri == -1)
+			int[] sprite = seb.GetSprite(frame);
+			int imgNo = sprite[(int)ImageData.ImgNo];
+			if(imgNo == -1)
 			{
 				return null;
 			}
-			return seb.GetManager().img[ri];
+			return seb.GetManager().img[imgNo];
 		}
 
 		public int GetTownLevel()
 		{
-			return save_.ints[22];
+			return save_.ints[(int)SaveData.INT.TownLv];
 		}
 
 		/** サブメニューが属するメインメニューを返す */
