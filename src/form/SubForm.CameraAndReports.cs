@@ -28,8 +28,8 @@ namespace form
 
 			MapData mapData = apdat_.maps_[0].GetMapData();
 
-			g.DrawString(mapData.name_, (float)(x + 10), (float)(y + 31));
-			g.DrawString(LT("Lv<0>", (long)apdat_.save_.ints[22]), (float)(x + 96), (float)(y + 31));
+			g.DrawString(mapData.name_, x + 10, y + 31);
+			g.DrawString(LT("Lv<0>", apdat_.save_.ints[22]), x + 96, y + 31);
 
 			if (page_ == 0)
 			{
@@ -58,30 +58,30 @@ namespace form
 				{
 					int x2 = x + 17;
 					int num = y + 3 + i * 16;
-					g.DrawString(array[i], (float)x2, (float)num, 2);
+					g.DrawString(array[i], x2, num, 2);
 
 					if (i == 0)
 					{
-						g.DrawString(LT("<0>人", Comma(apdat_.save_.ints[18])), (float)(x2 + 76), (float)num, 2);
+						g.DrawString(LT("<0>人", Comma(apdat_.save_.ints[18])), x2 + 76, num, 2);
 					}
 					else if (i == 1)
 					{
 						apdat_.DrawHorizontalMeter(g, 88, x2 - 12, num, apdat_.GetPopulationRate());
-						apdat_.resCom_.DrawSeb(g, (float)(x2 + 95), (float)(num + 2), 84);
+						apdat_.resCom_.DrawSeb(g, x2 + 95, num + 2, 84);
 						g.PushFont(10);
-						g.DrawString(LT("<0>人", (long)apdat_.GetPopulationToTownLevelUp()), (float)(x2 + 96 + 14), (float)(num + 2));
+						g.DrawString(LT("<0>人", apdat_.GetPopulationToTownLevelUp()), x2 + 96 + 14, num + 2);
 						g.PopFont();
 					}
 					else if (i == 2)
 					{
-						g.DrawString(LT("<0>路线", (long)apdat_.map_.GetRoutesNum()), (float)(x2 + 76), (float)num, 2);
+						g.DrawString(LT("<0>路线", apdat_.map_.GetRoutesNum()), x2 + 76, num, 2);
 					}
 					else if (i == 3)
 					{
 						for (int j = 1; j < 7; j++)
 						{
 							DrawAttributeIcon(g, j, x2 + 76 - 49 + (j - 1) * 17, num - 1);
-							apdat_.DrawNumImage(g, (long)apdat_.map_.GetAttributeValue(j), 77, x2 + 76 - 48 + 15 + (j - 1) * 17, num - 1 + 9, 4, false, 100);
+							apdat_.DrawNumImage(g, apdat_.map_.GetAttributeValue(j), 77, x2 + 76 - 48 + 15 + (j - 1) * 17, num - 1 + 9, 4, false, 100);
 						}
 					}
 				}
@@ -217,8 +217,8 @@ namespace form
 			DrawWindow(g, "周边的开发", 0);
 
 			g.SetColor(AppData.ColorBlack);
-			g.DrawString(apdat_.map_.GetMapData().name_, (float)(x + 10), (float)(y + 31));
-			g.DrawString(LT("Lv<0>", (long)apdat_.save_.ints[22]), (float)(x + 96), (float)(y + 31));
+			g.DrawString(apdat_.map_.GetMapData().name_, x + 10, y + 31);
+			g.DrawString(LT("Lv<0>", apdat_.save_.ints[22]), x + 96, y + 31);
 			apdat_.DrawHorizontalMeter(g, 88, x + 124, y + 31, apdat_.GetPopulationRate());
 
 			x = 6;
@@ -234,10 +234,10 @@ namespace form
 			x += 6;
 			y += 43;
 			g.SetColor(200, 200, 200);
-			g.DrawRect2((float)x, (float)y, 212f, 78f);
+			g.DrawRect2(x, y, 212f, 78f);
 			g.PushFont(10);
 			TextLayout.Draw(g, 
-				research_.text_, (float)x, (float)y, 212f, 78f, 
+				research_.text_, x, y, 212f, 78f, 
 				AppData.ColorLightGray, 4, 34);
 
 			x -= 2;
@@ -484,7 +484,7 @@ namespace form
 			DrawWindow(g, LT("车辆一览") + " " + (page_ + 1) + "/" + pagesNum_, 0);
 			DrawArrowLR(g, 14, 178, 18, 16);
 			g.SetColor(AppData.ColorBlack);
-			g.DrawString(CarModel.TYPE_NAMES[page_], (float)(winW_ / 2), 31f, 2);
+			g.DrawString(CarModel.TYPE_NAMES[page_], winW_ / 2, 31f, 2);
 			if (aryList_[page_].IsEmpty())
 			{
 				DrawAssistFukidashi(g, "尚未发现…", 40, 113, 164, 24, 34);
@@ -498,9 +498,9 @@ namespace form
 
 			g.SetColor(AppData.ColorBlack);
 			g.DrawString("发现", 66f, 227f);
-			g.DrawString(LT("", (long)value1_), 93f, 227f);
+			g.DrawString(LT("", value1_), 93f, 227f);
 			g.DrawString("运行", 121f, 227f);
-			g.DrawString(LT("", (long)value2_), 148f, 227f);
+			g.DrawString(LT("", value2_), 148f, 227f);
 
 			g.PopFont();
 		}
@@ -570,24 +570,24 @@ namespace form
 				Color(214, 214, 214, 255)
 			});
 			g.SetColor(182, 185, 193);
-			g.DrawLine((float)(x + 1), (float)(y + 20), (float)(x + 1 + 220 - 2), (float)(y + 20), 1f);
-			g.DrawLine((float)(x + 1), (float)(y + 142), (float)(x + 1 + 220 - 2), (float)(y + 142), 1f);
-			g.DrawLine((float)(x + 44), (float)(y + 1), (float)(x + 44), (float)(y + 1 + 163 - 2), 1f);
-			g.DrawLine((float)(x + 130), (float)(y + 1), (float)(x + 130), (float)(y + 1 + 142 - 2), 1f);
+			g.DrawLine(x + 1, y + 20, x + 1 + 220 - 2, y + 20, 1f);
+			g.DrawLine(x + 1, y + 142, x + 1 + 220 - 2, y + 142, 1f);
+			g.DrawLine(x + 44, y + 1, x + 44, y + 1 + 163 - 2, 1f);
+			g.DrawLine(x + 130, y + 1, x + 130, y + 1 + 142 - 2, 1f);
 
 			g.SetColor(AppData.ColorWhite);
-			g.DrawStringBold(PERIOD_NAMES[page_ + 1], (float)(x + 9), (float)(y + 4), AppData.ColorBlack);
+			g.DrawStringBold(PERIOD_NAMES[page_ + 1], x + 9, y + 4, AppData.ColorBlack);
 			g.SetColor(13, 78, 241);
-			g.DrawString("收入", (float)(x + 87), (float)(y + 4), 2);
+			g.DrawString("收入", x + 87, y + 4, 2);
 			g.SetColor(255, 30, 19);
-			g.DrawString("支出", (float)(x + 175), (float)(y + 4), 2);
+			g.DrawString("支出", x + 175, y + 4, 2);
 
 			DrawStringArray(g, BALANCE_RECORD_NAMES, x + 21, y + 25, 20, AppData.ColorBlack, 2, 12);
 			DrawValueStrArray(g, longTripleArray_[page_][0], "<0>万", x + 127, y + 25, 20, Color(13, 78, 241, 255), Color(13, 78, 241, 255), 4);
 			DrawValueStrArray(g, longTripleArray_[page_][1], "<0>万", x + 217, y + 25, 20, Color(255, 30, 19, 255), Color(255, 30, 19, 255), 4);
 
 			g.SetColor(AppData.ColorBlack);
-			g.DrawString("合计", (float)(x + 21), (float)(y + 145), 2);
+			g.DrawString("合计", x + 21, y + 145, 2);
 
 			long value = longArray1_[page_];
 			if (value >= 0L)
@@ -598,7 +598,7 @@ namespace form
 			{
 				g.SetColor(255, 30, 19);
 			}
-			g.DrawString(LT("<0>万", Comma(value)), (float)(x + 214), (float)(y + 145), 4);
+			g.DrawString(LT("<0>万", Comma(value)), x + 214, y + 145, 4);
 			x = 8;
 			y = 197;
 			Lib.FillBox(g, x, y, 220, 39, new int[]
@@ -607,12 +607,12 @@ namespace form
 				Color(187, 244, 212, 255)
 			});
 			g.SetColor(AppData.ColorWhite);
-			g.DrawLine((float)(x + 1), (float)(y + 20), (float)(x + 1 + 220 - 2), (float)(y + 20), 1f);
-			g.DrawLine((float)(x + 44), (float)(y + 1), (float)(x + 44), (float)(y + 1 + 39 - 2), 1f);
-			g.DrawLine((float)(x + 130), (float)(y + 1), (float)(x + 130), (float)(y + 1 + 39 - 2), 1f);
+			g.DrawLine(x + 1, y + 20, x + 1 + 220 - 2, y + 20, 1f);
+			g.DrawLine(x + 44, y + 1, x + 44, y + 1 + 39 - 2, 1f);
+			g.DrawLine(x + 130, y + 1, x + 130, y + 1 + 39 - 2, 1f);
 
-			apdat_.resCom_.DrawSeb(g, (float)(x + 15), (float)(y + 2), 55);
-			apdat_.resCom_.DrawSeb(g, (float)(x + 15), (float)(y + 23), 50);
+			apdat_.resCom_.DrawSeb(g, x + 15, y + 2, 55);
+			apdat_.resCom_.DrawSeb(g, x + 15, y + 23, 50);
 			g.SetColor(13, 78, 241);
 			DrawValueStrArray(g, new long[]
 			{
@@ -677,7 +677,7 @@ namespace form
 
 			x += 10;
 			y += 6;
-			apdat_.resCom_.DrawSeb(g, (float)x, (float)y, 90, value1_);
+			apdat_.resCom_.DrawSeb(g, x, y, 90, value1_);
 
 			x += 25;
 			y += 24;
@@ -691,12 +691,12 @@ namespace form
 			int num3 = popEvent_.population_[value1_];
 			g.SetColor(AppData.ColorBlack);
 			game.Map map = apdat_.maps_[0];
-			g.DrawString(map.GetMapData().name_, (float)(x + 85), (float)(y + 4), 2);
-			g.DrawString(LT("", (long)num3), (float)(x + 85), (float)(y + 19), 2);
+			g.DrawString(map.GetMapData().name_, x + 85, y + 4, 2);
+			g.DrawString(LT("", num3), x + 85, y + 19, 2);
 
 			apdat_.DrawChara(g, x - 3, y + 56, 41, loopCounter_, 34, 100);
 			apdat_.DrawChara(g, x + 174, y + 56, 41, loopCounter_, 28, 100);
-			g.DrawString(LT("", (long)num2), 120f, 95f, 2);
+			g.DrawString(LT("", num2), 120f, 95f, 2);
 			apdat_.resCom_.DrawSebAnchor(g, 120f, -13f, 87, 2);
 
 			num = 5;
@@ -704,7 +704,7 @@ namespace form
 			bool flag = value3_ > 0;
 			if (flag)
 			{
-				DrawMapLevelUpBonusBox(g, LT("", (long)value3_), num, a, false);
+				DrawMapLevelUpBonusBox(g, LT("", value3_), num, a, false);
 				a += 24;
 			}
 			DrawMapLevelUpBonusBox(g, LT("", 5L), num, a, true);
@@ -800,13 +800,13 @@ namespace form
 				{
 					string.Empty,
 					string.Empty,
-					LT("<0>pt", (long)points[2]),
+					LT("<0>pt", points[2]),
 					string.Empty,
-					LT("<0>pt", (long)points[4]),
-					LT("<0>pt", (long)points[5]),
+					LT("<0>pt", points[4]),
+					LT("<0>pt", points[5]),
 					string.Empty,
-					LT("<0>pt", (long)points[7]),
-					LT("<0>pt", (long)points[8])
+					LT("<0>pt", points[7]),
+					LT("<0>pt", points[8])
 				}
 			};
 
