@@ -38,7 +38,7 @@ namespace form
 						}
 						if (i == 0)
 						{
-							this.@apdat_.ExecEvent(22, (int[])null, string.Empty, -1);
+							this.@apdat_.ExecEvent(22, null, string.Empty, -1);
 							return true;
 						}
 						this.@value1_ = 0;
@@ -94,7 +94,7 @@ namespace form
 						}
 						if (scan_)
 						{
-							this.@apdat_.ExecEvent(23, (int[])null, string.Empty, -1);
+							this.@apdat_.ExecEvent(23, null, string.Empty, -1);
 							return true;
 						}
 					}
@@ -337,11 +337,11 @@ namespace form
 					global::ext.util.IntExtensions.DrawSebScale(this.@apdat_.@resCom_, g, viewX + 107 - offset, viewY + 34, 87, 0, scale);
 				}
 				g.SetColor(38, 88, 196);
-				g.DrawString(this.@chara_.name_, (float)(x + 95), (float)(y + 89), 2);
+				g.DrawString(this.@chara_.name_, x + 95, y + 89, 2);
 				bool levelMax = this.@researcher_.IsLevelMax();
-				g.DrawString("Lv", (float)(x + 150), (float)(y + 89));
+				g.DrawString("Lv", x + 150, y + 89);
 				g.SetColor(levelMax?global::main.AppData.ColorRed:global::form.MyFormBase.Color(38, 88, 196, 255));
-				g.DrawString(levelMax?"MAX":string.Empty + this.@researcher_.GetLevel(), (float)(x + 163), (float)(y + 89));
+				g.DrawString(levelMax?"MAX":string.Empty + this.@researcher_.GetLevel(), x + 163, y + 89);
 				this.@apdat_.DrawHorizontalMeter(g, 88, x + 57, y + 107, this.@researcher_.GetExpRate());
 				if (this.@frame2_ >= 0)
 				{
@@ -349,7 +349,7 @@ namespace form
 					int maxFrame = seb_.GetMaxFrame();
 					if (this.@frame2_ < maxFrame - 1)
 					{
-						this.@apdat_.@resCom_.DrawSeb(g, (float)(x + 160), (float)(y + 93), 125, this.@frame2_);
+						this.@apdat_.@resCom_.DrawSeb(g, x + 160, y + 93, 125, this.@frame2_);
 					}
 				}
 				if (this.@processStep_ == 6)
@@ -366,7 +366,7 @@ namespace form
 						newValue = level;
 					}
 					string effectText = global::data.SkillData.GetEffectText(skill);
-					string levelText = global::form.MyFormBase.LT("<0>", (long)prevLevel) + "→" + global::form.MyFormBase.LT("<0>", (long)level);
+					string levelText = global::form.MyFormBase.LT("<0>", prevLevel) + "→" + global::form.MyFormBase.LT("<0>", level);
 					string changeText = global::data.SkillData.GetEffectChangeText(skill, prevValue, newValue);
 					int nameWidth = global::ext.util.Lib.StringWidth(g, skill.name_ + " " + levelText);
 					int effectWidth = global::ext.util.Lib.StringWidth(g, effectText + " " + changeText);
@@ -423,7 +423,7 @@ namespace form
 								int maxFrame = seb_.GetMaxFrame();
 								if (effectFrame - 5 < maxFrame - 1)
 								{
-									this.@apdat_.@resCom_.DrawSeb(g, (float)(effectX + 16), (float)(effectY + offsetY + 16), 125, effectFrame - 5);
+									this.@apdat_.@resCom_.DrawSeb(g, effectX + 16, effectY + offsetY + 16, 125, effectFrame - 5);
 								}
 							}
 						}
@@ -439,8 +439,8 @@ namespace form
 							this.@array2_[i] = global::kairo.unity.graph.Graph.Easing(-157, -96, 5, delay, -50);
 							scale = global::kairo.unity.graph.Graph.Easing(100, 200, 5, delay, -100);
 						}
-						this.@apdat_.@resCom_.DrawSeb(g, (float)(viewX + 67), (float)(viewY + 7), 86);
-						this.@apdat_.DrawNumImage(g, (long)this.@value1_, 52, viewX + 95, viewY - 2, 1, false, 200);
+						this.@apdat_.@resCom_.DrawSeb(g, viewX + 67, viewY + 7, 86);
+						this.@apdat_.DrawNumImage(g, this.@value1_, 52, viewX + 95, viewY - 2, 1, false, 200);
 					}
 				}
 			}
@@ -494,7 +494,7 @@ namespace form
 			int i = this.@ary1_.Size();
 			this.@scrollList_ = new global::ext.util.ScrollList(1, 5, i, i, 36, 1, 131072, 0, true).SetElementSize(108 * 2, 36);
 			this.ScrollListElementRender = new global::form.SubForm.ScrollListElementRenderMethod(this.TrainDevelopListBoxRender);
-			this.@apdat_.ExecEvent(57, (int[])null, string.Empty, -1);
+			this.@apdat_.ExecEvent(57, null, string.Empty, -1);
 		}
 		private bool UpdateTrainDevelop()
 		{
@@ -607,7 +607,7 @@ namespace form
 					{
 						this.BackTo(28);
 						game.ResearchManager.GetInstance().StartResearch(this.@value1_, this.@research_.id_);
-						this.@apdat_.ExecEvent(120, (int[])null, string.Empty, -1);
+						this.@apdat_.ExecEvent(120, null, string.Empty, -1);
 						base.Push(CreateMessageBox("新的车辆开发\n可以开始了。"));
 					});
 					return true;
@@ -622,8 +622,8 @@ namespace form
 							this.@apdat_.SubCoin(5);
 							game.ResearchManager.GetInstance().StartResearch(this.@value1_, this.@research_.id_);
 							game.ResearchManager.GetInstance().CompleteResearch(this.@value1_);
-							this.@apdat_.ExecEvent(21, (int[])null, string.Empty, -1);
-							this.@apdat_.ExecEvent(120, (int[])null, string.Empty, -1);
+							this.@apdat_.ExecEvent(21, null, string.Empty, -1);
+							this.@apdat_.ExecEvent(120, null, string.Empty, -1);
 							base.Push(CreateMessageBox("新的车辆开发\n可以开始了。"));
 						});
 					}
@@ -668,10 +668,10 @@ namespace form
 			g.SetColor(222, 222, 222);
 			g.DrawRect2(titleX, titleY, 218f, 38f);
 			g.SetColor(global::main.AppData.ColorBlack);
-			g.DrawString(global::form.MyFormBase.LT("#<0>", (long)this.@research_.number_), titleX + 15, titleY + 4);
+			g.DrawString(global::form.MyFormBase.LT("#<0>", this.@research_.number_), titleX + 15, titleY + 4);
 			g.DrawString(this.@research_.name_, titleX + 109, titleY + 4, 2);
 			g.SetColor(global::main.AppData.ColorGray);
-			g.DrawString(global::form.MyFormBase.LT("所要:<0>", global::form.MyFormBase.LT("<0>时间", (long)this.@research_.periodHour_)), titleX + 9, titleY + 23);
+			g.DrawString(global::form.MyFormBase.LT("所要:<0>", global::form.MyFormBase.LT("<0>时间", this.@research_.periodHour_)), titleX + 9, titleY + 23);
 			int numImage = (this.@apdat_.CheckPoint(this.@research_.cost_))?26:112;
 			int costWidth = this.@apdat_.DrawNumImage(g, global::form.MyFormBase.Comma(this.@research_.cost_), numImage, titleX + 206, titleY + 23, 4, false, 100);
 			this.DrawCurrencyIcon(g, this.@research_.currency_, titleX + 206 - costWidth - 2, titleY + 22, 4);
@@ -711,7 +711,7 @@ namespace form
 			int i__ = (this.@page_ == 0)?101:184;
 			this.@scrollList_ = new global::ext.util.ScrollList(1, i_, i, i, 36, 1, 131072, 0, true).SetElementSize(108 * 2, 36).SetListAreaHeightMax(i__);
 			this.ScrollListElementRender = new global::form.SubForm.ScrollListElementRenderMethod(this.TownDevelopListBoxRender);
-			this.@apdat_.ExecEvent(59, (int[])null, string.Empty, -1);
+			this.@apdat_.ExecEvent(59, null, string.Empty, -1);
 		}
 		private bool UpdateTownDevelop()
 		{
