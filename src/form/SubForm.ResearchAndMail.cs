@@ -168,7 +168,7 @@ namespace form
 						if (apdat_.CheckCoin (5)) {
 							apdat_.SubCoin (5);
 							apdat_.ExecEvent (19);
-							ResearchManager.GetInstance().CompleteResearch ((Researcher)dlg.researcher_);
+							ResearchManager.GetInstance().CompleteResearch (dlg.researcher_);
 							return true;
 						} else {
 							apdat_.ExecNotEnoughEvent (2);
