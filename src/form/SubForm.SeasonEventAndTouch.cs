@@ -621,7 +621,7 @@ namespace form {
 			// リストスクロールタッチ
 			if (c.id == 19) {
 				if (scrollList_ != null) {
-					scrollList_.OnTouchCamera(e.type, (int)c.value, e);
+					scrollList_.OnTouchCamera(e.type, c.value, e);
 				}
 				return false;
 			}
