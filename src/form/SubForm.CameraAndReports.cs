@@ -44,7 +44,7 @@ namespace form
 					Color(128, 128, 128, 128)
 				});
 
-				string[] array = new string[]
+				string[] labels = new string[]
 				{
 					"人口",
 					string.Empty,
@@ -54,34 +54,34 @@ namespace form
 
 				g.SetColor(AppData.ColorWhite);
 
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < labels.Length; i++)
 				{
-					int x2 = x + 17;
-					int num = y + 3 + i * 16;
-					g.DrawString(array[i], x2, num, 2);
+					int labelX = x + 17;
+					int rowY = y + 3 + i * 16;
+					g.DrawString(labels[i], labelX, rowY, 2);
 
 					if (i == 0)
 					{
-						g.DrawString(LT("<0>人", Comma(apdat_.save_.ints[18])), x2 + 76, num, 2);
+						g.DrawString(LT("<0>人", Comma(apdat_.save_.ints[18])), labelX + 76, rowY, 2);
 					}
 					else if (i == 1)
 					{
-						apdat_.DrawHorizontalMeter(g, 88, x2 - 12, num, apdat_.GetPopulationRate());
-						apdat_.resCom_.DrawSeb(g, x2 + 95, num + 2, 84);
+						apdat_.DrawHorizontalMeter(g, 88, labelX - 12, rowY, apdat_.GetPopulationRate());
+						apdat_.resCom_.DrawSeb(g, labelX + 95, rowY + 2, 84);
 						g.PushFont(10);
-						g.DrawString(LT("<0>人", apdat_.GetPopulationToTownLevelUp()), x2 + 96 + 14, num + 2);
+						g.DrawString(LT("<0>人", apdat_.GetPopulationToTownLevelUp()), labelX + 96 + 14, rowY + 2);
 						g.PopFont();
 					}
 					else if (i == 2)
 					{
-						g.DrawString(LT("<0>路线", apdat_.map_.GetRoutesNum()), x2 + 76, num, 2);
+						g.DrawString(LT("<0>路线", apdat_.map_.GetRoutesNum()), labelX + 76, rowY, 2);
 					}
 					else if (i == 3)
 					{
 						for (int j = 1; j < 7; j++)
 						{
-							DrawAttributeIcon(g, j, x2 + 76 - 49 + (j - 1) * 17, num - 1);
-							apdat_.DrawNumImage(g, apdat_.map_.GetAttributeValue(j), 77, x2 + 76 - 48 + 15 + (j - 1) * 17, num - 1 + 9, 4, false, 100);
+							DrawAttributeIcon(g, j, labelX + 76 - 49 + (j - 1) * 17, rowY - 1);
+							apdat_.DrawNumImage(g, apdat_.map_.GetAttributeValue(j), 77, labelX + 76 - 48 + 15 + (j - 1) * 17, rowY - 1 + 9, 4, false, 100);
 						}
 					}
 				}
@@ -135,7 +135,7 @@ namespace form
 				"路线点数UP",
 			};
 
-			int[] array = new int[]
+			int[] bonusValues = new int[]
 			{
 				research_.bonusValues_[0],
 				research_.bonusValues_[2],
@@ -143,9 +143,9 @@ namespace form
 				research_.bonusValues_[3],
 			};
 
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < bonusValues.Length; i++)
 			{
-				if (array[i] <= 0)
+				if (bonusValues[i] <= 0)
 				{
 					textAry_[i] = null;
 				}
@@ -455,18 +455,18 @@ namespace form
 			apdat_.resCom_.seb[65].Frame();
 
 			scrollList_.Update(true);
-			bool flag = false;
+			bool pageChanged = false;
 			if (canvas_.CheckKeyRepeat(262144))
 			{
 				page_ = (page_ + 1) % pagesNum_;
-				flag = true;
+				pageChanged = true;
 			}
 			else if (canvas_.CheckKeyRepeat(65536))
 			{
 				page_ = (page_ - 1 + pagesNum_) % pagesNum_;
-				flag = true;
+				pageChanged = true;
 			}
-			if (flag)
+			if (pageChanged)
 			{
 				scrollList_.SetElementsNum(aryList_[page_].Size());
 				scrollList_.SetElementsMaxNum(aryList_[page_].Size());
@@ -507,33 +507,33 @@ namespace form
 
 		private void InitBalanceReport()
 		{
-			int num = PERIOD_NAMES.Length - 1;
-			int num2 = BALANCE_RECORD_NAMES.Length;
+			int periodsNum = PERIOD_NAMES.Length - 1;
+			int rowsNum = BALANCE_RECORD_NAMES.Length;
 			BalanceRecordManager instance = BalanceRecordManager.GetInstance();
-			longTripleArray_ = Lib.CreateLongTripleArray(num, 2, num2, 0L);
-			for (int i = 0; i < num; i++)
+			longTripleArray_ = Lib.CreateLongTripleArray(periodsNum, 2, rowsNum, 0L);
+			for (int i = 0; i < periodsNum; i++)
 			{
-				for (int j = 0; j < num2 - 1; j++)
+				for (int j = 0; j < rowsNum - 1; j++)
 				{
 					longTripleArray_[i][0][j] = instance.GetIncome((BalanceRecordPeriod)(i + 1), (BalanceRecordType)j);
 					longTripleArray_[i][1][j] = instance.GetExpense((BalanceRecordPeriod)(i + 1), (BalanceRecordType)j);
 				}
 			}
 
-			int num3 = num2 - 1;
-			for (int k = 0; k < num; k++)
+			int subtotalIndex = rowsNum - 1;
+			for (int k = 0; k < periodsNum; k++)
 			{
-				longTripleArray_[k][0][num3] = instance.ComputeIncomeSubtotal((BalanceRecordPeriod)(k + 1));
-				longTripleArray_[k][1][num3] = instance.ComputeExpenseSubtotal((BalanceRecordPeriod)(k + 1));
+				longTripleArray_[k][0][subtotalIndex] = instance.ComputeIncomeSubtotal((BalanceRecordPeriod)(k + 1));
+				longTripleArray_[k][1][subtotalIndex] = instance.ComputeExpenseSubtotal((BalanceRecordPeriod)(k + 1));
 			}
 
-			longArray1_ = new long[num];
-			for (int l = 0; l < num; l++)
+			longArray1_ = new long[periodsNum];
+			for (int l = 0; l < periodsNum; l++)
 			{
 				longArray1_[l] = instance.ComputeTotal((BalanceRecordPeriod)(l + 1));
 			}
 
-			pagesNum_ = num;
+			pagesNum_ = periodsNum;
 			apdat_.ExecEvent(73, null, string.Empty, -1);
 		}
 
@@ -687,22 +687,21 @@ namespace form
 				Color(192, 192, 192, 224)
 			});
 
-			int num2 = apdat_.save_.ints[22];
-			int num3 = popEvent_.population_[value1_];
+			int townLevel = apdat_.save_.ints[22];
+			int population = popEvent_.population_[value1_];
 			g.SetColor(AppData.ColorBlack);
 			game.Map map = apdat_.maps_[0];
 			g.DrawString(map.GetMapData().name_, x + 85, y + 4, 2);
-			g.DrawString(LT("", num3), x + 85, y + 19, 2);
+			g.DrawString(LT("", population), x + 85, y + 19, 2);
 
 			apdat_.DrawChara(g, x - 3, y + 56, 41, loopCounter_, 34, 100);
 			apdat_.DrawChara(g, x + 174, y + 56, 41, loopCounter_, 28, 100);
-			g.DrawString(LT("", num2), 120f, 95f, 2);
+			g.DrawString(LT("", townLevel), 120f, 95f, 2);
 			apdat_.resCom_.DrawSebAnchor(g, 120f, -13f, 87, 2);
 
 			num = 5;
 			a = 114;
-			bool flag = value3_ > 0;
-			if (flag)
+			if (value3_ > 0)
 			{
 				DrawMapLevelUpBonusBox(g, LT("", value3_), num, a, false);
 				a += 24;
