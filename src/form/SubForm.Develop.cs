@@ -28,15 +28,15 @@ namespace form
 				{
 					if (this.@canvas_.CheckKeyPulse(33554432))
 					{
-						int i = 0;
-						for (int scan_ = 0; scan_ < this.@array1_.Length; scan_++)
+						int itemsNum = 0;
+						for (int i = 0; i < this.@array1_.Length; i++)
 						{
-							if (this.@array1_[scan_] != -1)
+							if (this.@array1_[i] != -1)
 							{
-								i++;
+								itemsNum++;
 							}
 						}
-						if (i == 0)
+						if (itemsNum == 0)
 						{
 							this.@apdat_.ExecEvent(22, null, string.Empty, -1);
 							return true;
@@ -45,7 +45,7 @@ namespace form
 						this.@value2_ = 0;
 						this.@value3_ = 0;
 						this.@value4_ = this.@researcher_.GetLevel();
-						this.@value5_ = i;
+						this.@value5_ = itemsNum;
 						this.@frame_ = 0;
 						this.@frame2_ = -1;
 						this.@processStep_ = 2;
@@ -59,9 +59,9 @@ namespace form
 							{
 								if (this.@array1_[index] != -1)
 								{
-									int i_ = this.@array1_[index];
-									global::data.ItemData itemData_ = this.@apdat_.@itemData_[i_];
-									itemData_.AddStock(1);
+									int itemId = this.@array1_[index];
+									global::data.ItemData itemData = this.@apdat_.@itemData_[itemId];
+									itemData.AddStock(1);
 								}
 							}
 							return this.@Pop();
@@ -76,23 +76,23 @@ namespace form
 					this.@scrollList_.Update(true);
 					if (this.@canvas_.CheckKeyPulse(1048576))
 					{
-						global::data.ItemData itemData_ = (global::data.ItemData)this.@ary1_.ElementAt(this.@select2_);
-						if (itemData_.GetStock() <= 0)
+						global::data.ItemData itemData = (global::data.ItemData)this.@ary1_.ElementAt(this.@select2_);
+						if (itemData.GetStock() <= 0)
 						{
 							return true;
 						}
-						bool scan_ = true;
-						for (int i_ = 0; i_ < this.@array1_.Length; i_++)
+						bool slotsFull = true;
+						for (int i = 0; i < this.@array1_.Length; i++)
 						{
-							if (this.@array1_[i_] == -1)
+							if (this.@array1_[i] == -1)
 							{
-								this.@array1_[i_] = itemData_.id_;
-								itemData_.SubStock(1);
-								scan_ = false;
+								this.@array1_[i] = itemData.id_;
+								itemData.SubStock(1);
+								slotsFull = false;
 								break;
 							}
 						}
-						if (scan_)
+						if (slotsFull)
 						{
 							this.@apdat_.ExecEvent(23, null, string.Empty, -1);
 							return true;
@@ -111,11 +111,11 @@ namespace form
 							{
 								for (int index = 0; index < this.@array1_.Length; index++)
 								{
-									int i_ = this.@array1_[index];
-									if (i_ != -1)
+									int itemId = this.@array1_[index];
+									if (itemId != -1)
 									{
-										global::data.ItemData itemData__ = this.@apdat_.@itemData_[i_];
-										itemData__.AddStock(1);
+										global::data.ItemData itemData = this.@apdat_.@itemData_[itemId];
+										itemData.AddStock(1);
 										this.@array1_[index] = -1;
 									}
 								}
@@ -128,16 +128,16 @@ namespace form
 					if (this.@processStep_ == 2)
 					{
 						this.@frame_++;
-						for (int scan_ = 0; scan_ < this.@array2_.Length; scan_++)
+						for (int i = 0; i < this.@array2_.Length; i++)
 						{
-							int i_ = this.@frame_ - scan_ * 1;
-							if (this.@array1_[scan_] == -1)
+							int delay = this.@frame_ - i * 1;
+							if (this.@array1_[i] == -1)
 							{
-								this.@array2_[scan_] = global::kairo.unity.graph.Graph.Easing(0, 43, 5, i_, 100);
+								this.@array2_[i] = global::kairo.unity.graph.Graph.Easing(0, 43, 5, delay, 100);
 							}
 						}
-						int scan__ = 5 - this.@value5_ + 2;
-						if (this.@frame_ > scan__ * 1 + 5)
+						int lastDelay = 5 - this.@value5_ + 2;
+						if (this.@frame_ > lastDelay * 1 + 5)
 						{
 							this.@frame_ = 0;
 							this.@processStep_ = 3;
@@ -148,12 +148,12 @@ namespace form
 						if (this.@processStep_ == 3)
 						{
 							this.@frame_++;
-							for (int scan_ = 0; scan_ < this.@array2_.Length; scan_++)
+							for (int i = 0; i < this.@array2_.Length; i++)
 							{
-								int i_ = this.@frame_ - scan_ * 2;
-								if (this.@array1_[scan_] != -1)
+								int delay = this.@frame_ - i * 2;
+								if (this.@array1_[i] != -1)
 								{
-									this.@array2_[scan_] = global::kairo.unity.graph.Graph.Easing(0, -157, 5, i_, -50);
+									this.@array2_[i] = global::kairo.unity.graph.Graph.Easing(0, -157, 5, delay, -50);
 								}
 							}
 							if (this.@frame_ > this.@value5_ * 2 + 5)
@@ -167,24 +167,24 @@ namespace form
 							if (this.@processStep_ == 4)
 							{
 								this.@frame_++;
-								for (int scan_ = 0; scan_ < this.@value5_; scan_++)
+								for (int i = 0; i < this.@value5_; i++)
 								{
-									int i_ = this.@frame_ - scan_ * 3;
-									int i__ = this.@array1_[scan_];
-									if (i__ != -1)
+									int delay = this.@frame_ - i * 3;
+									int itemId = this.@array1_[i];
+									if (itemId != -1)
 									{
-										this.@array2_[scan_] = global::kairo.unity.graph.Graph.Easing(-157, -96, 5, i_, -50);
-										if (i_ > 5)
+										this.@array2_[i] = global::kairo.unity.graph.Graph.Easing(-157, -96, 5, delay, -50);
+										if (delay > 5)
 										{
-											if (this.@value2_ <= scan_)
+											if (this.@value2_ <= i)
 											{
-												global::data.ItemData itemData_ = this.@apdat_.@itemData_[i__];
-												int exp_ = itemData_.exp_;
-												if (this.@chara_.attribute_ == itemData_.attribute_)
+												global::data.ItemData itemData = this.@apdat_.@itemData_[itemId];
+												int exp = itemData.exp_;
+												if (this.@chara_.attribute_ == itemData.attribute_)
 												{
-													exp_ *= 2;
+													exp *= 2;
 												}
-												this.@value1_ += exp_;
+												this.@value1_ += exp;
 												this.@value2_++;
 											}
 										}
@@ -203,8 +203,8 @@ namespace form
 								{
 									if (this.@frame2_ >= 0)
 									{
-										global::kairo.unity.ui.Seb seb_ = this.@apdat_.@resCom_.@seb[125];
-										int maxFrame = seb_.GetMaxFrame();
+										global::kairo.unity.ui.Seb seb = this.@apdat_.@resCom_.@seb[125];
+										int maxFrame = seb.GetMaxFrame();
 										this.@frame2_++;
 										if (this.@frame2_ >= maxFrame)
 										{
@@ -212,10 +212,10 @@ namespace form
 										}
 									}
 									this.@frame_++;
-									int scan_ = this.@value3_;
+									int prevExpLeft = this.@value3_;
 									this.@value3_ = global::kairo.unity.graph.Graph.Easing(this.@value1_, 0, 30, this.@frame_, 0);
-									int i_ = scan_ - this.@value3_;
-									if (this.@researcher_.AddExp(i_))
+									int gainedExp = prevExpLeft - this.@value3_;
+									if (this.@researcher_.AddExp(gainedExp))
 									{
 										this.@frame2_ = 0;
 									}
@@ -256,10 +256,10 @@ namespace form
 										if (this.@processStep_ == 7)
 										{
 											this.@frame_++;
-											for (int scan_ = 0; scan_ < this.@array2_.Length; scan_++)
+											for (int i = 0; i < this.@array2_.Length; i++)
 											{
-												int i_ = this.@frame_ - scan_ * 1;
-												this.@array2_[scan_] = global::kairo.unity.graph.Graph.Easing(43, 0, 5, i_, 100);
+												int delay = this.@frame_ - i * 1;
+												this.@array2_[i] = global::kairo.unity.graph.Graph.Easing(43, 0, 5, delay, 100);
 											}
 											if (this.@frame_ > this.@array2_.Length * 1 + 5)
 											{
