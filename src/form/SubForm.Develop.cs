@@ -491,8 +491,8 @@ namespace form
 			this.@ary1_ = (global::java.util.Vector)researchManager_.GetUnlockedResearchList(0);
 			this.@ary2_ = (global::java.util.Vector)researchManager_.GetLockedResearchList(0);
 			this.@textTables_ = researchManager_.MakeTermTexts(0);
-			int i = this.@ary1_.Size();
-			this.@scrollList_ = new global::ext.util.ScrollList(1, 5, i, i, 36, 1, 131072, 0, true).SetElementSize(108 * 2, 36);
+			int size = this.@ary1_.Size();
+			this.@scrollList_ = new global::ext.util.ScrollList(1, 5, size, size, 36, 1, 131072, 0, true).SetElementSize(108 * 2, 36);
 			this.ScrollListElementRender = new global::form.SubForm.ScrollListElementRenderMethod(this.TrainDevelopListBoxRender);
 			this.@apdat_.ExecEvent(57, null, string.Empty, -1);
 		}
@@ -565,8 +565,8 @@ namespace form
 		}
 		private void DrawTrainDevelop(global::kairo.unity.ui.Graphics g)
 		{
-			int scan_ = 0;
-			int i = 0;
+			int x = 0;
+			int y = 0;
 			this.DrawWindow(g, "车辆的开发", 0);
 			if (this.@page_ == 0 && this.@ary1_.IsEmpty())
 			{
@@ -574,18 +574,18 @@ namespace form
 			}
 			else
 			{
-				scan_ = 8;
-				i = 39;
-				this.DrawScrollList(g, scan_, i);
+				x = 8;
+				y = 39;
+				this.DrawScrollList(g, x, y);
 			}
-			scan_ = 26 - 11;
-			i = 488 - 244;
-			this.DrawInvestButton(g, "实施可能", scan_, i, this.@page_ == 0, 7, 65561);
-			this.@apdat_.DrawNumberCircle(g, scan_ - 4, i - 4, this.@ary1_.Size());
-			this.DrawInvestButton(g, "查看条件", scan_ + 109, i, this.@page_ == 1, 7, 65562);
+			x = 26 - 11;
+			y = 488 - 244;
+			this.DrawInvestButton(g, "实施可能", x, y, this.@page_ == 0, 7, 65561);
+			this.@apdat_.DrawNumberCircle(g, x - 4, y - 4, this.@ary1_.Size());
+			this.DrawInvestButton(g, "查看条件", x + 109, y, this.@page_ == 1, 7, 65562);
 			if (this.@page_ == 1)
 			{
-				this.DrawAssistFukidashi(g, "毎月15:00条件会被检查。", 16, i + 31, 202, 19, 34);
+				this.DrawAssistFukidashi(g, "毎月15:00条件会被检查。", 16, y + 31, 202, 19, 34);
 			}
 		}
 		public static global::form.SubForm CreateTrainDevelopConfirm(int researcherIndex, global::data.ResearchData research)
@@ -706,10 +706,10 @@ namespace form
 			this.@ary1_ = (global::java.util.Vector)researchManager_.GetUnlockedResearchList(2);
 			this.@ary2_ = (global::java.util.Vector)researchManager_.GetLockedResearchList(2);
 			this.@textTables_ = researchManager_.MakeTermTexts(2);
-			int i = (this.@page_ == 0)?this.@ary1_.Size():this.@ary2_.Size();
-			int i_ = (this.@page_ == 0)?3:5;
-			int i__ = (this.@page_ == 0)?101:184;
-			this.@scrollList_ = new global::ext.util.ScrollList(1, i_, i, i, 36, 1, 131072, 0, true).SetElementSize(108 * 2, 36).SetListAreaHeightMax(i__);
+			int size = (this.@page_ == 0)?this.@ary1_.Size():this.@ary2_.Size();
+			int rowsNum = (this.@page_ == 0)?3:5;
+			int areaHeightMax = (this.@page_ == 0)?101:184;
+			this.@scrollList_ = new global::ext.util.ScrollList(1, rowsNum, size, size, 36, 1, 131072, 0, true).SetElementSize(108 * 2, 36).SetListAreaHeightMax(areaHeightMax);
 			this.ScrollListElementRender = new global::form.SubForm.ScrollListElementRenderMethod(this.TownDevelopListBoxRender);
 			this.@apdat_.ExecEvent(59, null, string.Empty, -1);
 		}
