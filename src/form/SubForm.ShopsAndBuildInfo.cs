@@ -464,9 +464,9 @@ namespace form
 
 			UpdateBuildInfoEquipmentParamStrs();
 
-			int num = ary1_.Size();
+			int size = ary1_.Size();
 
-			scrollList_ = new ScrollList(1, 9, num, num, 12, 6, 0x00020000, 0, true);
+			scrollList_ = new ScrollList(1, 9, size, size, 12, 6, 0x00020000, 0, true);
 			scrollList_.SetElementSize(188, 12).SetScrollBarOffset(12);
 
 			ScrollListElementRender = DrawBuildInfoListBox;
@@ -681,9 +681,9 @@ namespace form
 						}
 					}
 
-					string str1 = LT("Lv<0>/<1>", chipModel_.level_ + "\t" + chipModel_.levelMax_);
+					string levelText = LT("Lv<0>/<1>", chipModel_.level_ + "\t" + chipModel_.levelMax_);
 					g.SetColor(255, 255, 255);
-					g.DrawStringBold(str1, x + w / 2, y + 70, Lib.GetColorOfRGB(67, 68, 67), 2);
+					g.DrawStringBold(levelText, x + w / 2, y + 70, Lib.GetColorOfRGB(67, 68, 67), 2);
 
 					x = 105;
 					y = TYPE_RESEARCH_MENU;
@@ -735,25 +735,25 @@ namespace form
 						int cx = x + 5;
 						int cy = y + 22 + i * 14;	//*** Interval between items.
 
-						string str1a = infoStrs[i][0];
-						string str2 = infoStrs[i][1];
+						string label = infoStrs[i][0];
+						string valueStr = infoStrs[i][1];
 
 						if (i == 3)
 						{
 							cy += 5;
 							apdat_.resGame_.DrawSeb(g, cx - 1, cy - 4, TYPE_TOWN_DEVELOP, chipModel_.rewardType_);
-							g.DrawString(str1a, cx + 17, cy - 1);
+							g.DrawString(label, cx + 17, cy - 1);
 						}
 						else
 						{
-							g.DrawString(str1a, cx, cy);
+							g.DrawString(label, cx, cy);
 						}
 
-						int num2Width = apdat_.DrawNumImage(g, str2, TYPE_TRAIN_PLACE, cx + 111, cy, 4);
+						int valueWidth = apdat_.DrawNumImage(g, valueStr, TYPE_TRAIN_PLACE, cx + 111, cy, 4);
 
 						if (i == 2)
 						{
-							apdat_.resCom_.DrawSebAnchor(g, cx + 111 - num2Width - 3, cy - 1, 34, 4);
+							apdat_.resCom_.DrawSebAnchor(g, cx + 111 - valueWidth - 3, cy - 1, 34, 4);
 						}
 					}
 					g.PopFont();
@@ -839,12 +839,12 @@ namespace form
 						int ex = x + 0xa3 + 3;
 						int ey = y + 4 + 16 + i * 12;
 
-						string[] str12 = ((string[])ary2_.ElementAt(i));
+						string[] texts = ((string[])ary2_.ElementAt(i));
 
 						g.SetColor(80, 86, 253);
-						g.DrawString(str12[0], ex, ey);
+						g.DrawString(texts[0], ex, ey);
 						g.SetColor(TYPE_ITEM_BUY, TYPE_ITEM_BUY, TYPE_ITEM_BUY);
-						g.DrawString(str12[1], ex + TYPE_TRADER_SELECT, ey, 4);
+						g.DrawString(texts[1], ex + TYPE_TRADER_SELECT, ey, 4);
 					}
 
 					Lib.FillBox(g, x + 1, y + 70, 219, TYPE_RESEARCHER_LEVEL_UP, new int[]{
