@@ -366,10 +366,10 @@ namespace form
 
                 apdat_.DrawSebScale(g, x, y + 12, apdat_.resCom_.seb[13], i, rsw3 / 2, rsh3 / 2);
 
-                int num = apdat_.GetSubMenuNewNum(i);
-                if (num > 0)
+                int newNum = apdat_.GetSubMenuNewNum(i);
+                if (newNum > 0)
                 {
-                    apdat_.DrawNumberCircle(g, x + 1, y + 8, num);
+                    apdat_.DrawNumberCircle(g, x + 1, y + 8, newNum);
                 }
                 if (apdat_.IsMainMenuNew(i))
                 {
@@ -472,9 +472,9 @@ namespace form
                     {
                         var mgr = system.install.MyInstall.GetInstance();
                         long dateCampain = mgr.lastReceivedTimeMillis_;
-                        int n = apdat_.GetRealDay(dateCampain);
-                        int n2 = apdat_.GetRealDay();
-                        if (dateCampain == 0 || n2 != n)
+                        int receivedDay = apdat_.GetRealDay(dateCampain);
+                        int today = apdat_.GetRealDay();
+                        if (dateCampain == 0 || today != receivedDay)
                         {
                             notOpen = 1;
                         }
@@ -640,22 +640,22 @@ namespace form
             var id1 = scrollList_.Update(true);
             if (canvas_.CheckKeyPulse(1048576))
             {
-                int c = (int)aryList_[select_].ElementAt(select2_);
-                var cm = apdat_.chipModels_[c];
+                int chipModelId = (int)aryList_[select_].ElementAt(select2_);
+                var cm = apdat_.chipModels_[chipModelId];
                 cm.new_ = false;
-                if (c == apdat_.destructChip_)
+                if (chipModelId == apdat_.destructChip_)
                 {
                     apdat_.frmGame_.DestructMode();
                 }
                 else
                 {
-                    apdat_.frmGame_.BuildMode(c);
+                    apdat_.frmGame_.BuildMode(chipModelId);
                     if (cm.sizeWidth_ == 1 && cm.sizeHeight_ == 1)
                         apdat_.ExecEvent(86, null, string.Empty, -1);
                     else if (cm.sizeWidth_ == 2 && cm.sizeHeight_ == 2)
                         apdat_.ExecEvent(87, null, string.Empty, -1);
                 }
-                if (c == 51)
+                if (chipModelId == 51)
                 {
                     apdat_.ExecEvent(6, null, string.Empty, -1);
                 }
@@ -860,12 +860,12 @@ namespace form
                     apdat_.DrawCursorRect(g, rx, ry, SHOP_SELECT_MENU_SIZE, 70, frame_);
                 }
 
-                int num = map.expandableAreas_.Size();
+                int addableNum = map.expandableAreas_.Size();
                 if (i == 0)
                 {
-                    num = map.GetAddablePlatformNum();
+                    addableNum = map.GetAddablePlatformNum();
                 }
-                apdat_.DrawNumberCircle(g, rx - 7, ry - 7, num);
+                apdat_.DrawNumberCircle(g, rx - 7, ry - 7, addableNum);
 
                 GameView.AddTouch(g, 3, rx, ry, SHOP_SELECT_MENU_SIZE, 70, 131072 | i);
             }
