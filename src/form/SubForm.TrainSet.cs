@@ -362,19 +362,19 @@ namespace form
 				int x = px + 56 + (i - value3_) * 43;
 				int by = py + 56 + (i - value3_) * 22;
 
-				int num = 1;
+				int place = 1;
 				CarModel cm = ary1_.ElementAt(i) as CarModel;
 				bool isItModelCar = cm.Check(4);
 				if (isModelFull)
 				{
-					num = Car.GetPlaceInTrainSet(i, sizeHereModel, 3, isItModelCar);
+					place = Car.GetPlaceInTrainSet(i, sizeHereModel, 3, isItModelCar);
 				}
 				else
 				{
-					num = Car.GetPlaceInTrainSet(i, sizeHereModel - 1, 3, isItModelCar);
+					place = Car.GetPlaceInTrainSet(i, sizeHereModel - 1, 3, isItModelCar);
 				}
 
-				apdat_.DrawCar(g, x, by, cm.seb_, num, cm, TYPE_MAP_LOAD);
+				apdat_.DrawCar(g, x, by, cm.seb_, place, cm, TYPE_MAP_LOAD);
 
 				apdat_.DrawNumImage(g, i + 1, 77, x - 42, by - 20, 1, false, 100);
 
