@@ -62,7 +62,7 @@ namespace form
 			var retPy = 1;
 			
 			var modelListSize = ary2_.Size();
-			scrollList_ = new ScrollList(4, retPy, modelListSize, modelListSize, TYPE_TRADER_SELECT, 0, 0xC0000, 1, true)
+			scrollList_ = new ScrollList(4, retPy, modelListSize, modelListSize, 51, 0, 0xC0000, 1, true)
 				.SetOrientation(1)
 				.SetElementSize(50, 51)
 				.SetScrollBarOffset(1)
@@ -72,7 +72,7 @@ namespace form
 			
 			ScrollListElementRender = CarBoxListRender;
 			
-			apdat_.ExecEvent(TYPE_HIGHSCORE, null, string.Empty, -1);
+			apdat_.ExecEvent(49, null, string.Empty, -1);
 		}
 
 		private bool UpdateTrainSet()
@@ -217,7 +217,7 @@ namespace form
 			{
 				TrainManager trainManager = TrainManager.GetInstance();
 
-				apdat_.ExecEvent(TYPE_TRADER_SELECT, null, string.Empty, -1);
+				apdat_.ExecEvent(51, null, string.Empty, -1);
 
 				if (ary1_.Size() == 1 &&
 				    ((CarModel)ary1_.FirstElement()).id_ == CarModel.IdDummy)
@@ -374,7 +374,7 @@ namespace form
 					place = Car.GetPlaceInTrainSet(i, sizeHereModel - 1, 3, isItModelCar);
 				}
 
-				apdat_.DrawCar(g, x, by, cm.seb_, place, cm, TYPE_MAP_LOAD);
+				apdat_.DrawCar(g, x, by, cm.seb_, place, cm, 50);
 
 				apdat_.DrawNumImage(g, i + 1, 77, x - 42, by - 20, 1, false, 100);
 
@@ -394,7 +394,7 @@ namespace form
 				                  x - 43,
 				                  by - 49,
 				                  40,
-				                  TYPE_TRAIN_SET_APPLY,
+				                  52,
 				                  0x20000 + i,
 				                  TouchOption.Create().Margin(0, 0, 0, 0));
 			}
@@ -630,11 +630,11 @@ namespace form
 			CarModel beforeModel = apdat_.carModels_[value1_];
 			CarModel afterModel = apdat_.carModels_[value2_];
 
-			apdat_.DrawCar(g, x + 70, y + 82, beforeModel.seb_, 2, beforeModel, TYPE_MAP_LOAD);
+			apdat_.DrawCar(g, x + 70, y + 82, beforeModel.seb_, 2, beforeModel, 50);
 			g.SetColor(AppData.ColorWhite);
 			g.DrawStringBold(LT("Lv<0>", beforeModel.level_), x + 54, y + 79, AppData.ColorBlack, 2);
 
-			apdat_.DrawCar(g, x + 193, y + 82, afterModel.seb_, 2, afterModel, TYPE_MAP_LOAD);
+			apdat_.DrawCar(g, x + 193, y + 82, afterModel.seb_, 2, afterModel, 50);
 			g.SetColor(AppData.ColorWhite);
 			g.DrawStringBold(LT("Lv<0>", afterModel.level_), x + 182, y + 79, AppData.ColorBlack, 2);
 
@@ -756,8 +756,8 @@ namespace form
 			array1_ = MakeTrainSetUpperUnderAffinities(ts);
 
 			int max = ary1_.Size();
-			scrollList_ = new ScrollList(1, 3, max, max, TYPE_LOBI, 1, 0x20000, 0, true)
-				.SetElementSize(220, TYPE_LOBI)
+			scrollList_ = new ScrollList(1, 3, max, max, 60, 1, 0x20000, 0, true)
+				.SetElementSize(220, 60)
 				.SetScrollBarOffset(2)
 				.SetListAreaHeightMax(131);
 			
