@@ -67,7 +67,7 @@ namespace form
 						// message appears on an empty stack.
 						apdat_.PopAllSubForms ();
 						Push (MakeEvent (5, route.name_, null, false));
-						apdat_.ExecEvent (TYPE_MESSAGE_BOX);
+						apdat_.ExecEvent (53);
 						return true;
 					} else if (!bool1_) {
 						platform_ = null;
@@ -109,7 +109,7 @@ namespace form
 		{
 			int x = 0;
 			int y = 0;
-			DrawWindow (g, LT ("连接的路线") + "    " + LT ("路线点数") + " " + apdat_.save_.ints [TYPE_RESEARCH_MENU]);
+			DrawWindow (g, LT ("连接的路线") + "    " + LT ("路线点数") + " " + apdat_.save_.ints [29]);
 
 			x = 6;
 			y = 30;
@@ -121,9 +121,7 @@ namespace form
 
 			g.PushFont (10);
 			for (int i = 0; i < 3; i++) {
-				// The three boxes are spaced TYPE_ITEM_EQUIP pixels apart, using that constant as
-				// a width.
-				DrawGenerationBox (g, x + i * TYPE_ITEM_EQUIP, y, i);
+				DrawGenerationBox (g, x + i * 48, y, i);
 			}
 			g.PopFont ();
 
@@ -146,7 +144,7 @@ namespace form
 			scrollList_ = new ScrollList (1, 4, x, y, 50, 1, 131072).
 				SetElementSize(222, 50).SetScrollBarOffset(1).SetListAreaHeightMax(179);
 			ScrollListElementRender = new ScrollListElementRenderMethod (ResearchListBoxRender);
-			apdat_.ExecEvent (TYPE_SHOP_SELECT);
+			apdat_.ExecEvent (54);
 
 		}
 
@@ -281,7 +279,7 @@ namespace form
 			researcher_ = ResearchManager.GetInstance ().GetResearcher (value1_);
 			// researcher_ is fetched from the slot, so this menu requires the slot to hold a
 			// researcher.
-			apdat_.ExecEvent (TYPE_RANKING_BONUS, null, string.Empty, researcher_.GetCharacter ().id_);
+			apdat_.ExecEvent (56, null, string.Empty, researcher_.GetCharacter ().id_);
 		}
 
 		/// <returns><c>true</c> if this instance update research menu; otherwise, <c>false</c>.</returns>
@@ -406,11 +404,10 @@ namespace form
 			textTables_ = rsma.MakeTermTexts (1);
 			
 			int num = ary1_.Size ();
-			// TYPE_TOWN_DEVELOP is used here as the element height and step value.
-			scrollList_ = new ScrollList (1, 5, num, num, TYPE_TOWN_DEVELOP, 1, 131072).SetElementSize (216, TYPE_TOWN_DEVELOP);
+			scrollList_ = new ScrollList (1, 5, num, num, 36, 1, 131072).SetElementSize (216, 36);
 			ScrollListElementRender = new ScrollListElementRenderMethod (BuildInvestListBoxRender);
 			
-			apdat_.ExecEvent (TYPE_SEASON_EVENT_SELECT);
+			apdat_.ExecEvent (58);
 		}
 		
 		private bool UpdateBuildInvest ()
@@ -537,7 +534,7 @@ namespace form
 		private void InitMailBox ()
 		{
 			array1_ = GetMailsNumEachType ();
-			frame2_ = TYPE_MAP_LOAD;
+			frame2_ = 50;
 
 			// value1_ caches the mail count so that changes can be detected in the update.
 			value1_ = MailManager.GetAllMailsNum ();
@@ -546,7 +543,7 @@ namespace form
 				SetElementSize(218, 22);
 			ScrollListElementRender = new ScrollListElementRenderMethod(MailBoxListBoxRender);
 
-			apdat_.ExecEvent (TYPE_BACKGROUND_LOAD);
+			apdat_.ExecEvent (63);
 		}
 
 		private bool UpdateMailBox ()
@@ -823,13 +820,13 @@ namespace form
 			}
 
 			int num = ary1_.Size ();
-			scrollList_ = new ScrollList (6, 4, num, num, TYPE_MAIL, 2, 786432, 4).
-				SetElementSize (TYPE_MAIL, TYPE_MAIL).SetScrollBarOffset (4);
+			scrollList_ = new ScrollList (6, 4, num, num, 32, 2, 786432, 4).
+				SetElementSize (32, 32).SetScrollBarOffset (4);
 			ScrollListElementRender = new ScrollListElementRenderMethod (ResearcherLevelUpItemListBoxRender);
 			processStep_ = 0;
 			UpdateResearcherLevelUpTexts ();
 
-			apdat_.ExecEvent (TYPE_LOBI);
+			apdat_.ExecEvent (60);
 		}
 
 		#endregion
