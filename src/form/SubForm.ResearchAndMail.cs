@@ -403,8 +403,8 @@ namespace form
 			ary2_ = (Vector)rsma.GetLockedResearchList (1);
 			textTables_ = rsma.MakeTermTexts (1);
 			
-			int num = ary1_.Size ();
-			scrollList_ = new ScrollList (1, 5, num, num, 36, 1, 131072).SetElementSize (216, 36);
+			int size = ary1_.Size ();
+			scrollList_ = new ScrollList (1, 5, size, size, 36, 1, 131072).SetElementSize (216, 36);
 			ScrollListElementRender = new ScrollListElementRenderMethod (BuildInvestListBoxRender);
 			
 			apdat_.ExecEvent (58);
@@ -819,8 +819,8 @@ namespace form
 				textAry2_ = MakeItemParamStrs (ary1_.FirstElement () as ItemData);
 			}
 
-			int num = ary1_.Size ();
-			scrollList_ = new ScrollList (6, 4, num, num, 32, 2, 786432, 4).
+			int size = ary1_.Size ();
+			scrollList_ = new ScrollList (6, 4, size, size, 32, 2, 786432, 4).
 				SetElementSize (32, 32).SetScrollBarOffset (4);
 			ScrollListElementRender = new ScrollListElementRenderMethod (ResearcherLevelUpItemListBoxRender);
 			processStep_ = 0;
