@@ -24,7 +24,7 @@ namespace form
 				if (select_ == 0)
 				{
 					// ランキング見る
-					apdat_.ExecEvent( DLGID_PURCHASE_HIGHSPEED_MODE, null, "", -1 );
+					apdat_.ExecEvent( 96, null, "", -1 );
 					Push( new SubForm( 6 ) );
 					return Push( CreateLobi(1, MyLobi.RANKING_NUMBER_PLAY_POINT) );	
 
@@ -48,29 +48,29 @@ namespace form
 			DrawWindow( g, "最高分", 0 );
 
 			int x = 3;
-			int y = TYPE_RESEARCH_MENU;
+			int y = 29;
 
 			apdat_.resCom_.DrawSeb( g, x, y, 103 );
 
 			int x2 = x + 18;
 			int y2 = y + 20;
 
-			Lib.FillBox( g, x2, y2, 194, TYPE_ITEM_EQUIP, new int[]{ Color(170,170,170, 192), Color(255,255,255, 192) } );
+			Lib.FillBox( g, x2, y2, 194, 48, new int[]{ Color(170,170,170, 192), Color(255,255,255, 192) } );
 
 			g.SetColor( AppData.ColorYellow );
-			g.DrawStringBold("年间分数", x2 + DLGID_TRAIN_SET_CONFIRM, y2 + 5, AppData.ColorDarkGray, 2);
+			g.DrawStringBold("年间分数", x2 + 97, y2 + 5, AppData.ColorDarkGray, 2);
 
 			g.PushFont( 16 );
 			g.SetColor( AppData.ColorBlack );
-			g.DrawString(LT("<0>pt", Comma(apdat_.GetHighScore())), x2 + DLGID_TRAIN_SET_CONFIRM, y2 + 25, 2);
+			g.DrawString(LT("<0>pt", Comma(apdat_.GetHighScore())), x2 + 97, y2 + 25, 2);
 			g.PopFont();
 
-			apdat_.DrawChara( g, x + 24, y + 115, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE );
-			apdat_.DrawChara( g, x + TYPE_ITEM_BUY, y + 115, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, 34, SHOP_SELECT_MENU_SIZE );
-			apdat_.DrawChara( g, x + 182, y + 115, 44, loopCounter_, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE );
-			apdat_.DrawChara( g, x + 204, y + 115, 44, loopCounter_, TYPE_TARGET_CUSTOMER_SELECT, SHOP_SELECT_MENU_SIZE );
+			apdat_.DrawChara( g, x + 24, y + 115, 38, loopCounter_, 34, 100 );
+			apdat_.DrawChara( g, x + 46, y + 115, 38, loopCounter_, 34, 100 );
+			apdat_.DrawChara( g, x + 182, y + 115, 44, loopCounter_, 37, 100 );
+			apdat_.DrawChara( g, x + 204, y + 115, 44, loopCounter_, 38, 100 );
 
-			x = TYPE_BALANCE_REPORT;
+			x = 41;
 			y = 165;
 
 			DrawHighscoreButton( g, "排名\n查看", x, y, 0);
@@ -234,13 +234,13 @@ namespace form
 			DrawWindow( g, "业者的选择", 1 );
 
 			int x = 3;
-			int y = TYPE_RESEARCH_MENU;
-			Lib.FillBox( g, x, y, EventBgWidth, 85, new int[]{ Color(169,169,157, 255), Color(235,234,215, 255) }  );
+			int y = 29;
+			Lib.FillBox( g, x, y, 230, 85, new int[]{ Color(169,169,157, 255), Color(235,234,215, 255) }  );
 
 			ChipModel model = building_.model_;
 			g.ClipRect( x + 1, y + 1, 228,83, true );
-			int modelSizeWidth = ( model.sizeWidth_ == 1 ) ? SHOP_SELECT_MENU_SIZE : 50;
-			DrawScaledChipModel( g, model, x + 115 -15, y + TYPE_SEASON_EVENT_SELECT, modelSizeWidth );
+			int modelSizeWidth = ( model.sizeWidth_ == 1 ) ? 100 : 50;
+			DrawScaledChipModel( g, model, x + 115 -15, y + 58, modelSizeWidth );
 			g.PopClip();
 
 			g.SetColor( AppData.ColorWhite );
@@ -445,7 +445,7 @@ namespace form
 			DrawWindow( g, "去商店", 1 );
 
 			int x = 13;
-			int y = TYPE_TRAIN_DEVELOP_CONFIRM;
+			int y = 35;
 
 			for ( int i = 0; i < 2; i++ )
 			{
@@ -470,7 +470,7 @@ namespace form
 					DrawCoinOnStand( g, bx + 50, by + 51 );
 				}
 
-				apdat_.DrawHuman( g, bx + 15 + i*69, by + DLGID_TRAIN_SET_CONFIRM, 1 + i, loopCounter_, SHOP_SELECT_CHARAS[i] );
+				apdat_.DrawHuman( g, bx + 15 + i*69, by + 97, 1 + i, loopCounter_, SHOP_SELECT_CHARAS[i] );
 
 				GameView.AddTouch( g, 3, bx, by, 100,100, 0x20000 | i );
 			}
@@ -542,7 +542,7 @@ namespace form
 			DrawWindow( g, "号线的选择", 0 );
 
 			x = 5;
-			y = TYPE_RESEARCH_MENU;
+			y = 29;
 
 			DrawScrollList( g, x, y );
 
@@ -552,7 +552,7 @@ namespace form
 
 			apdat_.DrawFukidashi(g, "要设定哪一条线路", Color(117,116,116,255), x, y, 202, 19, 158, 34, false, 0 );
 
-			apdat_.DrawChara( g, x + 166, y + 41, 39, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE );
+			apdat_.DrawChara( g, x + 166, y + 41, 39, loopCounter_, 28, 100 );
 		}
 
 		public static SubForm CreateRankingBonus( int rank, data.RankingData rankingData )
@@ -590,9 +590,9 @@ namespace form
 			{
 				frame_ = loopCounterMax;
 
-				if ( value2_ != TYPE_MAP_LEVEL_UP )
+				if ( value2_ != 42 )
 				{
-					value2_ = TYPE_MAP_LEVEL_UP;
+					value2_ = 42;
 					loopCounter_ = 0;
 				}
 
@@ -659,7 +659,7 @@ namespace form
 			int bx = 9;
 			int by = -18;
 
-			Lib.FillBox( g, bx, by, 202, TYPE_TRAIN_PLACE, new int[]{ Color(159,138,71,255), AppData.ColorWhite, Color(159,138,71,255) } );
+			Lib.FillBox( g, bx, by, 202, 26, new int[]{ Color(159,138,71,255), AppData.ColorWhite, Color(159,138,71,255) } );
 
 			g.SetColor( AppData.ColorWhite );
 			g.DrawString( LT("<0>位", value1_), bx + 50, by + 7, Graphics.LEFT );
@@ -689,12 +689,12 @@ namespace form
 
 			g.PopClip();
 			g.PopFont();
-			apdat_.DrawChara( g, 14, 223, value2_ + 1, loopCounter_, TYPE_TOWN_DEVELOP_CONFIRM, SHOP_SELECT_MENU_SIZE );
-			apdat_.DrawChara( g, 33, 223, value2_ + 1, loopCounter_, 34, SHOP_SELECT_MENU_SIZE );
-			apdat_.DrawChara( g, 186, 223, value2_ + 2, loopCounter_, TYPE_TARGET_CUSTOMER_SELECT, SHOP_SELECT_MENU_SIZE );
-			apdat_.DrawChara( g, 205, 223, value2_ + 2, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE );
+			apdat_.DrawChara( g, 14, 223, value2_ + 1, loopCounter_, 37, 100 );
+			apdat_.DrawChara( g, 33, 223, value2_ + 1, loopCounter_, 34, 100 );
+			apdat_.DrawChara( g, 186, 223, value2_ + 2, loopCounter_, 38, 100 );
+			apdat_.DrawChara( g, 205, 223, value2_ + 2, loopCounter_, 28, 100 );
 
-			if ( value2_ == TYPE_MAP_LEVEL_UP )
+			if ( value2_ == 42 )
 			{
 				g.SetColor( AppData.ColorWhite );
 				g.DrawString(  "明年也要好好做", 110, 207, Graphics.HCENTER );
@@ -751,7 +751,7 @@ namespace form
 			g.DrawString( "其他站点开发销售额UP!", winW_ / 2, 223, Graphics.HCENTER );
 
 			g.ClipRect( 203, 220, 25, 18, true );
-			apdat_.DrawChara( g, 213, 238+8, 39, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE );
+			apdat_.DrawChara( g, 213, 238+8, 39, loopCounter_, 28, 100 );
 			g.PopClip();
 		}
 
