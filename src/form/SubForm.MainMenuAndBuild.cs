@@ -29,7 +29,7 @@ namespace form
         #region update
         bool UpdateMainMenu()
         {
-            apdat_.resCom_.seb[CoinShopBoxHeight].Frame();
+            apdat_.resCom_.seb[65].Frame();
             apdat_.resCom_.seb[107].Frame();
 
             if (dialog_ != null)
@@ -107,7 +107,7 @@ namespace form
                         apdat_.frmGame_.ExpandMode(0);
                         PopupSystem.GetInstance().CreatePopup(
                             Popup.Type.Assist,
-                            SubForm.TYPE_RESEARCH,
+                            28,
                             "请选择一个场所",
                             true,
                             string.Empty);
@@ -131,7 +131,7 @@ namespace form
                             apdat_.ExecEvent(42, null, string.Empty, -1);
                             PopupSystem.GetInstance().CreatePopup(
                                 Popup.Type.Assist,
-                                SubForm.TYPE_RESEARCH,
+                                28,
                                 "请选择一个场所",
                                 true,
                                 string.Empty);
@@ -314,9 +314,9 @@ namespace form
 
             // ゲーム画面が真ん中にあることが必要
             int[] cs = AppData.SetOffsetPos(g, 0, 264, 0, view_.GetGameHeight(), Lib.ANCHOR_HEIGHT_CENTER);
-            if (cs[1] < TYPE_TRAIN_DEVELOP_CONFIRM)
+            if (cs[1] < 35)
             {
-                g.SetOrigin(cs[0], TYPE_TRAIN_DEVELOP_CONFIRM);
+                g.SetOrigin(cs[0], 35);
             }
 
             int[] sp = apdat_.resCom_.seb[14].GetSprite(0, 0);
@@ -337,7 +337,7 @@ namespace form
             apdat_.resCom_.DrawSeb(g, 0, 0, 14);
             apdat_.resCom_.DrawSeb(g, rsw - 1, 0, 11);
 
-            int h = TYPE_ITEM_EQUIP;
+            int h = 48;
 
             apdat_.resCom_.DrawSeb(g, 0, select_ * h, 15);
 
@@ -356,7 +356,7 @@ namespace form
                 if (i == select_)
                 {
                     g.SetColor(AppData.DEF_COLOR_BLACK);
-                    g.DrawString(MENU_STR[m], x + TYPE_RESEARCHER_LEVEL_UP, y + 21);
+                    g.DrawString(MENU_STR[m], x + 33, y + 21);
                 }
                 else
                 {
@@ -373,7 +373,7 @@ namespace form
                 }
                 if (apdat_.IsMainMenuNew(i))
                 {
-                    apdat_.resCom_.DrawSeb(g, x + 1, y + TYPE_TOWN_DEVELOP, CoinShopBoxHeight);
+                    apdat_.resCom_.DrawSeb(g, x + 1, y + 36, 65);
                 }
 
                 GameView.AddTouch(g, 3, x, y, rsw2, rsh2, 131072 | i, TouchOption.Create().Margin(0, 0, 0, 0));
@@ -435,15 +435,15 @@ namespace form
                             {
                                 cost = apdat_.map_.GetAddAreaCost();
                             }
-                            var cost_size = apdat_.DrawNumImage(g, LT("<0>万～", Comma(cost)), SubForm.TYPE_TRAIN_PLACE, x + ew2 - 6, y + rsh4 / 2, TYPE_TOWN_DEVELOP, false, SHOP_SELECT_MENU_SIZE);
-                            apdat_.resCom_.DrawSebAnchor(g, x + ew2 - cost_size - 8, y + rsh4 / 2, 34, TYPE_TOWN_DEVELOP);
+                            var cost_size = apdat_.DrawNumImage(g, LT("<0>万～", Comma(cost)), 26, x + ew2 - 6, y + rsh4 / 2, 36, false, 100);
+                            apdat_.resCom_.DrawSebAnchor(g, x + ew2 - cost_size - 8, y + rsh4 / 2, 34, 36);
                             if (m == 5 && apdat_.map_.GetExpandableAreaNum() == 0)
                             {
-                                Lib.FillAlpha(g, Lib.BLACK, x, y, 152, TYPE_TOWN_DEVELOP);
+                                Lib.FillAlpha(g, Lib.BLACK, x, y, 152, 36);
                             }
                             else if (m == 6 && apdat_.map_.GetAddableAreaNum() == 0)
                             {
-                                Lib.FillAlpha(g, Lib.BLACK, x, y, 152, TYPE_TOWN_DEVELOP);
+                                Lib.FillAlpha(g, Lib.BLACK, x, y, 152, 36);
                             }
                             break;
                         case 7:
@@ -507,7 +507,7 @@ namespace form
 
                     if (apdat_.IsSubMenuNew(m))
                     {
-                        apdat_.resCom_.DrawSeb(g, x + 1, y + 1, CoinShopBoxHeight);
+                        apdat_.resCom_.DrawSeb(g, x + 1, y + 1, 65);
                     }
                     if (apdat_.IsSubMenuSale(m))
                     {
@@ -635,7 +635,7 @@ namespace form
         {
             apdat_.resCom_.seb[107].Frame();
 
-            apdat_.resCom_.seb[CoinShopBoxHeight].Frame();
+            apdat_.resCom_.seb[65].Frame();
 
             var id1 = scrollList_.Update(true);
             if (canvas_.CheckKeyPulse(1048576))
@@ -662,7 +662,7 @@ namespace form
                 formMan_.PushTmpStack(this);
                 PopupSystem.GetInstance().CreatePopup(
                     Popup.Type.Assist,
-                    SubForm.TYPE_RESEARCH,
+                    28,
                     cm.explain_,
                     false,
                     string.Empty);
@@ -688,7 +688,7 @@ namespace form
                 DrawSeb(g, 4, 5, 3, 107);
             }
 
-            DrawBuildTabs(g, TYPE_RESEARCH, TYPE_RESEARCH);
+            DrawBuildTabs(g, 28, 28);
 
             if (aryList_[select_].IsEmpty())
             {
@@ -696,7 +696,7 @@ namespace form
             }
             else
             {
-                DrawScrollList(g, 12, TYPE_ITEM_EQUIP);
+                DrawScrollList(g, 12, 48);
             }
 
             if (apdat_.IsSeason(0))
@@ -826,38 +826,38 @@ namespace form
             DrawWindow(g, "站点扩建", 0);
 
             int x = 6;
-            int y = TYPE_RESEARCHER_LEVEL_UP;
+            int y = 33;
 
-            Lib.FillBox(g, x, y, 224, TYPE_TRAIN_SET_APPLY, new int[]{
+            Lib.FillBox(g, x, y, 224, 52, new int[]{
                 Lib.GetColorOfRGB(174, 173, 172),
                 Lib.GetColorOfRGB(234, 234, 234),
             });
-            apdat_.DrawFukidashi(g, "扩建站点。\n" + "要进行扩建吗？", Lib.GetColorOfRGB(DialogBoxHeight, DialogBoxHeight, DialogBoxHeight), x + 2, y - 4, 220, TYPE_BALANCE_REPORT, 203, TYPE_MAIL);
+            apdat_.DrawFukidashi(g, "扩建站点。\n" + "要进行扩建吗？", Lib.GetColorOfRGB(75, 75, 75), x + 2, y - 4, 220, 41, 203, 32);
 
-            apdat_.DrawChara(g, x + 212, y + TYPE_MAP_LOAD, TYPE_CAMERA_MOVE, frame_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+            apdat_.DrawChara(g, x + 212, y + 50, 39, frame_, 28, 100);
 
             var map = apdat_.maps_[0];
 
             x = 14;
-            y = DLGID_RENEW_PAY;
+            y = 85;
             for (int i = 0; i < 2; ++i)
             {
                 int rx = x + 108 * i;
                 int ry = y;
 
-                Lib.FillBox(g, rx, ry, SHOP_SELECT_MENU_SIZE, 70, new int[]{
+                Lib.FillBox(g, rx, ry, 100, 70, new int[]{
                     Lib.GetColorOfRGB(241, 242, 242),
                     Lib.GetColorOfRGB(132, 132, 132),
                 });
-                apdat_.resCom_.DrawSeb(g, rx + 2, ry + 2, TYPE_ROUTE_SELECT, i);
-                Lib.FillBox(g, rx + 1, ry + 70 - 16 - 1, DLGID_EXIT, 16, Lib.GetColorOfRGB(TYPE_MAP_LOAD, TYPE_MAP_LOAD, TYPE_MAP_LOAD));
+                apdat_.resCom_.DrawSeb(g, rx + 2, ry + 2, 27, i);
+                Lib.FillBox(g, rx + 1, ry + 70 - 16 - 1, 98, 16, Lib.GetColorOfRGB(50, 50, 50));
 
                 g.SetColor(AppData.DEF_COLOR_WHITE);
-                g.DrawString(EXPAND_TYPE_NAMES[i], rx + TYPE_MAP_LOAD, ry + 70 - 16 - 1 + 8, 34);
+                g.DrawString(EXPAND_TYPE_NAMES[i], rx + 50, ry + 70 - 16 - 1 + 8, 34);
 
                 if (i == select_)
                 {
-                    apdat_.DrawCursorRect(g, rx, ry, SHOP_SELECT_MENU_SIZE, 70, frame_);
+                    apdat_.DrawCursorRect(g, rx, ry, 100, 70, frame_);
                 }
 
                 int addableNum = map.expandableAreas_.Size();
@@ -867,7 +867,7 @@ namespace form
                 }
                 apdat_.DrawNumberCircle(g, rx - 7, ry - 7, addableNum);
 
-                GameView.AddTouch(g, 3, rx, ry, SHOP_SELECT_MENU_SIZE, 70, 131072 | i);
+                GameView.AddTouch(g, 3, rx, ry, 100, 70, 131072 | i);
             }
 
             x = 6;
@@ -881,10 +881,10 @@ namespace form
             g.DrawString(LT("费用:<0>万", Comma(map.GetAddAreaCost())), x + 224 / 2, y + 11, 2);
 
             int rx2 = x + 3;
-            int ry2 = y + TYPE_RESEARCHER_LEVEL_UP;
-            Lib.DrawRepeatSeb(g, apdat_.resCom_.seb[30], rx2, ry2, 218, TYPE_TRAIN_DEVELOP_CONFIRM);
+            int ry2 = y + 33;
+            Lib.DrawRepeatSeb(g, apdat_.resCom_.seb[30], rx2, ry2, 218, 35);
             g.SetColor(AppData.DEF_COLOR_WHITE);
-            Lib.DrawString2(g, EXPAND_EXPLAINS[select_], rx2, ry2, 218, TYPE_TRAIN_DEVELOP_CONFIRM, 34, 4);
+            Lib.DrawString2(g, EXPAND_EXPLAINS[select_], rx2, ry2, 218, 35, 34, 4);
         }
         #endregion
 
