@@ -29,7 +29,7 @@ namespace form
 			MapData mapData = apdat_.maps_[0].GetMapData();
 
 			g.DrawString(mapData.name_, x + 10, y + 31);
-			g.DrawString(LT("Lv<0>", apdat_.save_.ints[22]), x + 96, y + 31);
+			g.DrawString(LT("Lv<0>", apdat_.save_.ints[(int)SaveData.INT.TownLv]), x + 96, y + 31);
 
 			if (page_ == 0)
 			{
@@ -62,7 +62,7 @@ namespace form
 
 					if (i == 0)
 					{
-						g.DrawString(LT("<0>人", Comma(apdat_.save_.ints[18])), labelX + 76, rowY, 2);
+						g.DrawString(LT("<0>人", Comma(apdat_.save_.ints[(int)SaveData.INT.Population])), labelX + 76, rowY, 2);
 					}
 					else if (i == 1)
 					{
@@ -218,7 +218,7 @@ namespace form
 
 			g.SetColor(AppData.ColorBlack);
 			g.DrawString(apdat_.map_.GetMapData().name_, x + 10, y + 31);
-			g.DrawString(LT("Lv<0>", apdat_.save_.ints[22]), x + 96, y + 31);
+			g.DrawString(LT("Lv<0>", apdat_.save_.ints[(int)SaveData.INT.TownLv]), x + 96, y + 31);
 			apdat_.DrawHorizontalMeter(g, 88, x + 124, y + 31, apdat_.GetPopulationRate());
 
 			x = 6;
@@ -302,7 +302,7 @@ namespace form
 						apdat_.AttachTargetCustomer(subForm.result_, select_);
 					}
 				}
-				else if (subForm.dialogId_ == 91 && subForm.result_ == 0)
+				else if (subForm.dialogId_ == DLGID_CHARA_LEVEL_UNLOCK && subForm.result_ == 0)
 				{
 					int targetCustomerId = apdat_.GetTargetCustomerId(select_);
 					if (targetCustomerId != -1)
@@ -687,7 +687,7 @@ namespace form
 				Color(192, 192, 192, 224)
 			});
 
-			int townLevel = apdat_.save_.ints[22];
+			int townLevel = apdat_.save_.ints[(int)SaveData.INT.TownLv];
 			int population = popEvent_.population_[value1_];
 			g.SetColor(AppData.ColorBlack);
 			game.Map map = apdat_.maps_[0];
