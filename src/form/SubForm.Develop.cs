@@ -502,7 +502,7 @@ namespace form
 			{
 				global::form.SubForm dlg_ = this.@dialog_;
 				this.@dialog_ = null;
-				if (dlg_.@dialogId_ == 92 && dlg_.@result_ == 0)
+				if (dlg_.@dialogId_ == DLGID_INVEST_UNLOCK && dlg_.@result_ == 0)
 				{
 					this.UnlockResearch();
 				}
@@ -528,7 +528,7 @@ namespace form
 					}
 					global::data.ResearchData researchData__ = (global::data.ResearchData)this.@ary2_.ElementAt(this.@select_);
 					this.@dialog_ = MakeInvestUnlockDialog(researchData__);
-					this.@dialog_.@dialogId_ = 92;
+					this.@dialog_.@dialogId_ = DLGID_INVEST_UNLOCK;
 					base.Push(this.@dialog_);
 				}
 			}
@@ -719,7 +719,7 @@ namespace form
 			{
 				global::form.SubForm dlg_ = this.@dialog_;
 				this.@dialog_ = null;
-				if (dlg_.@dialogId_ == 92 && dlg_.@result_ == 0)
+				if (dlg_.@dialogId_ == DLGID_INVEST_UNLOCK && dlg_.@result_ == 0)
 				{
 					this.UnlockResearch();
 				}
@@ -745,7 +745,7 @@ namespace form
 					}
 					global::data.ResearchData researchData__ = (global::data.ResearchData)this.@ary2_.ElementAt(this.@select_);
 					this.@dialog_ = MakeInvestUnlockDialog(researchData__);
-					this.@dialog_.@dialogId_ = 92;
+					this.@dialog_.@dialogId_ = DLGID_INVEST_UNLOCK;
 					base.Push(this.@dialog_);
 				}
 			}
