@@ -749,7 +749,7 @@ namespace form
 							g.DrawString(label, cx, cy);
 						}
 
-						int valueWidth = apdat_.DrawNumImage(g, valueStr, TYPE_TRAIN_PLACE, cx + 111, cy, 4);
+						int valueWidth = apdat_.DrawNumImage(g, valueStr, 26, cx + 111, cy, 4);
 
 						if (i == 2)
 						{
@@ -844,7 +844,7 @@ namespace form
 						g.SetColor(80, 86, 253);
 						g.DrawString(texts[0], ex, ey);
 						g.SetColor(TYPE_ITEM_BUY, TYPE_ITEM_BUY, TYPE_ITEM_BUY);
-						g.DrawString(texts[1], ex + TYPE_TRADER_SELECT, ey, 4);
+						g.DrawString(texts[1], ex + 51, ey, 4);
 					}
 
 					Lib.FillBox(g, x + 1, y + 70, 219, TYPE_RESEARCHER_LEVEL_UP, new int[]{
