@@ -30,12 +30,12 @@ namespace form
 			for (int i = 0; i < apdat_.map_.floor_.Length; i++)
 			{
 				int px = x;
-				int py = y + i * TYPE_ROUTE_SELECT;
+				int py = y + i * 27;
 
 				int floor = apdat_.map_.GetFloorsMaxNum() - 1 - i;
 				int state = apdat_.map_.GetFloorState(floor);
 
-				Lib.FillBox(g, px, py, 208, TYPE_TRAIN_PLACE, AddFloorListBoxColors[state]);
+				Lib.FillBox(g, px, py, 208, 26, AddFloorListBoxColors[state]);
 
 				if (state == 0)
 				{
@@ -52,17 +52,17 @@ namespace form
 						if (apdat_.map_.GetFloorState(floor + 1) == 2
 						 || apdat_.map_.GetFloorState(floor - 1) == 2)
 						{
-							apdat_.resCom_.DrawSebAnchor(g, px + 0x68 + 1, py + 1, TYPE_TRAIN_DEVELOP_CONFIRM, 3, 2);
-							g.SetColor(TYPE_ITEM_BOX, TYPE_ITEM_BOX, TYPE_ITEM_BOX);
+							apdat_.resCom_.DrawSebAnchor(g, px + 0x68 + 1, py + 1, 35, 3, 2);
+							g.SetColor(47, 47, 47);
 							g.DrawStringBold("扩建", px + 0x68 + 1, py + 13 - 1, Lib.GetColorOfRGB(255, 255, 255), 34);
 
-							apdat_.resCom_.DrawSeb(g, px + 0xb8, py + 2, TYPE_TOWN_DEVELOP);
-							GameView.AddTouch(g, 11, px, py, 208, TYPE_TRAIN_PLACE, 0x00020000 | i, TouchOption.Create().Margin(0, 0, 0, 0));
+							apdat_.resCom_.DrawSeb(g, px + 0xb8, py + 2, 36);
+							GameView.AddTouch(g, 11, px, py, 208, 26, 0x00020000 | i, TouchOption.Create().Margin(0, 0, 0, 0));
 						}
 						else
 						{
 							Lib.FillAlpha(g, Color(64, 64, 64, 255), px + 1, py + 1, 206, 24);
-							DrawString(g, "不扩建", px, py, 208, TYPE_TRAIN_PLACE, 34, Color(70, 71, 104, 255));
+							DrawString(g, "不扩建", px, py, 208, 26, 34, Color(70, 71, 104, 255));
 						}
 					}
 				}
@@ -85,11 +85,11 @@ namespace form
 						motion = 2;
 					}
 
-					apdat_.resCom_.DrawSebAnchor(g, px + 0x68 + 1, py + 1, TYPE_TRAIN_DEVELOP_CONFIRM, motion, 2);
+					apdat_.resCom_.DrawSebAnchor(g, px + 0x68 + 1, py + 1, 35, motion, 2);
 
 					if (mode_ == 1)
 					{
-						GameView.AddTouch(g, 11, px, py, 208, TYPE_TRAIN_PLACE, 0x00020000 | i, TouchOption.Create().Margin(0, 0, 0, 0));
+						GameView.AddTouch(g, 11, px, py, 208, 26, 0x00020000 | i, TouchOption.Create().Margin(0, 0, 0, 0));
 					}
 				}
 
@@ -135,11 +135,11 @@ namespace form
 				}
 			}
 
-			apdat_.DrawChara(g, x + 16, y + TYPE_MAIL_BOX, TYPE_TARGET_CUSTOMER_SELECT, frame_, 34, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, x + 208, y + TYPE_MAIL_BOX, TYPE_CAMERA_MOVE, frame_, 34, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g, x + 16, y + 31, 38, frame_, 34, 100);
+			apdat_.DrawChara(g, x + 208, y + 31, 39, frame_, 34, 100);
 
-			int px2 = x + 3, py2 = y + TYPE_RESEARCHER_LEVEL_UP;
-			Lib.DrawRepeatSeb(g, apdat_.resCom_.seb[30], px2, py2, 218, TYPE_TRAIN_DEVELOP_CONFIRM);
+			int px2 = x + 3, py2 = y + 33;
+			Lib.DrawRepeatSeb(g, apdat_.resCom_.seb[30], px2, py2, 218, 35);
 
 			string str;
 			string strFloor = apdat_.MakeFloorStr(apdat_.map_, apdat_.map_.GetFloorsMaxNum() - 1 - select_, "地下", "楼");
@@ -159,7 +159,7 @@ namespace form
 				str = LT("", strFloor);
 			}
 			g.SetColor(AppData.DEF_COLOR_WHITE);
-			Lib.DrawString2(g, str, px2, py2, 218, TYPE_TRAIN_DEVELOP_CONFIRM, 34, 4);
+			Lib.DrawString2(g, str, px2, py2, 218, 35, 34, 4);
 		}
 
 		// ----------------------------------------------------------------------
