@@ -28,24 +28,24 @@ namespace form
 				{
 					if (this.@canvas_.CheckKeyPulse(33554432))
 					{
-						int i = 0;
-						for (int scan_ = 0; scan_ < this.@array1_.Length; scan_++)
+						int itemsNum = 0;
+						for (int i = 0; i < this.@array1_.Length; i++)
 						{
-							if (this.@array1_[scan_] != -1)
+							if (this.@array1_[i] != -1)
 							{
-								i++;
+								itemsNum++;
 							}
 						}
-						if (i == 0)
+						if (itemsNum == 0)
 						{
-							this.@apdat_.ExecEvent(22, (int[])null, string.Empty, -1);
+							this.@apdat_.ExecEvent(22, null, string.Empty, -1);
 							return true;
 						}
 						this.@value1_ = 0;
 						this.@value2_ = 0;
 						this.@value3_ = 0;
 						this.@value4_ = this.@researcher_.GetLevel();
-						this.@value5_ = i;
+						this.@value5_ = itemsNum;
 						this.@frame_ = 0;
 						this.@frame2_ = -1;
 						this.@processStep_ = 2;
@@ -59,9 +59,9 @@ namespace form
 							{
 								if (this.@array1_[index] != -1)
 								{
-									int i_ = this.@array1_[index];
-									global::data.ItemData itemData_ = this.@apdat_.@itemData_[i_];
-									itemData_.AddStock(1);
+									int itemId = this.@array1_[index];
+									global::data.ItemData itemData = this.@apdat_.@itemData_[itemId];
+									itemData.AddStock(1);
 								}
 							}
 							return this.@Pop();
@@ -76,25 +76,25 @@ namespace form
 					this.@scrollList_.Update(true);
 					if (this.@canvas_.CheckKeyPulse(1048576))
 					{
-						global::data.ItemData itemData_ = (global::data.ItemData)this.@ary1_.ElementAt(this.@select2_);
-						if (itemData_.GetStock() <= 0)
+						global::data.ItemData itemData = (global::data.ItemData)this.@ary1_.ElementAt(this.@select2_);
+						if (itemData.GetStock() <= 0)
 						{
 							return true;
 						}
-						bool scan_ = true;
-						for (int i_ = 0; i_ < this.@array1_.Length; i_++)
+						bool slotsFull = true;
+						for (int i = 0; i < this.@array1_.Length; i++)
 						{
-							if (this.@array1_[i_] == -1)
+							if (this.@array1_[i] == -1)
 							{
-								this.@array1_[i_] = itemData_.id_;
-								itemData_.SubStock(1);
-								scan_ = false;
+								this.@array1_[i] = itemData.id_;
+								itemData.SubStock(1);
+								slotsFull = false;
 								break;
 							}
 						}
-						if (scan_)
+						if (slotsFull)
 						{
-							this.@apdat_.ExecEvent(23, (int[])null, string.Empty, -1);
+							this.@apdat_.ExecEvent(23, null, string.Empty, -1);
 							return true;
 						}
 					}
@@ -111,11 +111,11 @@ namespace form
 							{
 								for (int index = 0; index < this.@array1_.Length; index++)
 								{
-									int i_ = this.@array1_[index];
-									if (i_ != -1)
+									int itemId = this.@array1_[index];
+									if (itemId != -1)
 									{
-										global::data.ItemData itemData__ = this.@apdat_.@itemData_[i_];
-										itemData__.AddStock(1);
+										global::data.ItemData itemData = this.@apdat_.@itemData_[itemId];
+										itemData.AddStock(1);
 										this.@array1_[index] = -1;
 									}
 								}
@@ -128,16 +128,16 @@ namespace form
 					if (this.@processStep_ == 2)
 					{
 						this.@frame_++;
-						for (int scan_ = 0; scan_ < this.@array2_.Length; scan_++)
+						for (int i = 0; i < this.@array2_.Length; i++)
 						{
-							int i_ = this.@frame_ - scan_ * 1;
-							if (this.@array1_[scan_] == -1)
+							int delay = this.@frame_ - i * 1;
+							if (this.@array1_[i] == -1)
 							{
-								this.@array2_[scan_] = global::kairo.unity.graph.Graph.Easing(0, 43, 5, i_, 100);
+								this.@array2_[i] = global::kairo.unity.graph.Graph.Easing(0, 43, 5, delay, 100);
 							}
 						}
-						int scan__ = 5 - this.@value5_ + 2;
-						if (this.@frame_ > scan__ * 1 + 5)
+						int lastDelay = 5 - this.@value5_ + 2;
+						if (this.@frame_ > lastDelay * 1 + 5)
 						{
 							this.@frame_ = 0;
 							this.@processStep_ = 3;
@@ -148,12 +148,12 @@ namespace form
 						if (this.@processStep_ == 3)
 						{
 							this.@frame_++;
-							for (int scan_ = 0; scan_ < this.@array2_.Length; scan_++)
+							for (int i = 0; i < this.@array2_.Length; i++)
 							{
-								int i_ = this.@frame_ - scan_ * 2;
-								if (this.@array1_[scan_] != -1)
+								int delay = this.@frame_ - i * 2;
+								if (this.@array1_[i] != -1)
 								{
-									this.@array2_[scan_] = global::kairo.unity.graph.Graph.Easing(0, -157, 5, i_, -50);
+									this.@array2_[i] = global::kairo.unity.graph.Graph.Easing(0, -157, 5, delay, -50);
 								}
 							}
 							if (this.@frame_ > this.@value5_ * 2 + 5)
@@ -167,24 +167,24 @@ namespace form
 							if (this.@processStep_ == 4)
 							{
 								this.@frame_++;
-								for (int scan_ = 0; scan_ < this.@value5_; scan_++)
+								for (int i = 0; i < this.@value5_; i++)
 								{
-									int i_ = this.@frame_ - scan_ * 3;
-									int i__ = this.@array1_[scan_];
-									if (i__ != -1)
+									int delay = this.@frame_ - i * 3;
+									int itemId = this.@array1_[i];
+									if (itemId != -1)
 									{
-										this.@array2_[scan_] = global::kairo.unity.graph.Graph.Easing(-157, -96, 5, i_, -50);
-										if (i_ > 5)
+										this.@array2_[i] = global::kairo.unity.graph.Graph.Easing(-157, -96, 5, delay, -50);
+										if (delay > 5)
 										{
-											if (this.@value2_ <= scan_)
+											if (this.@value2_ <= i)
 											{
-												global::data.ItemData itemData_ = this.@apdat_.@itemData_[i__];
-												int exp_ = itemData_.exp_;
-												if (this.@chara_.attribute_ == itemData_.attribute_)
+												global::data.ItemData itemData = this.@apdat_.@itemData_[itemId];
+												int exp = itemData.exp_;
+												if (this.@chara_.attribute_ == itemData.attribute_)
 												{
-													exp_ *= 2;
+													exp *= 2;
 												}
-												this.@value1_ += exp_;
+												this.@value1_ += exp;
 												this.@value2_++;
 											}
 										}
@@ -203,8 +203,8 @@ namespace form
 								{
 									if (this.@frame2_ >= 0)
 									{
-										global::kairo.unity.ui.Seb seb_ = this.@apdat_.@resCom_.@seb[125];
-										int maxFrame = seb_.GetMaxFrame();
+										global::kairo.unity.ui.Seb seb = this.@apdat_.@resCom_.@seb[125];
+										int maxFrame = seb.GetMaxFrame();
 										this.@frame2_++;
 										if (this.@frame2_ >= maxFrame)
 										{
@@ -212,10 +212,10 @@ namespace form
 										}
 									}
 									this.@frame_++;
-									int scan_ = this.@value3_;
+									int prevExpLeft = this.@value3_;
 									this.@value3_ = global::kairo.unity.graph.Graph.Easing(this.@value1_, 0, 30, this.@frame_, 0);
-									int i_ = scan_ - this.@value3_;
-									if (this.@researcher_.AddExp(i_))
+									int gainedExp = prevExpLeft - this.@value3_;
+									if (this.@researcher_.AddExp(gainedExp))
 									{
 										this.@frame2_ = 0;
 									}
@@ -256,10 +256,10 @@ namespace form
 										if (this.@processStep_ == 7)
 										{
 											this.@frame_++;
-											for (int scan_ = 0; scan_ < this.@array2_.Length; scan_++)
+											for (int i = 0; i < this.@array2_.Length; i++)
 											{
-												int i_ = this.@frame_ - scan_ * 1;
-												this.@array2_[scan_] = global::kairo.unity.graph.Graph.Easing(43, 0, 5, i_, 100);
+												int delay = this.@frame_ - i * 1;
+												this.@array2_[i] = global::kairo.unity.graph.Graph.Easing(43, 0, 5, delay, 100);
 											}
 											if (this.@frame_ > this.@array2_.Length * 1 + 5)
 											{
@@ -337,11 +337,11 @@ namespace form
 					global::ext.util.IntExtensions.DrawSebScale(this.@apdat_.@resCom_, g, viewX + 107 - offset, viewY + 34, 87, 0, scale);
 				}
 				g.SetColor(38, 88, 196);
-				g.DrawString(this.@chara_.name_, (float)(x + 95), (float)(y + 89), 2);
+				g.DrawString(this.@chara_.name_, x + 95, y + 89, 2);
 				bool levelMax = this.@researcher_.IsLevelMax();
-				g.DrawString("Lv", (float)(x + 150), (float)(y + 89));
+				g.DrawString("Lv", x + 150, y + 89);
 				g.SetColor(levelMax?global::main.AppData.ColorRed:global::form.MyFormBase.Color(38, 88, 196, 255));
-				g.DrawString(levelMax?"MAX":string.Empty + this.@researcher_.GetLevel(), (float)(x + 163), (float)(y + 89));
+				g.DrawString(levelMax?"MAX":string.Empty + this.@researcher_.GetLevel(), x + 163, y + 89);
 				this.@apdat_.DrawHorizontalMeter(g, 88, x + 57, y + 107, this.@researcher_.GetExpRate());
 				if (this.@frame2_ >= 0)
 				{
@@ -349,7 +349,7 @@ namespace form
 					int maxFrame = seb_.GetMaxFrame();
 					if (this.@frame2_ < maxFrame - 1)
 					{
-						this.@apdat_.@resCom_.DrawSeb(g, (float)(x + 160), (float)(y + 93), 125, this.@frame2_);
+						this.@apdat_.@resCom_.DrawSeb(g, x + 160, y + 93, 125, this.@frame2_);
 					}
 				}
 				if (this.@processStep_ == 6)
@@ -366,7 +366,7 @@ namespace form
 						newValue = level;
 					}
 					string effectText = global::data.SkillData.GetEffectText(skill);
-					string levelText = global::form.MyFormBase.LT("<0>", (long)prevLevel) + "→" + global::form.MyFormBase.LT("<0>", (long)level);
+					string levelText = global::form.MyFormBase.LT("<0>", prevLevel) + "→" + global::form.MyFormBase.LT("<0>", level);
 					string changeText = global::data.SkillData.GetEffectChangeText(skill, prevValue, newValue);
 					int nameWidth = global::ext.util.Lib.StringWidth(g, skill.name_ + " " + levelText);
 					int effectWidth = global::ext.util.Lib.StringWidth(g, effectText + " " + changeText);
@@ -423,7 +423,7 @@ namespace form
 								int maxFrame = seb_.GetMaxFrame();
 								if (effectFrame - 5 < maxFrame - 1)
 								{
-									this.@apdat_.@resCom_.DrawSeb(g, (float)(effectX + 16), (float)(effectY + offsetY + 16), 125, effectFrame - 5);
+									this.@apdat_.@resCom_.DrawSeb(g, effectX + 16, effectY + offsetY + 16, 125, effectFrame - 5);
 								}
 							}
 						}
@@ -439,8 +439,8 @@ namespace form
 							this.@array2_[i] = global::kairo.unity.graph.Graph.Easing(-157, -96, 5, delay, -50);
 							scale = global::kairo.unity.graph.Graph.Easing(100, 200, 5, delay, -100);
 						}
-						this.@apdat_.@resCom_.DrawSeb(g, (float)(viewX + 67), (float)(viewY + 7), 86);
-						this.@apdat_.DrawNumImage(g, (long)this.@value1_, 52, viewX + 95, viewY - 2, 1, false, 200);
+						this.@apdat_.@resCom_.DrawSeb(g, viewX + 67, viewY + 7, 86);
+						this.@apdat_.DrawNumImage(g, this.@value1_, 52, viewX + 95, viewY - 2, 1, false, 200);
 					}
 				}
 			}
@@ -491,10 +491,10 @@ namespace form
 			this.@ary1_ = (global::java.util.Vector)researchManager_.GetUnlockedResearchList(0);
 			this.@ary2_ = (global::java.util.Vector)researchManager_.GetLockedResearchList(0);
 			this.@textTables_ = researchManager_.MakeTermTexts(0);
-			int i = this.@ary1_.Size();
-			this.@scrollList_ = new global::ext.util.ScrollList(1, 5, i, i, 36, 1, 131072, 0, true).SetElementSize(108 * 2, 36);
+			int size = this.@ary1_.Size();
+			this.@scrollList_ = new global::ext.util.ScrollList(1, 5, size, size, 36, 1, 131072, 0, true).SetElementSize(108 * 2, 36);
 			this.ScrollListElementRender = new global::form.SubForm.ScrollListElementRenderMethod(this.TrainDevelopListBoxRender);
-			this.@apdat_.ExecEvent(57, (int[])null, string.Empty, -1);
+			this.@apdat_.ExecEvent(57, null, string.Empty, -1);
 		}
 		private bool UpdateTrainDevelop()
 		{
@@ -502,7 +502,7 @@ namespace form
 			{
 				global::form.SubForm dlg_ = this.@dialog_;
 				this.@dialog_ = null;
-				if (dlg_.@dialogId_ == 92 && dlg_.@result_ == 0)
+				if (dlg_.@dialogId_ == DLGID_INVEST_UNLOCK && dlg_.@result_ == 0)
 				{
 					this.UnlockResearch();
 				}
@@ -528,7 +528,7 @@ namespace form
 					}
 					global::data.ResearchData researchData__ = (global::data.ResearchData)this.@ary2_.ElementAt(this.@select_);
 					this.@dialog_ = MakeInvestUnlockDialog(researchData__);
-					this.@dialog_.@dialogId_ = 92;
+					this.@dialog_.@dialogId_ = DLGID_INVEST_UNLOCK;
 					base.Push(this.@dialog_);
 				}
 			}
@@ -565,8 +565,8 @@ namespace form
 		}
 		private void DrawTrainDevelop(global::kairo.unity.ui.Graphics g)
 		{
-			int scan_ = 0;
-			int i = 0;
+			int x = 0;
+			int y = 0;
 			this.DrawWindow(g, "车辆的开发", 0);
 			if (this.@page_ == 0 && this.@ary1_.IsEmpty())
 			{
@@ -574,18 +574,18 @@ namespace form
 			}
 			else
 			{
-				scan_ = 8;
-				i = 39;
-				this.DrawScrollList(g, scan_, i);
+				x = 8;
+				y = 39;
+				this.DrawScrollList(g, x, y);
 			}
-			scan_ = 26 - 11;
-			i = 488 - 244;
-			this.DrawInvestButton(g, "实施可能", scan_, i, this.@page_ == 0, 7, 65561);
-			this.@apdat_.DrawNumberCircle(g, scan_ - 4, i - 4, this.@ary1_.Size());
-			this.DrawInvestButton(g, "查看条件", scan_ + 109, i, this.@page_ == 1, 7, 65562);
+			x = 26 - 11;
+			y = 488 - 244;
+			this.DrawInvestButton(g, "实施可能", x, y, this.@page_ == 0, 7, 65561);
+			this.@apdat_.DrawNumberCircle(g, x - 4, y - 4, this.@ary1_.Size());
+			this.DrawInvestButton(g, "查看条件", x + 109, y, this.@page_ == 1, 7, 65562);
 			if (this.@page_ == 1)
 			{
-				this.DrawAssistFukidashi(g, "毎月15:00条件会被检查。", 16, i + 31, 202, 19, 34);
+				this.DrawAssistFukidashi(g, "毎月15:00条件会被检查。", 16, y + 31, 202, 19, 34);
 			}
 		}
 		public static global::form.SubForm CreateTrainDevelopConfirm(int researcherIndex, global::data.ResearchData research)
@@ -607,7 +607,7 @@ namespace form
 					{
 						this.BackTo(28);
 						game.ResearchManager.GetInstance().StartResearch(this.@value1_, this.@research_.id_);
-						this.@apdat_.ExecEvent(120, (int[])null, string.Empty, -1);
+						this.@apdat_.ExecEvent(120, null, string.Empty, -1);
 						base.Push(CreateMessageBox("新的车辆开发\n可以开始了。"));
 					});
 					return true;
@@ -622,8 +622,8 @@ namespace form
 							this.@apdat_.SubCoin(5);
 							game.ResearchManager.GetInstance().StartResearch(this.@value1_, this.@research_.id_);
 							game.ResearchManager.GetInstance().CompleteResearch(this.@value1_);
-							this.@apdat_.ExecEvent(21, (int[])null, string.Empty, -1);
-							this.@apdat_.ExecEvent(120, (int[])null, string.Empty, -1);
+							this.@apdat_.ExecEvent(21, null, string.Empty, -1);
+							this.@apdat_.ExecEvent(120, null, string.Empty, -1);
 							base.Push(CreateMessageBox("新的车辆开发\n可以开始了。"));
 						});
 					}
@@ -668,10 +668,10 @@ namespace form
 			g.SetColor(222, 222, 222);
 			g.DrawRect2(titleX, titleY, 218f, 38f);
 			g.SetColor(global::main.AppData.ColorBlack);
-			g.DrawString(global::form.MyFormBase.LT("#<0>", (long)this.@research_.number_), titleX + 15, titleY + 4);
+			g.DrawString(global::form.MyFormBase.LT("#<0>", this.@research_.number_), titleX + 15, titleY + 4);
 			g.DrawString(this.@research_.name_, titleX + 109, titleY + 4, 2);
 			g.SetColor(global::main.AppData.ColorGray);
-			g.DrawString(global::form.MyFormBase.LT("所要:<0>", global::form.MyFormBase.LT("<0>时间", (long)this.@research_.periodHour_)), titleX + 9, titleY + 23);
+			g.DrawString(global::form.MyFormBase.LT("所要:<0>", global::form.MyFormBase.LT("<0>时间", this.@research_.periodHour_)), titleX + 9, titleY + 23);
 			int numImage = (this.@apdat_.CheckPoint(this.@research_.cost_))?26:112;
 			int costWidth = this.@apdat_.DrawNumImage(g, global::form.MyFormBase.Comma(this.@research_.cost_), numImage, titleX + 206, titleY + 23, 4, false, 100);
 			this.DrawCurrencyIcon(g, this.@research_.currency_, titleX + 206 - costWidth - 2, titleY + 22, 4);
@@ -706,12 +706,12 @@ namespace form
 			this.@ary1_ = (global::java.util.Vector)researchManager_.GetUnlockedResearchList(2);
 			this.@ary2_ = (global::java.util.Vector)researchManager_.GetLockedResearchList(2);
 			this.@textTables_ = researchManager_.MakeTermTexts(2);
-			int i = (this.@page_ == 0)?this.@ary1_.Size():this.@ary2_.Size();
-			int i_ = (this.@page_ == 0)?3:5;
-			int i__ = (this.@page_ == 0)?101:184;
-			this.@scrollList_ = new global::ext.util.ScrollList(1, i_, i, i, 36, 1, 131072, 0, true).SetElementSize(108 * 2, 36).SetListAreaHeightMax(i__);
+			int size = (this.@page_ == 0)?this.@ary1_.Size():this.@ary2_.Size();
+			int rowsNum = (this.@page_ == 0)?3:5;
+			int areaHeightMax = (this.@page_ == 0)?101:184;
+			this.@scrollList_ = new global::ext.util.ScrollList(1, rowsNum, size, size, 36, 1, 131072, 0, true).SetElementSize(108 * 2, 36).SetListAreaHeightMax(areaHeightMax);
 			this.ScrollListElementRender = new global::form.SubForm.ScrollListElementRenderMethod(this.TownDevelopListBoxRender);
-			this.@apdat_.ExecEvent(59, (int[])null, string.Empty, -1);
+			this.@apdat_.ExecEvent(59, null, string.Empty, -1);
 		}
 		private bool UpdateTownDevelop()
 		{
@@ -719,7 +719,7 @@ namespace form
 			{
 				global::form.SubForm dlg_ = this.@dialog_;
 				this.@dialog_ = null;
-				if (dlg_.@dialogId_ == 92 && dlg_.@result_ == 0)
+				if (dlg_.@dialogId_ == DLGID_INVEST_UNLOCK && dlg_.@result_ == 0)
 				{
 					this.UnlockResearch();
 				}
@@ -745,7 +745,7 @@ namespace form
 					}
 					global::data.ResearchData researchData__ = (global::data.ResearchData)this.@ary2_.ElementAt(this.@select_);
 					this.@dialog_ = MakeInvestUnlockDialog(researchData__);
-					this.@dialog_.@dialogId_ = 92;
+					this.@dialog_.@dialogId_ = DLGID_INVEST_UNLOCK;
 					base.Push(this.@dialog_);
 				}
 			}
