@@ -413,7 +413,7 @@ namespace form
 
 			for(int i = 0;i < 4;i++)
 			{
-				int x = dx + i * TYPE_RECRUIT_SELECT;
+				int x = dx + i * 45;
 				int y = dy;
 
 				bool focus = i == select_;
@@ -426,7 +426,7 @@ namespace form
 				// boolArray_ marks a tab that has something new.
 				if(boolArray_[i])
 				{
-					DrawSeb(g,x,y - 5,3,CoinShopBoxHeight);
+					DrawSeb(g,x,y - 5,3,65);
 				}
 
 				GameView.AddTouch(g,3,x,y,44,19,131072 | i,TouchOption.Create().Margin(0,0,0,0));
@@ -451,27 +451,27 @@ namespace form
 
 			g.ClipRect(x + 2,y + 2,98,53,true);
 
-			int scale = TYPE_MAP_LOAD;
+			int scale = 50;
 
 			// Only 1x1 models use the larger scale, the same rule as DrawChipModel.
 			if(model.sizeWidth_ == 1 && model.sizeHeight_ == 1)
 			{
-				scale = SHOP_SELECT_MENU_SIZE;
+				scale = 100;
 			}
 
-			DrawScaledChipModel(g,model,x + TYPE_TRADER_SELECT - 30 * scale / SHOP_SELECT_MENU_SIZE,y + 57 - TYPE_RESEARCH_MENU * scale / SHOP_SELECT_MENU_SIZE - 3,scale);
+			DrawScaledChipModel(g,model,x + 51 - 30 * scale / 100,y + 57 - 29 * scale / 100 - 3,scale);
 
 			g.PopClip();
 
 			if(model.new_)
 			{
-				apdat_.resCom_.DrawSeb(g,x + 1,y + 2,CoinShopBoxHeight);
+				apdat_.resCom_.DrawSeb(g,x + 1,y + 2,65);
 			}
 
 			// Models with unlimited stock hide the stock count.
 			if(!model.IsInifinity())
 			{
-				apdat_.DrawNumImage(g,"×" + model.GetBuildStock(),78,x + SHOP_SELECT_MENU_SIZE,y + 3,4,false,SHOP_SELECT_MENU_SIZE);
+				apdat_.DrawNumImage(g,"×" + model.GetBuildStock(),78,x + 100,y + 3,4,false,100);
 			}
 
 			if(bool1_)
@@ -487,7 +487,7 @@ namespace form
 
 				if(model.attribute_ != 0)
 				{
-					DrawAttributeIcon(g,model.attribute_,x + 1,y + TYPE_MAIL_BOX);
+					DrawAttributeIcon(g,model.attribute_,x + 1,y + 31);
 
 					string str = AppData.AttributeStrs[model.attribute_];
 					g.DrawStringBold(LT("<0>系",str),
@@ -504,17 +504,17 @@ namespace form
 				if(GameView.CheckMarker(11,786432|index))
 				{
 					g.SetColor(AppData.ColorWhite);
-					g.DrawStringBold(model.name_,x + TYPE_TRADER_SELECT,y + TYPE_MAIL,AppData.ColorBlack,2);
+					g.DrawStringBold(model.name_,x + 51,y + 32,AppData.ColorBlack,2);
 				}
 			}
 
 			{
 				int price = model.GetPrice();
 				int numSeb = GetPriceSeb(price,1);
-				int numWidth = 17 + apdat_.GetNumImageWidth(price,numSeb,SHOP_SELECT_MENU_SIZE);
+				int numWidth = 17 + apdat_.GetNumImageWidth(price,numSeb,100);
 
-				apdat_.resCom_.DrawSeb(g,x + TYPE_TRADER_SELECT - numWidth / 2,y + TYPE_RECRUIT_SELECT,34);
-				apdat_.DrawNumImage(g,Comma(price),numSeb,x + TYPE_TRADER_SELECT + numWidth / 2,y + TYPE_ITEM_BOX,4,false,SHOP_SELECT_MENU_SIZE);
+				apdat_.resCom_.DrawSeb(g,x + 51 - numWidth / 2,y + 45,34);
+				apdat_.DrawNumImage(g,Comma(price),numSeb,x + 51 + numWidth / 2,y + 47,4,false,100);
 
 				// Darkens the box when the price can't be paid or the stock is used up, and the
 				// build is greyed out.
@@ -536,17 +536,17 @@ namespace form
 
 			g.PushFont(10);
 			g.SetColor(66,66,66);
-			g.DrawString(item.name_,x + TYPE_TRAIN_DEVELOP_CONFIRM,y + 4);
+			g.DrawString(item.name_,x + 35,y + 4);
 			g.PopFont();
 
-			apdat_.resCom_.DrawSeb(g,x + TYPE_TRAIN_DEVELOP_CONFIRM,y + 18,SHOP_SELECT_MENU_SIZE,item.dayOfWeek_);
+			apdat_.resCom_.DrawSeb(g,x + 35,y + 18,100,item.dayOfWeek_);
 
 			// The price color switches when points are not enough.
 			int priceColor = apdat_.CheckPoint(item.GetPrice()) ? NUM_COLOR_ENOUGH : NUM_COLOR_SHORT;
 
-			int swidth = apdat_.DrawNumImage(g,Comma(item.GetPrice()),priceColor,x + BUILD_BUTTON_WIDTH,y + 21,4,false,SHOP_SELECT_MENU_SIZE);
+			int swidth = apdat_.DrawNumImage(g,Comma(item.GetPrice()),priceColor,x + 104,y + 21,4,false,100);
 
-			apdat_.resCom_.DrawSebAnchor(g,x + BUILD_BUTTON_WIDTH - swidth - 3,y + 18,TYPE_MAP_LOAD,4);
+			apdat_.resCom_.DrawSebAnchor(g,x + 104 - swidth - 3,y + 18,50,4);
 		}
 
 		private void DrawItemExpainBox(Graphics g,int x,int y,ItemData item)
@@ -556,7 +556,7 @@ namespace form
 			});
 
 			g.PushFont(10);
-			g.SetColor(DLGID_RENEW,DLGID_RENEW,DLGID_RENEW);
+			g.SetColor(90,90,90);
 			g.DrawString(item.explain_,x + 108,y + 20,34);
 			g.PopFont();
 		}
@@ -572,12 +572,12 @@ namespace form
 
 			if(item.category_ == 1)
 			{
-				DrawCoinOnStand(g,x + TYPE_PLATFORM_SELECT,y + 19);
+				DrawCoinOnStand(g,x + 55,y + 19);
 
-				int numWidth2 = apdat_.GetNumImageWidth(item.num_,TYPE_TRAIN_SET_APPLY,SHOP_SELECT_MENU_SIZE) + 1 + 12;
+				int numWidth2 = apdat_.GetNumImageWidth(item.num_,52,100) + 1 + 12;
 
-				apdat_.DrawNumImage(g,item.num_,TYPE_TRAIN_SET_APPLY,x + TYPE_PLATFORM_SELECT - numWidth2 / 2 + 1,y + 14,1,false,SHOP_SELECT_MENU_SIZE);
-				apdat_.resCom_.DrawSebAnchor(g,x + TYPE_PLATFORM_SELECT + numWidth2 / 2 + 1,y + 14,TYPE_MESSAGE_BOX,4);
+				apdat_.DrawNumImage(g,item.num_,52,x + 55 - numWidth2 / 2 + 1,y + 14,1,false,100);
+				apdat_.resCom_.DrawSebAnchor(g,x + 55 + numWidth2 / 2 + 1,y + 14,53,4);
 			}
 			else if(item.category_ == 2)
 			{
@@ -595,8 +595,8 @@ namespace form
 				{
 					g.DrawStringBold(
 						strs[i],
-						x + TYPE_PLATFORM_SELECT,y + (CoinShopBoxHeight - strHeight) / 2 + i * fontHeight - 2,
-						Lib.GetColorOfRGB(TYPE_RECRUIT_SELECT,TYPE_RECRUIT_SELECT,TYPE_RECRUIT_SELECT),34
+						x + 55,y + (CoinShopBoxHeight - strHeight) / 2 + i * fontHeight - 2,
+						Lib.GetColorOfRGB(45,45,45),34
 					);
 				}
 
@@ -610,10 +610,10 @@ namespace form
 			{
 				int costNum = apdat_.GetCoinPrice(item.num_);
 				int numSeb = GetPriceSeb(costNum,1);
-				int numWidth = 15 + apdat_.GetNumImageWidth(costNum,numSeb,SHOP_SELECT_MENU_SIZE);
+				int numWidth = 15 + apdat_.GetNumImageWidth(costNum,numSeb,100);
 
-				apdat_.resCom_.DrawSeb(g,x + (CoinShopBoxWidth - numWidth) / 2,y + TYPE_ITEM_BOX,34);
-				apdat_.DrawNumImage(g,Comma(costNum),numSeb,x + (CoinShopBoxWidth + numWidth) / 2 + 1,y + TYPE_HIGHSCORE,4,false,SHOP_SELECT_MENU_SIZE);
+				apdat_.resCom_.DrawSeb(g,x + (CoinShopBoxWidth - numWidth) / 2,y + 47,34);
+				apdat_.DrawNumImage(g,Comma(costNum),numSeb,x + (CoinShopBoxWidth + numWidth) / 2 + 1,y + 49,4,false,100);
 			}
 			else if(item.currency_ == 2)
 			{
@@ -624,14 +624,14 @@ namespace form
 				// Shows placeholder text until the store returns a price string.
 				str = str.Length > 0 ? str : "￥---";
 				g.SetColor(AppData.ColorWhite);
-				g.DrawString(str,x + TYPE_PLATFORM_SELECT,y + TYPE_MESSAGE_BOX,34);
+				g.DrawString(str,x + 55,y + 53,34);
 			}
 			else if(item.currency_ == 3)
 			{
 				if(!apdat_.IsAdEnabled())
 				{
 					g.SetColor(255,255,255);
-					g.DrawString("免费",x + TYPE_PLATFORM_SELECT,y + TYPE_MESSAGE_BOX,34);
+					g.DrawString("免费",x + 55,y + 53,34);
 				}
 			}
 			else if(item.currency_ == 4)
@@ -639,7 +639,7 @@ namespace form
 				if(!apdat_.HasReviewedCoinGotten())
 				{
 					g.SetColor(255,255,255);
-					g.DrawString("免费",x + TYPE_PLATFORM_SELECT,y + TYPE_MESSAGE_BOX,34);
+					g.DrawString("免费",x + 55,y + 53,34);
 				}
 			}
 
@@ -648,7 +648,7 @@ namespace form
 			{
 				if(apdat_.IsAdEnabled())
 				{
-					Lib.FillAlpha(g,Lib.BLACK,x + 1,y + 1,108,TYPE_BACKGROUND_LOAD);
+					Lib.FillAlpha(g,Lib.BLACK,x + 1,y + 1,108,63);
 
 					// Time left on the ad cooldown is split into zero-padded h/m/s. For example,
 					// 3,723,000 ms gives 01, 02, 03.
@@ -662,7 +662,7 @@ namespace form
 
 					g.PushFont(10);
 					g.SetColor(255,255,255);
-					g.DrawString(LT("剩余 <0>时间<1>分<2>秒",timeHourStr + "\t" + timeMinuteStr + "\t" + timeSecondStr),x + TYPE_PLATFORM_SELECT,y + TYPE_SHOP_SELECT,34);
+					g.DrawString(LT("剩余 <0>时间<1>分<2>秒",timeHourStr + "\t" + timeMinuteStr + "\t" + timeSecondStr),x + 55,y + 54,34);
 					g.PopFont();
 				}
 			}
@@ -670,11 +670,11 @@ namespace form
 			{
 				if(apdat_.IsReviewed())
 				{
-					Lib.FillAlpha(g,Lib.BLACK,x + 1,y + 1,108,TYPE_BACKGROUND_LOAD);
+					Lib.FillAlpha(g,Lib.BLACK,x + 1,y + 1,108,63);
 
 					g.PushFont(10);
 					g.SetColor(255,255,255);
-					g.DrawString("非常感谢",x + TYPE_PLATFORM_SELECT,y + TYPE_SHOP_SELECT,34);
+					g.DrawString("非常感谢",x + 55,y + 54,34);
 					g.PopFont();
 				}
 			}
@@ -693,8 +693,8 @@ namespace form
 
 		private void DrawCoinOnStand(Graphics g,int x,int y)
 		{
-			apdat_.resCom_.DrawSebAnchor(g,x,y + 25,TYPE_TRADER_SELECT,66);
-			apdat_.resCom_.DrawSeb(g,x,y,TYPE_ITEM_BUY);
+			apdat_.resCom_.DrawSebAnchor(g,x,y + 25,51,66);
+			apdat_.resCom_.DrawSeb(g,x,y,46);
 		}
 
 		/// <summary>
@@ -773,7 +773,7 @@ namespace form
 					ary1_.Add(new string[]{
 						"×",
 						"难过街",ChipModel.PARAM_NAMES[l],
-						"-" + DLGID_RENEW + "%",
+						"-" + 90 + "%",
 					});
 				}
 			}
@@ -952,12 +952,12 @@ namespace form
 			// value right-aligned.
 			string[] s = ary1_.ElementAt(index) as string[];
 
-			g.SetColor(TYPE_MAP_LOAD,TYPE_MAP_LOAD,TYPE_MAP_LOAD);
+			g.SetColor(50,50,50);
 			g.DrawString(s[0],x,y);
 			g.DrawString(s[1],x + 16,y);
 			g.SetColor(24,80,243);
 			g.DrawString(s[2],x + 48 * 3 - 32,y);
-			g.SetColor(TYPE_MAP_LOAD,TYPE_MAP_LOAD,TYPE_MAP_LOAD);
+			g.SetColor(50,50,50);
 			g.DrawString(s[3],x + 188,y,4);
 		}
 	}
