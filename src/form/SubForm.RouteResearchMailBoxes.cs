@@ -16,14 +16,14 @@ namespace form
             Lib.FillBox(g, x, y, 218, 40,
                     AppData.ColorWhite, Color(229, 235, 237));
             int a = x + 1, b = y + 1;
-            Lib.FillBox(g, a, b, TYPE_SEASON_EVENT_SELECT, TYPE_TARGET_CUSTOMER_SELECT,
-                Color(DLGID_INVEST_UNLOCK, 120, 147), Color(112, 149, 255));
+            Lib.FillBox(g, a, b, 58, 38,
+                Color(92, 120, 147), Color(112, 149, 255));
             g.SetColor(AppData.ColorWhite);
-            g.DrawLine(a + 1, b + 2, a + 1 + TYPE_PLATFORM_SELECT, b + 2, 1);
-            g.DrawLine(a + 1, b + 1, a + 1, b + 1 + TYPE_TOWN_DEVELOP, 1);
+            g.DrawLine(a + 1, b + 2, a + 1 + 55, b + 2, 1);
+            g.DrawLine(a + 1, b + 1, a + 1, b + 1 + 36, 1);
             g.SetColor(141, 175, 229);
-            g.DrawLine(a + 1 + TYPE_PLATFORM_SELECT, b + 1,
-                a + 1 + TYPE_PLATFORM_SELECT, b + 1 + TYPE_TOWN_DEVELOP, 1);
+            g.DrawLine(a + 1 + 55, b + 1,
+                a + 1 + 55, b + 1 + 36, 1);
 
             apdat_.resCom_.DrawSeb(g, a + 13, b + 23, 104, 0);
 
@@ -33,10 +33,10 @@ namespace form
                 apdat_.resCom_.DrawSeb(g, a - 1, b - 1, 67);
             }
             if (route.new_) {
-                apdat_.resCom_.DrawSeb(g, a + 2, b + 2, CoinShopBoxHeight);
+                apdat_.resCom_.DrawSeb(g, a + 2, b + 2, 65);
             }
 
-            a = x + TYPE_SEASON_EVENT; b = y + 1;
+            a = x + 59; b = y + 1;
 
             g.PushFont(10);
 
@@ -75,7 +75,7 @@ namespace form
 
             Lib.FillBox(g, a + 3, b + 18, 154, 19, Color(195, 231, 247));
             g.SetColor(AppData.ColorBlue);
-            g.DrawString("运费", a + TYPE_HIGHSCORE, b + 23);
+            g.DrawString("运费", a + 49, b + 23);
             g.SetColor(AppData.ColorBlack);
             g.DrawString(LT("<0>元～", Comma(route.GetFareMin())), a + 117, b + 23, 4);
             g.DrawString(LT("<0>元", Comma(route.GetFareMax())), a + 155, b + 23, 4);
@@ -88,7 +88,7 @@ namespace form
                     128, groundUnderAffinity);
                 g.SetColor(AppData.ColorWhite);
                 g.DrawStringBold(LT("<0>月目", route.GetPeriodMonth() + 1),
-                    x + TYPE_RESEARCH_MENU, y + 23, AppData.ColorBlack, 2);
+                    x + 29, y + 23, AppData.ColorBlack, 2);
                 g.DrawStringBold(LT("<0>号线运行中", platformNo + 1),
                     x + 109, y + 20, AppData.ColorBlack, 34);
             }
@@ -114,15 +114,15 @@ namespace form
         private void DrawUnfindedRouteBox(Graphics g, int x, int y, 
                 RouteData route) {
             Lib.FillBox(g, x, y, 218, 40,
-                    AppData.ColorWhite, Color(57, TYPE_TRAIN_SET_APPLY, 83));
+                    AppData.ColorWhite, Color(57, 52, 83));
             g.PushFont(10);
             g.SetColor(AppData.ColorWhite);
-            g.DrawString("？？？？", x + 15, y + 20, TYPE_MAIL);
+            g.DrawString("？？？？", x + 15, y + 20, 32);
 
             int mapId = apdat_.map_.GetMapData().id_;
 
             g.DrawString(LT("路线点数 <0>发现",
-                route.foundRoutePoints_[mapId]), x + 122, y + 20, TYPE_MAIL);
+                route.foundRoutePoints_[mapId]), x + 122, y + 20, 32);
 
             g.PopFont();
         }
@@ -132,17 +132,17 @@ namespace form
         private void DrawGenerationBox(Graphics g, int x, int y, int generation) {
             apdat_.resCom_.DrawSeb(g, x, y, 81);
             apdat_.resCom_.DrawSebAnchor(g, x + 23, y + 1, 82, generation, 2);
-            apdat_.resCom_.DrawSeb(g, x + 1, y + 24, TYPE_SEASON_EVENT, 0);
+            apdat_.resCom_.DrawSeb(g, x + 1, y + 24, 59, 0);
             apdat_.resCom_.DrawSeb(g, x + 8, y + 16, 74, generation * 2);
-            apdat_.resCom_.DrawSeb(g, x + TYPE_TARGET_CUSTOMER_SELECT, y + 24, TYPE_SEASON_EVENT, 1);
-            apdat_.resCom_.DrawSeb(g, x + TYPE_TRAIN_PLACE, y + 16, 74, generation * 2 + 1);
+            apdat_.resCom_.DrawSeb(g, x + 38, y + 24, 59, 1);
+            apdat_.resCom_.DrawSeb(g, x + 26, y + 16, 74, generation * 2 + 1);
         }
         
         //研究物名と数を表示する枠
 
         private void DrawResearchTypeNumBox(Graphics g, int x, int y, int type) {            
-            Lib.FillGradationRect2(g, x, y, 73, TYPE_RESEARCH, AppData.ColorWhite,
-                Color(161, 198, 243), Color(TYPE_BACKGROUND_LOAD, 139, 231));
+            Lib.FillGradationRect2(g, x, y, 73, 28, AppData.ColorWhite,
+                Color(161, 198, 243), Color(63, 139, 231));
             g.SetColor(AppData.ColorWhite);
             g.DrawString(AppData.ResearchStrs[type], x + 24, y + 14);
 
@@ -166,60 +166,60 @@ namespace form
 
             g.PushFont(10);
             if (index == openSlotsNum) {
-                Lib.FillBox(g, x, y, 222, TYPE_MAP_LOAD,
-                    Color(112, 112, ItemShopBoxWidth), AppData.ColorGray);
-                Lib.FillBox(g, x1, y1, TYPE_ITEM_BUY, TYPE_ITEM_BUY,
-                    Color(BUILD_BUTTON_WIDTH, BUILD_BUTTON_WIDTH, DLGID_HIGHSPEED_MODE_RENTAL));
-                apdat_.resCom_.DrawSebAnchor(g, x1 + 23, y1 + 23, TYPE_PAY_COST, 34);
+                Lib.FillBox(g, x, y, 222, 50,
+                    Color(112, 112, 108), AppData.ColorGray);
+                Lib.FillBox(g, x1, y1, 46, 46,
+                    Color(104, 104, 88));
+                apdat_.resCom_.DrawSebAnchor(g, x1 + 23, y1 + 23, 62, 34);
 
-                apdat_.resCom_.DrawSeb(g, x + CoinShopBoxHeight, y + 17, TYPE_PLATFORM_SELECT);
+                apdat_.resCom_.DrawSeb(g, x + 65, y + 17, 55);
                 apdat_.DrawNumImage(g, instance.GetOpenSlotCoinCost(),
-                    TYPE_TRAIN_PLACE, x + 83, y + 20, 1, false, SHOP_SELECT_MENU_SIZE);
+                    26, x + 83, y + 20, 1, false, 100);
                 g.SetColor(AppData.ColorWhite);
-                g.DrawString("研究员追加", x + CoinShopBoxWidth, y + 25, TYPE_MAIL);
+                g.DrawString("研究员追加", x + 110, y + 25, 32);
             } else if (index > openSlotsNum) {
                 //開いたスロット(SlotsNum)より後のスロットは灰色表示
-                Lib.FillBox(g, x, y, 222, TYPE_MAP_LOAD,
-                    Color(112, 112, ItemShopBoxWidth), AppData.ColorGray);
-                Lib.FillBox(g, x1, y1, TYPE_ITEM_BUY, TYPE_ITEM_BUY,
-                    Color(BUILD_BUTTON_WIDTH, BUILD_BUTTON_WIDTH, DLGID_HIGHSPEED_MODE_RENTAL));
-                Lib.FillAlpha(g, Lib.BLACK, x, y, 222, TYPE_MAP_LOAD);
-                apdat_.resCom_.DrawSebAnchor(g, x1 + 23, y1 + 23, TYPE_PAY_COST, 34);
+                Lib.FillBox(g, x, y, 222, 50,
+                    Color(112, 112, 108), AppData.ColorGray);
+                Lib.FillBox(g, x1, y1, 46, 46,
+                    Color(104, 104, 88));
+                Lib.FillAlpha(g, Lib.BLACK, x, y, 222, 50);
+                apdat_.resCom_.DrawSebAnchor(g, x1 + 23, y1 + 23, 62, 34);
             } else if (researcher == null) {
-                Lib.FillBox(g, x, y, 222, TYPE_MAP_LOAD,
-                    Color(112, 112, ItemShopBoxWidth), AppData.ColorGray);
-                Lib.FillBox(g, x1, y1, TYPE_ITEM_BUY, TYPE_ITEM_BUY,
-                    Color(BUILD_BUTTON_WIDTH, BUILD_BUTTON_WIDTH, DLGID_HIGHSPEED_MODE_RENTAL));
+                Lib.FillBox(g, x, y, 222, 50,
+                    Color(112, 112, 108), AppData.ColorGray);
+                Lib.FillBox(g, x1, y1, 46, 46,
+                    Color(104, 104, 88));
                 g.SetColor(AppData.ColorWhite);
                 g.DrawString("研究员募集", x + 111, y + 25, 34);
             } else {
                 Character character = researcher.GetCharacter();
                 if (character.newEmploy_) {
-                    Lib.FillBox(g, x, y, 222, TYPE_MAP_LOAD,
-                        Color(EventBgHeight, 154, 255), AppData.ColorWhite,
-                        Color(TYPE_ITEM_EQUIP, DLGID_TRAIN_SET_CONFIRM, 199));
+                    Lib.FillBox(g, x, y, 222, 50,
+                        Color(130, 154, 255), AppData.ColorWhite,
+                        Color(48, 97, 199));
                     DrawStringBold(g,
                         LT("<0>采用", researcher.GetCharacter().name_),
-                        x, y, 222, TYPE_MAP_LOAD, AppData.ColorBlack,
+                        x, y, 222, 50, AppData.ColorBlack,
                         34, AppData.ColorWhite);
                 } else {
-                    Lib.FillBox(g, x, y, 222, TYPE_MAP_LOAD,
+                    Lib.FillBox(g, x, y, 222, 50,
                         Color(224, 224, 212), AppData.ColorWhite);
-                    Lib.FillBox(g, x1, y1, TYPE_ITEM_BUY, TYPE_ITEM_BUY, Color(204, 204, 176));
+                    Lib.FillBox(g, x1, y1, 46, 46, Color(204, 204, 176));
                     apdat_.DrawHuman(g, x1 + 22, y1 + 44, 1, 
-                        loopCounter_, character, SHOP_SELECT_MENU_SIZE, -1);
+                        loopCounter_, character, 100, -1);
                     if (researcher.IsRunning()) {
                         apdat_.resCom_.DrawSeb(g, x1 + 2, y1 + 2, 83);
-                        apdat_.resCom_.DrawSeb(g, x1, y1 + TYPE_TOWN_DEVELOP, 84);
+                        apdat_.resCom_.DrawSeb(g, x1, y1 + 36, 84);
                         int remainingTime = 
                             researcher.GetRemainingTime();
                         int remainingDays = AppData.ClampMin(
-                            remainingTime / TYPE_LOBI / TYPE_LOBI, 1);
+                            remainingTime / 60 / 60, 1);
 
                         apdat_.DrawNumImage(g, remainingDays, 77,
-                            x1 + 44 - 4, y1 + TYPE_TOWN_DEVELOP_CONFIRM, 4, false, SHOP_SELECT_MENU_SIZE);
-                        apdat_.resCom_.DrawSebAnchor(g, x1 + 44, y1 + TYPE_TOWN_DEVELOP_CONFIRM,
-                            77, TYPE_ROUTE_SELECT, 4);
+                            x1 + 44 - 4, y1 + 37, 4, false, 100);
+                        apdat_.resCom_.DrawSebAnchor(g, x1 + 44, y1 + 37,
+                            77, 27, 4);
                     }
                     int width;
                     String msg;
@@ -232,7 +232,7 @@ namespace form
                         msg = "怎么办？";
                     }
                     apdat_.DrawFukidashi(g, msg, AppData.ColorBlack,
-                        x + TYPE_ROUTE_SELECT, y + 2, width, 25, 11, 34, true, 0);
+                        x + 27, y + 2, width, 25, 11, 34, true, 0);
                     if (researcher.IsDelay() && loopCounter_ / 20 % 2 == 0) {
                         g.SetColor(AppData.ColorRed);
                         g.DrawStringBold("延迟中…", x + 211, y + 8,
@@ -240,7 +240,7 @@ namespace form
                     }
                     //未開始の場合「指示」表示
                     if (!researcher.IsRunning()) {
-                        Lib.FillBox(g, x + 159, y + 4, TYPE_TOWN_DEVELOP_COMPLETE, 16, 
+                        Lib.FillBox(g, x + 159, y + 4, 61, 16, 
                             Color(236, 240, 227), Color(212, 218, 201));
                         g.SetColor(AppData.ColorBlack);
                         g.DrawString("指示", x + 159 + 30, y + 4 + 8, 34);
@@ -248,7 +248,7 @@ namespace form
                     g.SetColor(AppData.ColorLightGray);
                     if (loopCounter_ / 40 % 2 == 0) {
                         g.DrawString(LT("得意:<0>",
-                            character.GetSkill().name_), x + TYPE_TRADER_SELECT, y + 34);
+                            character.GetSkill().name_), x + 51, y + 34);
                         bool levelMax = researcher.IsLevelMax();
                         String level = levelMax ? "MAX" :
                             "" + researcher.GetLevel();
@@ -258,7 +258,7 @@ namespace form
                             AppData.ColorLightGray);
                         g.DrawString(level, x + 216, y + 34, 4);
                     } else {
-                        g.DrawString(character.name_, x + TYPE_TRADER_SELECT, y + 34);
+                        g.DrawString(character.name_, x + 51, y + 34);
                         g.DrawString("工资", x + 172, y + 34);
                         g.DrawString(LT("<0>万", researcher.GetSalary()),
                             x + 216, y + 34, 4);
@@ -272,12 +272,12 @@ namespace form
             int totalSalary = ResearchManager.GetInstance().TotalSalary();
 
             Lib.FillBox(g, x, y, 224, 18,
-                    Color(TYPE_BACKGROUND_LOAD, ItemShopBoxWidth, 125), AppData.ColorWhite,
+                    Color(63, 108, 125), AppData.ColorWhite,
                     Color(112, 151, 163));
             g.PushFont(10);
             g.SetColor(AppData.ColorWhite);
-            g.DrawString("合计工资", x + 112 - 8, y + 9, TYPE_TOWN_DEVELOP);
-            g.DrawString(LT("<0>", totalSalary), x + 112 + 8, y + 9, TYPE_MAIL);
+            g.DrawString("合计工资", x + 112 - 8, y + 9, 36);
+            g.DrawString(LT("<0>", totalSalary), x + 112 + 8, y + 9, 32);
             g.PopFont();
         }
 
@@ -320,19 +320,19 @@ namespace form
             research.deleteNew_ = true;
             ChipModel model = apdat_.chipModels_[research.dataId_];
 	     
-            Lib.FillBox(g, x, y, 216, TYPE_TOWN_DEVELOP, 
+            Lib.FillBox(g, x, y, 216, 36, 
                 Color(193, 193, 193), AppData.ColorWhite); 
             
             int x1 = x + 2, y1 = y + 2;
-            int size = SHOP_SELECT_MENU_SIZE;
+            int size = 100;
 
-            Lib.FillBox(g, x1, y1, TYPE_MAP_LOAD, TYPE_MAIL, Color(184, 204, 185));
+            Lib.FillBox(g, x1, y1, 50, 32, Color(184, 204, 185));
             g.ClipRect(x1, y1, 50, 32, true);
             if (model.sizeWidth_ > 1 || model.sizeHeight_ > 1) {
-                size = TYPE_MAP_LOAD;
+                size = 50;
             }
-            DrawScaledChipModel(g, model, x1 + 25 - 30 * size / SHOP_SELECT_MENU_SIZE,
-                y1 + TYPE_MAIL - TYPE_RESEARCH_MENU * size / SHOP_SELECT_MENU_SIZE, size);
+            DrawScaledChipModel(g, model, x1 + 25 - 30 * size / 100,
+                y1 + 32 - 29 * size / 100, size);
             g.PopClip();
 
             if (model.state_ == 1) {
@@ -343,7 +343,7 @@ namespace form
             }
 
             if (research.new_) {
-                apdat_.resCom_.DrawSeb(g, x1 + 1, y1 + 21, CoinShopBoxHeight);
+                apdat_.resCom_.DrawSeb(g, x1 + 1, y1 + 21, 65);
             }
 
             g.SetColor(AppData.ColorBlack);
@@ -352,20 +352,20 @@ namespace form
             g.PushFont(10);
             g.SetColor(AppData.ColorLightGray);
             g.DrawString(LT("所要:<0>",
-                LT("<0>时间", research.periodHour_)), x + TYPE_RANKING_BONUS, y + 21);
+                LT("<0>时间", research.periodHour_)), x + 56, y + 21);
             g.PopFont();
             int color = apdat_.CheckPoint(research.cost_) ?
                 TYPE_TRAIN_PLACE : 112;
             int charWidth = apdat_.DrawNumImage(g,  Comma(research.cost_),
-                color, x + 209, y + 22, 4, false, SHOP_SELECT_MENU_SIZE);
+                color, x + 209, y + 22, 4, false, 100);
             DrawCurrencyIcon(g, research.currency_, x + 209 - charWidth - 2, y + 20, 4);
         }
 
         private void DrawInvestTermBox(Graphics g, int index, int x, int y,
                 ResearchData research) {
-            Lib.FillBox(g, x, y, 216, TYPE_TOWN_DEVELOP, Color(164, 164, 164),
+            Lib.FillBox(g, x, y, 216, 36, Color(164, 164, 164),
                     Color(210, 215, 217));
-            apdat_.resCom_.DrawSeb(g, x + 10, y + 8, TYPE_PAY_COST);
+            apdat_.resCom_.DrawSeb(g, x + 10, y + 8, 62);
 
             g.PushFont(10);
             DrawString(g, LT("#<0>", research.number_), x + 17, y + 25, 2,
@@ -374,7 +374,7 @@ namespace form
             
             string[][] terms = textTables_[index];
             for (int i = 0; i < terms.Length; i++) {
-                int x1 = x + TYPE_TRAIN_DEVELOP_CONFIRM;
+                int x1 = x + 35;
                 int y1 = y + 4 + i * 16;
 
                 DrawString(g, terms[i][0], x1, y1, 1, AppData.ColorBlack);
@@ -427,10 +427,10 @@ namespace form
                 int mailType, int num) {
             g.SetColor(AppData.ColorLightGray);
             g.DrawRect2(x + 1, y + 1, 62, 22);
-            Lib.FillBox(g, x, y, TYPE_PAY_COST, 22,
+            Lib.FillBox(g, x, y, 62, 22,
                 AppData.ColorLightGray, Color(232, 232, 232));
             g.SetColor(AppData.ColorBlack);
-            g.DrawString(MailData.MailStrs[mailType], x + TYPE_MAIL_BOX, y + 11, 34);
+            g.DrawString(MailData.MailStrs[mailType], x + 31, y + 11, 34);
             if (num > 0) {
                 apdat_.DrawNumberCircle(g, x - 7, y - 1, num);
             }
@@ -463,26 +463,26 @@ namespace form
                 x + 8, y + 6);
 
             if (data.type_ == 0) {
-                g.ClipRect(x + TYPE_TOWN_DEVELOP_COMPLETE, y + 1, 30, 20, true);
+                g.ClipRect(x + 61, y + 1, 30, 20, true);
                 Character character = mail.charaData_;
                 if (character.id_ == 0) {
-                    apdat_.DrawChara(g, x + 77, y + TYPE_ROUTE_SELECT, TYPE_TARGET_CUSTOMER_SELECT, 
-                        loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+                    apdat_.DrawChara(g, x + 77, y + 27, 38, 
+                        loopCounter_, 28, 100);
                 } else if (character.imgId_ != -1) {
-                    apdat_.DrawEventChara(g, x + 77, y + TYPE_ROUTE_SELECT,
+                    apdat_.DrawEventChara(g, x + 77, y + 27,
                         character, false);
                 } else {
-                    apdat_.DrawHuman(g, x + 77, y + TYPE_ROUTE_SELECT, 1, 
-                        loopCounter_, character, SHOP_SELECT_MENU_SIZE, -1);
+                    apdat_.DrawHuman(g, x + 77, y + 27, 1, 
+                        loopCounter_, character, 100, -1);
                 }
                 g.PopClip();
             } else if (data.type_ == 1) {
                 g.ClipRect(x + 66, y + 1, 20, 20, true);
-                apdat_.DrawHuman(g, x + 77, y + TYPE_ROUTE_SELECT, 1, 
-                    loopCounter_, mail.charaData_, SHOP_SELECT_MENU_SIZE, -1);
+                apdat_.DrawHuman(g, x + 77, y + 27, 1, 
+                    loopCounter_, mail.charaData_, 100, -1);
                 g.PopClip();
             } else if (data.type_ == 2) {
-                apdat_.resCom_.DrawSeb(g, x + CoinShopBoxHeight, y + 1, DLGID_RENEW_PAY);
+                apdat_.resCom_.DrawSeb(g, x + 65, y + 1, 85);
             }
 
             string title;
@@ -495,8 +495,8 @@ namespace form
                 g.SetColor(AppData.ColorBlack);
             }
             g.PushFont(10);
-            g.ClipRect(x + DLGID_INVEST_UNLOCK, y + 1, 123, 20, true);
-            g.DrawString(title, x + DLGID_INVEST_UNLOCK, y + 11, TYPE_MAIL);
+            g.ClipRect(x + 92, y + 1, 123, 20, true);
+            g.DrawString(title, x + 92, y + 11, 32);
             g.PopClip();
             g.PopFont();
             
@@ -523,10 +523,10 @@ namespace form
                 }
                 mail.itemReceived_ = true;
                 if (researchData.type_ == 1) {
-                    apdat_.ExecuteScript(new int[] { TYPE_RESEARCH_MENU, researchData.dataId_, eventCharaId },
+                    apdat_.ExecuteScript(new int[] { 29, researchData.dataId_, eventCharaId },
                         String.Empty, -1);
                 } else if (researchData.type_ == 0) {
-                    apdat_.ExecuteScript(new int[] { TYPE_RESEARCH, researchData.dataId_, eventCharaId },
+                    apdat_.ExecuteScript(new int[] { 28, researchData.dataId_, eventCharaId },
                         String.Empty, -1);
                 } else if (researchData.type_ == 2) {
                     int coinNum = researchData.bonusValues_[0];
@@ -540,7 +540,7 @@ namespace form
                     int extraCoins = apdat_.save_.ints[18];
                     int mapId = researchData.bonusValues_[2];
                     if (mapId != -1) {
-                        apdat_.ExecuteScript(new int[] { TYPE_ROUTE_SELECT, mapId },
+                        apdat_.ExecuteScript(new int[] { 27, mapId },
                             String.Empty, -1);
                     }
                     apdat_.AddPopulation(population, false);
@@ -563,13 +563,13 @@ namespace form
         private void DrawResearcherLevelUpItemIcon(Graphics g, 
                 int x, int y, int itemId, bool addable) {
             if (itemId == -1) {
-                Lib.FillBox(g, x, y, TYPE_MAIL, TYPE_MAIL, Color(TYPE_LOBI, 0x85, 0x4e),
+                Lib.FillBox(g, x, y, 32, 32, Color(60, 0x85, 0x4e),
                     Color(0xa7, 0xe5, 0xb5));
                 if (addable) {
                     g.SetColor(AppData.ColorWhite);
                     g.DrawString("追加", x + 16, y + 16, 34);
                 }
-                Lib.FillAlpha(g, Lib.BLACK, x, y, TYPE_MAIL, TYPE_MAIL);
+                Lib.FillAlpha(g, Lib.BLACK, x, y, 32, 32);
             } else {
                 ItemData itemData = apdat_.itemData_[itemId];
                 DrawItemIcon(g, itemData, x, y, false, false, false, false);
