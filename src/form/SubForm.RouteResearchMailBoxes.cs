@@ -355,7 +355,7 @@ namespace form
                 LT("<0>时间", research.periodHour_)), x + 56, y + 21);
             g.PopFont();
             int color = apdat_.CheckPoint(research.cost_) ?
-                TYPE_TRAIN_PLACE : 112;
+                NUM_COLOR_ENOUGH : NUM_COLOR_SHORT;
             int charWidth = apdat_.DrawNumImage(g,  Comma(research.cost_),
                 color, x + 209, y + 22, 4, false, 100);
             DrawCurrencyIcon(g, research.currency_, x + 209 - charWidth - 2, y + 20, 4);
