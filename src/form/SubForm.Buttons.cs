@@ -23,20 +23,20 @@ namespace form
 
 		private void DrawMainMenuUnderBox(Graphics g, int x, int y)
 		{
-			apdat_.resCom_.DrawSeb(g, x, y, DLGID_LAYOFF);
+			apdat_.resCom_.DrawSeb(g, x, y, 92);
 
 			int sebId = MAIN_MENU [select_];
 
 			if (sebId == 0) {
 				// 目標
 				g.PushFont(10);
-				Lib.DrawTextBox (g, "下一目标", main.AppData.ColorWhite, x + 82, y + 5, 76, 14, new int[]{ Color (0xff, 0xaf, 0xbe, 0xff), Color (0xed, 0x45, DLGID_PURCHASE_HIGHSPEED_MODE, 0xff) });
+				Lib.DrawTextBox (g, "下一目标", main.AppData.ColorWhite, x + 82, y + 5, 76, 14, new int[]{ Color (0xff, 0xaf, 0xbe, 0xff), Color (0xed, 0x45, 96, 0xff) });
 
 				int population = apdat_.save_.ints [(int)SaveData.INT.Population];
 				int target = apdat_.GetNextPopulation ();
 
 				int y1 = y + 23;
-				int y2 = y + TYPE_TARGET_CUSTOMER_SELECT;
+				int y2 = y + 38;
 				if (population >= target) {
 					g.SetColor (0x4f, 0x4f, 0x4f);
 					g.DrawString ("已达成", x + 120, y1, 2);
@@ -74,8 +74,8 @@ namespace form
 				g.PopFont ();
 
 				for (int i = 0; i < 6; i++) {
-					int x1 = x + TYPE_RESEARCH_MENU + 9 + i * TYPE_MAIL;
-					int y1 = y + TYPE_ITEM_BUY;
+					int x1 = x + 29 + 9 + i * 32;
+					int y1 = y + 46;
 					int id = apdat_.GetTargetCustomerId (i);
 					if (id == -1) {
 						// 未設定
@@ -84,24 +84,24 @@ namespace form
 					}
 
 					data.Character character = apdat_.characters_[id];
-					apdat_.DrawHuman (g, x1, y1, 1, loopCounter_, character, SHOP_SELECT_MENU_SIZE, -1);
+					apdat_.DrawHuman (g, x1, y1, 1, loopCounter_, character, 100, -1);
 
 					// レベル
 					int width = 11 + Lib.MeasureNumImageWidth (character.level_, 77);
 					apdat_.resCom_.DrawSeb (g, x1 - width / 2, y1 - 6, 117);
-					apdat_.DrawNumImage (g, character.level_, 77, x1 + width / 2, y1 - 6, 4, false, SHOP_SELECT_MENU_SIZE);
+					apdat_.DrawNumImage (g, character.level_, 77, x1 + width / 2, y1 - 6, 4, false, 100);
 
 					// 経験値バー
-					Lib.DrawGauge(g, x1 - 11, y1 + 3, 22, 4, character.GetExpRate(), Color(TYPE_ROUTE_SELECT, 0xd1, TYPE_MAP_LEVEL_UP, 0xff), Color(TYPE_ROUTE_SELECT, 0xd1, TYPE_MAP_LEVEL_UP, 0xff));
+					Lib.DrawGauge(g, x1 - 11, y1 + 3, 22, 4, character.GetExpRate(), Color(27, 0xd1, 42, 0xff), Color(27, 0xd1, 42, 0xff));
 
 					// レジデンツアイコン
 					if (character.isResidents_) {
-						apdat_.resCom_.DrawSeb (g, x1 - 14, y1 - TYPE_RESEARCH, 114);
+						apdat_.resCom_.DrawSeb (g, x1 - 14, y1 - 28, 114);
 					}
 
 					// 季節アイコン
 					if (apdat_.IsSeason(character.season_) && loopCounter_ / 20 % 2 == 0) {
-						apdat_.resCom_.DrawSeb (g, x1 + 1, y1 - TYPE_MAIL_BOX, 119, character.season_);
+						apdat_.resCom_.DrawSeb (g, x1 + 1, y1 - 31, 119, character.season_);
 					}
 				}
 			} else if (sebId == 2) {
@@ -112,13 +112,13 @@ namespace form
 					g.PushFont (10);
 					g.SetColor (main.AppData.ColorBlack);
 					g.DrawStringBold (LT ("<0>/<1>", apdat_.GetRealMonth() + "\t" + apdat_.GetRealDay()), x + 34, y + 7, main.AppData.ColorWhite, 4);
-					g.DrawStringBold ("今日的任务", x + TYPE_CAMERA_MOVE, y + 7, main.AppData.ColorWhite);
+					g.DrawStringBold ("今日的任务", x + 39, y + 7, main.AppData.ColorWhite);
 
 					MissionManager missionManager = MissionManager.GetInstance ();
 					MissionData mission = missionManager.GetTodayMission ();
 					if (missionManager.IsCompleted ()) {
 						g.SetColor (0x4f, 0x4f, 0x4f);
-						g.DrawString ("明天也要挑战。", x + 120, y + TYPE_RESEARCH, 2);
+						g.DrawString ("明天也要挑战。", x + 120, y + 28, 2);
 						g.PopFont ();
 						return;
 					}
@@ -131,18 +131,18 @@ namespace form
 					if (missionManager.IsChallenging ()) {
 						missionManager.DrawProgressGauge (g, x + 24, y + 22);
 						g.SetColor (main.AppData.ColorBlack);
-						g.DrawString (missionManager.MakeTodayMissionTermText (), x + 120, y + TYPE_TARGET_CUSTOMER_SELECT, 2);
+						g.DrawString (missionManager.MakeTodayMissionTermText (), x + 120, y + 38, 2);
 						g.PopFont ();
 					} else {
 						// まだ挑戦してない
 						g.PopFont ();
 						int x1 = x + 77;
-						int y1 = y + TYPE_RESEARCH;
+						int y1 = y + 28;
 						int sebId1 = 129;
 						apdat_.resCom_.DrawSeb (g, x1, y1, sebId1);
 						g.SetColor (main.AppData.ColorWhite);
 						String text = missionManager.IsSuspended () ? "继续" : "挑战";
-						g.DrawString (text, x1 + TYPE_YEARLY_REPORT, y1 + 11, 34);
+						g.DrawString (text, x1 + 43, y1 + 11, 34);
 						apdat_.DrawNumberCircle (g, x1 +  86 - 5, y1, missionManager.GetTodayRemainingMissionNum());
 
 						GameView.AddButton (g, x1, y1, 86, 23, sebId1, GameView.V_BUTTON | 25, TouchOption.FORM);
@@ -157,8 +157,8 @@ namespace form
 					// 解放されていない場合
 					int x1 = x + 1;
 					int y1 = y + 1;
-					Lib.DrawTextBox (g, "？？？？", main.AppData.ColorWhite, x1, y1, 234, TYPE_MESSAGE_BOX, new int[]{ Color (139, 138, 146, 255) });
-					GameView.AddTouch (g, 5, x1, y1, 234, TYPE_MESSAGE_BOX, GameView.V_BUTTON | 25);
+					Lib.DrawTextBox (g, "？？？？", main.AppData.ColorWhite, x1, y1, 234, 53, new int[]{ Color (139, 138, 146, 255) });
+					GameView.AddTouch (g, 5, x1, y1, 234, 53, GameView.V_BUTTON | 25);
 				}
 			} else {
 				// ステージ情報
@@ -208,7 +208,7 @@ namespace form
 		private void DrawRankingBonusBox(Graphics g, int x, int y, int type, int value)
 		{
 			// 背景
-			Lib.FillBox (g, x, y, 121, TYPE_MAIL_BOX, new int[]{ Color (77, TYPE_BACKGROUND_LOAD, TYPE_MAIL_BOX, 0xff), Color (101, 81, TYPE_ITEM_BUY, 0xff) });
+			Lib.FillBox (g, x, y, 121, 31, new int[]{ Color (77, 63, 31, 0xff), Color (101, 81, 46, 0xff) });
 
 			// アイコン
 			DrawRankingBonusIcon (g, x + 5, y, type, value);
@@ -227,7 +227,7 @@ namespace form
 				data.ItemData item = itemData [value];
 				DrawItemIcon (g, item, x, y, false, false);
 			} else {
-				Lib.FillBox (g, x, y, TYPE_MAIL_BOX, TYPE_MAIL_BOX, new int[]{ Color (255, 236, 181, 0xff), Color(225, 194, 108, 0xff) });
+				Lib.FillBox (g, x, y, 31, 31, new int[]{ Color (255, 236, 181, 0xff), Color(225, 194, 108, 0xff) });
 				apdat_.resCom_.DrawSebAnchor (g, x + 15, y + 15, RANKING_BONUS_ICON_SEBS [type], 34);
 			}
 		}
@@ -252,7 +252,7 @@ namespace form
 				str = LT ("<0>万", Comma (value));
 			}
 
-			apdat_.DrawNumImage (g, str, TYPE_TRAIN_PLACE, x, y, 34, false, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawNumImage (g, str, 26, x, y, 34, false, 100);
 		}
 
 		/**
@@ -268,20 +268,20 @@ namespace form
 			int x1 = x + 1;
 			int y1 = y + 1;
 			g.ClipRect (x1, y1, 45, 42, true);
-			g.DrawImage (apdat_.resCom_.img [mapData.imgId_], x1, y1, 1, 25, TYPE_RECRUIT_SELECT, TYPE_MAP_LEVEL_UP);
+			g.DrawImage (apdat_.resCom_.img [mapData.imgId_], x1, y1, 1, 25, 45, 42);
 			g.PopClip ();
 
 			g.PushFont (10);
 			g.SetColor (main.AppData.ColorBlack);
-			g.DrawString (mapData.name_, x + TYPE_TRADER_SELECT, y + 10);
+			g.DrawString (mapData.name_, x + 51, y + 10);
 			g.DrawString (apdat_.GetStationName(id), x + 139, y + 10);
 
 			if (apdat_.SaveDataExists (id)) {
 				// 売上
-				int width = apdat_.DrawNumImage (g, LT ("<0>万", Comma (apdat_.GetMapLastProfits (id))), TYPE_TRAIN_PLACE, x + 193, y + TYPE_RESEARCH, 4, false, SHOP_SELECT_MENU_SIZE);
-				apdat_.resCom_.DrawSebAnchor (g, x + 193 - width - 2, y + TYPE_ROUTE_SELECT, 34, 4);
+				int width = apdat_.DrawNumImage (g, LT ("<0>万", Comma (apdat_.GetMapLastProfits (id))), 26, x + 193, y + 28, 4, false, 100);
+				apdat_.resCom_.DrawSebAnchor (g, x + 193 - width - 2, y + 27, 34, 4);
 			} else {
-				g.DrawString ("尚未开发…", x + TYPE_RECRUIT_SELECT + 76, y + TYPE_ROUTE_SELECT, 2);
+				g.DrawString ("尚未开发…", x + 45 + 76, y + 27, 2);
 				Lib.FillAlpha (g, Lib.BLACK, x, y, 200, 44);
 			}
 			g.PopFont ();
@@ -294,7 +294,7 @@ namespace form
 			SeasonEventData seasonEvent = ary1_.ElementAt (index) as SeasonEventData;
 			bool isTax = array1_ [index] == 0;
 
-			Lib.FillBox (g, x, y, 212, TYPE_TARGET_CUSTOMER_SELECT, new int[]{ Color (228, 228, 228, 0xff), main.AppData.ColorWhite });
+			Lib.FillBox (g, x, y, 212, 38, new int[]{ Color (228, 228, 228, 0xff), main.AppData.ColorWhite });
 
 			DrawCheckBox (g, x + 5, y + 12, index, array2_ [index], isTax);
 
@@ -302,16 +302,16 @@ namespace form
 			if (seasonEvent.state_ == SeasonEventData.STATE_EXIST) {
 				// 表示中
 
-				g.SetColor (DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM);
-				g.DrawString (LT("<0>月", (long)seasonEvent.month_ + 1), x + CoinShopBoxHeight, y + 5, 4);
-				g.SetColor (isTax ? Color (0xb8, 0xb8, 0xb8, 0xff): Color (DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM, 0xff));
+				g.SetColor (97, 97, 97);
+				g.DrawString (LT("<0>月", (long)seasonEvent.month_ + 1), x + 65, y + 5, 4);
+				g.SetColor (isTax ? Color (0xb8, 0xb8, 0xb8, 0xff): Color (97, 97, 97, 0xff));
 				g.DrawString (seasonEvent.name_, x + 69, y + 5);
 
 				if (isTax) {
 					g.SetRenderMode (RenderType.BLACK, 128);
 				}
 				int cost = SeasonEventManager.GetInstance().GetCost(seasonEvent);
-				int costImageWidth = DrawCostNumImage (g, seasonEvent.costType_, cost, TYPE_TRAIN_PLACE, x + 206, y + 23, 4);
+				int costImageWidth = DrawCostNumImage (g, seasonEvent.costType_, cost, NUM_COLOR_ENOUGH, x + 206, y + 23, 4);
 				if (isTax) {
 					g.SetRenderMode ();
 				}
@@ -322,13 +322,13 @@ namespace form
 				}
 			} else {
 				// 非表示
-				g.SetColor (DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM);
+				g.SetColor (97, 97, 97);
 				g.DrawString ("？？？？", x + 122, y + 19, 34);
 			}
 
 			g.PopFont ();
 
-			GameView.AddTouch(g, 11, x, y, 212, TYPE_TARGET_CUSTOMER_SELECT, 0x20000 | index, TouchOption.Create().Margin (0, 0, 0, 0));
+			GameView.AddTouch(g, 11, x, y, 212, 38, 0x20000 | index, TouchOption.Create().Margin (0, 0, 0, 0));
 		}
 
 		/**
@@ -336,7 +336,7 @@ namespace form
 		 */
 		private void DrawCheckBox(Graphics g, int x, int y, int index, int frame, bool isChecked)
 		{
-			Lib.FillBox (g, x, y, TYPE_TARGET_CUSTOMER_SELECT, 14, new int[]{ Color (151, 152, 183, 255), Color (DLGID_RENEW_PAY, DLGID_RENEW_PAY, 113, 255) });
+			Lib.FillBox (g, x, y, 38, 14, new int[]{ Color (151, 152, 183, 255), Color (85, 85, 113, 255) });
 
 			int sx;
 			int tr;
@@ -391,8 +391,8 @@ namespace form
 		 */
 		private void DrawSideCharas(Graphics g, int x, int y, int padding, int sebId, int frame, int imgId)
 		{
-			apdat_.DrawChara (g, x - padding / 2, y, sebId + 1, frame, imgId, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara (g, x + padding / 2, y, sebId + 2, frame, imgId, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara (g, x - padding / 2, y, sebId + 1, frame, imgId, 100);
+			apdat_.DrawChara (g, x + padding / 2, y, sebId + 2, frame, imgId, 100);
 		}
 
 		/**
@@ -400,9 +400,9 @@ namespace form
 		 */
 		private void DrawButtonBase(Graphics g, int x, int y, int w)
 		{
-			apdat_.resCom_.DrawSeb (g, x, y, TYPE_MAIL, 0);
-			apdat_.DrawSebScale (g, x + 2, y, apdat_.resCom_.seb [TYPE_MAIL], 1, w - 4, 24);
-			apdat_.resCom_.DrawSeb (g, x + 2 + w - 4, y, TYPE_MAIL, 2);
+			apdat_.resCom_.DrawSeb (g, x, y, 32, 0);
+			apdat_.DrawSebScale (g, x + 2, y, apdat_.resCom_.seb [32], 1, w - 4, 24);
+			apdat_.resCom_.DrawSeb (g, x + 2 + w - 4, y, 32, 2);
 		}
 
 		/**
@@ -412,7 +412,7 @@ namespace form
 		{
 			DrawButtonBase (g, x, y, w);
 
-			g.SetColor (TYPE_MAP_LOAD, TYPE_MAP_LOAD, TYPE_MAP_LOAD);
+			g.SetColor (50, 50, 50);
 			int width = Lib.StringWidth (g, str);
 
 			// アイコン付きなら（<0>部分をアイコンに変換して表示させる）
@@ -420,10 +420,10 @@ namespace form
 			if (match.Success) {
 				string icon = match.Value;
 				str = str.Replace (icon, "");
-				g.DrawString (icon, x + w / 2 - width / 2, y + 12, TYPE_MAIL);
+				g.DrawString (icon, x + w / 2 - width / 2, y + 12, 32);
 			}
 
-			g.DrawStringBold (str, x + w / 2 + width / 2, y + 12, Lib.GetColorOfRGB (215, 215, 215), TYPE_TOWN_DEVELOP);
+			g.DrawStringBold (str, x + w / 2 + width / 2, y + 12, Lib.GetColorOfRGB (215, 215, 215), 36);
 
 			if (touchId != 0) {
 				GameView.AddTouch (g, touchId, x, y, w, 24, touchValue, touchOption);
@@ -440,7 +440,7 @@ namespace form
 			int h = spr [5];
 
 			apdat_.resCom_.DrawSeb (g, x, y, seb);
-			g.SetColor (TYPE_MAP_LOAD, TYPE_MAP_LOAD, TYPE_MAP_LOAD);
+			g.SetColor (50, 50, 50);
 			TextLayout.Draw (g, str, x, y + 4, w, h - 8, color, 2, 34);
 
 			if (touchId != 0) {
@@ -462,7 +462,7 @@ namespace form
 
 			// キャラクター画像を表示
 			g.ClipRect (x1 - 8, y + 5, 14, 15, true);
-			apdat_.DrawHuman (g, x1, y + 30, 1, 0, chara, SHOP_SELECT_MENU_SIZE, -1);
+			apdat_.DrawHuman (g, x1, y + 30, 1, 0, chara, 100, -1);
 			g.PopClip ();
 		}
 
@@ -472,16 +472,16 @@ namespace form
 		private void DrawCoinButton(Graphics g, String str, int coinNum, int x, int y, int touchId = 0, int touchValue = 0)
 		{
 			// ボタン
-			apdat_.resCom_.DrawSeb (g, x, y, TYPE_MAIL, 0);
-			apdat_.DrawSebScale (g, x + 2, y, apdat_.resCom_.seb [TYPE_MAIL], 1, DLGID_RENEW, 24);
-			apdat_.resCom_.DrawSeb (g, x + 2 + 94 - 4, y, TYPE_MAIL, 2);
+			apdat_.resCom_.DrawSeb (g, x, y, 32, 0);
+			apdat_.DrawSebScale (g, x + 2, y, apdat_.resCom_.seb [32], 1, 90, 24);
+			apdat_.resCom_.DrawSeb (g, x + 2 + 94 - 4, y, 32, 2);
 
 			// コイン＋数値
-			apdat_.resCom_.DrawSeb (g, x + 5, y + 4, TYPE_PLATFORM_SELECT);
-			apdat_.DrawNumImage (g, coinNum, TYPE_TRAIN_PLACE, x + 17, y + 12, 1, false, SHOP_SELECT_MENU_SIZE);
+			apdat_.resCom_.DrawSeb (g, x + 5, y + 4, 55);
+			apdat_.DrawNumImage (g, coinNum, 26, x + 17, y + 12, 1, false, 100);
 
-			g.SetColor (TYPE_MAP_LOAD, TYPE_MAP_LOAD, TYPE_MAP_LOAD);
-			g.DrawStringBold (str, x + TYPE_LOBI, y + 12, Lib.GetColorOfRGB (215, 215, 215), 34);
+			g.SetColor (50, 50, 50);
+			g.DrawStringBold (str, x + 60, y + 12, Lib.GetColorOfRGB (215, 215, 215), 34);
 
 			if (touchId != 0) {
 				GameView.AddTouch (g, touchId, x, y, 94, 24, touchValue);
@@ -493,7 +493,7 @@ namespace form
 		 */
 		private void DrawCancelButton(Graphics g, int x, int y, int key = 0x16)
 		{
-			apdat_.resCom_.DrawSeb (g, x, y, TYPE_RESEARCHER_LEVEL_UP);
+			apdat_.resCom_.DrawSeb (g, x, y, 33);
 
 			GameView.AddTouch (g, 5, x, y, 22, 22, V_BUTTON | key, TouchOption.Create().Margin (20, 20, 20, 20));
 		}
@@ -519,7 +519,7 @@ namespace form
 				g.SetColor (AppData.ColorBlack);
 			}
 
-			g.DrawString (str, x + TYPE_ITEM_EQUIP, y + 15, 34);
+			g.DrawString (str, x + 48, y + 15, 34);
 
 			// ビューにも追加
 			if (touchId != 0) {
@@ -538,8 +538,8 @@ namespace form
 
 			Seb seb = apdat_.resChip_.seb[model.seb_];
 			int[] spr = seb.GetSprite(0, 0);
-			int w = spr[4] * scale / SHOP_SELECT_MENU_SIZE;
-			int h = spr[5] * scale / SHOP_SELECT_MENU_SIZE;
+			int w = spr[4] * scale / 100;
+			int h = spr[5] * scale / 100;
 
 			int frame = 0;
 
@@ -563,7 +563,7 @@ namespace form
 			if (frame < 0) {
 				return;
 			}
-			apdat_.resCom_.DrawSeb (g, x, y, TYPE_RANKING_BONUS, frame);
+			apdat_.resCom_.DrawSeb (g, x, y, 56, frame);
 		}
 
 		/**
@@ -571,20 +571,20 @@ namespace form
 		 */
 		private void DrawItemIcon(Graphics g, data.ItemData item, int x, int y, bool drawsStock = false, bool darkNoStock = true, bool darkNoMoney = false, bool newMark = true)
 		{
-			g.DrawImage (apdat_.resCom_.img [TYPE_RECRUIT_SELECT], x, y, item.icon_ % 10 * TYPE_MAIL, item.icon_ / 10 * TYPE_MAIL, TYPE_MAIL, TYPE_MAIL);
+			g.DrawImage (apdat_.resCom_.img [45], x, y, item.icon_ % 10 * 32, item.icon_ / 10 * 32, 32, 32);
 
 			if (drawsStock) {
-				apdat_.DrawNumImage (g, "×" + item.GetStock (), DLGID_PURCHASE_HIGHSPEED_MODE, x + TYPE_MAIL_BOX, y + 24, 4, false, SHOP_SELECT_MENU_SIZE);
+				apdat_.DrawNumImage (g, "×" + item.GetStock (), 96, x + 31, y + 24, 4, false, 100);
 			}
 
 			// アイテム残数0ならグレーアウト
 			if ((darkNoStock && item.GetStock () == 0) || (darkNoMoney && !apdat_.CheckPoint (item.GetPrice ()))) {
-				Lib.FillAlpha (g, Lib.BLACK, x, y, TYPE_MAIL, TYPE_MAIL);
+				Lib.FillAlpha (g, Lib.BLACK, x, y, 32, 32);
 			}
 
 			// 新着アイテム
 			if (newMark && item.new_) {
-				apdat_.resCom_.DrawSeb (g, x + 1, y + 1, CoinShopBoxHeight);
+				apdat_.resCom_.DrawSeb (g, x + 1, y + 1, 65);
 			}
 
 			// 一度表示したら新着の表示を消す
@@ -666,8 +666,8 @@ namespace form
 			apdat_.resCom_.DrawSeb (g, windowW / 2 - w / 2, y, 40, loopCounter_, 0);
 			apdat_.resCom_.DrawSeb (g, windowW / 2 + w / 2, y, 40, loopCounter_, 1);
 			if (BitUtil.Check (touchAnchor, TouchOption.AnchorType.FORM_CENTER)) {
-				GameView.AddTouch (g, 6, 0, 0, 120, TYPE_ROUTE_SELECT, V_BUTTON | KN_LEFT, TouchOption.Create().Margin(120, 120, 120, 20));
-				GameView.AddTouch (g, 6, 120, 0, 120, TYPE_ROUTE_SELECT, V_BUTTON | KN_RIGHT, TouchOption.Create().Margin(120, 120, 120, 20));
+				GameView.AddTouch (g, 6, 0, 0, 120, 27, V_BUTTON | KN_LEFT, TouchOption.Create().Margin(120, 120, 120, 20));
+				GameView.AddTouch (g, 6, 120, 0, 120, 27, V_BUTTON | KN_RIGHT, TouchOption.Create().Margin(120, 120, 120, 20));
 			} else if (BitUtil.Check (touchAnchor, TouchOption.AnchorType.FULL_HEIGHT)) {
 				GameView.AddTouch (g, 6, 0, y - h/ 2, 24, h, V_BUTTON | KN_LEFT, TouchOption.Create().Margin(120, 20, 0, 0));
 				GameView.AddTouch (g, 6, winW_ - 24, y - h/ 2, 24, h, V_BUTTON | KN_RIGHT, TouchOption.Create().Margin(20, 120, 0, 0));
