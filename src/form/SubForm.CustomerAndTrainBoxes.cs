@@ -15,11 +15,11 @@ namespace form
 	{
 		private void DrawItemParamBox(Graphics g, ItemData item, int x, int y)
 		{
-			Lib.FillBox(g, x, y, 221, TYPE_TRAIN_SET_APPLY, new int[]{ AppData.ColorWhite, Color(0, 0, 0, 192) });
+			Lib.FillBox(g, x, y, 221, 52, new int[]{ AppData.ColorWhite, Color(0, 0, 0, 192) });
 			DrawItemIcon(g, item, x + 3, y + 11, false, false, false, true);
 			g.PushFont(10);
 			g.SetColor(AppData.ColorWhite);
-			g.DrawString(item.name_, x + TYPE_TOWN_DEVELOP_CONFIRM, y + TYPE_TRAIN_PLACE, TYPE_MAIL);
+			g.DrawString(item.name_, x + 37, y + 26, 32);
 
 			int size = ary3_.Size();
 			for (int i = 0; i < size; i++)
@@ -28,9 +28,9 @@ namespace form
 				string key = strs[0];
 				string uva = strs[1];
 				int dx = x + 109;
-				int dy = y + TYPE_TRAIN_PLACE - (size - 1) * 7 + i * 14;
-				g.DrawString(key, dx, dy, TYPE_MAIL);
-				g.DrawString(uva, dx + TYPE_LOBI, dy, TYPE_TOWN_DEVELOP);
+				int dy = y + 26 - (size - 1) * 7 + i * 14;
+				g.DrawString(key, dx, dy, 32);
+				g.DrawString(uva, dx + 60, dy, 36);
 			}
 
 			g.PopFont();
@@ -42,12 +42,12 @@ namespace form
 			if (chara == null)
 			{
 				//未設定
-				Lib.FillBox(g, x, y, 40, TYPE_SHOP_SELECT, new int[]{ Lib.GetColorOfRGB(109, 116, 103), Lib.GetColorOfRGB(84, DLGID_PURCHASE_HIGHSPEED_MODE, 82) });
+				Lib.FillBox(g, x, y, 40, 54, new int[]{ Lib.GetColorOfRGB(109, 116, 103), Lib.GetColorOfRGB(84, 96, 82) });
 			}
 			else
 			{
 				//顧客枠
-				Lib.FillBox(g, x, y, 40, TYPE_SHOP_SELECT, new int[]{ Lib.GetColorOfRGB(211, 249, 253), Lib.GetColorOfRGB(74, 174, 255) });
+				Lib.FillBox(g, x, y, 40, 54, new int[]{ Lib.GetColorOfRGB(211, 249, 253), Lib.GetColorOfRGB(74, 174, 255) });
 				g.SetColor(AppData.DEF_COLOR_WHITE);
 				g.PushFont(10);
 				if (chara.IsMaxLevel())
@@ -55,7 +55,7 @@ namespace form
 					if ((loopCounter_ / 40) % 2 == 0)
 					{
 						g.DrawString("Lv", x + 3, y + 5);
-						apdat_.resCom_.DrawSeb(g, x + 15, y + 5, DLGID_INVEST_UNLOCK);
+						apdat_.resCom_.DrawSeb(g, x + 15, y + 5, 92);
 					}
 					else
 					{
@@ -71,15 +71,15 @@ namespace form
 				if (chara.IsLevelLocked())
 				{
 					//レベルロック表示
-					apdat_.resCom_.DrawSeb(g, x + 1, y + 1, TYPE_PAY_COST);
+					apdat_.resCom_.DrawSeb(g, x + 1, y + 1, 62);
 					apdat_.resCom_.DrawSeb(g, x + 10, y + 3 + (loopCounter_ / 10) % 2, 135);
-					GameView.AddTouch(g, 11, x, y, 40, TYPE_SHOP_SELECT, 131072 | index, TouchOption.Create(8).Keys(33554432).Margin(0, 0, 0, 0));
+					GameView.AddTouch(g, 11, x, y, 40, 54, 131072 | index, TouchOption.Create(8).Keys(33554432).Margin(0, 0, 0, 0));
 				}
 
-				apdat_.DrawHuman(g, x + 20, y + TYPE_YEARLY_REPORT, 5, loopCounter_, chara, SHOP_SELECT_MENU_SIZE, -1);
+				apdat_.DrawHuman(g, x + 20, y + 43, 5, loopCounter_, chara, 100, -1);
 				if (chara.isResidents_)
 				{
-					apdat_.resCom_.DrawSeb(g, x + 1, y + TYPE_MAIL_BOX, 114);
+					apdat_.resCom_.DrawSeb(g, x + 1, y + 31, 114);
 				}
 				if (chara.IsRecruit())
 				{
@@ -89,16 +89,16 @@ namespace form
 
 				if (apdat_.IsSeason(chara.season_))
 				{
-					apdat_.resCom_.DrawSeb(g, x + TYPE_TRAIN_PLACE, y + TYPE_RESEARCHER_LEVEL_UP, 119, chara.season_);
+					apdat_.resCom_.DrawSeb(g, x + 26, y + 33, 119, chara.season_);
 				}
 				else
 				{
 					g.SetColor(AppData.ColorWhite);
-					g.DrawString(AppData.SEASON_STRS[chara.season_], x + TYPE_RESEARCH, y + TYPE_MAP_LEVEL_UP);
+					g.DrawString(AppData.SEASON_STRS[chara.season_], x + 28, y + 42);
 				}
 				if (chara.new_)
 				{
-					apdat_.resCom_.DrawSeb(g, x + 1, y + TYPE_YEARLY_REPORT, CoinShopBoxHeight);
+					apdat_.resCom_.DrawSeb(g, x + 1, y + 43, 65);
 				}
 			}
 		}
@@ -107,7 +107,7 @@ namespace form
 		{
 			if (type_ == 20 || type_ == 19)
 			{
-				apdat_.resCom_.DrawSeb(g, x + 2, y + TYPE_YEARLY_REPORT, TYPE_SEASON_EVENT, chara.gender_);
+				apdat_.resCom_.DrawSeb(g, x + 2, y + 43, 59, chara.gender_);
 			}
 		}
 
@@ -121,7 +121,7 @@ namespace form
 				g.DrawString(strs[0], x, y);
 				g.SetRenderMode(1, 128);
 			}
-			g.SetColor(0, TYPE_LOBI, 255);
+			g.SetColor(0, 60, 255);
 			g.DrawString(strs[1], x + 34, y);
 			g.SetColor(AppData.ColorBlack);
 			g.DrawString(strs[2], x + 80, y);
@@ -145,8 +145,8 @@ namespace form
 			int by;
 			
 			int w = 68;
-			int h = TYPE_SHOP_SELECT;
-			bx = x + TYPE_CAMERA_MOVE;
+			int h = 54;
+			bx = x + 39;
 			by = y;
 			Lib.FillBox(g, bx, by, w, h, new int[]{Lib.GetColorOfRGB(255, 255, 255), Lib.GetColorOfRGB(211, 211, 211)});
 
@@ -158,12 +158,12 @@ namespace form
 					g.DrawString(chara.name_, bx + w / 2, by + 4, 2);
 					g.SetColor(15, 124, 245);
 					g.DrawString("偏好", bx + 3, by + 23);
-					DrawAttributeIcon(g, chara.attribute_, bx + TYPE_MAIL_BOX, by + 19);
-					apdat_.DrawNumImage(g, 2, TYPE_TRAIN_SET_APPLY, bx + TYPE_HIGHSCORE, by + 22, 1, false, SHOP_SELECT_MENU_SIZE);
+					DrawAttributeIcon(g, chara.attribute_, bx + 31, by + 19);
+					apdat_.DrawNumImage(g, 2, 52, bx + 49, by + 22, 1, false, 100);
 					g.SetColor(15, 124, 245);
-					g.DrawString("EXP", bx + 3, by + TYPE_CAMERA_MOVE);
+					g.DrawString("EXP", bx + 3, by + 39);
 					g.SetColor(AppData.ColorBlack);
-					g.DrawString(chara.exp_ + "/" + chara.GetLevelExp(), bx + 44, by + TYPE_CAMERA_MOVE, 2);
+					g.DrawString(chara.exp_ + "/" + chara.GetLevelExp(), bx + 44, by + 39, 2);
 				}
 				else
 				{
@@ -174,8 +174,8 @@ namespace form
 					g.DrawString("下车", bx + 3, by + 23);
 					g.DrawString("/年", bx + 67, by + 23, 4);
 					g.SetColor(AppData.ColorBlack);
-					g.DrawString(Comma(chara.getDownNumYearly_), bx + TYPE_TRAIN_SET_APPLY, by + 23, 4);
-					apdat_.resCom_.DrawSeb(g, bx + 2, by + TYPE_TOWN_DEVELOP_CONFIRM, TYPE_SEASON_EVENT_SELECT, chara.generation_);
+					g.DrawString(Comma(chara.getDownNumYearly_), bx + 52, by + 23, 4);
+					apdat_.resCom_.DrawSeb(g, bx + 2, by + 37, 58, chara.generation_);
 					int ofx = chara.generation_ == 3 ? -15 : 0; 
 					g.SetColor(AppData.DEF_COLOR_BLACK);
 					g.DrawString(Character.GENERATION_STRS[chara.generation_], bx + 24 + ofx, by + 40);
@@ -188,22 +188,22 @@ namespace form
 			{
 				Lib.FillAlpha(g, Lib.BLACK, x, y + 18, 107, 16);
 				g.SetColor(AppData.ColorWhite);
-				g.DrawString("未设定", x + TYPE_MESSAGE_BOX, y + 18 + 8, 34);
+				g.DrawString("未设定", x + 53, y + 18 + 8, 34);
 			}
 
 
 			g.SetColor(103, 103, 103);
-			g.DrawLine(x, y + TYPE_PLATFORM_SELECT, x + 108, y + TYPE_PLATFORM_SELECT, 1);
-			g.DrawLine(x + 107, y + 1, x + 107, y + TYPE_SHOP_SELECT, 1);
-			g.SetColor(EventBgHeight, EventBgHeight, EventBgHeight);
-			g.DrawLine(x, y + TYPE_RANKING_BONUS, x + 108, y + TYPE_RANKING_BONUS, 1);
+			g.DrawLine(x, y + 55, x + 108, y + 55, 1);
+			g.DrawLine(x + 107, y + 1, x + 107, y + 54, 1);
+			g.SetColor(130, 130, 130);
+			g.DrawLine(x, y + 56, x + 108, y + 56, 1);
 
 			g.PopFont();
 			if (type_ == 20 && mode_ == 1 && chara != null && apdat_.IsTargetCustomer(chara.id_))
 			{
-				Lib.FillAlpha(g, Lib.BLACK, x, y, 107, TYPE_SHOP_SELECT);
+				Lib.FillAlpha(g, Lib.BLACK, x, y, 107, 54);
 				g.SetColor(AppData.ColorWhite);
-				g.DrawStringBold("选择完毕", x + TYPE_MESSAGE_BOX, y + TYPE_ROUTE_SELECT, AppData.ColorBlack, 34);
+				g.DrawStringBold("选择完毕", x + 53, y + 27, AppData.ColorBlack, 34);
 			}
 			if (chara != null)
 			{
@@ -263,32 +263,32 @@ namespace form
 			bool outTrain = trainSet != null && trainSet.platformNo_ == -1;
 			if (empty)
 			{
-				Lib.FillBox(g, x, y, 220, TYPE_LOBI, new int[]{ Color(167, 171, 163, 255), Color(213, 218, 213, 255) });
+				Lib.FillBox(g, x, y, 220, 60, new int[]{ Color(167, 171, 163, 255), Color(213, 218, 213, 255) });
 			}
 			else
 			{
-				Lib.FillBox(g, x, y, 220, TYPE_LOBI, new int[]{ Color(167, 171, 163, 255), Color(231, 231, 231, 255) });
+				Lib.FillBox(g, x, y, 220, 60, new int[]{ Color(167, 171, 163, 255), Color(231, 231, 231, 255) });
 			}
 			int ox = x + 1;
 			int oy = y + 1;
 			if (empty)
 			{
-				Lib.FillBox(g, ox, oy, 70, TYPE_SEASON_EVENT_SELECT, Color(173, 173, 173, 255));
-				apdat_.resCom_.DrawSeb(g, ox + 6, oy + TYPE_TRAIN_PLACE, DialogBoxHeight);
+				Lib.FillBox(g, ox, oy, 70, 58, Color(173, 173, 173, 255));
+				apdat_.resCom_.DrawSeb(g, ox + 6, oy + 26, 75);
 			}
 			else
 			{
-				Lib.FillBox(g, ox, oy, 70, TYPE_SEASON_EVENT_SELECT, trainBgColor);
+				Lib.FillBox(g, ox, oy, 70, 58, trainBgColor);
 				if (outTrain)
 				{
-					Lib.FillAlpha(g, Lib.BLACK, ox, oy, 70, TYPE_SEASON_EVENT_SELECT);
+					Lib.FillAlpha(g, Lib.BLACK, ox, oy, 70, 58);
 				}
 				CarModel model = trainSet[0];
-				apdat_.DrawCar(g, ox + TYPE_ITEM_EQUIP, oy + TYPE_TRADER_SELECT, model.seb_, 2, model, TYPE_MAP_LOAD);
+				apdat_.DrawCar(g, ox + 48, oy + 51, model.seb_, 2, model, 50);
 
 				if (index != -1)
 				{
-					apdat_.resCom_.DrawSeb(g, ox + TYPE_TRAIN_DEVELOP_CONFIRM, oy + 21 + loopCounter_ / 10 % 2, 128, array1_[index]);
+					apdat_.resCom_.DrawSeb(g, ox + 35, oy + 21 + loopCounter_ / 10 % 2, 128, array1_[index]);
 				}
 
 				if (!outTrain)
@@ -301,9 +301,9 @@ namespace form
 					min = AppData.ClampMin(min, 40);
 					g.PushFont(10);
 					g.SetColor(AppData.ColorBlack);
-					g.DrawString("间隔约", ox + 1, oy + TYPE_ITEM_BOX);
-					g.DrawStringBold("" + min, ox + 70 - 2 - Lib.StringWidth(g, "分"), oy + TYPE_ITEM_BOX, AppData.ColorWhite, 4);
-					g.DrawString("分", ox + 70 - 1, oy + TYPE_ITEM_BOX, 4);
+					g.DrawString("间隔约", ox + 1, oy + 47);
+					g.DrawStringBold("" + min, ox + 70 - 2 - Lib.StringWidth(g, "分"), oy + 47, AppData.ColorWhite, 4);
+					g.DrawString("分", ox + 70 - 1, oy + 47, 4);
 					g.PopFont();
 				}
 			}
@@ -336,7 +336,7 @@ namespace form
 		
 			if (dark)
 			{
-				Lib.FillAlpha(g, Lib.BLACK, x, y, 220, TYPE_LOBI);
+				Lib.FillAlpha(g, Lib.BLACK, x, y, 220, 60);
 			}
 		}
 		
@@ -422,15 +422,15 @@ namespace form
 		private void DrawCarSetParams(Graphics g, int x, int y, int maxSpeed, int maxCapacity, int[][] affinities)
 		{
 			g.PushFont(10);
-			g.SetColor(TYPE_TRAIN_SET_APPLY, 133, 255);
+			g.SetColor(52, 133, 255);
 			g.DrawString("速度", x, y);
 			g.SetColor(AppData.ColorBlack);
 			g.DrawString(maxSpeed, x + 44, y, 4);
-			g.SetColor(TYPE_TRAIN_SET_APPLY, 133, 255);
-			g.DrawString("最大乘客数", x + TYPE_LOBI, y);
+			g.SetColor(52, 133, 255);
+			g.DrawString("最大乘客数", x + 60, y);
 			g.SetColor(AppData.ColorBlack);
-			g.DrawString(LT("", maxCapacity), x + TYPE_LOBI + 80, y, 4);
-			g.SetColor(TYPE_TRAIN_SET_APPLY, 133, 255);
+			g.DrawString(LT("", maxCapacity), x + 60 + 80, y, 4);
+			g.SetColor(52, 133, 255);
 			g.DrawString("相性", x, y + 12);
 			int ox = x + 22;
 			int oy = y + 12;
@@ -452,7 +452,7 @@ namespace form
 
 		private void DrawPlatformSetNumBox(Graphics g, int x, int y)
 		{
-			Lib.FillBox(g, x, y, 224, 18, new int[]{ Color(TYPE_BACKGROUND_LOAD, ItemShopBoxWidth, 125, 255), Color(255, 255, 255, 255), Color(112, 151, 163, 255) });
+			Lib.FillBox(g, x, y, 224, 18, new int[]{ Color(63, 108, 125, 255), Color(255, 255, 255, 255), Color(112, 151, 163, 255) });
 			
 			Map map = apdat_.maps_[0];
 			int platformNum = map.platforms_.Size();
@@ -461,8 +461,8 @@ namespace form
 			g.PushFont(10);
 			
 			g.SetColor(AppData.ColorWhite);
-			g.DrawString("站点设定", x + 111, y + 9, TYPE_TOWN_DEVELOP);
-			g.DrawString(runningTNum + "/" + platformNum, x + 132, y + 9, TYPE_MAIL);
+			g.DrawString("站点设定", x + 111, y + 9, 36);
+			g.DrawString(runningTNum + "/" + platformNum, x + 132, y + 9, 32);
 			
 			g.PopFont();
 		}
@@ -504,37 +504,37 @@ namespace form
 		{
 			if (current)
 			{
-				Lib.FillBox(g, x, y, TYPE_MAP_LOAD, TYPE_TRADER_SELECT, new int[]{ Color(245, 242, 228, 255), Color(239, 208, 83, 255) });
+				Lib.FillBox(g, x, y, 50, 51, new int[]{ Color(245, 242, 228, 255), Color(239, 208, 83, 255) });
 			}
 			else
 			{
-				Lib.FillBox(g, x, y, TYPE_MAP_LOAD, TYPE_TRADER_SELECT, new int[]{ Color(245, 242, 228, 255), Color(155, 142, 105, 255) });
+				Lib.FillBox(g, x, y, 50, 51, new int[]{ Color(245, 242, 228, 255), Color(155, 142, 105, 255) });
 			}
 			g.ClipRect(x + 1, y + 1, 48, 49, true);
-			apdat_.DrawCar(g, x + TYPE_CAMERA_MOVE, y + TYPE_RECRUIT_SELECT, model.seb_, 2, model, TYPE_MAP_LOAD);
+			apdat_.DrawCar(g, x + 39, y + 45, model.seb_, 2, model, 50);
 			g.PopClip();
 
 			if (!current && model.new_)
 			{
-				apdat_.resCom_.DrawSeb(g, x + 1, y + 1, CoinShopBoxHeight);
+				apdat_.resCom_.DrawSeb(g, x + 1, y + 1, 65);
 			}
 			if (!current)
 			{
-				apdat_.DrawNumImage(g, "×" + model.GetStock(), 78, x + TYPE_HIGHSCORE, y + 1, 4, false, SHOP_SELECT_MENU_SIZE);
+				apdat_.DrawNumImage(g, "×" + model.GetStock(), 78, x + 49, y + 1, 4, false, 100);
 			}
 			if (current)
 			{
-				apdat_.resCom_.DrawSebAnchor(g, x + 25, y + TYPE_CAMERA_MOVE, 66, 2);
+				apdat_.resCom_.DrawSebAnchor(g, x + 25, y + 39, 66, 2);
 			}
 			else
 			{
-				apdat_.DrawNumImage(g, LT("<0>万", model.GetPrice()), 77, x + TYPE_ITEM_BUY, y + TYPE_MAP_LEVEL_UP, 4, false, SHOP_SELECT_MENU_SIZE);
+				apdat_.DrawNumImage(g, LT("<0>万", model.GetPrice()), 77, x + 46, y + 42, 4, false, 100);
 			}
 		
 
 			if (model.GetStock() <= 0 && !apdat_.CheckMoney(model.GetPrice()))
 			{
-				Lib.FillAlpha(g, Lib.BLACK, x, y, TYPE_MAP_LOAD, TYPE_TRADER_SELECT);
+				Lib.FillAlpha(g, Lib.BLACK, x, y, 50, 51);
 			}
 			model.deleteNew_ = true;
 			apdat_.resCom_.DrawSeb(g, x + 25, y + 6 + loopCounter_ / 10 % 2, 128, array1_[model.id_]);
@@ -567,17 +567,17 @@ namespace form
 			if (index != select3_)
 			{
 				Lib.FillAlpha(g, Lib.BLACK, x, y, w, h);
-				GameView.AddTouch(g, 5, x, y, w, h, 65536 | (TYPE_TRAIN_PLACE + index), TouchOption.Create().Margin(10, 10, 10, 10));
+				GameView.AddTouch(g, 5, x, y, w, h, 65536 | (26 + index), TouchOption.Create().Margin(10, 10, 10, 10));
 			}
 		}
 		
 		private void DrawAffinityListBox(Graphics g, int x, int y, int generation, int gender, int affinity, int change)
 		{
 			DrawAffinityBox(g, x, y, generation, gender, affinity);
-			apdat_.resCom_.DrawSeb(g, x + TYPE_TRAIN_PLACE, y + 2, TYPE_SEASON_EVENT, gender);
+			apdat_.resCom_.DrawSeb(g, x + 26, y + 2, 59, gender);
 			g.SetColor(change >= 0 ? AppData.ColorBlue : AppData.ColorRed);
-			g.DrawString(Character.GENERATION_STRS[generation], x + TYPE_TRADER_SELECT, y + 1, 2);
-			g.DrawString(change.ToString("+#;-#;#"), x + TYPE_TRADER_SELECT, y + 12, 2);
+			g.DrawString(Character.GENERATION_STRS[generation], x + 51, y + 1, 2);
+			g.DrawString(change.ToString("+#;-#;#"), x + 51, y + 12, 2);
 		}
 		
 		private void DrawTrainPlaceListBoxRender(Graphics g, int index, int x, int y)
@@ -594,26 +594,26 @@ namespace form
 			bool outTrain = trainSet != null && trainSet.platformNo_ == -1;
 			if (empty)
 			{
-				Lib.FillBox(g, x, y, 220, TYPE_LOBI, new int[]{ Color(167, 171, 163, 255), Color(213, 218, 213, 255) });
+				Lib.FillBox(g, x, y, 220, 60, new int[]{ Color(167, 171, 163, 255), Color(213, 218, 213, 255) });
 			}
 			else
 			{
-				Lib.FillBox(g, x, y, 220, TYPE_LOBI, new int[]{ Color(167, 171, 163, 255), Color(231, 231, 231, 255) });
+				Lib.FillBox(g, x, y, 220, 60, new int[]{ Color(167, 171, 163, 255), Color(231, 231, 231, 255) });
 			}
 			int ox = x + 1;
 			int oy = y + 1;
 			if (empty)
 			{
-				Lib.FillBox(g, ox, oy, 70, TYPE_SEASON_EVENT_SELECT, Color(173, 173, 173, 255));
-				apdat_.resCom_.DrawSeb(g, ox + 6, oy + TYPE_TRAIN_PLACE, DialogBoxHeight);
+				Lib.FillBox(g, ox, oy, 70, 58, Color(173, 173, 173, 255));
+				apdat_.resCom_.DrawSeb(g, ox + 6, oy + 26, 75);
 			}
 			else
 			{
-				Lib.FillBox(g, ox, oy, 70, TYPE_SEASON_EVENT_SELECT, trainBgColor);
+				Lib.FillBox(g, ox, oy, 70, 58, trainBgColor);
 				CarModel model = trainSet[0];
-				apdat_.DrawCar(g, ox + TYPE_ITEM_EQUIP, oy + TYPE_TRADER_SELECT, model.seb_, 2, model, TYPE_MAP_LOAD);
+				apdat_.DrawCar(g, ox + 48, oy + 51, model.seb_, 2, model, 50);
 
-				apdat_.resCom_.DrawSeb(g, ox + TYPE_TRAIN_DEVELOP_CONFIRM, oy + 21 + loopCounter_ / 10 % 2, 128, array1_[index]);
+				apdat_.resCom_.DrawSeb(g, ox + 35, oy + 21 + loopCounter_ / 10 % 2, 128, array1_[index]);
 			}
 		
 			int sx = x + 71;
@@ -637,8 +637,8 @@ namespace form
 
 			if (trainSet == trainSet_)
 			{
-				Lib.FillAlpha(g, Lib.BLACK, x, y, 220, TYPE_LOBI);
-				apdat_.resCom_.DrawSebAnchor(g, x + TYPE_TRAIN_DEVELOP_CONFIRM, y + TYPE_MAIL_BOX, 66, 34);
+				Lib.FillAlpha(g, Lib.BLACK, x, y, 220, 60);
+				apdat_.resCom_.DrawSebAnchor(g, x + 35, y + 31, 66, 34);
 			}
 		}
 
