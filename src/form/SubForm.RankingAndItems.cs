@@ -15,24 +15,24 @@ public partial class SubForm : MyFormBase {
 		DrawRankingBg(g);
 		view_.BeginWindow(g);
 
-		DrawRankingTitleBox(g, LT("<0>年目的年间报告书", apdat_.GetYear()), 9, TYPE_TOWN_DEVELOP_CONFIRM);
+		DrawRankingTitleBox(g, LT("<0>年目的年间报告书", apdat_.GetYear()), 9, 37);
 		Lib.FillBox(g,
 		            4, 70, 232, 200,
 		            new int[] { Color(140, 140, 140, 255), Color(255, 255, 255, 255) });
 
 		int rowCount = textTable_[0].Length;
 		DrawLines(g, rowCount, 5,
-		          DLGID_HIGHSPEED_MODE_RENTAL, EventBgWidth, 16,
+		          88, 230, 16,
 		          Color(213, 245, 255, 255));
 		DrawStringArray(g, textTable_[0], 10, 76, 16, AppData.ColorBlue, 1, 10);
-		DrawStringArray(g, textTable_[1], 174, DialogBoxHeight, 16, array1_, 4, 12);
+		DrawStringArray(g, textTable_[1], 174, 75, 16, array1_, 4, 12);
 		for(int i=0; i<rowCount; i++) {
 			if (textTable_[2][i].Length == 0) {
 				continue;
 			}
 			int x = 176;
 			int y = 72 + i * 16;
-			Lib.FillBox(g, x, y, TYPE_SEASON_EVENT, 15, Color(TYPE_LOBI, TYPE_LOBI, TYPE_LOBI, 255));
+			Lib.FillBox(g, x, y, 59, 15, Color(60, 60, 60, 255));
 		}
 		DrawStringArray(g, textTable_[2], 227, 74, 16, Color(255, 198, 44, 255), 4, 12);
 
@@ -46,18 +46,18 @@ public partial class SubForm : MyFormBase {
 		g.PopFont();
 
 		g.PushFont(18);
-		g.SetColor(83, 246, TYPE_PAY_COST);
+		g.SetColor(83, 246, 62);
 		g.DrawStringBold(LT("", value1_), 229, 246, AppData.ColorBlack, 4);
 		g.PopFont();
 
 		apdat_.DrawFukidashi(g,
 		                     "近年蒸蒸日上。",
 		                     AppData.ColorBlack,
-		                     9, view_.GetGameHeight() - TYPE_MAP_LEVEL_UP,
+		                     9, view_.GetGameHeight() - 42,
 		                     222, 25, 210, 34,
 		                     false, 0);
 
-		apdat_.DrawChara(g, 227, view_.GetGameHeight() - 2, TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+		apdat_.DrawChara(g, 227, view_.GetGameHeight() - 2, 39, loopCounter_, 28, 100);
 
 		surface.GameView.AddTouch(2);
 		g.PopOrigin();
@@ -109,14 +109,14 @@ public partial class SubForm : MyFormBase {
 		int numMapData = apdat_.rankingData_.Length;
 		scrollList_ = new ScrollList(1, 10,
 		                             numMapData, numMapData,
-		                             TYPE_TRAIN_PLACE, 1, 131072,
+		                             26, 1, 131072,
 		                             0, true)
-			.SetElementSize(212, TYPE_TRAIN_PLACE)
+			.SetElementSize(212, 26)
 			.SetScrollBarOffset(2);
 		ScrollListElementRender = NationalRankingListRender;
 	}
 	private bool UpdateNationalRanking() {
-		apdat_.resCom_.seb[DLGID_SPEED_UP].Frame();
+		apdat_.resCom_.seb[93].Frame();
 
 		scrollList_.Update(true);
 
@@ -138,20 +138,20 @@ public partial class SubForm : MyFormBase {
 		view_.BeginWindow(g);
 
 		DrawRankingTitleBox(g, "年间全国排名", 9, 7);
-		DrawScrollList(g, 14, TYPE_CAMERA_MOVE);
+		DrawScrollList(g, 14, 39);
 
 		int x = 0;
 		int y = view_.GetGameHeight() - 25;
 		apdat_.DrawSebScale(g,
 		                    x, y,
-		                    apdat_.resCom_.seb[DLGID_TRAIN_SET_CONFIRM], 0,
+		                    apdat_.resCom_.seb[97], 0,
 		                    view_.GetGameWidth(), 25);
 
 		g.PushFont(10);
 		g.SetColor(AppData.ColorYellow);
 		g.DrawString(textAry_[0], x + 10, y + 7);
-		g.DrawString(textAry_[1], x + TYPE_MESSAGE_BOX, y + 7);
-		g.DrawString(textAry_[2], x + EventBgWidth, y + 7, 4);
+		g.DrawString(textAry_[1], x + 53, y + 7);
+		g.DrawString(textAry_[2], x + 230, y + 7, 4);
 		g.PopFont();
 
 		if(bool1_) {
@@ -193,9 +193,9 @@ public partial class SubForm : MyFormBase {
 		}
 
 		if (mode_ == 0) {
-            apdat_.ExecEvent(TYPE_PLATFORM_SELECT, null, string.Empty, -1);
+            apdat_.ExecEvent(55, null, string.Empty, -1);
 		} else if(mode_ == 1) {
-			apdat_.ExecEvent(TYPE_TOWN_DEVELOP_COMPLETE, null, string.Empty, -1);
+			apdat_.ExecEvent(61, null, string.Empty, -1);
 		}
 
 		if(ary1_.IsEmpty()) {
@@ -204,7 +204,7 @@ public partial class SubForm : MyFormBase {
 		}
 	}
 	private bool UpdateRecruitSelect() {
-		apdat_.resCom_.seb[CoinShopBoxHeight].Frame();
+		apdat_.resCom_.seb[65].Frame();
 
 		if(apdat_.IsPushSoftLabel(3)) {
 			return Pop();
@@ -245,7 +245,7 @@ public partial class SubForm : MyFormBase {
 
 		DrawWindow(g, LT("研究员") + " " + (page_ + 1) + "/" + pagesNum_ + "", 0);
 		int x = 3;
-		int y = TYPE_RESEARCH;
+		int y = 28;
 
 		Character chara = ary1_.ElementAt(page_) as Character;
 		if(ary1_.Size() > 1) {
@@ -254,14 +254,14 @@ public partial class SubForm : MyFormBase {
 			            18, 16);
 		}
 
-		apdat_.resCom_.DrawSeb(g, x, y, DLGID_EXIT);
+		apdat_.resCom_.DrawSeb(g, x, y, 98);
 
 		g.PushFont(10);
 
         apdat_.DrawFukidashi(g, chara.text_,
-                             Color(CoinShopBoxHeight, 109, 166, 255),
+                             Color(65, 109, 166, 255),
                              x + 6, y,
-                             219, 34, 125, TYPE_MAIL,
+                             219, 34, 125, 32,
                              true, 0);
 		g.PopFont();
 
@@ -287,16 +287,16 @@ public partial class SubForm : MyFormBase {
 		// 文字箱
 		x = 11;
 		y = 129;
-		Lib.FillBox(g, x, y, DialogBoxWidth, 80,
+		Lib.FillBox(g, x, y, 214, 80,
 		            new int[]{
 			Color(121, 142, 158, 255),
 			AppData.ColorWhite});
 
-		g.SetColor(67, CoinShopBoxWidth, 167);
+		g.SetColor(67, 110, 167);
 
 		DrawString(g, chara.name_, x + 7, y + 5, 0);
 		if(chara.new_) {
-			apdat_.resCom_.DrawSeb(g, x + 7, y + 20, CoinShopBoxHeight);
+			apdat_.resCom_.DrawSeb(g, x + 7, y + 20, 65);
 		}
 		DrawString(g, "工资", x + 127, y + 5, 0);
 		string str = LT("<0>万", Comma(chara.GetSalaryMin()));
@@ -305,14 +305,14 @@ public partial class SubForm : MyFormBase {
 		                             34, 4);
 		DrawString(g, str, x + 209, y + 5, 4);
 
-		DrawString(g, "得意", x + TYPE_ITEM_BUY, y + TYPE_RESEARCH, 0); // title
-		DrawString(g, chara.GetSkill().name_, x + 120, y + TYPE_RESEARCH, 2); // skill name
-		DrawString(g, LT("Lv<0>", chara.level_), x + TYPE_ITEM_BUY, y + 44, 0); // level
-		apdat_.DrawHorizontalMeter(g, DLGID_HIGHSPEED_MODE_RENTAL, x + 72, y + 44,
+		DrawString(g, "得意", x + 46, y + 28, 0); // title
+		DrawString(g, chara.GetSkill().name_, x + 120, y + 28, 2); // skill name
+		DrawString(g, LT("Lv<0>", chara.level_), x + 46, y + 44, 0); // level
+		apdat_.DrawHorizontalMeter(g, 88, x + 72, y + 44,
 		                           Researcher.GetExpRate(chara));
 		g.PushFont(10);
 		g.DrawString(chara.GetSkill().explain_,
-		             x + 107, y + TYPE_TOWN_DEVELOP_COMPLETE,
+		             x + 107, y + 61,
 		             2);
 		g.PopFont();
 
@@ -328,7 +328,7 @@ public partial class SubForm : MyFormBase {
 			Character replaceChara = r.GetCharacter();
 			DrawButtonWithChara(g,
 			                    LT("<0>交换", replaceChara.name_),
-			                    TYPE_RESEARCH, y,
+			                    28, y,
 			                    175,
 			                    replaceChara,
 			                    3,
@@ -364,7 +364,7 @@ public partial class SubForm : MyFormBase {
 		return true;
 	}
 	private void DrawItemBuy(Graphics g) {
-		AppData.SetOffsetPosCenter(g, 225, TYPE_ITEM_EQUIP);
+		AppData.SetOffsetPosCenter(g, 225, 48);
 
 		int x = 0;
 		int alpha = 255;
@@ -377,12 +377,12 @@ public partial class SubForm : MyFormBase {
 		}
 		
 		g.SetRenderMode(1, alpha);
-		Lib.FillBox(g, 0, x, 225, TYPE_ITEM_EQUIP,
-		            new int[] { Color(EventBgHeight, 154, 255, 255), AppData.ColorWhite, Color(TYPE_ITEM_EQUIP, DLGID_TRAIN_SET_CONFIRM, 199, 255) });
+		Lib.FillBox(g, 0, x, 225, 48,
+		            new int[] { Color(130, 154, 255, 255), AppData.ColorWhite, Color(48, 97, 199, 255) });
 
 		g.SetColor(AppData.ColorWhite);
 		g.DrawStringBold(LT("<0> 购入", item_.name_), 112, x + 8, AppData.ColorBlack, 2);
-		g.DrawStringBold(LT("现在 <0>个", item_.GetStock()), 112, x + TYPE_TRAIN_PLACE, AppData.ColorBlack, 2);
+		g.DrawStringBold(LT("现在 <0>个", item_.GetStock()), 112, x + 26, AppData.ColorBlack, 2);
 		g.SetRenderMode();
 
 		surface.GameView.AddTouch(2);
@@ -405,7 +405,7 @@ public partial class SubForm : MyFormBase {
                                      ary1_.Size(), ary1_.Size(),
                                      40, 1, 131072, 
                                      3, true)
-            .SetElementSize(TYPE_MAIL, TYPE_MAIL)
+            .SetElementSize(32, 32)
             .SetScrollBarOffset(8)
             .SetListAreaOffsetX(-5)
             .SetListAreaOffsetY(-4)
@@ -435,7 +435,7 @@ public partial class SubForm : MyFormBase {
 							
 							int stock = building.GetStockMax();
 							if(stock > 0) {
-								building.AddStock(stock * rand / SHOP_SELECT_MENU_SIZE);
+								building.AddStock(stock * rand / 100);
 							}
 						}
 						Push(MakeEvent(0, "活动", LT("<0>的设施的库存恢复了！", apdat_.MakeFloorStr(apdat_.map_, floor, "B", "F")), false));
@@ -454,7 +454,7 @@ public partial class SubForm : MyFormBase {
 			}
 		}
 		
-        apdat_.resCom_.seb[CoinShopBoxHeight].Frame();
+        apdat_.resCom_.seb[65].Frame();
 
         scrollList_.Update(true);
 
@@ -484,7 +484,7 @@ public partial class SubForm : MyFormBase {
 				if(item.type_ == 1) {
 					//どこかの設施で使用
 					if(apdat_.map_.facilities_.IsEmpty()) {
-						apdat_.ExecEvent(TYPE_MAIL_BOX, null, string.Empty, -1);
+						apdat_.ExecEvent(31, null, string.Empty, -1);
 						return true;
 					}
 
@@ -493,7 +493,7 @@ public partial class SubForm : MyFormBase {
 				}else if(item.type_ == 2) {
 					//どこかの設施で使用
 					if(apdat_.map_.facilities_.IsEmpty()) {
-						apdat_.ExecEvent(TYPE_MAIL_BOX, null, string.Empty, -1);
+						apdat_.ExecEvent(31, null, string.Empty, -1);
 						return true;
 					}
 
@@ -504,14 +504,14 @@ public partial class SubForm : MyFormBase {
 					foreach (Building building in apdat_.map_.facilities_) {
 						int stock = building.GetStockMax();
 						if(stock > 0) {
-							building.AddStock(stock * rand / SHOP_SELECT_MENU_SIZE);
+							building.AddStock(stock * rand / 100);
 						}
 					}
 					Push(MakeEvent(0, "活动", "全设施的库存恢复了！", false));
 				}else if(item.type_ == 3) {
 					//選択して指定設施に効果
 					apdat_.frmGame_.ChipSelectMode(item);
-					PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, TYPE_RESEARCH, "请点击指示的设施", true);
+					PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "请点击指示的设施", true);
 					apdat_.PopAllSubForms();
 					
 					apdat_.ExecEvent(24, null, string.Empty, -1);
@@ -519,23 +519,23 @@ public partial class SubForm : MyFormBase {
 				}else if(item.type_ == 4) {
 					//設施選択して在庫回復
 					apdat_.frmGame_.ChipSelectMode(item);
-					PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, TYPE_RESEARCH, "请点击库存的设施票", true);
+					PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "请点击库存的设施票", true);
 					apdat_.PopAllSubForms();
 					
-					apdat_.ExecEvent(TYPE_TRAIN_PLACE, null, string.Empty, -1);
+					apdat_.ExecEvent(26, null, string.Empty, -1);
 					return true;
 				}else if(item.type_ == 5) {
 					//設施選択して条件向上
 					apdat_.frmGame_.ChipSelectMode(item);
-					PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, TYPE_RESEARCH, "请点击满足UP的设施", true);
+					PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "请点击满足UP的设施", true);
 					apdat_.PopAllSubForms();
 					
-					apdat_.ExecEvent(TYPE_RESEARCH, null, string.Empty, -1);
+					apdat_.ExecEvent(28, null, string.Empty, -1);
 					return true;
 				}else if(item.type_ == 6) {
 					//設施選択してサービス向上
 					apdat_.frmGame_.ChipSelectMode(item);
-					PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, TYPE_RESEARCH, "请点击LV提升的设施", true);
+					PopupSystem.GetInstance().CreatePopup(Popup.Type.Assist, 28, "请点击LV提升的设施", true);
 					return apdat_.PopAllSubForms();
 				}else if(item.type_ == 7) {
 					//誰かを選んで経験値増加
@@ -638,7 +638,7 @@ public partial class SubForm : MyFormBase {
 	private void DrawItemBox(Graphics g) {
 		DrawWindow(g, LT("道具") + " " + LT("全<0>种", ary1_.Size()) + "", 0);
 		int x = 12;
-		int y = TYPE_TRAIN_DEVELOP_CONFIRM;
+		int y = 35;
 		if(ary1_.IsEmpty()) {
 			g.SetColor(AppData.ColorBlack);
 			g.DrawString("没有道具", 10, 50);
@@ -726,7 +726,7 @@ public partial class SubForm : MyFormBase {
 		return true;
 	}
 	private void DrawItemEquip(Graphics g) {
-		AppData.SetOffsetPosCenter(g, 225, TYPE_ITEM_EQUIP);
+		AppData.SetOffsetPosCenter(g, 225, 48);
 
 		int x = 0;
 		int alpha = 255;
@@ -739,8 +739,8 @@ public partial class SubForm : MyFormBase {
 		}
 
 		g.SetRenderMode(1, alpha);
-		Lib.FillBox(g, 0, x, 225, TYPE_ITEM_EQUIP,
-		            new int[]{ Color(EventBgHeight, 154, 255, 255), AppData.ColorWhite, Color(TYPE_ITEM_EQUIP, DLGID_TRAIN_SET_CONFIRM, 199, 255) });
+		Lib.FillBox(g, 0, x, 225, 48,
+		            new int[]{ Color(130, 154, 255, 255), AppData.ColorWhite, Color(48, 97, 199, 255) });
 
 		g.SetColor(AppData.ColorWhite);
 		g.DrawStringBold(LT("<0> 设置", item_.name_), 112, x + 8, AppData.ColorBlack, 2);
