@@ -155,7 +155,7 @@ public partial class SubForm : MyFormBase {
 		g.PopFont();
 
 		if(bool1_) {
-			apdat_.resCom_.DrawSeb(g, x + 4, y - 8, DLGID_SPEED_UP);
+			apdat_.resCom_.DrawSeb(g, x + 4, y - 8, 93);
 		}
 
 		g.PopOrigin();
