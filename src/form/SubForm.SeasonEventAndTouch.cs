@@ -26,29 +26,29 @@ namespace form {
 			SeasonEventData d = (ary1_.ElementAt(select_) as SeasonEventData);
 			int x, y, w, h;
 			x = (winW_ - DialogBoxWidth) / 2;
-			y = TYPE_MAIL_BOX;
+			y = 31;
 			w = DialogBoxWidth;
-			h = TYPE_BACKGROUND_LOAD;
+			h = 63;
 			
 			Lib.FillBox(g, x, y, w, h, new int[]{Color(119, 119, 119), Color(255, 255, 255, 192)});
 			
 			g.PushFont(10);
 			
-			g.SetColor(DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM);
+			g.SetColor(97, 97, 97);
 			if (d.state_ == 0) {
-				g.DrawString("尚未发现…", x + 107, y+TYPE_MAIL_BOX, Graphics.VCENTER | Graphics.HCENTER);
+				g.DrawString("尚未发现…", x + 107, y+31, Graphics.VCENTER | Graphics.HCENTER);
 			} else {
 				g.DrawString("说明", x+107, y+6, 2);
-				TextLayout.Draw(g, d.explain_, x, y+16, 214, 47, Color(DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM, DLGID_TRAIN_SET_CONFIRM), 4, Graphics.VCENTER | Graphics.HCENTER);
+				TextLayout.Draw(g, d.explain_, x, y+16, 214, 47, Color(97, 97, 97), 4, Graphics.VCENTER | Graphics.HCENTER);
 			}
 			
 			g.PopFont();
 			
 			// キャラ
-			apdat_.DrawChara(g, x + 198, y + TYPE_TOWN_DEVELOP_COMPLETE, TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g, x + 198, y + 61, 39, loopCounter_, 28, 100);
 			
 			x = (winW_ - DialogBoxWidth) / 2;
-			y = DLGID_PURCHASE_HIGHSPEED_MODE;
+			y = 96;
 			w = DialogBoxWidth;
 			h = 116;
 			Lib.FillBox(g, x, y, w, h, AppData.ColorWhite);
@@ -56,7 +56,7 @@ namespace form {
 			int i;
 			// リスト
 			for (i = 0; i < ary1_.Size(); i++) {
-				int dx = x+1, dy = y+1+i*TYPE_TARGET_CUSTOMER_SELECT;
+				int dx = x+1, dy = y+1+i*38;
 				DrawSeasonEventSelectListBox(g, dx, dy, i);
 			}
 			
@@ -113,7 +113,7 @@ namespace form {
 		
 		bool _UpdateSeasonEvent() {
 			loopCounter2_++;
-			apdat_.resCom_.seb[TYPE_ITEM_BOX].Frame(); // 矢印
+			apdat_.resCom_.seb[47].Frame(); // 矢印
 			
 			TextLayout lay = textLay_;
 			if (processStep_ == 0) {
@@ -177,7 +177,7 @@ namespace form {
 			g.SetRenderMode(1, alpha);
 
 			AppData.SetOffsetPosCenter(g, 240, 140, ofsY);
-			Lib.FillBox(g, 0, 0, 240, 140, Color(TYPE_MAIL, 57, ItemShopBoxWidth, 255));
+			Lib.FillBox(g, 0, 0, 240, 140, Color(32, 57, 108, 255));
 			
 			resEvent_.DrawSeb(g, 5, 5, 1);
 
@@ -191,11 +191,11 @@ namespace form {
 			int num = value3_;
 			for (int i=num-1; i>=0; i--) {
 				int x = 250-max + i*12;
-				int y = DLGID_LAYOFF;
+				int y = 92;
 				apdat_.DrawHuman(g, x, y, 6, loopCounter2_+i, value2_);
 				
-				if (i == 0 && loopCounter2_ > 30 && loopCounter2_ < TYPE_LOBI) {
-					DrawFukidashi(g, "期待", x, y-TYPE_TRAIN_PLACE+loopCounter2_/10%2, AppData.ColorBlack);
+				if (i == 0 && loopCounter2_ > 30 && loopCounter2_ < 60) {
+					DrawFukidashi(g, "期待", x, y-26+loopCounter2_/10%2, AppData.ColorBlack);
 				}
 			}
 			
@@ -205,16 +205,16 @@ namespace form {
 				
 				int x = 250-max2;
 				
-				apdat_.DrawHuman(g, x, DLGID_TRAIN_SET_CONFIRM, 6, loopCounter2_, value4_);
+				apdat_.DrawHuman(g, x, 97, 6, loopCounter2_, value4_);
 			}
 			
 			// クリップを解除する
 			g.PopClip();
 			
-			Lib.FillBox(g, 18, 8, 204, 22, new int[]{Color(71, 133, TYPE_TOWN_DEVELOP_COMPLETE),Color(CoinShopBoxHeight, 250, TYPE_TOWN_DEVELOP_CONFIRM)});
+			Lib.FillBox(g, 18, 8, 204, 22, new int[]{Color(71, 133, 61),Color(65, 250, 37)});
 			textLay_.Draw(g, 18, 8);
 			
-			Lib.FillBox(g, 18, 101, 204, TYPE_MAIL, new int[]{Color(71, 87, 72),Color(217, 254, 211)});
+			Lib.FillBox(g, 18, 101, 204, 32, new int[]{Color(71, 87, 72),Color(217, 254, 211)});
 			
 			int ofsY2;
 			ofsY2 = Graph.Easing(-32, 0, 30, frame2_, 0);
@@ -228,7 +228,7 @@ namespace form {
 			
 			if (frame2_ >= 40) {
 				// 矢印
-				apdat_.resCom_.DrawSeb(g, 208, 124, TYPE_ITEM_BOX);
+				apdat_.resCom_.DrawSeb(g, 208, 124, 47);
 			}
 			
 			g.SetRenderMode();
@@ -275,7 +275,7 @@ namespace form {
 		void InitTownDevelopComplete() {
 			int pop, rp;
 			pop = apdat_.save_.ints[18];
-			rp = apdat_.save_.ints[TYPE_RESEARCH_MENU];
+			rp = apdat_.save_.ints[29];
 			
 			array1_ = new int[]{
 				value4_,
@@ -299,7 +299,7 @@ namespace form {
 			int count = 1;
 			if (canvas_.CheckKeyState(0x100000/*スキップ*/)) count = 4;
 			for (int z=0; z<count; z++) {
-				apdat_.resCom_.seb[TYPE_ITEM_BOX].Frame(); // 矢印
+				apdat_.resCom_.seb[47].Frame(); // 矢印
 				
 				if (frame_ < 40) {
 					frame_++;
@@ -318,16 +318,16 @@ namespace form {
 			apdat_.resCom_.DrawSeb(g, 3, 28, 141);
 			
 			// キャラ
-			apdat_.DrawChara(g, TYPE_TARGET_CUSTOMER_SELECT, 146, TYPE_BALANCE_REPORT, loopCounter_, Graphics.VCENTER | Graphics.HCENTER, 200);
-			apdat_.DrawChara(g, 198, 146, TYPE_BALANCE_REPORT, loopCounter_, TYPE_RESEARCH, 200);
+			apdat_.DrawChara(g, 38, 146, 41, loopCounter_, 34, 200);
+			apdat_.DrawChara(g, 198, 146, 41, loopCounter_, 28, 200);
 			
 			int x, y, w, h;
-			x = TYPE_TOWN_DEVELOP_CONFIRM;
+			x = 37;
 			y = 44;
 			w = 161;
 			h = 30;
 			Lib.DrawTextBox(g, "周边的投资完毕!!", AppData.ColorWhite, x, y, w, h, 
-				new int[]{ Color(78,78,78), AppData.ColorWhite, Color(TYPE_BACKGROUND_LOAD, 194, 251)});
+				new int[]{ Color(78,78,78), AppData.ColorWhite, Color(63, 194, 251)});
 			
 			int fillH = Graph.Easing(0, 74, 40, frame_, 0);
 			x = 4;
@@ -336,12 +336,12 @@ namespace form {
 			h = 74;
 			Lib.FillBox(g, x, y, w, h, AppData.ColorWhite);
 			g.ClipRect(4, 161, 228, fillH, true);
-			g.SetColor(CoinShopBoxHeight, CoinShopBoxHeight, CoinShopBoxHeight);
+			g.SetColor(65, 65, 65);
 			g.DrawString(apdat_.map_.GetMapData().name_, 118, 166, 2);
 			g.DrawString(LT("", value1_), 118, 184, 2);
 			DrawStringArray(
 				g, textAry_, 
-				9, 200, 16, Color(CoinShopBoxHeight, CoinShopBoxHeight, CoinShopBoxHeight), 1, 0x0C
+				9, 200, 16, Color(65, 65, 65), 1, 0x0C
 			);
 			
 			DrawValueStrArray(
@@ -355,13 +355,13 @@ namespace form {
 			
 			DrawValueStrArray(
 				g, array2_, textAry2_, 
-				165, 200, 16, Color(CoinShopBoxHeight, CoinShopBoxHeight, CoinShopBoxHeight), 1 /*左揃え*/
+				165, 200, 16, Color(65, 65, 65), 1 /*左揃え*/
 			);
 			
 			g.PopClip();
 			
 			if (frame_ >= 40) {
-				apdat_.resCom_.DrawSeb(g, 219, 227, TYPE_ITEM_BOX);
+				apdat_.resCom_.DrawSeb(g, 219, 227, 47);
 			}
 			
 			// タッチ演出
@@ -519,7 +519,7 @@ namespace form {
 				
 				// ゲーム内メール
 				else if (type_ == TYPE_MAIL_BOX) {
-					frame2_ = TYPE_MAP_LOAD;
+					frame2_ = 50;
 				}
 				
 				// 季節イベント
@@ -530,7 +530,7 @@ namespace form {
 				else if (type_ == 24) {
 					CarModel cm = ary1_.ElementAt(select_) as CarModel;
 					if (cm.Check(1)) {
-						apdat_.ExecEvent(TYPE_MAP_LOAD, null, string.Empty, -1);
+						apdat_.ExecEvent(50, null, string.Empty, -1);
 					}
 				}
 					
@@ -548,21 +548,21 @@ namespace form {
 						apdat_.ExecEvent(84, null, string.Empty, -1);
 					}
 					
-					else if (cm.id_ == TYPE_TRADER_SELECT) {
-						apdat_.ExecEvent(DLGID_HIGHSPEED_MODE_RENTAL, null, string.Empty, -1);
+					else if (cm.id_ == 51) {
+						apdat_.ExecEvent(88, null, string.Empty, -1);
 					}
 					
 					else if (cm.type_ == 6 && !cm.Check(0x40000)) {
-						apdat_.ExecEvent(DLGID_RENEW_PAY, null, string.Empty, -1);
+						apdat_.ExecEvent(85, null, string.Empty, -1);
 					}	
 					
 					// 更新CHIP機能
 					else if (cm.type_ == 6 && cm.Check(0x40000)) {
-						apdat_.ExecEvent(DLGID_RENEW, null, string.Empty, -1);
+						apdat_.ExecEvent(90, null, string.Empty, -1);
 					}	
 					
 					else if (cm.type_ == 8) {
-						apdat_.ExecEvent(DLGID_CHARA_LEVEL_UNLOCK, null, string.Empty, -1);
+						apdat_.ExecEvent(91, null, string.Empty, -1);
 					}
 				}
 				break;
@@ -771,7 +771,7 @@ namespace form {
 		}
 		
 		void DialogSideCharasRender(Graphics g, int x, int y) {
-			DrawSideCharas(g, x+DialogBoxWidth/2, y+71, 176, TYPE_TOWN_DEVELOP_CONFIRM, frame_, Graphics.VCENTER | Graphics.HCENTER);
+			DrawSideCharas(g, x+DialogBoxWidth/2, y+71, 176, 37, frame_, 34);
 		}
 		
 		void DialogGetCoinRender(Graphics g, int x, int y) {
@@ -779,15 +779,15 @@ namespace form {
 			apdat_.resCom_.DrawSeb(g, 
 				x+DialogBoxWidth/2, 
 				y+24,
-				TYPE_ITEM_BUY
+				46
 			);
 			
 			// キャラ
-			apdat_.DrawChara(g, x+15, y+66, TYPE_BALANCE_REPORT, frame_, Graphics.VCENTER | Graphics.HCENTER, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, x+DialogBoxWidth-15, y+66, TYPE_BALANCE_REPORT, frame_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g, x+15, y+66, 41, frame_, 34, 100);
+			apdat_.DrawChara(g, x+DialogBoxWidth-15, y+66, 41, frame_, 28, 100);
 			
-			g.SetColor(CoinShopBoxHeight, CoinShopBoxHeight, TYPE_SEASON_EVENT);
-			g.DrawString(LT("", 5), x + DialogBoxWidth/2, y + TYPE_MAP_LOAD, 2);
+			g.SetColor(65, 65, 59);
+			g.DrawString(LT("", 5), x + DialogBoxWidth/2, y + 50, 2);
 		}
 		
 		void DialogTrainSetRender(Graphics g, int x, int y) {
@@ -798,25 +798,25 @@ namespace form {
 			CarModel cm = ts[0];
 			apdat_.DrawCar(
 				g,
-				x+9+TYPE_HIGHSCORE, y+3+TYPE_PAY_COST-4,
+				x+9+49, y+3+62-4,
 				cm.seb_, 2,
-				cm, TYPE_MAP_LOAD
+				cm, 50
 			);
 			
 			g.SetColor(AppData.ColorBlack);
-			if (ts.floor_ == -1 || ts.platformNo_ == -1) g.DrawString("未配置", x+DLGID_RENEW_PAY, y+14);
+			if (ts.floor_ == -1 || ts.platformNo_ == -1) g.DrawString("未配置", x+85, y+14);
 			else {
-				g.DrawString(apdat_.MakeFloorStr(apdat_.map_, ts.floor_, "B", "F"), x+DLGID_RENEW_PAY, y+14);
+				g.DrawString(apdat_.MakeFloorStr(apdat_.map_, ts.floor_, "B", "F"), x+85, y+14);
 				g.DrawString(LT("<0>班线", ts.platformNo_+1), x+114, y+14);
 			}
 			
-			g.DrawString(ts.name_, x+DLGID_RENEW_PAY, y+TYPE_MAIL);
-			g.DrawString(LT("<0>两编成", ts.Length), x+DLGID_RENEW_PAY, y+TYPE_MAP_LOAD);
+			g.DrawString(ts.name_, x+85, y+32);
+			g.DrawString(LT("<0>两编成", ts.Length), x+85, y+50);
 			
 			int bx, by, bw, bh;
 			bx = x+183;
 			by = y+30;
-			bw = TYPE_RESEARCH_MENU; 
+			bw = 29; 
 			bh = 14;
 			Lib.FillBox(g, bx, by, bw, bh, new int[]{AppData.ColorGray,Color(229, 190, 133, 255)});
 			g.PushFont(10);
@@ -827,18 +827,18 @@ namespace form {
 			GameView.AddTouch(g, 5, bx, by, bw, bh, 65561, TouchOption.Create().Margin(10, 10, 10, 10));
 			
 			// キャラ
-			apdat_.DrawChara(g, x+194, y+71, TYPE_CAMERA_MOVE, loopCounter_, Graphics.VCENTER | Graphics.HCENTER, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g, x+194, y+71, 39, loopCounter_, 34, 100);
 		}
 		
 		void DialogBuildInvestRender(Graphics g, int x, int y) {
 			// キャラ
-			apdat_.DrawChara(g, x+18, y+71, TYPE_TARGET_CUSTOMER_SELECT, loopCounter_, Graphics.VCENTER | Graphics.HCENTER, SHOP_SELECT_MENU_SIZE);
-			apdat_.DrawChara(g, x+194, y+71, TYPE_CAMERA_MOVE, loopCounter_, Graphics.VCENTER | Graphics.HCENTER, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g, x+18, y+71, 38, loopCounter_, 34, 100);
+			apdat_.DrawChara(g, x+194, y+71, 39, loopCounter_, 34, 100);
 		}
 		
 		void DialogSpeedUpRender(Graphics g, int x, int y) {
 			// キャラ
-			apdat_.DrawChara(g, x+194, y+71, TYPE_CAMERA_MOVE, loopCounter_, Graphics.VCENTER | Graphics.HCENTER, SHOP_SELECT_MENU_SIZE);
+			apdat_.DrawChara(g, x+194, y+71, 39, loopCounter_, 34, 100);
 		}
 		
 		void DialogButtonsRender(Graphics g, int x, int y) {
@@ -847,7 +847,7 @@ namespace form {
 			int bh = 24;
 			
 			int len = selectButtons_.Length;
-			int allW = (bw+26)*len-TYPE_TRAIN_PLACE;
+			int allW = (bw+26)*len-26;
 			x = (AppData.WINDOW_SIZES[1][0] - allW)/2;
 			y = 114;
 			
