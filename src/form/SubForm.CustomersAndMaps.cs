@@ -45,7 +45,7 @@ namespace form {
 
 			textTable2_ = vt.ToArray();
 
-			scrollList_ = new ScrollList( 1, 7, textTable2_.Length, textTable2_.Length, 9, 5, 131072, SubForm.TYPE_ROUTE_SELECT, true ).SetElementSize( 196, 9 );
+			scrollList_ = new ScrollList( 1, 7, textTable2_.Length, textTable2_.Length, 9, 5, 131072, 27, true ).SetElementSize( 196, 9 );
 			this.ScrollListElementRender = new ScrollListElementRenderMethod( this.DrawCustomerPlan );
 		}
 		
@@ -84,15 +84,15 @@ namespace form {
 			
 			DrawWindow( g, "客人情报", 1 );
 
-			int x = TYPE_TRAIN_SET_APPLY;
-			int y = TYPE_MAIL_BOX;
+			int x = 52;
+			int y = 31;
 
 			g.SetColor( AppData.DEF_COLOR_BLACK );
 			g.DrawString( chara_.name_, x, y, 2 );//名前
 
 			x = 139;
-			y = TYPE_MAIL_BOX;
-			apdat_.resCom_.DrawSeb( g, x, y, TYPE_SEASON_EVENT_SELECT, chara_.generation_ );
+			y = 31;
+			apdat_.resCom_.DrawSeb( g, x, y, 58, chara_.generation_ );
 			string gen = Character.GENERATION_STRS[ chara_.generation_ ];
 			if( chara_.generation_ != 3 ){
 				gen = LT("", gen);
@@ -102,19 +102,19 @@ namespace form {
 
 			g.PushFont(10);
 
-			x = TYPE_RECRUIT_SELECT;
-			y = TYPE_ITEM_BOX;
-			Lib.FillBox( g, x, y, 181, TYPE_SHOP_SELECT, new int[]{
+			x = 45;
+			y = 47;
+			Lib.FillBox( g, x, y, 181, 54, new int[]{
 					Lib.GetColorOfRGB( 255, 255, 255 ), Lib.GetColorOfRGB( 211, 211, 211 )
 					} );
 			for( int i = 0; i < textTable_.Length; i++ ){
-				int tx = x + 5  + (i % 2) * DLGID_RENEW_PAY;
+				int tx = x + 5  + (i % 2) * 85;
 				int ty = y + 9 + (i / 2) * 14;
 				string[] s = textTable_[i];
-				g.SetColor(0, TYPE_LOBI, 255);
+				g.SetColor(0, 60, 255);
 				g.DrawString( s[ 0 ], tx, ty );
 				g.SetColor( AppData.DEF_COLOR_BLACK );
-				g.DrawString( s[ 1 ], i % 2 == 0 ? tx + TYPE_MAP_LOAD : tx + 81, ty, i % 2 == 0 ? 2 : 4 );
+				g.DrawString( s[ 1 ], i % 2 == 0 ? tx + 50 : tx + 81, ty, i % 2 == 0 ? 2 : 4 );
 				if( i == 0 ){
 					DrawAttributeIcon( g, chara_.attribute_ , tx + 23, ty - 3 );
 				}
@@ -125,16 +125,16 @@ namespace form {
 					apdat_.resCom_.DrawSeb( g, tx - 15, ty - 1, 122, 1 );
 				}
 				else if( i == 5 ){
-					apdat_.resCom_.DrawSeb( g, tx - 14, ty - 1, TYPE_MAP_LOAD, 0, 0 );
+					apdat_.resCom_.DrawSeb( g, tx - 14, ty - 1, 50, 0, 0 );
 				}
 			}
 
 			x = 6;
-			y = TYPE_ITEM_BOX;
+			y = 47;
 			DrawCustomerBox( g, x, y, chara_, 0 );
 			
 			x = 6;
-			y = BUILD_BUTTON_WIDTH;
+			y = 104;
 			int w = 220;
 			int h = 120;
 			
@@ -156,7 +156,7 @@ namespace form {
 			DrawScrollList( g, lx, ly );
 
 			x = winW_ / 2;
-			y = EventBgWidth;
+			y = 230;
 			g.SetColor( AppData.DEF_COLOR_BLACK );
 			g.DrawString2( chara_.text_, x, y, 2 );
 
@@ -217,14 +217,14 @@ namespace form {
 			value2_ = map.TotalCustomers();
 			
 			int numListElements = aryList_[ page_ ].Size();
-			scrollList_ = new ScrollList( 2, 3, numListElements, numListElements, TYPE_RANKING_BONUS, 0, 131072, 0, true ).SetElementSize( 109, TYPE_RANKING_BONUS ).SetScrollBarOffset( 2 );
+			scrollList_ = new ScrollList( 2, 3, numListElements, numListElements, 56, 0, 131072, 0, true ).SetElementSize( 109, 56 ).SetScrollBarOffset( 2 );
 			this.ScrollListElementRender = new ScrollListElementRenderMethod( this.DrawCustomerListBoxRender );
 			
 
 			if( mode_ == 0 ){
 				apdat_.ExecEvent( 70, null, "", -1 );
 			} else if( mode_ == 1 ){
-				apdat_.ExecEvent( CoinShopBoxHeight, null, "", -1 );
+				apdat_.ExecEvent( 65, null, "", -1 );
 			}
 
 
@@ -249,7 +249,7 @@ namespace form {
 			}
 			
 			frame_ = ( frame_ + 1 ) % int.MaxValue;
-			apdat_.resCom_.seb[ CoinShopBoxHeight ].Frame();
+			apdat_.resCom_.seb[ 65 ].Frame();
 			
 			int key = scrollList_.Update( true );
 			bool changePage = false;
@@ -328,8 +328,8 @@ namespace form {
 			DrawWindow( g, LT("客人") + " " + (page_+1) + "/" + pagesNum_, 0 );
 			
 			int cx = winW_ / 2;
-			int cy = TYPE_MAIL;
-			apdat_.resCom_.DrawSeb( g, cx - 66, cy, TYPE_SEASON_EVENT_SELECT, page_ );
+			int cy = 32;
+			apdat_.resCom_.DrawSeb( g, cx - 66, cy, 58, page_ );
 			g.SetColor( AppData.DEF_COLOR_BLACK );
 
 			string gen = Character.GENERATION_STRS[ page_ ];
@@ -347,15 +347,15 @@ namespace form {
 
 			} else {
 				cx = 6;
-				cy = TYPE_HIGHSCORE;
+				cy = 49;
 				DrawScrollList( g, cx, cy );
 			}
 
 			g.SetColor( AppData.DEF_COLOR_BLACK );
-			int x = TYPE_ITEM_BOX;
+			int x = 47;
 			int y = 222;
 			g.DrawString( "发现", x, y );
-			g.DrawString( LT("", value1_) , x + TYPE_PLATFORM_SELECT, y, 4 );
+			g.DrawString( LT("", value1_) , x + 55, y, 4 );
 
 			x = 119;
 			g.DrawString("滞在中", x, y );
@@ -425,7 +425,7 @@ namespace form {
 				}
 			}
 			
-			apdat_.resCom_.seb[ CoinShopBoxHeight ].Frame();
+			apdat_.resCom_.seb[ 65 ].Frame();
 			textLay_.Frame();
 
 			int total = apdat_.mapList_.Length, showM1 = total - 3 + 1;
@@ -507,29 +507,29 @@ namespace form {
 			DrawWindow( g, LT("地域的地图") + " " + (select_ + 1) + "/" + pagesNum_, 0 );
 
 			int x = 5;
-			int y = TYPE_RESEARCH;
+			int y = 28;
 			int w = 226;
-			int h = TYPE_ITEM_EQUIP;
+			int h = 48;
 			Lib.FillBox( g, x, y, w, h, new int[]{ Color( 191, 235, 255 ), Color( 78 , 147 , 181 ) } );
 
 			int px = x + 3;
 			int py = y + 3;
 			Lib.FillBox( g, px, py, w - 6 , 20, new int[]{
-					Color( TYPE_MESSAGE_BOX,  74, 87 ),
+					Color( 53,  74, 87 ),
 					Color( 235 , 249 ,255 ) } );
 
 			MapData map = apdat_.mapList_[ select_ ];
 			g.SetColor( AppData.ColorBlack );
 			g.DrawString("站名", px + 19, py + 4 );
-			g.DrawString( apdat_.GetStationName(select_),  px + CoinShopBoxWidth, py + 4, 2 ); //駅名
-			apdat_.resCom_.DrawSeb( g, px + 174, py + 2, TYPE_TOWN_DEVELOP_COMPLETE );
-			GameView.AddTouch( g, 5, px + 174, py + 2, TYPE_RESEARCH, 16, 65561, TouchOption.Create().Margin( 20, 20, 10, 20 ) );
+			g.DrawString( apdat_.GetStationName(select_),  px + 110, py + 4, 2 ); //駅名
+			apdat_.resCom_.DrawSeb( g, px + 174, py + 2, 61 );
+			GameView.AddTouch( g, 5, px + 174, py + 2, 28, 16, 65561, TouchOption.Create().Margin( 20, 20, 10, 20 ) );
 			g.SetColor( AppData.ColorWhite );
-			g.DrawString( map.name_,           x + 70, y + TYPE_RESEARCH_MENU, 2 ); //za-mapの名前
-			g.DrawString( "人口",              x + 127, y + TYPE_RESEARCH_MENU );
-			g.DrawString( LT("<0>人", Comma( apdat_.GetSysGame( map.id_ ).ints[ 11 ] ) ), x + 157, y + TYPE_RESEARCH_MENU ); //人口
+			g.DrawString( map.name_,           x + 70, y + 29, 2 ); //za-mapの名前
+			g.DrawString( "人口",              x + 127, y + 29 );
+			g.DrawString( LT("<0>人", Comma( apdat_.GetSysGame( map.id_ ).ints[ 11 ] ) ), x + 157, y + 29 ); //人口
 			g.PushClip( x + 207, y + 25, 14, 22 );
-			apdat_.DrawChara( g, x + 213, y + TYPE_TRAIN_SET_APPLY, TYPE_CAMERA_MOVE, loopCounter_, TYPE_RESEARCH, SHOP_SELECT_MENU_SIZE );
+			apdat_.DrawChara( g, x + 213, y + 52, 39, loopCounter_, 28, 100 );
 			g.PopClip();
 			
 			g.PushFont(10);
@@ -539,36 +539,36 @@ namespace form {
 			y = 78;
 			g.SetColor( 57, 108, 135 );
 			g.DrawLine( x, y + 1, x + 232, y + 1, 1 );
-			Lib.FillGradationRectV( g, x, y + 1, 232, TYPE_RANKING_BONUS, Color( 117, 162, 185 ), Color( 80 , 149 , 185 )	,3);
-			Lib.FillBox( g, x, y + 57, 232, 3, Color( TYPE_RECRUIT_SELECT, 169, ItemShopBoxWidth ) );
-			Lib.FillBox( g, x, y + TYPE_LOBI, 232, 24, Color( 129, DLGID_RENEW, TYPE_TARGET_CUSTOMER_SELECT ) );
+			Lib.FillGradationRectV( g, x, y + 1, 232, 56, Color( 117, 162, 185 ), Color( 80 , 149 , 185 )	,3);
+			Lib.FillBox( g, x, y + 57, 232, 3, Color( 45, 169, 108 ) );
+			Lib.FillBox( g, x, y + 60, 232, 24, Color( 129, 90, 38 ) );
 			g.SetColor( 57, 108, 135 );
 			g.DrawLine( x, y + 86 - 1, x + 232, y + 86 - 1, 1 );
 
 			
 			for( int i = 0; i < 3; i++ ){
-				int bx = x + 25 + i * TYPE_TOWN_DEVELOP_COMPLETE;
+				int bx = x + 25 + i * 61;
 				int by = y;
 				int index = scrollValue_ + i;
 				DrawMapSelectBox( g, bx, by, index );
 			}
 			
-			DrawArrowLR( g, y + TYPE_YEARLY_REPORT, 200, 86, TYPE_MAIL );
+			DrawArrowLR( g, y + 43, 200, 86, 32 );
 
 //住民の声を表示する部分
 			x = 5;
 			y = 165;
 			MapTextData mt = ary1_.ElementAt( select_ ) as MapTextData;
-			Lib.FillBox( g, x, y, 226, TYPE_ITEM_EQUIP, new int[]{ Color( 191, 235, 255 ), Color( 78 , 147 , 181 ) } );
+			Lib.FillBox( g, x, y, 226, 48, new int[]{ Color( 191, 235, 255 ), Color( 78 , 147 , 181 ) } );
 			apdat_.DrawFukidashi( g, x + 3, y - 1, 220, 34, 201, 34,	false, 0 );
 			textLay_.Draw( g, x + 3, y - 1 + 2 );
-			apdat_.DrawHumanImg( g, x + 212, y + TYPE_MAP_LOAD, 2, loopCounter_, mt.charaImg_, SHOP_SELECT_MENU_SIZE, -1 );
+			apdat_.DrawHumanImg( g, x + 212, y + 50, 2, loopCounter_, mt.charaImg_, 100, -1 );
 			g.SetColor( AppData.ColorWhite );
-			g.DrawString( "住民之声", x + 113 - 3, y + TYPE_TRAIN_DEVELOP_CONFIRM, 4 );
-			g.DrawString( mt.name_, x + 113 + 3, y + TYPE_TRAIN_DEVELOP_CONFIRM );
+			g.DrawString( "住民之声", x + 113 - 3, y + 35, 4 );
+			g.DrawString( mt.name_, x + 113 + 3, y + 35 );
 			g.PopFont();
-			DrawButton( g, "決定", x + 66, y + TYPE_HIGHSCORE, 94, 0, 0, null );
-			GameView.AddTouch( g, 3, x + 66, y + TYPE_HIGHSCORE, 94, 24, 65556 );
+			DrawButton( g, "決定", x + 66, y + 49, 94, 0, 0, null );
+			GameView.AddTouch( g, 3, x + 66, y + 49, 94, 24, 65556 );
 			Lib.DrawTextBox( g, "地图奖励条件:年间得分第1位", AppData.ColorWhite, 1, 241, 234, 21, new int[]{AppData.ColorWhite, Color( 207, 138, 57 )} );
 			DrawCarIcon( g, 2, 237, map.rankingBonusCar_ );
 		}
@@ -713,7 +713,7 @@ namespace form {
 				int y = by;
 				int menu = selectMenuList_[ i ];
 
-				apdat_.resCom_.DrawSeb( g, x, y, TYPE_BACKGROUND_LOAD );
+				apdat_.resCom_.DrawSeb( g, x, y, 63 );
 				
 				string str = MapSelectMenuStrs[ menu ];
 				if( menu == 4 || menu == 5 ){
@@ -723,7 +723,7 @@ namespace form {
 				}
 
 				string []strary = StringUtil.Split( str, "\n" );
-				int textY = TYPE_MAIL;
+				int textY = 32;
 				if( strary.Length > 1 ){
 					textY = 24;
 				}
@@ -731,12 +731,12 @@ namespace form {
 				g.SetColor( AppData.ColorWhite );
 
 				for( int s = 0; s < strary.Length; s++ ){
-					g.DrawStringBold( strary[ s ], x + 40, y + textY + s * 18, Color( 124, 116, CoinShopBoxHeight ), 2 );
+					g.DrawStringBold( strary[ s ], x + 40, y + textY + s * 18, Color( 124, 116, 65 ), 2 );
 				}
 				
 				int []iary = MapSelectMenuCharas[ menu ];
 				if( iary[ 0 ] != -1 ){
-					apdat_.DrawChara( g, x + iary[ 1 ], y + iary[ 2 ], TYPE_TOWN_DEVELOP_CONFIRM + iary[ 3 ], i == select_ ? loopCounter_ : 0, iary[ 0 ], SHOP_SELECT_MENU_SIZE );
+					apdat_.DrawChara( g, x + iary[ 1 ], y + iary[ 2 ], 37 + iary[ 3 ], i == select_ ? loopCounter_ : 0, iary[ 0 ], 100 );
 				}
 				
 				if( i == select_ ){
@@ -760,7 +760,7 @@ namespace form {
 			array1_ = MakeTrainSetUpperUnderAffinities( TrainSetManager.GetInstance().trainSetSlots_ );
 
 			int numTrainStock = 30;
-			scrollList_ = new ScrollList( 1, 4, numTrainStock, numTrainStock, TYPE_LOBI, 1, 131072, 0, true ).SetElementSize( 220, TYPE_LOBI ).SetScrollBarOffset( 2 ).SetListAreaHeightMax( 199 );
+			scrollList_ = new ScrollList( 1, 4, numTrainStock, numTrainStock, 60, 1, 131072, 0, true ).SetElementSize( 220, 60 ).SetScrollBarOffset( 2 ).SetListAreaHeightMax( 199 );
 			this.ScrollListElementRender = new ScrollListElementRenderMethod( this.DrawTrainSetListBoxRender );
 			
 			apdat_.ExecEvent( 105, null, "", -1 );
@@ -827,7 +827,7 @@ namespace form {
 			DrawWindow( g, LT("车辆编成") + " " + TrainManager.GetInstance().CountTrainStock() + "/" + 30 + " " + LT("车辆"), 0 );
 			
 			int x = 6;
-			int y = TYPE_RESEARCH_MENU;
+			int y = 29;
 			
 			DrawScrollList( g, x, y );
 			
