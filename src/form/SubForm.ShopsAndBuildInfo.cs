@@ -233,7 +233,7 @@ namespace form
 				DrawSeb(g, 4, 5, 3, 107);
 			}
 
-			int px = 7, py = TYPE_MAIL_BOX;
+			int px = 7, py = 31;
 
 			int ex = px, ey = py, ew = ItemShopBoxWidth, eh = 34;
 			int interval = 1;
@@ -606,8 +606,8 @@ namespace form
 			if (page_ == 0)
 			{
 				x = 4;
-				y = TYPE_RESEARCH_MENU;
-				int w = bool1 ? SHOP_SELECT_MENU_SIZE : 228, h = 85;
+				y = 29;
+				int w = bool1 ? 100 : 228, h = 85;
 				Lib.FillGradationRect2(
 					g, x, y, w, h,
 					Lib.GetColorOfRGB(169, 169, 157),
@@ -618,24 +618,24 @@ namespace form
 				int x2 = x + 1, y2 = y + 1, w2 = w - 2, h2 = h - 2;
 				g.PushClip(x2, y2, w2, h2);
 
-				int imgSizeW = SHOP_SELECT_MENU_SIZE, presetImgOffset = 0;
+				int imgSizeW = 100, presetImgOffset = 0;
 				if (chipModel_.sizeWidth_ == 1 && chipModel_.sizeHeight_ == 1)
 				{
-					imgSizeW = SHOP_SELECT_MENU_SIZE;
+					imgSizeW = 100;
 					presetImgOffset = 5;
 				}
 				else if (chipModel_.sizeWidth_ == 2 || chipModel_.sizeHeight_ == 2)
 				{
-					imgSizeW = SHOP_SELECT_MENU_SIZE;
+					imgSizeW = 100;
 				}
 				else
 				{
-					imgSizeW = TYPE_MAP_LOAD;
+					imgSizeW = 50;
 				}
 				DrawScaledChipModel(
 					g, chipModel_,
-					x + w / 2 - 30 * imgSizeW / SHOP_SELECT_MENU_SIZE,
-					y + h - TYPE_RESEARCH_MENU * imgSizeW / SHOP_SELECT_MENU_SIZE - (3 + presetImgOffset),
+					x + w / 2 - 30 * imgSizeW / 100,
+					y + h - 29 * imgSizeW / 100 - (3 + presetImgOffset),
 					imgSizeW
 				);
 
@@ -649,7 +649,7 @@ namespace form
 					{
 						if (building_.GetAttributeValue() > 0)
 						{
-							apdat_.DrawNumImage(g, building_.GetAttributeValue(), TYPE_TRAIN_SET_APPLY, x + 20, y + 5, 1);
+							apdat_.DrawNumImage(g, building_.GetAttributeValue(), 52, x + 20, y + 5, 1);
 						}
 					}
 
@@ -671,10 +671,10 @@ namespace form
 								if ((loopCounter_ / 40) % 2 == 0)
 								{
 									int offset = (loopCounter_ / 10) % 2;
-									apdat_.resCom_.DrawSeb(g, x + TYPE_MAP_LOAD, y + TYPE_TARGET_CUSTOMER_SELECT + offset, 113);
+									apdat_.resCom_.DrawSeb(g, x + 50, y + 38 + offset, 113);
 									g.PushFont(0x0a);
 									g.SetColor(64, 64, 64);
-									g.DrawString(LT("使用<0>元～", Comma(building_.GetCharge())), x + TYPE_MAP_LOAD - 30, y + TYPE_TARGET_CUSTOMER_SELECT - 17 + offset);
+									g.DrawString(LT("使用<0>元～", Comma(building_.GetCharge())), x + 50 - 30, y + 38 - 17 + offset);
 									g.PopFont();
 								}
 							}
@@ -686,14 +686,14 @@ namespace form
 					g.DrawStringBold(levelText, x + w / 2, y + 70, Lib.GetColorOfRGB(67, 68, 67), 2);
 
 					x = 105;
-					y = TYPE_RESEARCH_MENU;
+					y = 29;
 
 					Lib.FillBox(g, x, y, 120, 85, new int[]{
 						Lib.GetColorOfRGB(210, 211, 211),
 						Lib.GetColorOfRGB(86, 86, 86),
 					});
 
-					Lib.FillBox(g, x + 2, y + TYPE_BACKGROUND_LOAD, 116, 20, Color(64, 64, 64, 255));
+					Lib.FillBox(g, x + 2, y + 63, 116, 20, Color(64, 64, 64, 255));
 
 					g.SetColor(AppData.DEF_COLOR_WHITE);
 
@@ -741,7 +741,7 @@ namespace form
 						if (i == 3)
 						{
 							cy += 5;
-							apdat_.resGame_.DrawSeb(g, cx - 1, cy - 4, TYPE_TOWN_DEVELOP, chipModel_.rewardType_);
+							apdat_.resGame_.DrawSeb(g, cx - 1, cy - 4, 36, chipModel_.rewardType_);
 							g.DrawString(label, cx + 17, cy - 1);
 						}
 						else
@@ -773,8 +773,8 @@ namespace form
 				{
 					for (int i = 0; i < 10; i++)
 					{
-						int ex = x + 2 + (i % 5) * TYPE_MAIL;
-						int ey = y + 4 + (i / 5) * TYPE_RESEARCHER_LEVEL_UP;
+						int ex = x + 2 + (i % 5) * 32;
+						int ey = y + 4 + (i / 5) * 33;
 
 						int itemId = -1;
 						if (building_ != null)
@@ -784,7 +784,7 @@ namespace form
 
 						if (itemId == -1)
 						{
-							Lib.FillBox(g, ex, ey, TYPE_MAIL, TYPE_MAIL, Lib.GetColorOfRGB(108, 108, 108));
+							Lib.FillBox(g, ex, ey, 32, 32, Lib.GetColorOfRGB(108, 108, 108));
 
 							int enableNum = chipModel_.GetEquipmentMax();
 							if (building_ != null)
@@ -793,12 +793,12 @@ namespace form
 							}
 							if (i < enableNum)
 							{
-								g.SetColor(TYPE_LOBI, 134, 76);
+								g.SetColor(60, 134, 76);
 								g.DrawRect2(ex, ey, 32, 32);
 								g.SetColor(209, 247, 242);
 								g.DrawString("空缺", ex + 16, ey + 16, 34);
 
-								GameView.AddTouch(g, 11, ex, ey, TYPE_MAIL, TYPE_MAIL, 0x00020000 | i, TouchOption.Create().Margin(0, 0, 0, 0));
+								GameView.AddTouch(g, 11, ex, ey, 32, 32, 0x00020000 | i, TouchOption.Create().Margin(0, 0, 0, 0));
 							}
 						}
 						else
@@ -807,24 +807,24 @@ namespace form
 
 							if (i >= building_.GetEquipmentMax())
 							{
-								Lib.FillAlpha(g, Lib.BLACK, ex, ey, TYPE_MAIL, TYPE_MAIL);
-								Lib.FillBox(g, ex, ey + 10, TYPE_MAIL, 11, Lib.GetColorOfRGB(156, 169, 175));
+								Lib.FillAlpha(g, Lib.BLACK, ex, ey, 32, 32);
+								Lib.FillBox(g, ex, ey + 10, 32, 11, Lib.GetColorOfRGB(156, 169, 175));
 								g.SetColor(AppData.DEF_COLOR_BLACK);
 								g.DrawString("粹不足", ex + 16, ey + 10 + 5, 34);
 							}
 
 							if (i == select_ && item_ != null)
 							{
-								DrawCursorRect(g, ex, ey, TYPE_MAIL, TYPE_MAIL);
+								DrawCursorRect(g, ex, ey, 32, 32);
 							}
 
-							GameView.AddTouch(g, 11, ex, ey, TYPE_MAIL, TYPE_MAIL, 0x00020000 | i, TouchOption.Create().Margin(0, 0, 0, 0));
+							GameView.AddTouch(g, 11, ex, ey, 32, 32, 0x00020000 | i, TouchOption.Create().Margin(0, 0, 0, 0));
 						}
 					}
 
 					g.PopFont();
 
-					Lib.FillBox(g, x + 0xa3, y + 4, 57, CoinShopBoxHeight, new int[]{
+					Lib.FillBox(g, x + 0xa3, y + 4, 57, 65, new int[]{
 						Lib.GetColorOfRGB(241, 254, 252),
 						Lib.GetColorOfRGB(171, 227, 245)
 					});
@@ -832,7 +832,7 @@ namespace form
 					g.PushFont(0x0a);
 
 					g.SetColor(0, 0, 0);
-					g.DrawStringBold("设备", x + 0xa3 + TYPE_RESEARCH, y + 4 + 3, AppData.DEF_COLOR_WHITE, 2);
+					g.DrawStringBold("设备", x + 0xa3 + 28, y + 4 + 3, AppData.DEF_COLOR_WHITE, 2);
 
 					for (int i = 0; i < ary2_.Size(); i++)
 					{
@@ -843,11 +843,11 @@ namespace form
 
 						g.SetColor(80, 86, 253);
 						g.DrawString(texts[0], ex, ey);
-						g.SetColor(TYPE_ITEM_BUY, TYPE_ITEM_BUY, TYPE_ITEM_BUY);
+						g.SetColor(46, 46, 46);
 						g.DrawString(texts[1], ex + 51, ey, 4);
 					}
 
-					Lib.FillBox(g, x + 1, y + 70, 219, TYPE_RESEARCHER_LEVEL_UP, new int[]{
+					Lib.FillBox(g, x + 1, y + 70, 219, 33, new int[]{
 						AppData.DEF_COLOR_WHITE,
 						Lib.GetColorOfRGB(187, 229, 215)
 					});
@@ -858,15 +858,15 @@ namespace form
 						{
 							if (chipModel_.level_ >= chipModel_.levelMax_)
 							{
-								g.SetColor(TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT);
+								g.SetColor(45, 45, 45);
 								g.DrawString("等级最大。", x + 109, y + 70 + 12, 2);
 							}
 							else
 							{
 								Character chara = apdat_.characters_[chipModel_.levelTermChara_];
-								apdat_.DrawHuman(g, x + 1 + 16, y + 70 + TYPE_MAIL_BOX, 1, loopCounter_, chara, SHOP_SELECT_MENU_SIZE, -1);
-								g.SetColor(TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT);
-								Lib.DrawString2(g, LT("<0> <co=ff1e1e><1>回</co>利用LV提升", chara.name_ + "\t" + Comma(chipModel_.remainingUseCountToLevelUp_)), x + 1 + TYPE_TRAIN_PLACE, y + 70 + 1, 188, TYPE_MAIL_BOX, 34);
+								apdat_.DrawHuman(g, x + 1 + 16, y + 70 + 31, 1, loopCounter_, chara, 100, -1);
+								g.SetColor(45, 45, 45);
+								Lib.DrawString2(g, LT("<0> <co=ff1e1e><1>回</co>利用LV提升", chara.name_ + "\t" + Comma(chipModel_.remainingUseCountToLevelUp_)), x + 1 + 26, y + 70 + 1, 188, 31, 34);
 							}
 						}
 					}
@@ -884,14 +884,14 @@ namespace form
 					if (mapchip_ != null)
 					{
 						MapData mapData = apdat_.mapList_[map_.dataId_];
-						g.DrawString(apdat_.MakeFloorStr(apdat_.map_, mapchip_.floor_, "B", "F"), px + TYPE_PLATFORM_SELECT, py + 18);
+						g.DrawString(apdat_.MakeFloorStr(apdat_.map_, mapchip_.floor_, "B", "F"), px + 55, py + 18);
 					}
 					g.DrawString(chipModel_.name_, px + 78, py + 18);
 					if (building_ != null)
 					{
 						g.DrawString(LT("#<0>", building_.GetBuildNo()), px + 154, py + 18);
 					}
-					g.DrawString("等级最大", px + 112, py + TYPE_PLATFORM_SELECT, 2);
+					g.DrawString("等级最大", px + 112, py + 55, 2);
 				}
 
 				g.PopFont();
@@ -903,11 +903,11 @@ namespace form
 			}
 			else if (page_ == 1)
 			{
-				g.SetColor(TYPE_MAP_LOAD, TYPE_MAP_LOAD, TYPE_MAP_LOAD);
+				g.SetColor(50, 50, 50);
 				g.DrawString("周边设备的相性", winW_ / 2, 32, 2);
 
 				x = 4;
-				y = TYPE_ITEM_EQUIP;
+				y = 48;
 
 				Lib.FillBox(g, x, y, 221, 174, new int[]
 				{
@@ -921,18 +921,18 @@ namespace form
 			x = winW_ / 2;
 			y = 224;
 
-			g.SetColor(TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT, TYPE_RECRUIT_SELECT);
+			g.SetColor(45, 45, 45);
 			g.DrawString(chipModel_.explain_, x, y, 2);
 
 			if (bool1 == true)
 			{
-				GameView.AddTouch(g, 13, 226, TYPE_RESEARCH_MENU, 6, 195, 0x000E0000, TouchOption.Create(pagesNum_, 1, 0x000E0000).Flag(2));
+				GameView.AddTouch(g, 13, 226, 29, 6, 195, 0x000E0000, TouchOption.Create(pagesNum_, 1, 0x000E0000).Flag(2));
 
-				apdat_.resCom_.DrawSeb(g, winW_ / 2, -1, TYPE_HIGHSCORE, loopCounter_);
-				apdat_.resCom_.DrawSeb(g, winW_ / 2, winH_ + 1, TYPE_HIGHSCORE, loopCounter_, 1);
+				apdat_.resCom_.DrawSeb(g, winW_ / 2, -1, 49, loopCounter_);
+				apdat_.resCom_.DrawSeb(g, winW_ / 2, winH_ + 1, 49, loopCounter_, 1);
 
-				GameView.AddTouch(g, 6, winW_ / 2 - 14, -11, TYPE_RESEARCH, 11, 0x00010011, TouchOption.Create(2).Margin(120, 120, 120, 10));
-				GameView.AddTouch(g, 6, winW_ / 2 - 14, winH_ + 1, TYPE_RESEARCH, 11, 0x00010013, TouchOption.Create(2).Margin(120, 120, 10, 120));
+				GameView.AddTouch(g, 6, winW_ / 2 - 14, -11, 28, 11, 0x00010011, TouchOption.Create(2).Margin(120, 120, 120, 10));
+				GameView.AddTouch(g, 6, winW_ / 2 - 14, winH_ + 1, 28, 11, 0x00010013, TouchOption.Create(2).Margin(120, 120, 10, 120));
 			}
 		}
 
