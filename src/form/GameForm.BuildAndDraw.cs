@@ -53,7 +53,7 @@ namespace form
 						}
 						
 						item_.SubStock(1);
-						apdat_.ExecEvent(KEYID_BUILDING_MOVE_BUTTON, null, string.Empty, -1);
+						apdat_.ExecEvent(25, null, string.Empty, -1);
 						ChangeState(0);
 					} else if (item_.type_ == 4) {
 						if (!building.AttachItem(item_)) {
@@ -61,7 +61,7 @@ namespace form
 						}
 
 						item_.SubStock(1);
-						apdat_.ExecEvent(KEYID_GAME_SPEED_BUTTON, null, string.Empty, -1);
+						apdat_.ExecEvent(27, null, string.Empty, -1);
 						ChangeState(0);
 					} else if (item_.type_ == 5) {
 						if (!building.AttachItem(item_)) {
@@ -624,10 +624,10 @@ namespace form
 					monthlyReports_[0] = (int)ins.ComputeIncomeSubtotal(BalanceRecordPeriod.Monthly);
 					monthlyReports_[1] = (int)ins.GetExpense(BalanceRecordPeriod.Monthly, BalanceRecordType.Staff);
 					monthlyReports_[2] = apdat_.save_.ints[20];
-					apdat_.save_.ints[KEYID_GAME_SPEED_BUTTON] += apdat_.save_.ints[KEYID_BUILDING_INFO_BUTTON];
+					apdat_.save_.ints[27] += apdat_.save_.ints[26];
 					apdat_.save_.ints[21] += apdat_.save_.ints[20];
 					apdat_.save_.ints[20] = 0;
-					apdat_.save_.ints[KEYID_BUILDING_INFO_BUTTON] = 0;
+					apdat_.save_.ints[26] = 0;
 
 					apdat_.save_.ints[10]++;
 					ins.ResetIncome(BalanceRecordPeriod.Monthly);
@@ -661,11 +661,11 @@ namespace form
 					// Year end: the yearly report is pushed with the yearly totals before those
 					// totals and counters are reset below, so this order must be kept.
 					if (apdat_.save_.ints[10] >= 12) {
-						base.Push(SubForm.CreateYearlyReport(new[] { (int)ins.ComputeIncomeSubtotal(BalanceRecordPeriod.Yearly), (int)ins.ComputeExpenseSubtotal(BalanceRecordPeriod.Yearly), (int)ins.ComputeTotal(BalanceRecordPeriod.Yearly), apdat_.save_.ints[KEYID_GAME_SPEED_BUTTON], apdat_.save_.ints[21], apdat_.save_.ints[28], apdat_.TotalProperty() }));
+						base.Push(SubForm.CreateYearlyReport(new[] { (int)ins.ComputeIncomeSubtotal(BalanceRecordPeriod.Yearly), (int)ins.ComputeExpenseSubtotal(BalanceRecordPeriod.Yearly), (int)ins.ComputeTotal(BalanceRecordPeriod.Yearly), apdat_.save_.ints[27], apdat_.save_.ints[21], apdat_.save_.ints[28], apdat_.TotalProperty() }));
 						if (apdat_.GetYear() < 1) {
 							apdat_.ExecEvent(74, null, string.Empty, -1);
 						} else {
-							apdat_.ExecEvent(DLGID_EXPAND_SPEED_UP, null, string.Empty, -1);
+							apdat_.ExecEvent(92, null, string.Empty, -1);
 						}
 						base.Push(SubForm.CreateMapSelect(true, false));
 						// The map's yearly total is stored before the yearly income and expense
@@ -675,7 +675,7 @@ namespace form
 
 						ins.ResetIncome(BalanceRecordPeriod.Yearly);
 						ins.ResetExpense(BalanceRecordPeriod.Yearly);
-						apdat_.save_.ints[KEYID_GAME_SPEED_BUTTON] = 0;
+						apdat_.save_.ints[27] = 0;
 						apdat_.save_.ints[21] = 0;
 						apdat_.save_.ints[28] = 0;
 						foreach (Character p in apdat_.characters_) {
@@ -899,7 +899,7 @@ namespace form
 					// When another form is on top, the top bar is drawn 20 pixels higher.
 					g.PushOrigin(0, -20, false);
 				}
-				apdat_.DrawSebScale(g, VIEW_W, 0, apdat_.resCom_.seb[5], 0, 128, MINI_MENU_W);
+				apdat_.DrawSebScale(g, VIEW_W, 0, apdat_.resCom_.seb[5], 0, 128, 50);
 				int time = apdat_.save_.ints[13];
 				int hours = time / 60 / 60;
 				int minutes = time / 60 % 60;
@@ -908,23 +908,23 @@ namespace form
 				// per minute of the day, e.g. 3:30 is 210 minutes, which gives 105 degrees.
 				m.SetRotate(minutes * 6, 1.5f, 9f);
 				g.PushMatrix(m);
-				apdat_.DrawSebScale(g, VIEW_W - 114, 10, apdat_.resCom_.seb[57], 0, MINI_MENU_W);
+				apdat_.DrawSebScale(g, VIEW_W - 114, 10, apdat_.resCom_.seb[57], 0, 50);
 				g.PopMatrix();
 				m.SetRotate((hours * 60 + minutes) * 6 / 12, 1.5f, 9f);
 				g.PushMatrix(m);
-				apdat_.DrawSebScale(g, VIEW_W - 114, 10, apdat_.resCom_.seb[57], 1, MINI_MENU_W);
+				apdat_.DrawSebScale(g, VIEW_W - 114, 10, apdat_.resCom_.seb[57], 1, 50);
 				g.PopMatrix();
-				apdat_.DrawNumImage(g, hours + ":" + StringUtil.FormatString(string.Empty + minutes, 2, '0'), 23, VIEW_W - 76, 11, 4, false, MINI_MENU_W);
-				apdat_.DrawNumImage(g, apdat_.GetYear() + 1, 22, VIEW_W - MINI_MENU_W, 4, 4, false, MINI_MENU_W);
-				apdat_.DrawNumImage(g, apdat_.save_.ints[10] + 1, 22, VIEW_W - 23, 4, 4, false, MINI_MENU_W);
-				apdat_.DrawSebScale(g, VIEW_W - 1 - 15, 2, apdat_.resCom_.seb[120], apdat_.save_.ints[9], MINI_MENU_W);
+				apdat_.DrawNumImage(g, hours + ":" + StringUtil.FormatString(string.Empty + minutes, 2, '0'), 23, VIEW_W - 76, 11, 4, false, 50);
+				apdat_.DrawNumImage(g, apdat_.GetYear() + 1, 22, VIEW_W - 50, 4, 4, false, 50);
+				apdat_.DrawNumImage(g, apdat_.save_.ints[10] + 1, 22, VIEW_W - 23, 4, 4, false, 50);
+				apdat_.DrawSebScale(g, VIEW_W - 1 - 15, 2, apdat_.resCom_.seb[120], apdat_.save_.ints[9], 50);
 				long money = apdat_.GetMoney();
 				// Negative money is drawn with a different number image.
 				int moneyX = money >= 0 ? 6 : 121;
-				int moneyDrawX = apdat_.DrawNumImage(g, LT("<0>万", Comma(money)), moneyX, VIEW_W - 1, 22, 4, true, MINI_MENU_W);
+				int moneyDrawX = apdat_.DrawNumImage(g, LT("<0>万", Comma(money)), moneyX, VIEW_W - 1, 22, 4, true, 50);
 				apdat_.DrawSebScale(g, VIEW_W - 3 - moneyDrawX - 11, 22, apdat_.resCom_.seb[21], 0, 11, 11);
-				apdat_.DrawNumImage(g, Comma(apdat_.GetPoint()), 6, VIEW_W - 51, 37, 4, false, MINI_MENU_W);
-				apdat_.DrawNumImage(g, Comma(apdat_.sysSave_.ints[16]), 6, VIEW_W - 1, 37, 4, false, MINI_MENU_W);
+				apdat_.DrawNumImage(g, Comma(apdat_.GetPoint()), 6, VIEW_W - 51, 37, 4, false, 50);
+				apdat_.DrawNumImage(g, Comma(apdat_.sysSave_.ints[16]), 6, VIEW_W - 1, 37, 4, false, 50);
 				if (!apdat_.IsTopForm(this))
 				{
 					g.PopOrigin();
