@@ -58,7 +58,7 @@ namespace form
 				string moneyStr = LT("<0>万", Comma(map.GetAddAreaCost()));
 				
 				// The price text turns to style 112 when the player cannot afford it.
-				int tid = apdat_.CheckMoney(map.GetAddAreaCost())?KEYID_BUILDING_INFO_BUTTON:112;
+				int tid = apdat_.CheckMoney(map.GetAddAreaCost())?26:112;
 				// 16 adds padding around the number image so the backing plate is wider than the
 				// text.
 				int w = 16 + apdat_.GetNumImageWidth(moneyStr, tid, 100);
@@ -107,7 +107,7 @@ namespace form
 					DrawFloorLabel(g, platform.floor_, scx, scy - 56 + loopCounter_ / 10 % 2);
 
 					string moneyStr = LT("<0>万", Comma(map.GetExpandCost()));
-					int tid = apdat_.CheckMoney(map.GetExpandCost()) ? KEYID_BUILDING_INFO_BUTTON : 112;
+					int tid = apdat_.CheckMoney(map.GetExpandCost()) ? 26 : 112;
 					int w = 16 + apdat_.GetNumImageWidth(moneyStr, tid, 100);
 					apdat_.resCom_.DrawSeb(g, scx - w/2, scy + 3, 34);
 					apdat_.DrawNumImage(g, moneyStr, tid, scx + w/2, scy + 5, 4);
@@ -155,7 +155,7 @@ namespace form
 
 					string moneyStr = LT("<0>万", Comma(map.GetExpandCost()));
 
-					int tid = apdat_.CheckMoney(map.GetExpandCost()) ? KEYID_BUILDING_INFO_BUTTON : 112;
+					int tid = apdat_.CheckMoney(map.GetExpandCost()) ? 26 : 112;
 					int w = 16 + apdat_.GetNumImageWidth(moneyStr, tid, 100);
 					apdat_.resCom_.DrawSeb(g, scx - w / 2, scy + 3, 34);
 					apdat_.DrawNumImage(g, moneyStr, tid, scx + w / 2, scy + 5, 4);
@@ -422,7 +422,7 @@ namespace form
 					}
 					else {
 						apdat_.InsertZSortGauge(0, 3, human.depth_ + 10, 50, x - 6, y - 39, human.GetSatisfactionRate(), false);
-						apdat_.InsertZSortNum(0, 3, human.depth_ + 12, DLGID_GET_TIME_FAILED, x - 6, y - 42, "" + human.GetSatisfactionRate(), 2);
+						apdat_.InsertZSortNum(0, 3, human.depth_ + 12, 99, x - 6, y - 42, "" + human.GetSatisfactionRate(), 2);
 					}
 				}
 				if (human.Check(512)) {
@@ -433,7 +433,7 @@ namespace form
 				}
 				//デバッグ用
 				if (Config.DEBUG && apdat_.showHpCost_) {
-					apdat_.InsertZSortNum(0, 3, human.depth_ + 999, DLGID_GET_TIME_FAILED, x, y, "" + human.hpCost_, 2);
+					apdat_.InsertZSortNum(0, 3, human.depth_ + 999, 99, x, y, "" + human.hpCost_, 2);
 				}
 			}
 		}
@@ -478,7 +478,7 @@ namespace form
 					if (building != null && building.GetRewardValue() <= 0 && building.GetRewardFrame() >= 15 && building.GetRewardType() != 0) {
 						ChipModel model = parent.GetModel();
 						int scx = offX + parent.drawX_;
-						int scy = offY + parent.drawY_ - KEYID_BUILDING_MOVE_BUTTON - (model.sizeHeight_ - 1) * 16;
+						int scy = offY + parent.drawY_ - 25 - (model.sizeHeight_ - 1) * 16;
 						DrawRewardGauge(parent, scx, scy);
 					}
 				}
