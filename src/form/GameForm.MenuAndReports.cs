@@ -694,7 +694,7 @@ namespace form
             var x = 0;
             var y = view_.GetGameHeight() + GetBuildingInfoOffsetY();
 
-            Lib.FillBox(g, x, y, BUILDING_INFO_FRAME_LENGTH, 29, new int[]{
+            Lib.FillBox(g, x, y, 240, 29, new int[]{
 				Color(103, 119, 134, 192),
 				Color(200, 200, 200, 192)});
 
