@@ -573,11 +573,11 @@ using Rect=ext.util.Rect;
 								if(trackingFocus_) {
 									int mx = camX_ + e.x * 100/scale_;
 									int my = camY_ + (e.y - VIEW_Y)*100/scale_;
-									int w1=KEYID_BUILDING_INFO_BUTTON;
+									int w1=26;
 									int h1=38;
 									
 									// Hit box above the tracked passenger's head,
-									// KEYID_BUILDING_INFO_BUTTON wide and 38 high, standing for
+									// 26 wide and 38 high, standing for
 									// the info button.
 									if(Bririlin.CheckHitPointRect(mx, my, (int)focus_.x_-w1/2, (int)(focus_.y_-h1-focus_.GetHeight()), w1, h1)) {
 
@@ -770,18 +770,18 @@ using Rect=ext.util.Rect;
 		
 		private int GetScaleMin() {
 			// Wide screens use the map's minimum, or 75 with no map loaded; narrow screens use
-			// MINI_MENU_W in the editor or with no map.
-			if(view_.GetGameWidth() > BUILDING_INFO_FRAME_LENGTH) {
+			// 50 in the editor or with no map.
+			if(view_.GetGameWidth() > 240) {
 				if(apdat_.map_ == null) {
 					return 75;
 				}
 				return apdat_.map_.GetMapData().pinchScaleMin_;
 			}
 			if(Config.UNITY_EDITOR) {
-				return MINI_MENU_W;
+				return 50;
 			}
 			if(apdat_.map_ == null) {
-				return MINI_MENU_W;
+				return 50;
 			}
 			return apdat_.map_.GetMapData().pinchScaleMin_;
 		}
