@@ -268,7 +268,7 @@ namespace form
             int originX = g.GetOriginX();
             int originY = g.GetOriginY();
             int[] p = AppData.SetOffsetPos(g, 0, 204, 12, view_.GetGameHeight(), Lib.ANCHOR_HEIGHT_CENTER);
-            if (p[1] < MINI_MENU_W)
+            if (p[1] < 50)
             {
                 g.SetOrigin(p[0], 50);
             }
