@@ -554,7 +554,7 @@ namespace form
 					if (isEdgeScroll)
 					{
 						//プレイヤーカーソルの位置をセットする
-						global::game.Map currentMap = apdat_.maps_[0];
+						Map currentMap = apdat_.maps_[0];
 						int specialX = currentMap.viewX_ + currentMap.viewW_;
 						int specialY = currentMap.viewY_ + currentMap.viewH_;
 						// In edge scrolling, the cursor and the camera move together and are both
@@ -603,7 +603,7 @@ namespace form
 				int oldMonth = apdat_.save_.ints[10];
 				errLine_ = 1010;
 				apdat_.save_.ints[13] += add;
-				global::game.BalanceRecordManager ins = global::game.BalanceRecordManager.GetInstance();
+				BalanceRecordManager ins = BalanceRecordManager.GetInstance();
 				// Each pass of this loop consumes one full day of 86400 seconds, so a large add
 				// can roll over several days, and the month counter advances once per pass.
 				while (apdat_.save_.ints[13] >= 60 * 60 * 24) {
@@ -862,7 +862,7 @@ namespace form
 					GameView.AddTouch((data[0] == null) ? g : ((Graphics)data[0]), (int)data[1], (int)data[2], (int)data[3], (int)data[4], (int)data[5], (int)data[6], (TouchOption)data[7]);
 				}
 				touchQueue_.Clear();
-				global::main.Shortcut.RegisterTouches();
+				Shortcut.RegisterTouches();
 				g.SetOrigin(0, 0);
 				errFunc_ = -1;
 			}

@@ -339,7 +339,7 @@ namespace form
 				else if ((state_ == 1 || state_ == 7) && mapChip != null)
 				{
 					data.ChipModel chipModel = apdat_.chipModels_[buildNo_];
-					int previewFrame = global::main.AppData.ClampMin(buildDir_, 0);
+					int previewFrame = AppData.ClampMin(buildDir_, 0);
 					if (chipModel.type_ == 6)
 					{
 						// Stairs (type 6) use two frames per direction. The lower part uses
@@ -385,7 +385,7 @@ namespace form
 						data.AffinityData affinityData2 = apdat_.SearchChipModelAffinity(chipModel.id_, item2.model_.id_);
 						if (affinityData2 != null)
 						{
-							bool isPositive = global::data.AffinityData.GetValue(affinityData2, 2) > 0;
+							bool isPositive = AffinityData.GetValue(affinityData2, 2) > 0;
 							if (isPositive)
 							{
 								effectBits |= 1;

@@ -15,18 +15,18 @@ using main;
 
 namespace form
 {
-	public partial class GameForm : global::form.MyFormBase
+	public partial class GameForm : MyFormBase
 	{
-		public void MakeZMapChips(global::kairo.unity.ui.Graphics g, global::game.Map map)
+		public void MakeZMapChips(Graphics g, Map map)
 		{
-			int offsetX = global::form.GameForm.VIEW_X - camX_;
-			int offsetY = global::form.GameForm.VIEW_Y - camY_;
+			int offsetX = GameForm.VIEW_X - camX_;
+			int offsetY = GameForm.VIEW_Y - camY_;
 			int viewLeft = 0;
 			int viewTop = 0;
-			int viewRight = viewLeft + global::form.GameForm.VIEW_W;
-			int viewBottom = viewTop + global::form.GameForm.VIEW_H;
+			int viewRight = viewLeft + GameForm.VIEW_W;
+			int viewBottom = viewTop + GameForm.VIEW_H;
 			int[] rect;
-			global::java.util.Vector<global::game.MapChip> chips = new global::java.util.Vector<global::game.MapChip>();
+			Vector<MapChip> chips = new Vector<MapChip>();
 			int floorNum = map.floor_.Length;
 			for (int i = 0; i < floorNum; i++)
 			{
@@ -36,12 +36,12 @@ namespace form
 				}
 				int widthNum = map.GetWidthNum(i);
 				int heightNum = map.GetHeightNum(i);
-				global::game.MapChip[][] mapChips = map.GetMapChips(i);
+				MapChip[][] mapChips = map.GetMapChips(i);
 				for (int j = 0; j < heightNum; j++)
 				{
 					for (int k = 0; k < widthNum; k++)
 					{
-						global::game.MapChip mapChip = mapChips[j][k];
+						MapChip mapChip = mapChips[j][k];
 						if (mapChip.IsEmptyChip())
 						{
 							continue;
@@ -60,8 +60,8 @@ namespace form
 						int height;
 						if (mapChip.building_ == null)
 						{
-							global::data.ChipModel model = mapChip.GetModel();
-							global::kairo.unity.ui.Seb chipSeb = this.apdat_.resChip_.seb[model.seb_];
+							ChipModel model = mapChip.GetModel();
+							Seb chipSeb = this.apdat_.resChip_.seb[model.seb_];
 							rect = this.apdat_.GetBRectSeb(chipSeb, drawX, drawY, mapChip.GetFrame());
 							left = rect[0];
 							top = rect[1];
@@ -70,8 +70,8 @@ namespace form
 						}
 						else
 						{
-							global::data.ChipModel model = mapChip.GetModel();
-							global::kairo.unity.ui.Seb chipSeb = this.apdat_.resChip_.seb[model.seb_];
+							ChipModel model = mapChip.GetModel();
+							Seb chipSeb = this.apdat_.resChip_.seb[model.seb_];
 							rect = this.apdat_.GetBRectSeb(chipSeb, drawX, drawY, mapChip.GetFrame());
 							left = rect[0];
 							top = rect[1];
@@ -112,15 +112,15 @@ namespace form
 			// Stair ends are added after culling, so a stair whose top or bottom floor is visible
 			// is drawn even when that tile lies outside the view. The Contains checks stop the
 			// same chip from being added twice.
-			foreach (global::game.Stair stair in map.stairs_)
+			foreach (Stair stair in map.stairs_)
 			{
-				global::data.ChipModel stairModel = stair.GetModel();
+				ChipModel stairModel = stair.GetModel();
 				if (stair.GetModel().type_ != 6)
 				{
 					continue;
 				}
-				global::game.MapChip upperChip = map.GetMapChipAt(stair.floor_, stair.xi_, stair.yi_);
-				global::game.MapChip lowerChip;
+				MapChip upperChip = map.GetMapChipAt(stair.floor_, stair.xi_, stair.yi_);
+				MapChip lowerChip;
 				// Which lower tile pairs with the stair depends on its direction. Models with flag
 				// 262144 use their own offsets for directions 1 and 2. Any direction outside 0 to
 				// 3 skips the stair.
@@ -181,12 +181,12 @@ namespace form
 					}
 				}
 			}
-			foreach (global::game.MapChip chip in chips)
+			foreach (MapChip chip in chips)
 			{
 				int x = offsetX + chip.drawX_;
 				int y = offsetY + chip.drawY_;
 				int alpha = 255;
-				global::data.ChipModel chipModel = chip.GetModel(false);
+				ChipModel chipModel = chip.GetModel(false);
 				bool underground = map.IsUnderground(chip.floor_);
 				// Alpha 128 dims tiles that cannot take the building chosen in states 1 and 7, and
 				// tiles with view flag 2 in state 0.
@@ -215,7 +215,7 @@ namespace form
 					// view flag 1 are drawn with the hide graphic at frame 0.
 					if (state_ == 5 && chip.CheckView(1) && ((expandMode_ == 1 && chipModel.id_ == apdat_.expandableChip_) || (expandMode_ == 0 && (chipModel.id_ == apdat_.hideChip_ || chipModel.id_ == 54 || chipModel.id_ == 59))))
 					{
-						global::data.ChipModel hideModel = apdat_.chipModels_[apdat_.hideChip_];
+						ChipModel hideModel = apdat_.chipModels_[apdat_.hideChip_];
 						seb = hideModel.seb_;
 						frame = 0;
 					}
@@ -223,7 +223,7 @@ namespace form
 					{
 						if (floor == map.GetGroundFloorIndex())
 						{
-							global::data.ChipModel wildModel = apdat_.chipModels_[apdat_.wildChip_];
+							ChipModel wildModel = apdat_.chipModels_[apdat_.wildChip_];
 							seb = wildModel.seb_;
 							// Wild ground picks frame (xi + yi) % 3, which makes a fixed patchwork
 							// pattern. For example, tile (4,7) gets frame 2.
@@ -231,7 +231,7 @@ namespace form
 						}
 						else if (floor < map.GetGroundFloorIndex())
 						{
-							global::data.ChipModel undergroundModel = apdat_.chipModels_[10];
+							ChipModel undergroundModel = apdat_.chipModels_[10];
 							seb = undergroundModel.seb_;
 						}
 						else
@@ -241,7 +241,7 @@ namespace form
 					}
 					else if (chipModel.id_ == 54 && !map.IsExpandedArea(chip.expandableAreaId_, floor))
 					{
-						global::data.ChipModel wildModel = apdat_.chipModels_[apdat_.wildChip_];
+						ChipModel wildModel = apdat_.chipModels_[apdat_.wildChip_];
 						seb = wildModel.seb_;
 						frame = (chip.xi_ + chip.yi_) % 3;
 						drawLight = false;
@@ -252,12 +252,12 @@ namespace form
 					{
 						frame = this.loopCounter_ % this.apdat_.resChip_.seb[seb].GetMaxFrame();
 					}
-					if (global::kairo.common.cfg.Config.DEBUG && global::cfg.MyConfig.DEBUG_GAME_FORM)
+					if (Config.DEBUG && cfg.MyConfig.DEBUG_GAME_FORM)
 					{
 						this.apdat_.InsertZSortObject(chip.landId_, 3, chip.depth_ + 1, 77, chip.landId_, x + 30, y - 15, 0, alpha, color);
-						if (global::kairo.unity.util.BitUtil.Check(chip.flag_, 2))
+						if (BitUtil.Check(chip.flag_, 2))
 						{
-							color = global::form.MyFormBase.Color(255, 0, 0, 255);
+							color = MyFormBase.Color(255, 0, 0, 255);
 						}
 					}
 					this.apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_, seb, frame, x, y, 0, alpha, color);
@@ -281,7 +281,7 @@ namespace form
 							// depth+1. South and east walls go at the parent's depth+999 so they
 							// sit in front of every part of a multi-tile building.
 							int wallSeb = (!underground) ? 300 : 301;
-							global::game.MapChip neighbor = map.GetMapChipAt(floor, chip.xi_, chip.yi_ - 1);
+							MapChip neighbor = map.GetMapChipAt(floor, chip.xi_, chip.yi_ - 1);
 							if (apdat_.CheckWall(chip, neighbor, 0))
 							{
 								apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, wallSeb, 0, x, y);
@@ -386,7 +386,7 @@ namespace form
 						// finds another platform, a stair or a type 15 tile there.
 						if (chipModel.type_ == 2)
 						{
-							global::game.MapChip fenceNeighbor = map.GetMapChipAt(floor, chip.xi_ + 1, chip.yi_);
+							MapChip fenceNeighbor = map.GetMapChipAt(floor, chip.xi_ + 1, chip.yi_);
 							if (CheckPlatformFence(fenceNeighbor))
 							{
 								int parentDepth = chip.depth_;
@@ -413,10 +413,10 @@ namespace form
 							{
 								fenceSeb = 306;
 							}
-							global::game.MapChip neighbor0 = map.GetNeighborChip(chip, 0);
-							global::game.MapChip neighbor1 = map.GetNeighborChip(chip, 1);
-							global::game.MapChip neighbor2 = map.GetNeighborChip(chip, 2);
-							global::game.MapChip neighbor3 = map.GetNeighborChip(chip, 3);
+							MapChip neighbor0 = map.GetNeighborChip(chip, 0);
+							MapChip neighbor1 = map.GetNeighborChip(chip, 1);
+							MapChip neighbor2 = map.GetNeighborChip(chip, 2);
+							MapChip neighbor3 = map.GetNeighborChip(chip, 3);
 							// A side gets a fence when the neighbour is missing, or when it is
 							// neither flag-32 nor type 7. Fence frames 4 and 6 are corner pieces,
 							// used when the next side round has no flag-32 tile either.
@@ -465,7 +465,7 @@ namespace form
 				{
 					continue;
 				}
-				global::data.ChipModel buildingModel = chip.GetModel();
+				ChipModel buildingModel = chip.GetModel();
 				if (chip.IsConstructing())
 				{
 					int buildFrame = chip.GetBuildFrame();
@@ -477,7 +477,7 @@ namespace form
 					{
 						for (int m = 0; m < buildingModel.sizeWidth_; m++)
 						{
-							global::game.MapChip partChip = chip.map_.floor_[chip.floor_].mapchips_[chip.yi_ - (buildingModel.sizeHeight_ - 1) + l][chip.xi_ - (buildingModel.sizeWidth_ - 1) + m];
+							MapChip partChip = chip.map_.floor_[chip.floor_].mapchips_[chip.yi_ - (buildingModel.sizeHeight_ - 1) + l][chip.xi_ - (buildingModel.sizeWidth_ - 1) + m];
 							x = partChip.drawX_ + offsetX;
 							y = partChip.drawY_ + offsetY - chipModel.height_;
 							this.apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + l * 10 + m + 2 - 1, 400, buildFrame, x, y, 0);
@@ -503,7 +503,7 @@ namespace form
 						continue;
 					}
 					this.apdat_.InsertZSortObject(chip.landId_, 4, chip.depth_ + 1, buildingModel.seb_, 0, x, y, 0, alpha, color);
-					global::game.Building building = chip.building_;
+					Building building = chip.building_;
 					int labelX = x - 11;
 					int labelY = y - 36 - 18 * (buildingModel.sizeHeight_ - 1);
 					if (building.applyFrame_ >= 0)
@@ -528,14 +528,14 @@ namespace form
 					bool drawBuildingLight = true;
 					if (state_ == 5 && expandMode_ == 0 && chip.CheckView(1))
 					{
-						global::data.ChipModel hideModel = apdat_.chipModels_[apdat_.hideChip_];
+						ChipModel hideModel = apdat_.chipModels_[apdat_.hideChip_];
 						buildingSeb = hideModel.seb_;
 						buildingFrame = 0;
 						drawBuildingLight = false;
 					}
 					else if (buildingModel.id_ == 59 && !map.IsExpandedArea(chip.expandableAreaId_, chip.floor_))
 					{
-						global::data.ChipModel wildModel = apdat_.chipModels_[apdat_.wildChip_];
+						ChipModel wildModel = apdat_.chipModels_[apdat_.wildChip_];
 						buildingSeb = wildModel.seb_;
 						buildingFrame = (chip.xi_ + chip.yi_) % 3;
 						drawBuildingLight = false;
@@ -555,7 +555,7 @@ namespace form
 					{
 						buildingFrame = loopCounter_ % this.apdat_.resChip_.seb[buildingSeb].GetMaxFrame();
 					}
-					global::game.Building building = chip.building_;
+					Building building = chip.building_;
 					if (building.sebFrame_ != -1)
 					{
 						buildingFrame = building.sebFrame_;
@@ -563,7 +563,7 @@ namespace form
 					// Stock buildings whose stock has run out are tinted grey.
 					if (buildingModel.Check(16) && building.GetStockMax() > 0 && building.GetStock() <= 0)
 					{
-						color = global::form.MyFormBase.Color(128, 128, 128, 255);
+						color = MyFormBase.Color(128, 128, 128, 255);
 					}
 					if (state_ == 1 || state_ == 3 || state_ == 7)
 					{
@@ -603,7 +603,7 @@ namespace form
 						int doorFrame = buildingFrame;
 						int cageFrame = 0;
 						int cageSeb = 352 + doorFrame * 2;
-						global::game.Elevator elevator = building.elevator_;
+						Elevator elevator = building.elevator_;
 						if (elevator != null)
 						{
 							cageFrame = elevator.GetFrame();
@@ -634,7 +634,7 @@ namespace form
 					if (buildingModel.id_ == 172)
 					{
 						int charaSebIndex = 46;
-						global::kairo.unity.ui.Seb charaSeb = this.apdat_.resBody_.seb[charaSebIndex];
+						Seb charaSeb = this.apdat_.resBody_.seb[charaSebIndex];
 						int maxFrame = charaSeb.GetMaxFrame();
 						// Model 172 places its corner character at x+70 when the frame is 2, and
 						// at x-10 otherwise.
@@ -656,7 +656,7 @@ namespace form
 					{
 						// The platform number is drawn as frame platformNo_+1 on the first
 						// platform on this floor whose rectangle contains the chip.
-						foreach (global::game.Platform platform in map.platforms_)
+						foreach (Platform platform in map.platforms_)
 						{
 							if (platform.floor_ == chip.floor_ && platform.RectLeftUpBase.Contains(chip.xi_, chip.yi_))
 							{
@@ -682,14 +682,14 @@ namespace form
 					{
 						int presentX = x + 30;
 						// The present bobs 6 pixels up and down along a sine of loopCounter_*6.
-						int presentY = y - 20 - 13 * (buildingModel.sizeHeight_ - 1) + (int)(global::kairo.unity.m3d4.util3d.FastMath.Sin(loopCounter_ * 6) * 6f);
+						int presentY = y - 20 - 13 * (buildingModel.sizeHeight_ - 1) + (int)(FastMath.Sin(loopCounter_ * 6) * 6f);
 						if (apdat_.GetPriority() == 0)
 						{
 							apdat_.InsertZSortObject(0, 9, chip.depth_ + 998, 10, 0, presentX, presentY);
 						}
 						apdat_.InsertZSortObject(0, 9, chip.depth_ + 999, 8, 0, presentX, presentY);
-						global::game.MapChip presentChip = building.mapchip_;
-						AddTouch(g, 3, presentX - 16, presentY - 16, 32, 32, 1835008, global::kairo.unity.surface.TouchOption.Create(new int[]
+						MapChip presentChip = building.mapchip_;
+						AddTouch(g, 3, presentX - 16, presentY - 16, 32, 32, 1835008, TouchOption.Create(new int[]
 						{
 							presentChip.floor_,
 							presentChip.xi_,
@@ -720,13 +720,13 @@ namespace form
 						// night animation for the whole of hour 0.
 						if (this.apdat_.GetHour() == 6 && this.apdat_.GetMinute() < 20)
 						{
-							global::kairo.unity.ui.Seb morningSeb = this.apdat_.resGame_.seb[52];
+							Seb morningSeb = this.apdat_.resGame_.seb[52];
 							int morningMaxFrame = morningSeb.GetMaxFrame();
 							this.apdat_.InsertZSortObject(0, 9, chip.depth_ + 999, 52, loopCounter_ % morningMaxFrame, x + 5, y - 15);
 						}
 						else if (this.apdat_.GetHour() == 0)
 						{
-							global::kairo.unity.ui.Seb nightSeb = this.apdat_.resGame_.seb[53];
+							Seb nightSeb = this.apdat_.resGame_.seb[53];
 							int nightMaxFrame = nightSeb.GetMaxFrame();
 							this.apdat_.InsertZSortObject(0, 9, chip.depth_ + 999, 53, loopCounter_ % nightMaxFrame, x + 5, y - 15);
 						}
@@ -739,7 +739,7 @@ namespace form
 			}
 		}
 
-		private void DrawVisitorList(global::kairo.unity.ui.Graphics g, int x, int y, global::game.MapChip chip)
+		private void DrawVisitorList(Graphics g, int x, int y, MapChip chip)
 		{
 			int capacity = chip.GetModel().capacity_;
 			if (capacity <= 0)
@@ -761,7 +761,7 @@ namespace form
 				offsetY = -73;
 				frameFrame = 1;
 			}
-			global::java.util.Vector<int> visitingHumanIndices = chip.building_.GetVisitingHumanIndices();
+			Vector<int> visitingHumanIndices = chip.building_.GetVisitingHumanIndices();
 			int shownIndex = -1;
 			// Icons are laid out six per row, 14 pixels apart and 19 pixels per row. Only found
 			// humans with flag 8 take a slot. The frame is drawn only if at least one icon was
@@ -769,8 +769,8 @@ namespace form
 			for (int i = 0; i < visitingNum; i++)
 			{
 				int humanId = visitingHumanIndices.ElementAt(i);
-				global::game.Human human = null;
-				foreach (global::game.Human current in this.apdat_.map_.allHumans_)
+				Human human = null;
+				foreach (Human current in this.apdat_.map_.allHumans_)
 				{
 					if (current.id_ == humanId)
 					{
@@ -793,15 +793,15 @@ namespace form
 			}
 		}
 
-		private void DrawItemLabel(global::game.MapChip chip, int x, int y)
+		private void DrawItemLabel(MapChip chip, int x, int y)
 		{
-			global::game.Building building = chip.building_;
-			global::data.ItemData attachedItem = building.GetAttachedItem();
+			Building building = chip.building_;
+			ItemData attachedItem = building.GetAttachedItem();
 			if (attachedItem == null)
 			{
 				return;
 			}
-			global::data.ChipModel model = building.model_;
+			ChipModel model = building.model_;
 			int labelX = x + 30;
 			int labelY = y - 20 - 13 * (model.sizeHeight_ - 1) + this.loopCounter_ / 10 % 2;
 			int labelFrame;
@@ -824,30 +824,30 @@ namespace form
 			int attachedItemTime = building.GetAttachedItemTime();
 			// Items with 10 minutes or less left blink every frame. Up to 30 minutes, they blink
 			// every 5 frames. Item types other than 3, 5 and 4 draw no label.
-			if (attachedItemTime <= global::ext.util.Lib.ConvertMinuteToTime(10))
+			if (attachedItemTime <= Lib.ConvertMinuteToTime(10))
 			{
 				if ((this.loopCounter_ & 1) == 0)
 				{
 					return;
 				}
 			}
-			else if (attachedItemTime <= global::ext.util.Lib.ConvertMinuteToTime(30) && this.loopCounter_ / 5 % 2 == 0)
+			else if (attachedItemTime <= Lib.ConvertMinuteToTime(30) && this.loopCounter_ / 5 % 2 == 0)
 			{
 				return;
 			}
 			this.apdat_.InsertZSortObject(0, 9, chip.depth_ + 993, 49, labelFrame, labelX, labelY);
 		}
 
-		private void DrawRewardGauge(global::game.MapChip chip, int x, int y)
+		private void DrawRewardGauge(MapChip chip, int x, int y)
 		{
-			global::data.ChipModel model = chip.GetModel();
+			ChipModel model = chip.GetModel();
 			int gaugeX = x + 7 + 3;
 			int gaugeY = y - 45 - 13 * (model.sizeHeight_ - 1);
 			if (model.Check(131072))
 			{
 				gaugeY -= 13;
 			}
-			global::game.Building building = chip.building_;
+			Building building = chip.building_;
 			int rewardType = building.GetRewardType();
 			this.apdat_.InsertZSortGauge(0, 9, chip.depth_ + 994, 35, gaugeX, gaugeY, building.GetRewardGaugeRate(), true);
 			this.apdat_.InsertZSortObject(0, 9, chip.depth_ + 996, 36, rewardType, gaugeX + 3, gaugeY + 1);
@@ -868,7 +868,7 @@ namespace form
 			}
 		}
 
-		private bool CheckPlatformFence(global::game.MapChip neighborChip)
+		private bool CheckPlatformFence(MapChip neighborChip)
 		{
 			// A missing neighbour counts as a map edge, so a fence is drawn there.
 			if (neighborChip == null)
@@ -913,10 +913,10 @@ namespace form
 				this.apdat_.imgOffScreen_.Dispose();
 				this.apdat_.imgOffScreen_ = null;
 			}
-			if (global::form.GameForm.offscreen_ != null)
+			if (GameForm.offscreen_ != null)
 			{
-				global::form.GameForm.offscreen_.Dispose();
-				global::form.GameForm.offscreen_ = null;
+				GameForm.offscreen_.Dispose();
+				GameForm.offscreen_ = null;
 			}
 		}
 
@@ -926,16 +926,16 @@ namespace form
 			if (this.state_ == 6)
 			{
 				this.apdat_.map_.ClearOverwrite(this.platformArea_.floor_);
-				global::game.PopupSystem.GetInstance().RemoveAllInfinityPopups();
+				PopupSystem.GetInstance().RemoveAllInfinityPopups();
 			}
 			else if (this.state_ == 8)
 			{
 				this.item_ = null;
-				global::game.PopupSystem.GetInstance().RemoveAllInfinityPopups();
+				PopupSystem.GetInstance().RemoveAllInfinityPopups();
 			}
 			else if (this.state_ == 5)
 			{
-				global::game.PopupSystem.GetInstance().RemoveAllInfinityPopups();
+				PopupSystem.GetInstance().RemoveAllInfinityPopups();
 			}
 			this.SetStateSoftLabel(state);
 			this.frame_ = 0;
@@ -946,7 +946,7 @@ namespace form
 
 		public void SetStateSoftLabel(int state)
 		{
-			int[] labelIds = global::form.GameForm.softLabels_[state];
+			int[] labelIds = GameForm.softLabels_[state];
 			if (labelIds != null)
 			{
 				int leftLabel = labelIds[0];
@@ -954,13 +954,13 @@ namespace form
 				// In the build state, models with flag 8192 use soft label 0 for the left label.
 				if (state == 1)
 				{
-					global::data.ChipModel chipModel = this.apdat_.chipModels_[this.buildNo_];
+					ChipModel chipModel = this.apdat_.chipModels_[this.buildNo_];
 					if (chipModel.Check(8192))
 					{
 						leftLabel = 0;
 					}
 				}
-				this.SetSoftLabel(global::main.AppData.softLabels_[leftLabel], global::main.AppData.softLabels_[rightLabel], null, null);
+				this.SetSoftLabel(AppData.softLabels_[leftLabel], AppData.softLabels_[rightLabel], null, null);
 			}
 		}
 
@@ -972,7 +972,7 @@ namespace form
 		{
 		}
 
-		public void StartCatch(global::game.Human human)
+		public void StartCatch(Human human)
 		{
 			this.focus_ = human;
 			this.catchHuman_ = human;
@@ -984,7 +984,7 @@ namespace form
 			this.trackingFocus_ = true;
 		}
 
-		public void StartCatch2(global::game.MapChip mc)
+		public void StartCatch2(MapChip mc)
 		{
 			if (mc == null)
 			{
@@ -1002,7 +1002,7 @@ namespace form
 			this.isBuildTrack_ = true;
 		}
 
-		private global::game.MapChip GetCursorChip(bool ignoreViewFlag = false)
+		private MapChip GetCursorChip(bool ignoreViewFlag = false)
 		{
 			// The cursor is probed 12 pixels lower, where the visual centre of a tile lies.
 			return GetChip(this.apdat_.save_.ints[1], this.apdat_.save_.ints[2] + 12, ignoreViewFlag);

@@ -231,13 +231,13 @@ public partial class GameForm : MyFormBase
 		// The blur effect is attached to the offscreen camera once and left disabled until needed.
 		if (this.blur_ == null)
 		{
-			global::UnityEngine.Camera camera = GameForm.offscreen_.gameObject.GetComponent<global::UnityEngine.Camera>();
+			Camera camera = GameForm.offscreen_.gameObject.GetComponent<Camera>();
 			this.blur_ = camera.gameObject.GetComponent<Blur>();
 			if (this.blur_ == null)
 			{
 				this.blur_ = camera.gameObject.AddComponent<Blur>();
 			}
-			this.blur_.blurShader = global::UnityEngine.Shader.Find("Hidden/BlurEffectConeTap");
+			this.blur_.blurShader = Shader.Find("Hidden/BlurEffectConeTap");
 			this.blur_.blurSpread = 1f;
 			this.blur_.iterations = 1;
 			this.blur_.enabled = false;

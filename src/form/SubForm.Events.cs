@@ -92,7 +92,7 @@ namespace form {
       ext.util.Lib.FillBox(g, x, y, 228, 76, -1);
       int clipHeight = kairo.unity.graph.Graph.Easing(0, 76, 40, frame_);
       g.PushClip(x, y, 228, clipHeight);
-      global::kairo.unity.ui.TextLayout.Draw(g, eventText_, x, y, 228, 76, ext.util.Lib.GetColorOfRGB(30, 30, 30), 6, 34);
+      TextLayout.Draw(g, eventText_, x, y, 228, 76, ext.util.Lib.GetColorOfRGB(30, 30, 30), 6, 34);
       g.PopClip();
       if (frame_ < 40) {
         GameView.AddTouch(6);
