@@ -190,7 +190,7 @@ public partial class GameForm : MyFormBase
 		this.pinchScaleValue_ = 120;
 		this.InitOffscreen();
 		this.SetCursor(this.apdat_.save_.ints[1], this.apdat_.save_.ints[2]);
-		this.ChangeState(0);
+		this.ChangeState(STATE_MAIN);
 		this.app_.SetOrientation(0);
 		this.SetTouchValue(393216, this.GetTouchValue(393216, 0));
 		this.isBuildTrack_ = false;
@@ -324,7 +324,7 @@ public partial class GameForm : MyFormBase
 		}
 		if (this.apdat_.IsPushSoftLabel(3))
 		{
-			if (this.state_ == 1)
+			if (this.state_ == STATE_BUILD)
 			{
 				// Leaving build mode restores a temporarily stacked form with id 4 if one was
 				// saved.
@@ -334,7 +334,7 @@ public partial class GameForm : MyFormBase
 					base.Push(formBase);
 				}
 			}
-			this.ChangeState(0);
+			this.ChangeState(STATE_MAIN);
 			return true;
 		}
 		this.UpdateMiniMenu();
@@ -437,7 +437,7 @@ public partial class GameForm : MyFormBase
 						int dstDir = platform.LookUpDirInExpandableRect(chip.xi_, chip.yi_);
 						chip.map_.ExpandArea(platform, dstDir);
 						this.apdat_.save_.ints[23]++;
-						this.ChangeState(0);
+						this.ChangeState(STATE_MAIN);
 					});
 					return true;
 				}
@@ -454,7 +454,7 @@ public partial class GameForm : MyFormBase
 						int dstDir = expandableArea.LookUpDirInExpandableRect(chip.xi_, chip.yi_);
 						chip.map_.ExpandArea(expandableArea, dstDir);
 						this.apdat_.save_.ints[23]++;
-						this.ChangeState(0);
+						this.ChangeState(STATE_MAIN);
 					});
 					return true;
 				}
@@ -509,7 +509,7 @@ public partial class GameForm : MyFormBase
 						{
 							this.apdat_.ExecEvent(104, null, string.Empty, -1);
 						}
-						this.ChangeState(0);
+						this.ChangeState(STATE_MAIN);
 					});
 					return true;
 				}
@@ -565,7 +565,7 @@ public partial class GameForm : MyFormBase
 		{
 			return false;
 		}
-		if (this.state_ == 4 || this.isBuildTrack_)
+		if (this.state_ == STATE_CATCH || this.isBuildTrack_)
 		{
 			int cursorX = 0;
 			int cursorY = 0;
@@ -587,9 +587,9 @@ public partial class GameForm : MyFormBase
 			this.cursorHideWait_ = CURSOR_HIDE_WAIT;
 			if (++this.catchFrame_ >= 6)
 			{
-				if (this.state_ == 4)
+				if (this.state_ == STATE_CATCH)
 				{
-					this.ChangeState(0);
+					this.ChangeState(STATE_MAIN);
 				}
 				else
 				{
@@ -604,14 +604,14 @@ public partial class GameForm : MyFormBase
 			return true;
 		}
 		this.apdat_.game_.Update();
-		if (this.state_ == 0)
+		if (this.state_ == STATE_MAIN)
 		{
 			if (this.UpdateMain(frameCount))
 			{
 				return true;
 			}
 		}
-		else if (this.state_ == 1 || this.state_ == 7)
+		else if (this.state_ == STATE_BUILD || this.state_ == STATE_REPLACE)
 		{
 			if (this.buildEffectWait_ > 0)
 			{
@@ -644,7 +644,7 @@ public partial class GameForm : MyFormBase
 			}
 			else if (this.apdat_.IsPushSoftLabel(22))
 			{
-				this.ChangeState(0);
+				this.ChangeState(STATE_MAIN);
 				return true;
 			}
 			if (this.canvas_.CheckKeyPulse(2))
@@ -664,15 +664,15 @@ public partial class GameForm : MyFormBase
 				{
 					// In replace mode a successful build is followed by removing the original and
 					// returning to the main state.
-					if (this.state_ == 7)
+					if (this.state_ == STATE_REPLACE)
 					{
 						this.Replace(cursorChip);
-						this.ChangeState(0);
+						this.ChangeState(STATE_MAIN);
 					}
 				}
 			}
 		}
-		else if (this.state_ == 3)
+		else if (this.state_ == STATE_DESTRUCT)
 		{
 			this.MoveCursor();
 			MapChip cursorChip = this.GetCursorChip(true);
@@ -685,7 +685,7 @@ public partial class GameForm : MyFormBase
 				this.Destruct(cursorChip);
 			}
 		}
-		else if (this.state_ == 5)
+		else if (this.state_ == STATE_EXPAND)
 		{
 			this.MoveCursor();
 			this.apdat_.resGame_.seb[5].Frame();
@@ -727,7 +727,7 @@ public partial class GameForm : MyFormBase
 				}
 			}
 		}
-		else if (this.state_ == 6)
+		else if (this.state_ == STATE_PLATFORM)
 		{
 			if (this.canvas_.CheckKeyRepeat(262144) || this.canvas_.CheckKeyRepeat(65536))
 			{
@@ -753,13 +753,13 @@ public partial class GameForm : MyFormBase
 				return false;
 			}
 		}
-		else if (this.state_ == 8)
+		else if (this.state_ == STATE_CHIP_SELECT)
 		{
 			this.UpdateChipSelect();
 		}
 		PopupSystem.GetInstance().Update();
 		this.apdat_.game_.UpdateFeverGauge();
-		if (this.state_ == 0)
+		if (this.state_ == STATE_MAIN)
 		{
 			this.apdat_.game_.UpdateFever();
 		}
@@ -954,7 +954,7 @@ public partial class GameForm : MyFormBase
 				if (human == this.catchHuman_)
 				{
 					this.catchHuman_ = null;
-					this.ChangeState(0);
+					this.ChangeState(STATE_MAIN);
 				}
 				map.allHumans_.Remove(human);
 			}
