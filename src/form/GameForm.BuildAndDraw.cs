@@ -54,7 +54,7 @@ namespace form
 						
 						item_.SubStock(1);
 						apdat_.ExecEvent(25, null, string.Empty, -1);
-						ChangeState(0);
+						ChangeState(STATE_MAIN);
 					} else if (item_.type_ == 4) {
 						if (!building.AttachItem(item_)) {
 							return true;
@@ -62,14 +62,14 @@ namespace form
 
 						item_.SubStock(1);
 						apdat_.ExecEvent(27, null, string.Empty, -1);
-						ChangeState(0);
+						ChangeState(STATE_MAIN);
 					} else if (item_.type_ == 5) {
 						if (!building.AttachItem(item_)) {
 							return true;
 						}
 						item_.SubStock(1);
 						apdat_.ExecEvent(29, null, string.Empty, -1);
-						ChangeState(0);
+						ChangeState(STATE_MAIN);
 					} else if (item_.type_ == 6) {
 						// A level-up item is used only on facilities that have more than one level
 						// and are not yet at the maximum.
@@ -82,7 +82,7 @@ namespace form
 						}
 						model.LevelUp();
 						item_.SubStock(1);
-						ChangeState(0);
+						ChangeState(STATE_MAIN);
 					}
 					return true;
 				}
@@ -136,7 +136,7 @@ namespace form
 				// Only state 1 pays for and uses up stock, and map.Build is told so through
 				// isBuildFromStock. In other states the build comes from placement.
 				bool isBuildFromStock = false;
-				if (state_ == 1)
+				if (state_ == STATE_BUILD)
 				{
 					isBuildFromStock = true;
 					if (model.GetBuildStock() == 0)
@@ -259,9 +259,9 @@ namespace form
 
 					map.Build(model.id_ + 1, sel.floor_ + 1, 
 					          sel.xi_ + shadowI, sel.yi_ + shadowJ, 
-					          false, frame + 1, state_ == 7, true);
+					          false, frame + 1, state_ == STATE_REPLACE, true);
 					map.Build(model.id_, sel.floor_, sel.xi_, sel.yi_, 
-					          false, frame, state_ == 7, true);
+					          false, frame, state_ == STATE_REPLACE, true);
 				}
 				else if (model.type_ == 8)
 				{
@@ -290,7 +290,7 @@ namespace form
 						MapChip current = map.GetMapChipAt(i, xi, yi);
 						if (current.GetModelType() != 8)
 						{
-							map.Build(model.id_, i, xi, yi, false, frame, state_ == 7, true);
+							map.Build(model.id_, i, xi, yi, false, frame, state_ == STATE_REPLACE, true);
 						}
 							
 						if (i == sel.floor_)
@@ -307,7 +307,7 @@ namespace form
 				}
 				else 
 				{
-					map.Build(model.id_, sel.floor_, sel.xi_, sel.yi_, isBuildFromStock, frame, state_ == 7, true);
+					map.Build(model.id_, sel.floor_, sel.xi_, sel.yi_, isBuildFromStock, frame, state_ == STATE_REPLACE, true);
 				}
 
 				buildEffectX_ = sel.xi_;
@@ -350,7 +350,7 @@ namespace form
 				buildEffectWait_ = 40;
 				// State 7 removes the building from the map outright. In other states, a normal
 				// building goes back to the building-material stock.
-				bool isRemoveFromMap = state_ == 7;
+				bool isRemoveFromMap = state_ == STATE_REPLACE;
 
 				if (model.type_ == 6)
 				{
@@ -438,7 +438,7 @@ namespace form
 				//上下左右のキー動いていなかったらキー入力以外で動いているかチェック
 				if (!moveUp && !moveDown && !moveLeft && !moveRight)
 				{
-					if (this.state_ == 1 || this.state_ == 2 || this.state_ == 3 || this.state_ == 5 || this.state_ == 7 || this.state_ == 8)
+					if (this.state_ == STATE_BUILD || this.state_ == STATE_BUILD_ROAD || this.state_ == STATE_DESTRUCT || this.state_ == STATE_EXPAND || this.state_ == STATE_REPLACE || this.state_ == STATE_CHIP_SELECT)
 					{
 						// While the player drags a touch near the edge of the view (within 24
 						// pixels), the view scrolls in that direction as if a direction key were
@@ -529,7 +529,7 @@ namespace form
 						i = (int)this.touchCameraDecimal_.GetX();
 						j = (int)this.touchCameraDecimal_.GetZ();
 						this.touchCameraDecimal_.Add(-i, 0f, -j);
-						if (this.state_ == 1 || this.state_ == 2 || this.state_ == 3 || this.state_ == 5 || this.state_ == 7 || this.state_ == 8)
+						if (this.state_ == STATE_BUILD || this.state_ == STATE_BUILD_ROAD || this.state_ == STATE_DESTRUCT || this.state_ == STATE_EXPAND || this.state_ == STATE_REPLACE || this.state_ == STATE_CHIP_SELECT)
 						{
 							this.SetCursor(this.apdat_.save_.ints[1] + i, this.apdat_.save_.ints[2] + j);
 						}
@@ -541,7 +541,7 @@ namespace form
 						{
 							this.cursorHideWait_ = CURSOR_HIDE_WAIT;
 						}
-						else if (this.state_ == 0 || this.state_ == 4)
+						else if (this.state_ == STATE_MAIN || this.state_ == STATE_CATCH)
 						{
 							this.cursorHideWait_ = 0;
 						}
