@@ -20,7 +20,7 @@ namespace form
 		/// Only drawn in state 5 with expand mode 1; the other expand-mode markers need mode 0.
 		/// </summary>
 		private void DrawExpandableAreas(Graphics g, int offX, int offY) {
-			if (state_ != 5 || expandMode_ != 1) {
+			if (state_ != STATE_EXPAND || expandMode_ != 1) {
 				return;
 			}
 
@@ -68,7 +68,7 @@ namespace form
 		}
 
 		private void DrawPlatformExpandableAreas(Graphics g, int offX, int offY) {
-			if (state_ != 5 || expandMode_ != 0) {
+			if (state_ != STATE_EXPAND || expandMode_ != 0) {
 				return;
 			}
 
@@ -117,7 +117,7 @@ namespace form
 		}
 
 		private void DrawFloorExpandableAreas(Graphics g, int offX, int offY) {
-			if (state_ != 5 || expandMode_ != 0) {
+			if (state_ != STATE_EXPAND || expandMode_ != 0) {
 				return;
 			}
 
@@ -198,7 +198,7 @@ namespace form
 		}
 
 		private void DrawPlatformDirSelection(Graphics g, int offX, int offY) {
-			if (state_ != 6) {
+			if (state_ != STATE_PLATFORM) {
 				return;
 			}
 
