@@ -261,7 +261,7 @@ namespace form
             {
                 return;
             }
-            if (this.state_ != 0) return;
+            if (this.state_ != STATE_MAIN) return;
 
             Seb seb = apdat_.resCom_.seb[13];
 
@@ -337,7 +337,7 @@ namespace form
 
         void DrawMailIcon(Graphics g)
         {
-            if (!apdat_.IsTopForm(this) || this.state_ != 0) return;
+            if (!apdat_.IsTopForm(this) || this.state_ != STATE_MAIN) return;
 
             apdat_.DrawMailIcon(g, false);
         }
@@ -378,7 +378,7 @@ namespace form
 
         bool UpdateMonthlyReport()
         {
-            if (this.state_ != 0) return false;
+            if (this.state_ != STATE_MAIN) return false;
 
             if (monthlyReportStep_ == 0)
             {
@@ -445,7 +445,7 @@ namespace form
 
         void DrawMonthlyReport(Graphics g)
         {
-            if (state_ != 0) return;
+            if (state_ != STATE_MAIN) return;
 
             int x = 0;
             int y = 0;
@@ -780,7 +780,7 @@ namespace form
 
             if (chip.GetModelId(false) == this.apdat_.hideChip_ || chip.GetModelId(false) == this.apdat_.expandableChip_)
             {
-                if (this.state_ != 5)
+                if (this.state_ != STATE_EXPAND)
                 {
                     return false;
                 }
