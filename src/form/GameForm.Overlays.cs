@@ -27,7 +27,7 @@ namespace form
 			apdat_.resGame_.DrawSeb(g, x, y, 12, floorFrame, isVisible ? 1 : 0);
 			// State 5 adds a badge beside the toggle. It counts expandable areas when expandMode_
 			// is 0 and addable areas when it is 1.
-			if (state_ == 5)
+			if (state_ == STATE_EXPAND)
 			{
 				int toggleWidth = (isVisible ? 25 : 18);
 				// The badge sits left of the toggle. The on and off sprites differ in width (25
@@ -57,7 +57,7 @@ namespace form
 
 		private void DrawBuildModeButtons(Graphics g)
 		{
-			if (state_ != 1 && state_ != 7)
+			if (state_ != STATE_BUILD && state_ != STATE_REPLACE)
 			{
 				return;
 			}
@@ -115,7 +115,7 @@ namespace form
 				{
 					popupBottom += GetBuildingInfoOffsetY();
 				}
-				if (state_ == 0 && MissionManager.GetInstance().IsChallenging())
+				if (state_ == STATE_MAIN && MissionManager.GetInstance().IsChallenging())
 				{
 					popupBottom -= 32;
 				}
@@ -125,7 +125,7 @@ namespace form
 
 		public void DrawMissionFrame(Graphics g)
 		{
-			if (state_ != 0 || !apdat_.IsTopForm(this))
+			if (state_ != STATE_MAIN || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -156,7 +156,7 @@ namespace form
 
 		private void DrawTutorialFrame(Graphics g)
 		{
-			if (state_ != 0 || !apdat_.IsTopForm(this))
+			if (state_ != STATE_MAIN || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -169,7 +169,7 @@ namespace form
 
 		private void DrawCustomerLevelUp(Graphics g)
 		{
-			if (state_ != 0 || !apdat_.IsTopForm(this))
+			if (state_ != STATE_MAIN || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -178,7 +178,7 @@ namespace form
 
 		private void DrawFareUpPopup(Graphics g)
 		{
-			if (state_ != 0 || !apdat_.IsTopForm(this))
+			if (state_ != STATE_MAIN || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -208,7 +208,7 @@ namespace form
 
 		public void DrawFeverMeter(Graphics g)
 		{
-			if (state_ == 0 && apdat_.IsTopForm(this))
+			if (state_ == STATE_MAIN && apdat_.IsTopForm(this))
 			{
 				int x = (view_.GetGameWidth() - 100) / 2;
 				int y = 55;
@@ -218,7 +218,7 @@ namespace form
 
 		public void DrawParticles(Graphics g)
 		{
-			if (state_ == 0 && apdat_.IsTopForm(this))
+			if (state_ == STATE_MAIN && apdat_.IsTopForm(this))
 			{
 				ParticleSystem.GetInstance().Draw(g);
 			}
@@ -280,7 +280,7 @@ namespace form
 				DrawBackground(g);
 				// Which states pass true decides whether the cursor chip is looked up in
 				// build/replace mode (1, 7) or states 3 and 8.
-				MapChip mapChip = GetCursorChip(state_ == 1 || state_ == 3 || state_ == 7 || state_ == 8);
+				MapChip mapChip = GetCursorChip(state_ == STATE_BUILD || state_ == STATE_DESTRUCT || state_ == STATE_REPLACE || state_ == STATE_CHIP_SELECT);
 				if (mapChip != null && mapChip.GetBuilding() != null)
 				{
 					Building building = mapChip.GetBuilding();
@@ -289,7 +289,7 @@ namespace form
 					mapChip = building.mapchip_;
 				}
 				bool hasCursorChip = mapChip != null;
-				if (hasCursorChip && state_ == 1)
+				if (hasCursorChip && state_ == STATE_BUILD)
 				{
 					// Both counters wrap every 20 frames only in build state. The preview sprite
 					// is drawn while buildBlinkWait_ is below 10, so it blinks 10 frames on and 10
@@ -329,14 +329,14 @@ namespace form
 					DrawOverlayTopAlpha(g);
 				}
 				Map map = apdat_.maps_[0];
-				if (state_ == 0)
+				if (state_ == STATE_MAIN)
 				{
 					if (mapChip != null)
 					{
 						DrawBuildingButtons(g, mapChip, false, x, y);
 					}
 				}
-				else if ((state_ == 1 || state_ == 7) && mapChip != null)
+				else if ((state_ == STATE_BUILD || state_ == STATE_REPLACE) && mapChip != null)
 				{
 					data.ChipModel chipModel = apdat_.chipModels_[buildNo_];
 					int previewFrame = AppData.ClampMin(buildDir_, 0);
@@ -358,7 +358,7 @@ namespace form
 					Vector<Building> aroundBuildings = map.GetAroundBuildings(mapChip.floor_, mapChip.xi_, mapChip.yi_, chipModel.sizeWidth_, chipModel.sizeHeight_, 2, false, -1, null);
 					foreach (Building item in aroundBuildings)
 					{
-						if (state_ == 7 && item == replaceBuilding_)
+						if (state_ == STATE_REPLACE && item == replaceBuilding_)
 						{
 							continue;
 						}
@@ -378,7 +378,7 @@ namespace form
 					int effectBits = 0;
 					foreach (Building item2 in aroundBuildings)
 					{
-						if (state_ == 7 && item2 == replaceBuilding_)
+						if (state_ == STATE_REPLACE && item2 == replaceBuilding_)
 						{
 							continue;
 						}
@@ -493,7 +493,7 @@ namespace form
 					}
 					DrawFloorLabel(g, mapChip.floor_, mapChip.drawX_ + 30 + x, mapChip.drawY_ + 29 - mapChip.GetModel(false).height_ - 5 + y);
 					DrawBuildingButtons(g, mapChip, isBuildPossible, x, y);
-					if (state_ == 1 && !chipModel.IsInifinity())
+					if (state_ == STATE_BUILD && !chipModel.IsInifinity())
 					{
 						int buildStock = chipModel.GetBuildStock();
 						int stockX = mapChip.drawX_ - 7 + 60 + x;
@@ -553,7 +553,7 @@ namespace form
 				DrawPresentPopup(g, x, y);
 				// Passenger counts on running trains are drawn only in state 0 and only when save
 				// slot 50 is 0.
-				if (state_ == 0 && apdat_.save_.ints[50] == 0)
+				if (state_ == STATE_MAIN && apdat_.save_.ints[50] == 0)
 				{
 					TrainManager.GetInstance().DrawRunningTrainsPassengerNum(g, x, y);
 				}
@@ -707,12 +707,12 @@ namespace form
 
 		private void DrawSelectFrame(Graphics g, MapChip selChip, bool drawsSelectFrame, int offX, int offY)
 		{
-			if (selChip != null && state_ != 1 && state_ != 6 && state_ != 4 && state_ != 5 && state_ != 7 && drawsSelectFrame && (state_ == 3 || cursorHideWait_ > 0) && (state_ == 3 || state_ == 8 || IsSelectable(selChip)))
+			if (selChip != null && state_ != STATE_BUILD && state_ != STATE_PLATFORM && state_ != STATE_CATCH && state_ != STATE_EXPAND && state_ != STATE_REPLACE && drawsSelectFrame && (state_ == STATE_DESTRUCT || cursorHideWait_ > 0) && (state_ == STATE_DESTRUCT || state_ == STATE_CHIP_SELECT || IsSelectable(selChip)))
 			{
 				data.ChipModel model = selChip.GetModel(false);
 				int frameY = selChip.drawY_ - model.height_;
 				int draw_frame = 1;
-				if (state_ == 3)
+				if (state_ == STATE_DESTRUCT)
 				{
 					draw_frame = 0;
 				}
@@ -724,11 +724,11 @@ namespace form
 
 		private void DrawFingerCursor(Graphics g, MapChip selChip, int offX, int offY)
 		{
-			if (!apdat_.IsTopForm(this) || state_ == 1 || state_ == 3 || state_ == 7)
+			if (!apdat_.IsTopForm(this) || state_ == STATE_BUILD || state_ == STATE_DESTRUCT || state_ == STATE_REPLACE)
 			{
 				return;
 			}
-			if (selChip != null && IsSelectable(selChip) && cursorHideWait_ > 0 && !trackingFocus_ && state_ != 6)
+			if (selChip != null && IsSelectable(selChip) && cursorHideWait_ > 0 && !trackingFocus_ && state_ != STATE_PLATFORM)
 			{
 				apdat_.resCom_.DrawSeb(g, selChip.drawX_ + 30 + offX, selChip.drawY_ + 15 + offY - selChip.GetModel(false).height_, 0);
 			}
@@ -760,13 +760,13 @@ namespace form
 		private void DrawBuildingButtons(Graphics g, MapChip selChip, bool isBuildPossible, int offX, int offY)
 		{
 			data.ChipModel chipModel;
-			if (state_ == 0 && IsSelectable(selChip))
+			if (state_ == STATE_MAIN && IsSelectable(selChip))
 			{
 				chipModel = selChip.GetModel();
 			}
 			else
 			{
-				if (state_ != 1 && state_ != 7)
+				if (state_ != STATE_BUILD && state_ != STATE_REPLACE)
 				{
 					return;
 				}
@@ -775,7 +775,7 @@ namespace form
 			// All buttons share one row above the model. The row rises by 29px per cell of the
 			// larger model side.
 			int modelSize = Math.Max(chipModel.sizeWidth_, chipModel.sizeHeight_);
-			if (state_ == 1)
+			if (state_ == STATE_BUILD)
 			{
 				int buttonX = selChip.drawX_ + 30 - 43 + offX;
 				int buttonY = selChip.drawY_ - modelSize * 29 - 20 + offY;
@@ -789,21 +789,21 @@ namespace form
 				apdat_.resGame_.DrawSeb(g, buttonX, buttonY, 13, 0);
 				AddTouch(g, 5, buttonX, buttonY, 24, 24, 65556, TouchOption.Create().Margin(10, 10, 10, 10));
 			}
-			if ((state_ == 1 || state_ == 7) && !chipModel.Check(8192))
+			if ((state_ == STATE_BUILD || state_ == STATE_REPLACE) && !chipModel.Check(8192))
 			{
 				int buttonX = selChip.drawX_ + 30 + 19 + offX;
 				int buttonY = selChip.drawY_ - modelSize * 29 - 20 + offY;
 				apdat_.resGame_.DrawSeb(g, buttonX, buttonY, 13, 3);
 				AddTouch(g, 5, buttonX, buttonY, 24, 24, 65566, TouchOption.Create().Margin(10, 10, 10, 10));
 			}
-			if (state_ == 0 && IsSelectable(selChip) && !selChip.IsConstructing() && !chipModel.Check(8388608) && cursorHideWait_ > 0)
+			if (state_ == STATE_MAIN && IsSelectable(selChip) && !selChip.IsConstructing() && !chipModel.Check(8388608) && cursorHideWait_ > 0)
 			{
 				int buttonX = selChip.drawX_ + 30 + 9 + offX;
 				int buttonY = selChip.drawY_ - modelSize * 29 - 20 + offY;
 				apdat_.resGame_.DrawSeb(g, buttonX, buttonY, 13, 4);
 				AddTouch(g, 5, buttonX, buttonY, 24, 24, 65561, TouchOption.Create().Margin(10, 10, 10, 10));
 			}
-			if (state_ == 0 && IsSelectable(selChip) && chipModel.Check(512) && chipModel.Check(2048) && cursorHideWait_ > 0)
+			if (state_ == STATE_MAIN && IsSelectable(selChip) && chipModel.Check(512) && chipModel.Check(2048) && cursorHideWait_ > 0)
 			{
 				int buttonX = selChip.drawX_ + 30 - 33 + offX;
 				int buttonY = selChip.drawY_ - modelSize * 29 - 20 + offY;
@@ -814,7 +814,7 @@ namespace form
 
 		private void DrawRouteSelectionMessage(Graphics g, int offX, int offY)
 		{
-			if (state_ != 0)
+			if (state_ != STATE_MAIN)
 			{
 				return;
 			}
