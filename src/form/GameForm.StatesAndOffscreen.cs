@@ -48,7 +48,7 @@ namespace form
 						}
 						// Chips with flag 16384 are hidden only in states 0, 4 and 6. Every other
 						// state still lists them.
-						if (mapChip.Check(16384) && (state_ == 0 || state_ == 4 || state_ == 6))
+						if (mapChip.Check(16384) && (state_ == STATE_MAIN || state_ == STATE_CATCH || state_ == STATE_PLATFORM))
 						{
 							continue;
 						}
@@ -190,12 +190,12 @@ namespace form
 				bool underground = map.IsUnderground(chip.floor_);
 				// Alpha 128 dims tiles that cannot take the building chosen in states 1 and 7, and
 				// tiles with view flag 2 in state 0.
-				if (((state_ == 1 || state_ == 7) && !IsBuildPossibleOn(chip, buildNo_, null, -1)) || (state_ == 0 && chip.CheckView(2)))
+				if (((state_ == STATE_BUILD || state_ == STATE_REPLACE) && !IsBuildPossibleOn(chip, buildNo_, null, -1)) || (state_ == STATE_MAIN && chip.CheckView(2)))
 				{
 					alpha = 128;
 				}
 				int color = -1;
-				if (this.apdat_.GetPriority() == 0 && state_ == 0 && chipModel.Check(65536) && !underground)
+				if (this.apdat_.GetPriority() == 0 && state_ == STATE_MAIN && chipModel.Check(65536) && !underground)
 				{
 					color = timeZoneColors_[0];
 				}
@@ -213,7 +213,7 @@ namespace form
 					bool drawLight = true;
 					// In state 5, hidden or expandable tiles (and models 54 and 59) that carry
 					// view flag 1 are drawn with the hide graphic at frame 0.
-					if (state_ == 5 && chip.CheckView(1) && ((expandMode_ == 1 && chipModel.id_ == apdat_.expandableChip_) || (expandMode_ == 0 && (chipModel.id_ == apdat_.hideChip_ || chipModel.id_ == 54 || chipModel.id_ == 59))))
+					if (state_ == STATE_EXPAND && chip.CheckView(1) && ((expandMode_ == 1 && chipModel.id_ == apdat_.expandableChip_) || (expandMode_ == 0 && (chipModel.id_ == apdat_.hideChip_ || chipModel.id_ == 54 || chipModel.id_ == 59))))
 					{
 						ChipModel hideModel = apdat_.chipModels_[apdat_.hideChip_];
 						seb = hideModel.seb_;
@@ -526,7 +526,7 @@ namespace form
 					int buildingSeb = buildingModel.seb_;
 					int buildingFrame = chip.GetFrame();
 					bool drawBuildingLight = true;
-					if (state_ == 5 && expandMode_ == 0 && chip.CheckView(1))
+					if (state_ == STATE_EXPAND && expandMode_ == 0 && chip.CheckView(1))
 					{
 						ChipModel hideModel = apdat_.chipModels_[apdat_.hideChip_];
 						buildingSeb = hideModel.seb_;
@@ -565,7 +565,7 @@ namespace form
 					{
 						color = MyFormBase.Color(128, 128, 128, 255);
 					}
-					if (state_ == 1 || state_ == 3 || state_ == 7)
+					if (state_ == STATE_BUILD || state_ == STATE_DESTRUCT || state_ == STATE_REPLACE)
 					{
 						if (buildingModel.type_ == 6)
 						{
@@ -923,17 +923,17 @@ namespace form
 		public void ChangeState(int state)
 		{
 			// Cleanup for the state being left runs before state_ is overwritten.
-			if (this.state_ == 6)
+			if (this.state_ == STATE_PLATFORM)
 			{
 				this.apdat_.map_.ClearOverwrite(this.platformArea_.floor_);
 				PopupSystem.GetInstance().RemoveAllInfinityPopups();
 			}
-			else if (this.state_ == 8)
+			else if (this.state_ == STATE_CHIP_SELECT)
 			{
 				this.item_ = null;
 				PopupSystem.GetInstance().RemoveAllInfinityPopups();
 			}
-			else if (this.state_ == 5)
+			else if (this.state_ == STATE_EXPAND)
 			{
 				PopupSystem.GetInstance().RemoveAllInfinityPopups();
 			}
@@ -952,7 +952,7 @@ namespace form
 				int leftLabel = labelIds[0];
 				int rightLabel = labelIds[1];
 				// In the build state, models with flag 8192 use soft label 0 for the left label.
-				if (state == 1)
+				if (state == STATE_BUILD)
 				{
 					ChipModel chipModel = this.apdat_.chipModels_[this.buildNo_];
 					if (chipModel.Check(8192))
@@ -980,7 +980,7 @@ namespace form
 			this.catchFrame_ = 0;
 			this.catchStartCursorX_ = this.apdat_.save_.ints[1];
 			this.catchStartCursorY_ = this.apdat_.save_.ints[2];
-			this.ChangeState(4);
+			this.ChangeState(STATE_CATCH);
 			this.trackingFocus_ = true;
 		}
 
