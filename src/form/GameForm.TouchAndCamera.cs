@@ -55,7 +55,7 @@ using Rect=ext.util.Rect;
 				}
 				// Chips flagged 16384 can only be picked in states 1 and 7; every other state
 				// looks through them to the floor below.
-				if(mc.Check(16384) && state_ != 1 && state_ != 7) {
+				if(mc.Check(16384) && state_ != STATE_BUILD && state_ != STATE_REPLACE) {
 					continue;
 				}
 
@@ -65,7 +65,7 @@ using Rect=ext.util.Rect;
 				if(!ignoreViewFlag && f > map.GetGroundFloorIndex()) {
 					if(mc.GetModelId() == apdat_.hideChip_ ||
 					   mc.GetModelId() == apdat_.expandableChip_) {
-						if(state_ == 5) {
+						if(state_ == STATE_EXPAND) {
 							if(!mc.CheckView(1)) {
 								continue;
 							}
@@ -291,7 +291,7 @@ using Rect=ext.util.Rect;
 			}
 			else if(id == 24){
 				if(type == 2) {
-					if(state_ == 6) {
+					if(state_ == STATE_PLATFORM) {
 						Map map=apdat_.maps_[0];
 						if(!map.IsLastPlatformArea(platformArea_)){
 							platformDir_ = c.value & 0xFFFF;
@@ -426,7 +426,7 @@ using Rect=ext.util.Rect;
 					buildLock_ = true;
 					touchBuildDragFrame_ = 0;
 					
-					if(state_ == 0) {
+					if(state_ == STATE_MAIN) {
 						// Slots 1 and 2 of the save ints hold the cursor position in world units.
 						apdat_.save_.ints[1] = vx;
 						apdat_.save_.ints[2] = vy;
@@ -463,7 +463,7 @@ using Rect=ext.util.Rect;
 						}
 					}
 					//ここから操作モードの時
-					else if(state_ == 1 || state_ == 2 || state_ == 3 || state_ == 5 || state_ == 7 || state_ == 8) {
+					else if(state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_DESTRUCT || state_ == STATE_EXPAND || state_ == STATE_REPLACE || state_ == STATE_CHIP_SELECT) {
 						touchBuildDrag_ = false;
 						MapChip mc = GetChip(vx, vy, true);
 
@@ -529,7 +529,7 @@ using Rect=ext.util.Rect;
 						
 						// In build and edit states dragging moves the cursor from its saved
 						// position; otherwise it pans the camera directly.
-						if(state_ == 1 || state_ == 2 || state_ == 3 || state_ == 5 || state_ == 7 || state_ == 8) {
+						if(state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_DESTRUCT || state_ == STATE_EXPAND || state_ == STATE_REPLACE || state_ == STATE_CHIP_SELECT) {
 							SetCursor(apdat_.save_.ints[1]-(int)dx, apdat_.save_.ints[2]-(int)dy);
 						}
 						else {
@@ -544,7 +544,7 @@ using Rect=ext.util.Rect;
 						touchCursorRevision_ = true;
 					}
 
-					if(state_ == 1 || state_ == 2 || state_ == 3 || state_ == 5 || state_ == 7 || state_ == 8) {
+					if(state_ == STATE_BUILD || state_ == STATE_BUILD_ROAD || state_ == STATE_DESTRUCT || state_ == STATE_EXPAND || state_ == STATE_REPLACE || state_ == STATE_CHIP_SELECT) {
 						cursorHideWait_ = CURSOR_HIDE_WAIT;
 					}
 					
@@ -568,7 +568,7 @@ using Rect=ext.util.Rect;
 					//つかむ
 					if(touchCameraPoint_.Size() == 0) {
 						//ここから普通のときにつかめる
-						if(state_ == 0) {
+						if(state_ == STATE_MAIN) {
 							if(focus_ != null) {
 								if(trackingFocus_) {
 									int mx = camX_ + e.x * 100/scale_;
@@ -606,7 +606,7 @@ using Rect=ext.util.Rect;
 							canvas_.KeyClick(0x100000);
 
 							MapChip cursorChip = GetCursorChip(true);
-							if(state_ == 1 || state_ == 7) {
+							if(state_ == STATE_BUILD || state_ == STATE_REPLACE) {
 
 								if(cursorChip != null) {
 									
@@ -616,7 +616,7 @@ using Rect=ext.util.Rect;
 								}
 							}
 						}
-						else if(state_ == 3 || state_ == 8) {
+						else if(state_ == STATE_DESTRUCT || state_ == STATE_CHIP_SELECT) {
 							//マウスポイントのチップを掴む
 							int vx2 = camX_ + e.x * 100/scale_;
 							int vy2 = camY_ + (e.y - VIEW_Y)*100/scale_;
@@ -627,7 +627,7 @@ using Rect=ext.util.Rect;
 								StartCatch2(chip);
 							}
 						}
-						else if(state_ == 5) {
+						else if(state_ == STATE_EXPAND) {
 							//マウスポイントのチップを掴む
 							int vx2 = camX_ + e.x * 100/scale_;
 							int vy2 = camY_ + (e.y - VIEW_Y)*100/scale_;
@@ -884,7 +884,7 @@ using Rect=ext.util.Rect;
 		public bool BuildMode(int no) {
 			ChipModel cm = apdat_.chipModels_[no];
 			buildNo_ = no;
-			ChangeState(1);
+			ChangeState(STATE_BUILD);
 			buildBlinkWait_ = 0;
 			focus_ = null;
 			trackingFocus_ = false;
@@ -906,7 +906,7 @@ using Rect=ext.util.Rect;
 		
 		//取り壊しモード
 		public bool DestructMode() {
-			ChangeState(3);
+			ChangeState(STATE_DESTRUCT);
 
 			focus_ = null;
 			trackingFocus_ = false;
@@ -917,7 +917,7 @@ using Rect=ext.util.Rect;
 		
 		//増設モード
 		public void ExpandMode(int mode) {
-			ChangeState(5);
+			ChangeState(STATE_EXPAND);
 			expandMode_ = mode;
 			focus_ = null;
 			trackingFocus_ = false;
@@ -926,7 +926,7 @@ using Rect=ext.util.Rect;
 	
 		//ホーム方向指定モード
 		public void  PlatformMode(int areaId, int floor, bool addFloor) {
-			ChangeState(6);
+			ChangeState(STATE_PLATFORM);
 			platformAddFloor_ = addFloor;
 			Map map = apdat_.maps_[0];
 			int gfi = map.GetGroundFloorIndex();
@@ -966,7 +966,7 @@ using Rect=ext.util.Rect;
 			ChipModel cm = chip.GetModel();
 			buildNo_ = cm.id_;
 			replaceBuilding_=chip.building_;
-			ChangeState(7);
+			ChangeState(STATE_REPLACE);
 			buildBlinkWait_ = 0;
 			focus_ = null;
 			trackingFocus_ = false;
@@ -985,7 +985,7 @@ using Rect=ext.util.Rect;
 		
 		public void ChipSelectMode(ItemData item) {
 			item_ = item;
-			ChangeState(8);
+			ChangeState(STATE_CHIP_SELECT);
 		}
 
 		private bool IsOverlapStairFront(MapChip chip) {
