@@ -7,6 +7,7 @@ using System;
 using UnityStandardAssets.ImageEffects;
 using kairo.unity.form;
 using kairo.unity.util;
+using kairo.unity.ui;
 using ext.util;
 using game;
 using data;
@@ -658,7 +659,7 @@ public partial class GameForm : MyFormBase
 			{
 				this.buildEffectWait_ = 0;
 			}
-			if (this.canvas_.CheckKeyPulse(1048576))
+			if (this.canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
 			{
 				if (this.Build(cursorChip, 1))
 				{
@@ -680,7 +681,7 @@ public partial class GameForm : MyFormBase
 			{
 				this.buildEffectWait_ = 0;
 			}
-			if (this.canvas_.CheckKeyPulse(1048576))
+			if (this.canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
 			{
 				this.Destruct(cursorChip);
 			}
@@ -689,7 +690,7 @@ public partial class GameForm : MyFormBase
 		{
 			this.MoveCursor();
 			this.apdat_.resGame_.seb[5].Frame();
-			if (this.canvas_.CheckKeyPulse(1048576))
+			if (this.canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
 			{
 				MapChip cursorChip = this.GetCursorChip(false);
 				if (cursorChip == null)
@@ -729,7 +730,7 @@ public partial class GameForm : MyFormBase
 		}
 		else if (this.state_ == STATE_PLATFORM)
 		{
-			if (this.canvas_.CheckKeyRepeat(262144) || this.canvas_.CheckKeyRepeat(65536))
+			if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT) || this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT))
 			{
 				Map map = this.apdat_.maps_[0];
 				// The last platform area cannot change direction, so its preview stays as is.
@@ -739,7 +740,7 @@ public partial class GameForm : MyFormBase
 					map.PreviewExpandPlatform(this.platformArea_.id_, this.platformArea_.floor_, this.platformDir_);
 				}
 			}
-			else if (this.canvas_.CheckKeyPulse(1048576))
+			else if (this.canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
 			{
 				Map map = this.apdat_.maps_[0];
 				this.dialog_ = SubForm.MakeDialog(MyFormBase.LT("家具追加费用\n费用 <0>万", new object[]
@@ -789,7 +790,7 @@ public partial class GameForm : MyFormBase
 			this.updateMethods_.Remove(finished);
 		}
 		finishedMethods.RemoveAllElements();
-		if (this.canvas_.CheckKeyPulse(33554432))
+		if (this.canvas_.CheckKeyPulse(KEY_BUILDING_MOVE_BUTTON))
 		{
 			if (this.selectedMapChip_ != null && !this.selectedMapChip_.Check(8388608))
 			{
@@ -797,7 +798,7 @@ public partial class GameForm : MyFormBase
 				return true;
 			}
 		}
-		else if (this.canvas_.CheckKeyPulse(67108864) && this.selectedMapChip_ != null)
+		else if (this.canvas_.CheckKeyPulse(KEY_BUILDING_INFO_BUTTON) && this.selectedMapChip_ != null)
 		{
 			base.Push(SubForm.CreateBuildInfo(this.selectedMapChip_));
 			this.selectedMapChip_ = null;
@@ -828,7 +829,7 @@ public partial class GameForm : MyFormBase
 				this.apdat_.ExecuteScript(delayEvent.script_, delayEvent.argi_, delayEvent.line_, string.Empty, -1);
 			}
 		}
-		if (this.canvas_.CheckKeyPulse(-2147483648))
+		if (this.canvas_.CheckKeyPulse(Game.KEY_FEVER))
 		{
 			this.apdat_.game_.Fever();
 		}
@@ -845,7 +846,7 @@ public partial class GameForm : MyFormBase
 				this.SetCursor((int)this.focus_.x_, (int)(this.focus_.y_ - this.focus_.GetHeight() - 10f));
 			}
 		}
-		if (this.canvas_.CheckKeyPulse(1048576))
+		if (this.canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
 		{
 			MapChip cursorChip = this.GetCursorChip(true);
 			if (cursorChip != null)
