@@ -227,7 +227,7 @@ namespace form
 		{
 			// frame_ counts 50 ms ticks from ChangeState, so 40 gives about 2 seconds before the
 			// title opens.
-			if (canvas_.CheckKeyPulse(1048576) || frame_ >= 40)
+			if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER) || frame_ >= 40)
 			{
 				formMan_.ChangeCurrentForm(apdat_.frmTitle_);
 			}
@@ -1014,7 +1014,7 @@ namespace form
 					{
 					}
 					--bowWait_;
-					if (canvas_.CheckKeyPulse(1048576))
+					if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
 					{
 						bowWait_ = 0;
 					}

@@ -25,7 +25,7 @@ namespace form
 			private bool UpdateChipSelect() {
 				MoveCursor();
 
-				if (canvas_.CheckKeyPulse(1048576)) {
+				if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER)) {
 					MapChip chip = GetCursorChip(true);
 					if (chip == null) {
 						return true;
@@ -430,10 +430,10 @@ namespace form
 					speed = 12;
 					speed2 = 10;
 				}
-				bool moveUp = key && this.canvas_.CheckKeyState(131072);
-				bool moveDown = key && this.canvas_.CheckKeyState(524288);
-				bool moveLeft = key && this.canvas_.CheckKeyState(65536);
-				bool moveRight = key && this.canvas_.CheckKeyState(262144);
+				bool moveUp = key && this.canvas_.CheckKeyState(Canvas.KEY_UP);
+				bool moveDown = key && this.canvas_.CheckKeyState(Canvas.KEY_DOWN);
+				bool moveLeft = key && this.canvas_.CheckKeyState(Canvas.KEY_LEFT);
+				bool moveRight = key && this.canvas_.CheckKeyState(Canvas.KEY_RIGHT);
 				bool isEdgeScroll = false;
 				//上下左右のキー動いていなかったらキー入力以外で動いているかチェック
 				if (!moveUp && !moveDown && !moveLeft && !moveRight)

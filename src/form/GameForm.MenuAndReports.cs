@@ -382,7 +382,7 @@ namespace form
 
             if (monthlyReportStep_ == 0)
             {
-                if (this.canvas_.CheckKeyPulse(1 << 20))
+                if (this.canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
                 {
                     if (this.monthlyReportFrame_ < 120)
                     {
@@ -426,7 +426,7 @@ namespace form
             {
                 apdat_.resCom_.seb[107].Frame();
 
-                if (this.canvas_.CheckKeyPulse(1 << 20))
+                if (this.canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
                 {
                     this.monthlyReportFrame_ = 160;
                 }
