@@ -753,29 +753,29 @@ namespace form
 					if (zone == 0) {
 						int d0T01Sec = apdat_.save_.ints[13];
 						d0T01Sec -= 6 * 3600;
-						int ieSec = 3600;
+						int durationSec = 3600;
 							
-						int n = d0T01Sec;
-						int easing = Graph.Easing(colors[3][0], colors[0][0], ieSec, n, 0);
-						int easing2 = Graph.Easing(colors[3][1], colors[0][1], ieSec, n, 0);
-						int easing3 = Graph.Easing(colors[3][2], colors[0][2], ieSec, n, 0);
-						timeZoneColors_[i] = Color(easing, easing2, easing3, 255);
+						int elapsedSec = d0T01Sec;
+						int red = Graph.Easing(colors[3][0], colors[0][0], durationSec, elapsedSec, 0);
+						int green = Graph.Easing(colors[3][1], colors[0][1], durationSec, elapsedSec, 0);
+						int blue = Graph.Easing(colors[3][2], colors[0][2], durationSec, elapsedSec, 0);
+						timeZoneColors_[i] = Color(red, green, blue, 255);
 
 						// The night light fades from full to none during the dawn hour and returns
 						// during the dusk hour; in zone 5 it stays at 255 from the reset above.
-						lightAlpha_ = Graph.Easing(255, 0, ieSec, n, 0);
+						lightAlpha_ = Graph.Easing(255, 0, durationSec, elapsedSec, 0);
 
 					} else if (zone == 1) {
 						int d0T02Sec = apdat_.save_.ints[13];
 						d0T02Sec -= 7 * 3600;
-						int ieSec2 = 3600;
+						int durationSec = 3600;
 
-						int n2 = d0T02Sec;
+						int elapsedSec = d0T02Sec;
 												
-						int easing4 = Graph.Easing(colors[0][0], colors[1][0], ieSec2, n2, 0);
-						int easing5 = Graph.Easing(colors[0][1], colors[1][1], ieSec2, n2, 0);
-						int easing6 = Graph.Easing(colors[0][2], colors[1][2], ieSec2, n2, 0);
-						timeZoneColors_[i] = Color(easing4, easing5, easing6, 255);
+						int red = Graph.Easing(colors[0][0], colors[1][0], durationSec, elapsedSec, 0);
+						int green = Graph.Easing(colors[0][1], colors[1][1], durationSec, elapsedSec, 0);
+						int blue = Graph.Easing(colors[0][2], colors[1][2], durationSec, elapsedSec, 0);
+						timeZoneColors_[i] = Color(red, green, blue, 255);
 						lightAlpha_ = 0;
 
 					} else if (zone == 2) {
@@ -785,26 +785,26 @@ namespace form
 					} else if (zone == 3) {
 						int d0D5Sec = apdat_.save_.ints[13];
 						d0D5Sec -= (24 - 8) * 3600;
-						int ieSec5 = 3600;
+						int durationSec = 3600;
 
-						int n5 = d0D5Sec;
+						int elapsedSec = d0D5Sec;
 						
-						int easing10 = Graph.Easing(colors[1][0], colors[2][0], ieSec5, n5, 0);
-						int easing11 = Graph.Easing(colors[1][1], colors[2][1], ieSec5, n5, 0);
-						int easing12 = Graph.Easing(colors[1][2], colors[2][2], ieSec5, n5, 0);
-						timeZoneColors_[i] = Color(easing10, easing11, easing12, 255);
+						int red = Graph.Easing(colors[1][0], colors[2][0], durationSec, elapsedSec, 0);
+						int green = Graph.Easing(colors[1][1], colors[2][1], durationSec, elapsedSec, 0);
+						int blue = Graph.Easing(colors[1][2], colors[2][2], durationSec, elapsedSec, 0);
+						timeZoneColors_[i] = Color(red, green, blue, 255);
 						lightAlpha_ = 0;
 					} else if (zone == 4) {
 						int d0D6Sec = apdat_.save_.ints[13];
 						d0D6Sec -= 19 * 3600;
-						int ieSec6 = 3600;
+						int durationSec = 3600;
 												
-						int n6 = d0D6Sec;
-						int easing13 = Graph.Easing(colors[2][0], colors[3][0], ieSec6, n6, 0);
-						int easing14 = Graph.Easing(colors[2][1], colors[3][1], ieSec6, n6, 0);
-						int easing15 = Graph.Easing(colors[2][2], colors[3][2], ieSec6, n6, 0);
-						timeZoneColors_[i] = Color(easing13, easing14, easing15, 255);
-						lightAlpha_ = Graph.Easing(0, 255, ieSec6, n6, 0);
+						int elapsedSec = d0D6Sec;
+						int red = Graph.Easing(colors[2][0], colors[3][0], durationSec, elapsedSec, 0);
+						int green = Graph.Easing(colors[2][1], colors[3][1], durationSec, elapsedSec, 0);
+						int blue = Graph.Easing(colors[2][2], colors[3][2], durationSec, elapsedSec, 0);
+						timeZoneColors_[i] = Color(red, green, blue, 255);
+						lightAlpha_ = Graph.Easing(0, 255, durationSec, elapsedSec, 0);
 					} else if (zone == 5) {
 						timeZoneColors_[i] = Color(colors[3][0], colors[3][1], colors[3][2], 255);
 					}
