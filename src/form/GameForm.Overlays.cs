@@ -368,24 +368,24 @@ namespace form
 							continue;
 						}
 						int affinityValue = AffinityData.GetValue(affinityData, 2);
-						MapChip mapChip2 = item.mapchip_;
-						DrawSelectFrame(g, mapChip2.floor_, mapChip2.xi_, mapChip2.yi_, affinityValue > 0 ? 3 : 4, x, y - mapChip2.GetModel(false).height_);
-						DrawBallLine(g, mapChip.drawX_ + 30, mapChip.drawY_ + 15 - height, mapChip2.drawX_ + 30, mapChip2.drawY_ + 15 - mapChip2.GetModel(false).height_, x, y, affinityValue > 0 ? 1 : 2);
+						MapChip aroundChip = item.mapchip_;
+						DrawSelectFrame(g, aroundChip.floor_, aroundChip.xi_, aroundChip.yi_, affinityValue > 0 ? 3 : 4, x, y - aroundChip.GetModel(false).height_);
+						DrawBallLine(g, mapChip.drawX_ + 30, mapChip.drawY_ + 15 - height, aroundChip.drawX_ + 30, aroundChip.drawY_ + 15 - aroundChip.GetModel(false).height_, x, y, affinityValue > 0 ? 1 : 2);
 					}
 					// The second pass collects the effect of the placed model on its neighbours as
 					// bits: 1 for positive and 2 for negative. A marker over the cursor then shows
 					// 12 for both, 11 for positive only and 8 for negative only.
 					int effectBits = 0;
-					foreach (Building item2 in aroundBuildings)
+					foreach (Building item in aroundBuildings)
 					{
-						if (state_ == STATE_REPLACE && item2 == replaceBuilding_)
+						if (state_ == STATE_REPLACE && item == replaceBuilding_)
 						{
 							continue;
 						}
-						data.AffinityData affinityData2 = apdat_.SearchChipModelAffinity(chipModel.id_, item2.model_.id_);
-						if (affinityData2 != null)
+						data.AffinityData affinityData = apdat_.SearchChipModelAffinity(chipModel.id_, item.model_.id_);
+						if (affinityData != null)
 						{
-							bool isPositive = AffinityData.GetValue(affinityData2, 2) > 0;
+							bool isPositive = AffinityData.GetValue(affinityData, 2) > 0;
 							if (isPositive)
 							{
 								effectBits |= 1;
@@ -394,8 +394,8 @@ namespace form
 							{
 								effectBits |= 2;
 							}
-							MapChip mapChip3 = item2.mapchip_;
-							DrawBallLine(g, mapChip.drawX_ + 30, mapChip.drawY_ + 15 - height, mapChip3.drawX_ + 30, mapChip3.drawY_ + 15 - mapChip3.GetModel(false).height_, x, y, isPositive ? 0 : 2);
+							MapChip aroundChip = item.mapchip_;
+							DrawBallLine(g, mapChip.drawX_ + 30, mapChip.drawY_ + 15 - height, aroundChip.drawX_ + 30, aroundChip.drawY_ + 15 - aroundChip.GetModel(false).height_, x, y, isPositive ? 0 : 2);
 						}
 					}
 					if (effectBits != 0)
@@ -414,13 +414,13 @@ namespace form
 					if (chipModel.IsAroundParamUp())
 					{
 						Vector<MapChip> aroundMapChips = map.GetAroundMapChips(mapChip.floor_, mapChip.xi_, mapChip.yi_, chipModel.sizeWidth_, chipModel.sizeHeight_, 1, -1);
-						foreach (MapChip item3 in aroundMapChips)
+						foreach (MapChip aroundChip in aroundMapChips)
 						{
-							Building building2 = item3.building_;
+							Building building = aroundChip.building_;
 							// Neighbours that carry both flags 16 and 2048, other than the
 							// building being replaced, get frame 2. Every other nearby cell gets
 							// frame 6.
-							DrawSelectFrame(g, item3.floor_, item3.xi_, item3.yi_, (building2 != null && building2 != replaceBuilding_ && building2.model_.Check(16) && building2.model_.Check(2048)) ? 2 : 6, x, y - item3.GetModel(false).height_);
+							DrawSelectFrame(g, aroundChip.floor_, aroundChip.xi_, aroundChip.yi_, (building != null && building != replaceBuilding_ && building.model_.Check(16) && building.model_.Check(2048)) ? 2 : 6, x, y - aroundChip.GetModel(false).height_);
 						}
 					}
 					if (buildBlinkWait_ < 10)
@@ -446,7 +446,7 @@ namespace form
 							}
 						}
 					}
-					int start_frame2 = 9;
+					int areaFrame = 9;
 					int[] buildArea = GetBuildArea(mapChip, chipModel);
 					bool isBuildPossible = false;
 					if (chipModel.type_ == 8)
@@ -461,15 +461,15 @@ namespace form
 						// frame 10 instead of 9.
 						if (isBuildPossible && chipModel.type_ == 6)
 						{
-							int[] buildArea2 = GetBuildArea(mapChip, chipModel, true);
-							isBuildPossible = IsBuildPossible(buildNo_, mapChip.floor_ + 1, buildArea2);
+							int[] upFloorBuildArea = GetBuildArea(mapChip, chipModel, true);
+							isBuildPossible = IsBuildPossible(buildNo_, mapChip.floor_ + 1, upFloorBuildArea);
 						}
 					}
 					if (!isBuildPossible)
 					{
-						start_frame2 = 10;
+						areaFrame = 10;
 					}
-					DrawSelectFramesInArea(g, buildArea, mapChip.floor_, start_frame2, x, y - height);
+					DrawSelectFramesInArea(g, buildArea, mapChip.floor_, areaFrame, x, y - height);
 					if (chipModel.type_.IsAny(6, 8))
 					{
 						int[] upFloorStairOffset = Map.GetUpFloorStairOffset(chipModel, buildDir_);
@@ -489,7 +489,7 @@ namespace form
 							}
 						}
 						buildArea = GetBuildArea(mapChip, chipModel, true);
-						DrawSelectFramesInArea(g, buildArea, mapChip.floor_ + 1, start_frame2, x, y - height);
+						DrawSelectFramesInArea(g, buildArea, mapChip.floor_ + 1, areaFrame, x, y - height);
 					}
 					DrawFloorLabel(g, mapChip.floor_, mapChip.drawX_ + 30 + x, mapChip.drawY_ + 29 - mapChip.GetModel(false).height_ - 5 + y);
 					DrawBuildingButtons(g, mapChip, isBuildPossible, x, y);
