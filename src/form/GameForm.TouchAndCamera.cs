@@ -990,17 +990,17 @@ using Rect=ext.util.Rect;
 
 		private bool IsOverlapStairFront(MapChip chip) {
 			for(int j=0;j < 4;j++) {
-				MapChip mc2=chip.map_.GetNeighborChip(chip, j);
-				if(mc2 == null) {
+				MapChip neighbor=chip.map_.GetNeighborChip(chip, j);
+				if(neighbor == null) {
 					continue;
 				}
 				
-				if(mc2.GetModelType() != 6) {
+				if(neighbor.GetModelType() != 6) {
 					continue;
 				}
 				//原点の建造物を調べる
-				mc2 = mc2.building_.mapchip_;
-				int frame=mc2.GetFrame();
+				neighbor = neighbor.building_.mapchip_;
+				int frame=neighbor.GetFrame();
 				int dir=frame/2;
 				// Even frames give the direction the bridge faces, so the facing neighbour is the
 				// opposite one; odd frames match the neighbour index directly.
