@@ -237,21 +237,21 @@ namespace form
             this.apdat_.resCom_.seb[65].Frame();
 
             this.miniMenuFrame_++;
-            if (miniMenuFrame_ > 5)
+            if (miniMenuFrame_ > MINI_MENU_FRAME_LENGTH)
             {
-                miniMenuFrame_ = 5;
+                miniMenuFrame_ = MINI_MENU_FRAME_LENGTH;
             }
             if (this.hideMiniMenu_)
             {
-                this.miniMenuOffsetX_ = Graph.Easing(0, -MINI_MENU_W, 5, miniMenuFrame_, 80);
-                if (miniMenuFrame_ >= 5)
+                this.miniMenuOffsetX_ = Graph.Easing(0, -MINI_MENU_W, MINI_MENU_FRAME_LENGTH, miniMenuFrame_, 80);
+                if (miniMenuFrame_ >= MINI_MENU_FRAME_LENGTH)
                 {
                     this.miniMenuList_ = null;
                 }
             }
             else
             {
-                this.miniMenuOffsetX_ = Graph.Easing(-MINI_MENU_W, 0, 5, miniMenuFrame_, 80);
+                this.miniMenuOffsetX_ = Graph.Easing(-MINI_MENU_W, 0, MINI_MENU_FRAME_LENGTH, miniMenuFrame_, 80);
             }
         }
 
@@ -296,7 +296,7 @@ namespace form
                 GameView.AddTouch(g, 5, menuButtonX, menuButtonY, 8, 28, (1 << 20 | 1 << 19 | (this.hideMiniMenu_ ? 1 : 0)), TouchOption.Create(8).Margin(0, 25, 10, 10));
             }
 
-            if (hideMiniMenu_ && miniMenuFrame_ >= 5)
+            if (hideMiniMenu_ && miniMenuFrame_ >= MINI_MENU_FRAME_LENGTH)
             {
                 g.SetOrigin(originX, originY);
                 return;

@@ -221,7 +221,7 @@ public partial class GameForm : MyFormBase
 			}
 		}
 		this.miniMenuSelect_ = -1;
-		this.miniMenuFrame_ = 5;
+		this.miniMenuFrame_ = MINI_MENU_FRAME_LENGTH;
 		// The offscreen renderer is static and created once, then shared by later instances of
 		// this form.
 		if (GameForm.offscreen_ == null)
