@@ -20,7 +20,7 @@ namespace form
 		/// Only drawn in state 5 with expand mode 1; the other expand-mode markers need mode 0.
 		/// </summary>
 		private void DrawExpandableAreas(Graphics g, int offX, int offY) {
-			if (state_ != STATE_EXPAND || expandMode_ != 1) {
+			if (state_ != STATE_EXPAND || expandMode_ != EXPAND_MODE_ADD_AREA) {
 				return;
 			}
 
@@ -68,7 +68,7 @@ namespace form
 		}
 
 		private void DrawPlatformExpandableAreas(Graphics g, int offX, int offY) {
-			if (state_ != STATE_EXPAND || expandMode_ != 0) {
+			if (state_ != STATE_EXPAND || expandMode_ != EXPAND_MODE_EXPAND) {
 				return;
 			}
 
@@ -117,7 +117,7 @@ namespace form
 		}
 
 		private void DrawFloorExpandableAreas(Graphics g, int offX, int offY) {
-			if (state_ != STATE_EXPAND || expandMode_ != 0) {
+			if (state_ != STATE_EXPAND || expandMode_ != EXPAND_MODE_EXPAND) {
 				return;
 			}
 

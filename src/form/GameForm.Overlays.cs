@@ -36,11 +36,11 @@ namespace form
 				int badgeX = x - toggleWidth + 4 + loopCounter_ / 10 % 2;
 				int badgeY = y;
 				apdat_.resGame_.DrawSebAnchor(g, badgeX, badgeY, 57, 4);
-				if (expandMode_ == 0)
+				if (expandMode_ == EXPAND_MODE_EXPAND)
 				{
 					apdat_.DrawNumImage(g, map.GetExpandableAreaNum(floor), 26, badgeX - 9, badgeY + 2, 4, false, 100);
 				}
-				else if (expandMode_ == 1)
+				else if (expandMode_ == EXPAND_MODE_ADD_AREA)
 				{
 					apdat_.DrawNumImage(g, map.GetAddableAreaNum(floor), 26, badgeX - 9, badgeY + 2, 4, false, 100);
 				}

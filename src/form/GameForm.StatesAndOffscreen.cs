@@ -213,7 +213,7 @@ namespace form
 					bool drawLight = true;
 					// In state 5, hidden or expandable tiles (and models 54 and 59) that carry
 					// view flag 1 are drawn with the hide graphic at frame 0.
-					if (state_ == STATE_EXPAND && chip.CheckView(1) && ((expandMode_ == 1 && chipModel.id_ == apdat_.expandableChip_) || (expandMode_ == 0 && (chipModel.id_ == apdat_.hideChip_ || chipModel.id_ == 54 || chipModel.id_ == 59))))
+					if (state_ == STATE_EXPAND && chip.CheckView(1) && ((expandMode_ == EXPAND_MODE_ADD_AREA && chipModel.id_ == apdat_.expandableChip_) || (expandMode_ == EXPAND_MODE_EXPAND && (chipModel.id_ == apdat_.hideChip_ || chipModel.id_ == 54 || chipModel.id_ == 59))))
 					{
 						ChipModel hideModel = apdat_.chipModels_[apdat_.hideChip_];
 						seb = hideModel.seb_;
@@ -526,7 +526,7 @@ namespace form
 					int buildingSeb = buildingModel.seb_;
 					int buildingFrame = chip.GetFrame();
 					bool drawBuildingLight = true;
-					if (state_ == STATE_EXPAND && expandMode_ == 0 && chip.CheckView(1))
+					if (state_ == STATE_EXPAND && expandMode_ == EXPAND_MODE_EXPAND && chip.CheckView(1))
 					{
 						ChipModel hideModel = apdat_.chipModels_[apdat_.hideChip_];
 						buildingSeb = hideModel.seb_;

@@ -639,7 +639,7 @@ using Rect=ext.util.Rect;
 								// 0.
 								if(map.IsExpandableArea(chip.expandableAreaId_, chip.floor_) && map.GetFloorState(chip.floor_) != 0) {
 									//場所の拡張
-									if(expandMode_ == 0 && id.IsAny(apdat_.hideChip_, 54)) {
+									if(expandMode_ == EXPAND_MODE_EXPAND && id.IsAny(apdat_.hideChip_, 54)) {
 										
 										Platform pl=map.LookUpPlatformInExpandableRect(chip);
 										if(pl != null) {
@@ -675,7 +675,7 @@ using Rect=ext.util.Rect;
 										}
 										
 									}
-									else if(expandMode_ == 1 && id == apdat_.expandableChip_) {
+									else if(expandMode_ == EXPAND_MODE_ADD_AREA && id == apdat_.expandableChip_) {
 										apdat_.save_.ints[1] = camX_ + GetGameWidth()/2;
 										apdat_.save_.ints[2] = camY_ + GetGameHeight()/2;
 										

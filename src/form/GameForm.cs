@@ -702,7 +702,7 @@ public partial class GameForm : MyFormBase
 				// Expansion is only offered on an expandable area of a floor whose state is not 0.
 				if (map.IsExpandableArea(cursorChip.expandableAreaId_, cursorChip.floor_) && map.GetFloorState(cursorChip.floor_) != 0)
 				{
-					if (this.expandMode_ == 0 && modelId.IsAny(new int[]
+					if (this.expandMode_ == EXPAND_MODE_EXPAND && modelId.IsAny(new int[]
 					{
 						this.apdat_.hideChip_,
 						54
@@ -721,7 +721,7 @@ public partial class GameForm : MyFormBase
 							return base.Push(this.dialog_);
 						}
 					}
-					else if (this.expandMode_ == 1 && modelId == this.apdat_.expandableChip_ && cursorChip.expandableAreaId_ < map.floor_[cursorChip.floor_].openedAreasNum_)
+					else if (this.expandMode_ == EXPAND_MODE_ADD_AREA && modelId == this.apdat_.expandableChip_ && cursorChip.expandableAreaId_ < map.floor_[cursorChip.floor_].openedAreasNum_)
 					{
 						return base.Push(SubForm.CreateExpand(cursorChip));
 					}
