@@ -356,7 +356,7 @@ namespace form
             barGraph_.ResetFrame();
 
             monthlyReportFrame_ = 0;
-            monthlyReportStep_ = 0;
+            monthlyReportStep_ = MONTHLY_REPORT_STEP_BALANCE;
 
             int season = apdat_.save_.ints[9];
             seasonTargets_.RemoveAllElements();
@@ -380,7 +380,7 @@ namespace form
         {
             if (this.state_ != STATE_MAIN) return false;
 
-            if (monthlyReportStep_ == 0)
+            if (monthlyReportStep_ == MONTHLY_REPORT_STEP_BALANCE)
             {
                 if (this.canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
                 {
@@ -414,7 +414,7 @@ namespace form
                     if (season != lastSeason)
                     {
                         this.monthlyReportFrame_ = 0;
-                        this.monthlyReportStep_ = 1;
+                        this.monthlyReportStep_ = MONTHLY_REPORT_STEP_SEASON;
                         return false;
                     }
 
@@ -422,7 +422,7 @@ namespace form
                     return true;
                 }
             }
-            else if (monthlyReportStep_ == 1)
+            else if (monthlyReportStep_ == MONTHLY_REPORT_STEP_SEASON)
             {
                 apdat_.resCom_.seb[107].Frame();
 
@@ -454,7 +454,7 @@ namespace form
 
             apdat_.resGame_.DrawSeb(g, x, y, 0x10);
 
-            if (monthlyReportStep_ == 0)
+            if (monthlyReportStep_ == MONTHLY_REPORT_STEP_BALANCE)
             {
                 g.SetColor(AppData.ColorWhite);
                 int month = apdat_.save_.ints[10];
@@ -545,7 +545,7 @@ namespace form
 
                 this.DrawStationProfitsBox(g, x, y + 117 + 1);
             }
-            else if (monthlyReportStep_ == 1)
+            else if (monthlyReportStep_ == MONTHLY_REPORT_STEP_SEASON)
             {
                 g.SetColor(AppData.ColorWhite);
                 g.DrawString("季节", x + 95, y - 9, 2);
