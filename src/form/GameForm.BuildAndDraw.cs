@@ -25,7 +25,7 @@ namespace form
 			private bool UpdateChipSelect() {
 				MoveCursor();
 
-				if (canvas_.CheckKeyPulse(1048576)) {
+				if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER)) {
 					MapChip chip = GetCursorChip(true);
 					if (chip == null) {
 						return true;
@@ -54,7 +54,7 @@ namespace form
 						
 						item_.SubStock(1);
 						apdat_.ExecEvent(25, null, string.Empty, -1);
-						ChangeState(0);
+						ChangeState(STATE_MAIN);
 					} else if (item_.type_ == 4) {
 						if (!building.AttachItem(item_)) {
 							return true;
@@ -62,14 +62,14 @@ namespace form
 
 						item_.SubStock(1);
 						apdat_.ExecEvent(27, null, string.Empty, -1);
-						ChangeState(0);
+						ChangeState(STATE_MAIN);
 					} else if (item_.type_ == 5) {
 						if (!building.AttachItem(item_)) {
 							return true;
 						}
 						item_.SubStock(1);
 						apdat_.ExecEvent(29, null, string.Empty, -1);
-						ChangeState(0);
+						ChangeState(STATE_MAIN);
 					} else if (item_.type_ == 6) {
 						// A level-up item is used only on facilities that have more than one level
 						// and are not yet at the maximum.
@@ -82,7 +82,7 @@ namespace form
 						}
 						model.LevelUp();
 						item_.SubStock(1);
-						ChangeState(0);
+						ChangeState(STATE_MAIN);
 					}
 					return true;
 				}
@@ -136,7 +136,7 @@ namespace form
 				// Only state 1 pays for and uses up stock, and map.Build is told so through
 				// isBuildFromStock. In other states the build comes from placement.
 				bool isBuildFromStock = false;
-				if (state_ == 1)
+				if (state_ == STATE_BUILD)
 				{
 					isBuildFromStock = true;
 					if (model.GetBuildStock() == 0)
@@ -259,9 +259,9 @@ namespace form
 
 					map.Build(model.id_ + 1, sel.floor_ + 1, 
 					          sel.xi_ + shadowI, sel.yi_ + shadowJ, 
-					          false, frame + 1, state_ == 7, true);
+					          false, frame + 1, state_ == STATE_REPLACE, true);
 					map.Build(model.id_, sel.floor_, sel.xi_, sel.yi_, 
-					          false, frame, state_ == 7, true);
+					          false, frame, state_ == STATE_REPLACE, true);
 				}
 				else if (model.type_ == 8)
 				{
@@ -290,7 +290,7 @@ namespace form
 						MapChip current = map.GetMapChipAt(i, xi, yi);
 						if (current.GetModelType() != 8)
 						{
-							map.Build(model.id_, i, xi, yi, false, frame, state_ == 7, true);
+							map.Build(model.id_, i, xi, yi, false, frame, state_ == STATE_REPLACE, true);
 						}
 							
 						if (i == sel.floor_)
@@ -307,7 +307,7 @@ namespace form
 				}
 				else 
 				{
-					map.Build(model.id_, sel.floor_, sel.xi_, sel.yi_, isBuildFromStock, frame, state_ == 7, true);
+					map.Build(model.id_, sel.floor_, sel.xi_, sel.yi_, isBuildFromStock, frame, state_ == STATE_REPLACE, true);
 				}
 
 				buildEffectX_ = sel.xi_;
@@ -350,7 +350,7 @@ namespace form
 				buildEffectWait_ = 40;
 				// State 7 removes the building from the map outright. In other states, a normal
 				// building goes back to the building-material stock.
-				bool isRemoveFromMap = state_ == 7;
+				bool isRemoveFromMap = state_ == STATE_REPLACE;
 
 				if (model.type_ == 6)
 				{
@@ -430,15 +430,15 @@ namespace form
 					speed = 12;
 					speed2 = 10;
 				}
-				bool moveUp = key && this.canvas_.CheckKeyState(131072);
-				bool moveDown = key && this.canvas_.CheckKeyState(524288);
-				bool moveLeft = key && this.canvas_.CheckKeyState(65536);
-				bool moveRight = key && this.canvas_.CheckKeyState(262144);
+				bool moveUp = key && this.canvas_.CheckKeyState(Canvas.KEY_UP);
+				bool moveDown = key && this.canvas_.CheckKeyState(Canvas.KEY_DOWN);
+				bool moveLeft = key && this.canvas_.CheckKeyState(Canvas.KEY_LEFT);
+				bool moveRight = key && this.canvas_.CheckKeyState(Canvas.KEY_RIGHT);
 				bool isEdgeScroll = false;
 				//上下左右のキー動いていなかったらキー入力以外で動いているかチェック
 				if (!moveUp && !moveDown && !moveLeft && !moveRight)
 				{
-					if (this.state_ == 1 || this.state_ == 2 || this.state_ == 3 || this.state_ == 5 || this.state_ == 7 || this.state_ == 8)
+					if (this.state_ == STATE_BUILD || this.state_ == STATE_BUILD_ROAD || this.state_ == STATE_DESTRUCT || this.state_ == STATE_EXPAND || this.state_ == STATE_REPLACE || this.state_ == STATE_CHIP_SELECT)
 					{
 						// While the player drags a touch near the edge of the view (within 24
 						// pixels), the view scrolls in that direction as if a direction key were
@@ -529,7 +529,7 @@ namespace form
 						i = (int)this.touchCameraDecimal_.GetX();
 						j = (int)this.touchCameraDecimal_.GetZ();
 						this.touchCameraDecimal_.Add(-i, 0f, -j);
-						if (this.state_ == 1 || this.state_ == 2 || this.state_ == 3 || this.state_ == 5 || this.state_ == 7 || this.state_ == 8)
+						if (this.state_ == STATE_BUILD || this.state_ == STATE_BUILD_ROAD || this.state_ == STATE_DESTRUCT || this.state_ == STATE_EXPAND || this.state_ == STATE_REPLACE || this.state_ == STATE_CHIP_SELECT)
 						{
 							this.SetCursor(this.apdat_.save_.ints[1] + i, this.apdat_.save_.ints[2] + j);
 						}
@@ -541,7 +541,7 @@ namespace form
 						{
 							this.cursorHideWait_ = CURSOR_HIDE_WAIT;
 						}
-						else if (this.state_ == 0 || this.state_ == 4)
+						else if (this.state_ == STATE_MAIN || this.state_ == STATE_CATCH)
 						{
 							this.cursorHideWait_ = 0;
 						}
@@ -753,29 +753,29 @@ namespace form
 					if (zone == 0) {
 						int d0T01Sec = apdat_.save_.ints[13];
 						d0T01Sec -= 6 * 3600;
-						int ieSec = 3600;
+						int durationSec = 3600;
 							
-						int n = d0T01Sec;
-						int easing = Graph.Easing(colors[3][0], colors[0][0], ieSec, n, 0);
-						int easing2 = Graph.Easing(colors[3][1], colors[0][1], ieSec, n, 0);
-						int easing3 = Graph.Easing(colors[3][2], colors[0][2], ieSec, n, 0);
-						timeZoneColors_[i] = Color(easing, easing2, easing3, 255);
+						int elapsedSec = d0T01Sec;
+						int red = Graph.Easing(colors[3][0], colors[0][0], durationSec, elapsedSec, 0);
+						int green = Graph.Easing(colors[3][1], colors[0][1], durationSec, elapsedSec, 0);
+						int blue = Graph.Easing(colors[3][2], colors[0][2], durationSec, elapsedSec, 0);
+						timeZoneColors_[i] = Color(red, green, blue, 255);
 
 						// The night light fades from full to none during the dawn hour and returns
 						// during the dusk hour; in zone 5 it stays at 255 from the reset above.
-						lightAlpha_ = Graph.Easing(255, 0, ieSec, n, 0);
+						lightAlpha_ = Graph.Easing(255, 0, durationSec, elapsedSec, 0);
 
 					} else if (zone == 1) {
 						int d0T02Sec = apdat_.save_.ints[13];
 						d0T02Sec -= 7 * 3600;
-						int ieSec2 = 3600;
+						int durationSec = 3600;
 
-						int n2 = d0T02Sec;
+						int elapsedSec = d0T02Sec;
 												
-						int easing4 = Graph.Easing(colors[0][0], colors[1][0], ieSec2, n2, 0);
-						int easing5 = Graph.Easing(colors[0][1], colors[1][1], ieSec2, n2, 0);
-						int easing6 = Graph.Easing(colors[0][2], colors[1][2], ieSec2, n2, 0);
-						timeZoneColors_[i] = Color(easing4, easing5, easing6, 255);
+						int red = Graph.Easing(colors[0][0], colors[1][0], durationSec, elapsedSec, 0);
+						int green = Graph.Easing(colors[0][1], colors[1][1], durationSec, elapsedSec, 0);
+						int blue = Graph.Easing(colors[0][2], colors[1][2], durationSec, elapsedSec, 0);
+						timeZoneColors_[i] = Color(red, green, blue, 255);
 						lightAlpha_ = 0;
 
 					} else if (zone == 2) {
@@ -785,26 +785,26 @@ namespace form
 					} else if (zone == 3) {
 						int d0D5Sec = apdat_.save_.ints[13];
 						d0D5Sec -= (24 - 8) * 3600;
-						int ieSec5 = 3600;
+						int durationSec = 3600;
 
-						int n5 = d0D5Sec;
+						int elapsedSec = d0D5Sec;
 						
-						int easing10 = Graph.Easing(colors[1][0], colors[2][0], ieSec5, n5, 0);
-						int easing11 = Graph.Easing(colors[1][1], colors[2][1], ieSec5, n5, 0);
-						int easing12 = Graph.Easing(colors[1][2], colors[2][2], ieSec5, n5, 0);
-						timeZoneColors_[i] = Color(easing10, easing11, easing12, 255);
+						int red = Graph.Easing(colors[1][0], colors[2][0], durationSec, elapsedSec, 0);
+						int green = Graph.Easing(colors[1][1], colors[2][1], durationSec, elapsedSec, 0);
+						int blue = Graph.Easing(colors[1][2], colors[2][2], durationSec, elapsedSec, 0);
+						timeZoneColors_[i] = Color(red, green, blue, 255);
 						lightAlpha_ = 0;
 					} else if (zone == 4) {
 						int d0D6Sec = apdat_.save_.ints[13];
 						d0D6Sec -= 19 * 3600;
-						int ieSec6 = 3600;
+						int durationSec = 3600;
 												
-						int n6 = d0D6Sec;
-						int easing13 = Graph.Easing(colors[2][0], colors[3][0], ieSec6, n6, 0);
-						int easing14 = Graph.Easing(colors[2][1], colors[3][1], ieSec6, n6, 0);
-						int easing15 = Graph.Easing(colors[2][2], colors[3][2], ieSec6, n6, 0);
-						timeZoneColors_[i] = Color(easing13, easing14, easing15, 255);
-						lightAlpha_ = Graph.Easing(0, 255, ieSec6, n6, 0);
+						int elapsedSec = d0D6Sec;
+						int red = Graph.Easing(colors[2][0], colors[3][0], durationSec, elapsedSec, 0);
+						int green = Graph.Easing(colors[2][1], colors[3][1], durationSec, elapsedSec, 0);
+						int blue = Graph.Easing(colors[2][2], colors[3][2], durationSec, elapsedSec, 0);
+						timeZoneColors_[i] = Color(red, green, blue, 255);
+						lightAlpha_ = Graph.Easing(0, 255, durationSec, elapsedSec, 0);
 					} else if (zone == 5) {
 						timeZoneColors_[i] = Color(colors[3][0], colors[3][1], colors[3][2], 255);
 					}

@@ -237,21 +237,21 @@ namespace form
             this.apdat_.resCom_.seb[65].Frame();
 
             this.miniMenuFrame_++;
-            if (miniMenuFrame_ > 5)
+            if (miniMenuFrame_ > MINI_MENU_FRAME_LENGTH)
             {
-                miniMenuFrame_ = 5;
+                miniMenuFrame_ = MINI_MENU_FRAME_LENGTH;
             }
             if (this.hideMiniMenu_)
             {
-                this.miniMenuOffsetX_ = Graph.Easing(0, -MINI_MENU_W, 5, miniMenuFrame_, 80);
-                if (miniMenuFrame_ >= 5)
+                this.miniMenuOffsetX_ = Graph.Easing(0, -MINI_MENU_W, MINI_MENU_FRAME_LENGTH, miniMenuFrame_, 80);
+                if (miniMenuFrame_ >= MINI_MENU_FRAME_LENGTH)
                 {
                     this.miniMenuList_ = null;
                 }
             }
             else
             {
-                this.miniMenuOffsetX_ = Graph.Easing(-MINI_MENU_W, 0, 5, miniMenuFrame_, 80);
+                this.miniMenuOffsetX_ = Graph.Easing(-MINI_MENU_W, 0, MINI_MENU_FRAME_LENGTH, miniMenuFrame_, 80);
             }
         }
 
@@ -261,7 +261,7 @@ namespace form
             {
                 return;
             }
-            if (this.state_ != 0) return;
+            if (this.state_ != STATE_MAIN) return;
 
             Seb seb = apdat_.resCom_.seb[13];
 
@@ -296,7 +296,7 @@ namespace form
                 GameView.AddTouch(g, 5, menuButtonX, menuButtonY, 8, 28, (1 << 20 | 1 << 19 | (this.hideMiniMenu_ ? 1 : 0)), TouchOption.Create(8).Margin(0, 25, 10, 10));
             }
 
-            if (hideMiniMenu_ && miniMenuFrame_ >= 5)
+            if (hideMiniMenu_ && miniMenuFrame_ >= MINI_MENU_FRAME_LENGTH)
             {
                 g.SetOrigin(originX, originY);
                 return;
@@ -337,7 +337,7 @@ namespace form
 
         void DrawMailIcon(Graphics g)
         {
-            if (!apdat_.IsTopForm(this) || this.state_ != 0) return;
+            if (!apdat_.IsTopForm(this) || this.state_ != STATE_MAIN) return;
 
             apdat_.DrawMailIcon(g, false);
         }
@@ -356,7 +356,7 @@ namespace form
             barGraph_.ResetFrame();
 
             monthlyReportFrame_ = 0;
-            monthlyReportStep_ = 0;
+            monthlyReportStep_ = MONTHLY_REPORT_STEP_BALANCE;
 
             int season = apdat_.save_.ints[9];
             seasonTargets_.RemoveAllElements();
@@ -378,11 +378,11 @@ namespace form
 
         bool UpdateMonthlyReport()
         {
-            if (this.state_ != 0) return false;
+            if (this.state_ != STATE_MAIN) return false;
 
-            if (monthlyReportStep_ == 0)
+            if (monthlyReportStep_ == MONTHLY_REPORT_STEP_BALANCE)
             {
-                if (this.canvas_.CheckKeyPulse(1 << 20))
+                if (this.canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
                 {
                     if (this.monthlyReportFrame_ < 120)
                     {
@@ -414,7 +414,7 @@ namespace form
                     if (season != lastSeason)
                     {
                         this.monthlyReportFrame_ = 0;
-                        this.monthlyReportStep_ = 1;
+                        this.monthlyReportStep_ = MONTHLY_REPORT_STEP_SEASON;
                         return false;
                     }
 
@@ -422,11 +422,11 @@ namespace form
                     return true;
                 }
             }
-            else if (monthlyReportStep_ == 1)
+            else if (monthlyReportStep_ == MONTHLY_REPORT_STEP_SEASON)
             {
                 apdat_.resCom_.seb[107].Frame();
 
-                if (this.canvas_.CheckKeyPulse(1 << 20))
+                if (this.canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
                 {
                     this.monthlyReportFrame_ = 160;
                 }
@@ -445,7 +445,7 @@ namespace form
 
         void DrawMonthlyReport(Graphics g)
         {
-            if (state_ != 0) return;
+            if (state_ != STATE_MAIN) return;
 
             int x = 0;
             int y = 0;
@@ -454,7 +454,7 @@ namespace form
 
             apdat_.resGame_.DrawSeb(g, x, y, 0x10);
 
-            if (monthlyReportStep_ == 0)
+            if (monthlyReportStep_ == MONTHLY_REPORT_STEP_BALANCE)
             {
                 g.SetColor(AppData.ColorWhite);
                 int month = apdat_.save_.ints[10];
@@ -545,7 +545,7 @@ namespace form
 
                 this.DrawStationProfitsBox(g, x, y + 117 + 1);
             }
-            else if (monthlyReportStep_ == 1)
+            else if (monthlyReportStep_ == MONTHLY_REPORT_STEP_SEASON)
             {
                 g.SetColor(AppData.ColorWhite);
                 g.DrawString("季节", x + 95, y - 9, 2);
@@ -780,7 +780,7 @@ namespace form
 
             if (chip.GetModelId(false) == this.apdat_.hideChip_ || chip.GetModelId(false) == this.apdat_.expandableChip_)
             {
-                if (this.state_ != 5)
+                if (this.state_ != STATE_EXPAND)
                 {
                     return false;
                 }

@@ -27,7 +27,7 @@ namespace form
 			apdat_.resGame_.DrawSeb(g, x, y, 12, floorFrame, isVisible ? 1 : 0);
 			// State 5 adds a badge beside the toggle. It counts expandable areas when expandMode_
 			// is 0 and addable areas when it is 1.
-			if (state_ == 5)
+			if (state_ == STATE_EXPAND)
 			{
 				int toggleWidth = (isVisible ? 25 : 18);
 				// The badge sits left of the toggle. The on and off sprites differ in width (25
@@ -36,11 +36,11 @@ namespace form
 				int badgeX = x - toggleWidth + 4 + loopCounter_ / 10 % 2;
 				int badgeY = y;
 				apdat_.resGame_.DrawSebAnchor(g, badgeX, badgeY, 57, 4);
-				if (expandMode_ == 0)
+				if (expandMode_ == EXPAND_MODE_EXPAND)
 				{
 					apdat_.DrawNumImage(g, map.GetExpandableAreaNum(floor), 26, badgeX - 9, badgeY + 2, 4, false, 100);
 				}
-				else if (expandMode_ == 1)
+				else if (expandMode_ == EXPAND_MODE_ADD_AREA)
 				{
 					apdat_.DrawNumImage(g, map.GetAddableAreaNum(floor), 26, badgeX - 9, badgeY + 2, 4, false, 100);
 				}
@@ -57,7 +57,7 @@ namespace form
 
 		private void DrawBuildModeButtons(Graphics g)
 		{
-			if (state_ != 1 && state_ != 7)
+			if (state_ != STATE_BUILD && state_ != STATE_REPLACE)
 			{
 				return;
 			}
@@ -115,7 +115,7 @@ namespace form
 				{
 					popupBottom += GetBuildingInfoOffsetY();
 				}
-				if (state_ == 0 && MissionManager.GetInstance().IsChallenging())
+				if (state_ == STATE_MAIN && MissionManager.GetInstance().IsChallenging())
 				{
 					popupBottom -= 32;
 				}
@@ -125,7 +125,7 @@ namespace form
 
 		public void DrawMissionFrame(Graphics g)
 		{
-			if (state_ != 0 || !apdat_.IsTopForm(this))
+			if (state_ != STATE_MAIN || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -156,7 +156,7 @@ namespace form
 
 		private void DrawTutorialFrame(Graphics g)
 		{
-			if (state_ != 0 || !apdat_.IsTopForm(this))
+			if (state_ != STATE_MAIN || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -169,7 +169,7 @@ namespace form
 
 		private void DrawCustomerLevelUp(Graphics g)
 		{
-			if (state_ != 0 || !apdat_.IsTopForm(this))
+			if (state_ != STATE_MAIN || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -178,7 +178,7 @@ namespace form
 
 		private void DrawFareUpPopup(Graphics g)
 		{
-			if (state_ != 0 || !apdat_.IsTopForm(this))
+			if (state_ != STATE_MAIN || !apdat_.IsTopForm(this))
 			{
 				return;
 			}
@@ -208,7 +208,7 @@ namespace form
 
 		public void DrawFeverMeter(Graphics g)
 		{
-			if (state_ == 0 && apdat_.IsTopForm(this))
+			if (state_ == STATE_MAIN && apdat_.IsTopForm(this))
 			{
 				int x = (view_.GetGameWidth() - 100) / 2;
 				int y = 55;
@@ -218,7 +218,7 @@ namespace form
 
 		public void DrawParticles(Graphics g)
 		{
-			if (state_ == 0 && apdat_.IsTopForm(this))
+			if (state_ == STATE_MAIN && apdat_.IsTopForm(this))
 			{
 				ParticleSystem.GetInstance().Draw(g);
 			}
@@ -280,7 +280,7 @@ namespace form
 				DrawBackground(g);
 				// Which states pass true decides whether the cursor chip is looked up in
 				// build/replace mode (1, 7) or states 3 and 8.
-				MapChip mapChip = GetCursorChip(state_ == 1 || state_ == 3 || state_ == 7 || state_ == 8);
+				MapChip mapChip = GetCursorChip(state_ == STATE_BUILD || state_ == STATE_DESTRUCT || state_ == STATE_REPLACE || state_ == STATE_CHIP_SELECT);
 				if (mapChip != null && mapChip.GetBuilding() != null)
 				{
 					Building building = mapChip.GetBuilding();
@@ -289,7 +289,7 @@ namespace form
 					mapChip = building.mapchip_;
 				}
 				bool hasCursorChip = mapChip != null;
-				if (hasCursorChip && state_ == 1)
+				if (hasCursorChip && state_ == STATE_BUILD)
 				{
 					// Both counters wrap every 20 frames only in build state. The preview sprite
 					// is drawn while buildBlinkWait_ is below 10, so it blinks 10 frames on and 10
@@ -329,14 +329,14 @@ namespace form
 					DrawOverlayTopAlpha(g);
 				}
 				Map map = apdat_.maps_[0];
-				if (state_ == 0)
+				if (state_ == STATE_MAIN)
 				{
 					if (mapChip != null)
 					{
 						DrawBuildingButtons(g, mapChip, false, x, y);
 					}
 				}
-				else if ((state_ == 1 || state_ == 7) && mapChip != null)
+				else if ((state_ == STATE_BUILD || state_ == STATE_REPLACE) && mapChip != null)
 				{
 					data.ChipModel chipModel = apdat_.chipModels_[buildNo_];
 					int previewFrame = AppData.ClampMin(buildDir_, 0);
@@ -358,7 +358,7 @@ namespace form
 					Vector<Building> aroundBuildings = map.GetAroundBuildings(mapChip.floor_, mapChip.xi_, mapChip.yi_, chipModel.sizeWidth_, chipModel.sizeHeight_, 2, false, -1, null);
 					foreach (Building item in aroundBuildings)
 					{
-						if (state_ == 7 && item == replaceBuilding_)
+						if (state_ == STATE_REPLACE && item == replaceBuilding_)
 						{
 							continue;
 						}
@@ -368,24 +368,24 @@ namespace form
 							continue;
 						}
 						int affinityValue = AffinityData.GetValue(affinityData, 2);
-						MapChip mapChip2 = item.mapchip_;
-						DrawSelectFrame(g, mapChip2.floor_, mapChip2.xi_, mapChip2.yi_, affinityValue > 0 ? 3 : 4, x, y - mapChip2.GetModel(false).height_);
-						DrawBallLine(g, mapChip.drawX_ + 30, mapChip.drawY_ + 15 - height, mapChip2.drawX_ + 30, mapChip2.drawY_ + 15 - mapChip2.GetModel(false).height_, x, y, affinityValue > 0 ? 1 : 2);
+						MapChip aroundChip = item.mapchip_;
+						DrawSelectFrame(g, aroundChip.floor_, aroundChip.xi_, aroundChip.yi_, affinityValue > 0 ? 3 : 4, x, y - aroundChip.GetModel(false).height_);
+						DrawBallLine(g, mapChip.drawX_ + 30, mapChip.drawY_ + 15 - height, aroundChip.drawX_ + 30, aroundChip.drawY_ + 15 - aroundChip.GetModel(false).height_, x, y, affinityValue > 0 ? 1 : 2);
 					}
 					// The second pass collects the effect of the placed model on its neighbours as
 					// bits: 1 for positive and 2 for negative. A marker over the cursor then shows
 					// 12 for both, 11 for positive only and 8 for negative only.
 					int effectBits = 0;
-					foreach (Building item2 in aroundBuildings)
+					foreach (Building item in aroundBuildings)
 					{
-						if (state_ == 7 && item2 == replaceBuilding_)
+						if (state_ == STATE_REPLACE && item == replaceBuilding_)
 						{
 							continue;
 						}
-						data.AffinityData affinityData2 = apdat_.SearchChipModelAffinity(chipModel.id_, item2.model_.id_);
-						if (affinityData2 != null)
+						data.AffinityData affinityData = apdat_.SearchChipModelAffinity(chipModel.id_, item.model_.id_);
+						if (affinityData != null)
 						{
-							bool isPositive = AffinityData.GetValue(affinityData2, 2) > 0;
+							bool isPositive = AffinityData.GetValue(affinityData, 2) > 0;
 							if (isPositive)
 							{
 								effectBits |= 1;
@@ -394,8 +394,8 @@ namespace form
 							{
 								effectBits |= 2;
 							}
-							MapChip mapChip3 = item2.mapchip_;
-							DrawBallLine(g, mapChip.drawX_ + 30, mapChip.drawY_ + 15 - height, mapChip3.drawX_ + 30, mapChip3.drawY_ + 15 - mapChip3.GetModel(false).height_, x, y, isPositive ? 0 : 2);
+							MapChip aroundChip = item.mapchip_;
+							DrawBallLine(g, mapChip.drawX_ + 30, mapChip.drawY_ + 15 - height, aroundChip.drawX_ + 30, aroundChip.drawY_ + 15 - aroundChip.GetModel(false).height_, x, y, isPositive ? 0 : 2);
 						}
 					}
 					if (effectBits != 0)
@@ -414,13 +414,13 @@ namespace form
 					if (chipModel.IsAroundParamUp())
 					{
 						Vector<MapChip> aroundMapChips = map.GetAroundMapChips(mapChip.floor_, mapChip.xi_, mapChip.yi_, chipModel.sizeWidth_, chipModel.sizeHeight_, 1, -1);
-						foreach (MapChip item3 in aroundMapChips)
+						foreach (MapChip aroundChip in aroundMapChips)
 						{
-							Building building2 = item3.building_;
+							Building building = aroundChip.building_;
 							// Neighbours that carry both flags 16 and 2048, other than the
 							// building being replaced, get frame 2. Every other nearby cell gets
 							// frame 6.
-							DrawSelectFrame(g, item3.floor_, item3.xi_, item3.yi_, (building2 != null && building2 != replaceBuilding_ && building2.model_.Check(16) && building2.model_.Check(2048)) ? 2 : 6, x, y - item3.GetModel(false).height_);
+							DrawSelectFrame(g, aroundChip.floor_, aroundChip.xi_, aroundChip.yi_, (building != null && building != replaceBuilding_ && building.model_.Check(16) && building.model_.Check(2048)) ? 2 : 6, x, y - aroundChip.GetModel(false).height_);
 						}
 					}
 					if (buildBlinkWait_ < 10)
@@ -446,7 +446,7 @@ namespace form
 							}
 						}
 					}
-					int start_frame2 = 9;
+					int areaFrame = 9;
 					int[] buildArea = GetBuildArea(mapChip, chipModel);
 					bool isBuildPossible = false;
 					if (chipModel.type_ == 8)
@@ -461,15 +461,15 @@ namespace form
 						// frame 10 instead of 9.
 						if (isBuildPossible && chipModel.type_ == 6)
 						{
-							int[] buildArea2 = GetBuildArea(mapChip, chipModel, true);
-							isBuildPossible = IsBuildPossible(buildNo_, mapChip.floor_ + 1, buildArea2);
+							int[] upFloorBuildArea = GetBuildArea(mapChip, chipModel, true);
+							isBuildPossible = IsBuildPossible(buildNo_, mapChip.floor_ + 1, upFloorBuildArea);
 						}
 					}
 					if (!isBuildPossible)
 					{
-						start_frame2 = 10;
+						areaFrame = 10;
 					}
-					DrawSelectFramesInArea(g, buildArea, mapChip.floor_, start_frame2, x, y - height);
+					DrawSelectFramesInArea(g, buildArea, mapChip.floor_, areaFrame, x, y - height);
 					if (chipModel.type_.IsAny(6, 8))
 					{
 						int[] upFloorStairOffset = Map.GetUpFloorStairOffset(chipModel, buildDir_);
@@ -489,11 +489,11 @@ namespace form
 							}
 						}
 						buildArea = GetBuildArea(mapChip, chipModel, true);
-						DrawSelectFramesInArea(g, buildArea, mapChip.floor_ + 1, start_frame2, x, y - height);
+						DrawSelectFramesInArea(g, buildArea, mapChip.floor_ + 1, areaFrame, x, y - height);
 					}
 					DrawFloorLabel(g, mapChip.floor_, mapChip.drawX_ + 30 + x, mapChip.drawY_ + 29 - mapChip.GetModel(false).height_ - 5 + y);
 					DrawBuildingButtons(g, mapChip, isBuildPossible, x, y);
-					if (state_ == 1 && !chipModel.IsInifinity())
+					if (state_ == STATE_BUILD && !chipModel.IsInifinity())
 					{
 						int buildStock = chipModel.GetBuildStock();
 						int stockX = mapChip.drawX_ - 7 + 60 + x;
@@ -553,7 +553,7 @@ namespace form
 				DrawPresentPopup(g, x, y);
 				// Passenger counts on running trains are drawn only in state 0 and only when save
 				// slot 50 is 0.
-				if (state_ == 0 && apdat_.save_.ints[50] == 0)
+				if (state_ == STATE_MAIN && apdat_.save_.ints[50] == 0)
 				{
 					TrainManager.GetInstance().DrawRunningTrainsPassengerNum(g, x, y);
 				}
@@ -707,12 +707,12 @@ namespace form
 
 		private void DrawSelectFrame(Graphics g, MapChip selChip, bool drawsSelectFrame, int offX, int offY)
 		{
-			if (selChip != null && state_ != 1 && state_ != 6 && state_ != 4 && state_ != 5 && state_ != 7 && drawsSelectFrame && (state_ == 3 || cursorHideWait_ > 0) && (state_ == 3 || state_ == 8 || IsSelectable(selChip)))
+			if (selChip != null && state_ != STATE_BUILD && state_ != STATE_PLATFORM && state_ != STATE_CATCH && state_ != STATE_EXPAND && state_ != STATE_REPLACE && drawsSelectFrame && (state_ == STATE_DESTRUCT || cursorHideWait_ > 0) && (state_ == STATE_DESTRUCT || state_ == STATE_CHIP_SELECT || IsSelectable(selChip)))
 			{
 				data.ChipModel model = selChip.GetModel(false);
 				int frameY = selChip.drawY_ - model.height_;
 				int draw_frame = 1;
-				if (state_ == 3)
+				if (state_ == STATE_DESTRUCT)
 				{
 					draw_frame = 0;
 				}
@@ -724,11 +724,11 @@ namespace form
 
 		private void DrawFingerCursor(Graphics g, MapChip selChip, int offX, int offY)
 		{
-			if (!apdat_.IsTopForm(this) || state_ == 1 || state_ == 3 || state_ == 7)
+			if (!apdat_.IsTopForm(this) || state_ == STATE_BUILD || state_ == STATE_DESTRUCT || state_ == STATE_REPLACE)
 			{
 				return;
 			}
-			if (selChip != null && IsSelectable(selChip) && cursorHideWait_ > 0 && !trackingFocus_ && state_ != 6)
+			if (selChip != null && IsSelectable(selChip) && cursorHideWait_ > 0 && !trackingFocus_ && state_ != STATE_PLATFORM)
 			{
 				apdat_.resCom_.DrawSeb(g, selChip.drawX_ + 30 + offX, selChip.drawY_ + 15 + offY - selChip.GetModel(false).height_, 0);
 			}
@@ -760,13 +760,13 @@ namespace form
 		private void DrawBuildingButtons(Graphics g, MapChip selChip, bool isBuildPossible, int offX, int offY)
 		{
 			data.ChipModel chipModel;
-			if (state_ == 0 && IsSelectable(selChip))
+			if (state_ == STATE_MAIN && IsSelectable(selChip))
 			{
 				chipModel = selChip.GetModel();
 			}
 			else
 			{
-				if (state_ != 1 && state_ != 7)
+				if (state_ != STATE_BUILD && state_ != STATE_REPLACE)
 				{
 					return;
 				}
@@ -775,7 +775,7 @@ namespace form
 			// All buttons share one row above the model. The row rises by 29px per cell of the
 			// larger model side.
 			int modelSize = Math.Max(chipModel.sizeWidth_, chipModel.sizeHeight_);
-			if (state_ == 1)
+			if (state_ == STATE_BUILD)
 			{
 				int buttonX = selChip.drawX_ + 30 - 43 + offX;
 				int buttonY = selChip.drawY_ - modelSize * 29 - 20 + offY;
@@ -789,21 +789,21 @@ namespace form
 				apdat_.resGame_.DrawSeb(g, buttonX, buttonY, 13, 0);
 				AddTouch(g, 5, buttonX, buttonY, 24, 24, 65556, TouchOption.Create().Margin(10, 10, 10, 10));
 			}
-			if ((state_ == 1 || state_ == 7) && !chipModel.Check(8192))
+			if ((state_ == STATE_BUILD || state_ == STATE_REPLACE) && !chipModel.Check(8192))
 			{
 				int buttonX = selChip.drawX_ + 30 + 19 + offX;
 				int buttonY = selChip.drawY_ - modelSize * 29 - 20 + offY;
 				apdat_.resGame_.DrawSeb(g, buttonX, buttonY, 13, 3);
 				AddTouch(g, 5, buttonX, buttonY, 24, 24, 65566, TouchOption.Create().Margin(10, 10, 10, 10));
 			}
-			if (state_ == 0 && IsSelectable(selChip) && !selChip.IsConstructing() && !chipModel.Check(8388608) && cursorHideWait_ > 0)
+			if (state_ == STATE_MAIN && IsSelectable(selChip) && !selChip.IsConstructing() && !chipModel.Check(8388608) && cursorHideWait_ > 0)
 			{
 				int buttonX = selChip.drawX_ + 30 + 9 + offX;
 				int buttonY = selChip.drawY_ - modelSize * 29 - 20 + offY;
 				apdat_.resGame_.DrawSeb(g, buttonX, buttonY, 13, 4);
 				AddTouch(g, 5, buttonX, buttonY, 24, 24, 65561, TouchOption.Create().Margin(10, 10, 10, 10));
 			}
-			if (state_ == 0 && IsSelectable(selChip) && chipModel.Check(512) && chipModel.Check(2048) && cursorHideWait_ > 0)
+			if (state_ == STATE_MAIN && IsSelectable(selChip) && chipModel.Check(512) && chipModel.Check(2048) && cursorHideWait_ > 0)
 			{
 				int buttonX = selChip.drawX_ + 30 - 33 + offX;
 				int buttonY = selChip.drawY_ - modelSize * 29 - 20 + offY;
@@ -814,7 +814,7 @@ namespace form
 
 		private void DrawRouteSelectionMessage(Graphics g, int offX, int offY)
 		{
-			if (state_ != 0)
+			if (state_ != STATE_MAIN)
 			{
 				return;
 			}

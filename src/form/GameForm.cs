@@ -7,6 +7,7 @@ using System;
 using UnityStandardAssets.ImageEffects;
 using kairo.unity.form;
 using kairo.unity.util;
+using kairo.unity.ui;
 using ext.util;
 using game;
 using data;
@@ -190,7 +191,7 @@ public partial class GameForm : MyFormBase
 		this.pinchScaleValue_ = 120;
 		this.InitOffscreen();
 		this.SetCursor(this.apdat_.save_.ints[1], this.apdat_.save_.ints[2]);
-		this.ChangeState(0);
+		this.ChangeState(STATE_MAIN);
 		this.app_.SetOrientation(0);
 		this.SetTouchValue(393216, this.GetTouchValue(393216, 0));
 		this.isBuildTrack_ = false;
@@ -220,7 +221,7 @@ public partial class GameForm : MyFormBase
 			}
 		}
 		this.miniMenuSelect_ = -1;
-		this.miniMenuFrame_ = 5;
+		this.miniMenuFrame_ = MINI_MENU_FRAME_LENGTH;
 		// The offscreen renderer is static and created once, then shared by later instances of
 		// this form.
 		if (GameForm.offscreen_ == null)
@@ -324,7 +325,7 @@ public partial class GameForm : MyFormBase
 		}
 		if (this.apdat_.IsPushSoftLabel(3))
 		{
-			if (this.state_ == 1)
+			if (this.state_ == STATE_BUILD)
 			{
 				// Leaving build mode restores a temporarily stacked form with id 4 if one was
 				// saved.
@@ -334,7 +335,7 @@ public partial class GameForm : MyFormBase
 					base.Push(formBase);
 				}
 			}
-			this.ChangeState(0);
+			this.ChangeState(STATE_MAIN);
 			return true;
 		}
 		this.UpdateMiniMenu();
@@ -437,7 +438,7 @@ public partial class GameForm : MyFormBase
 						int dstDir = platform.LookUpDirInExpandableRect(chip.xi_, chip.yi_);
 						chip.map_.ExpandArea(platform, dstDir);
 						this.apdat_.save_.ints[23]++;
-						this.ChangeState(0);
+						this.ChangeState(STATE_MAIN);
 					});
 					return true;
 				}
@@ -454,7 +455,7 @@ public partial class GameForm : MyFormBase
 						int dstDir = expandableArea.LookUpDirInExpandableRect(chip.xi_, chip.yi_);
 						chip.map_.ExpandArea(expandableArea, dstDir);
 						this.apdat_.save_.ints[23]++;
-						this.ChangeState(0);
+						this.ChangeState(STATE_MAIN);
 					});
 					return true;
 				}
@@ -509,7 +510,7 @@ public partial class GameForm : MyFormBase
 						{
 							this.apdat_.ExecEvent(104, null, string.Empty, -1);
 						}
-						this.ChangeState(0);
+						this.ChangeState(STATE_MAIN);
 					});
 					return true;
 				}
@@ -565,7 +566,7 @@ public partial class GameForm : MyFormBase
 		{
 			return false;
 		}
-		if (this.state_ == 4 || this.isBuildTrack_)
+		if (this.state_ == STATE_CATCH || this.isBuildTrack_)
 		{
 			int cursorX = 0;
 			int cursorY = 0;
@@ -587,9 +588,9 @@ public partial class GameForm : MyFormBase
 			this.cursorHideWait_ = CURSOR_HIDE_WAIT;
 			if (++this.catchFrame_ >= 6)
 			{
-				if (this.state_ == 4)
+				if (this.state_ == STATE_CATCH)
 				{
-					this.ChangeState(0);
+					this.ChangeState(STATE_MAIN);
 				}
 				else
 				{
@@ -604,14 +605,14 @@ public partial class GameForm : MyFormBase
 			return true;
 		}
 		this.apdat_.game_.Update();
-		if (this.state_ == 0)
+		if (this.state_ == STATE_MAIN)
 		{
 			if (this.UpdateMain(frameCount))
 			{
 				return true;
 			}
 		}
-		else if (this.state_ == 1 || this.state_ == 7)
+		else if (this.state_ == STATE_BUILD || this.state_ == STATE_REPLACE)
 		{
 			if (this.buildEffectWait_ > 0)
 			{
@@ -644,7 +645,7 @@ public partial class GameForm : MyFormBase
 			}
 			else if (this.apdat_.IsPushSoftLabel(22))
 			{
-				this.ChangeState(0);
+				this.ChangeState(STATE_MAIN);
 				return true;
 			}
 			if (this.canvas_.CheckKeyPulse(2))
@@ -658,21 +659,21 @@ public partial class GameForm : MyFormBase
 			{
 				this.buildEffectWait_ = 0;
 			}
-			if (this.canvas_.CheckKeyPulse(1048576))
+			if (this.canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
 			{
 				if (this.Build(cursorChip, 1))
 				{
 					// In replace mode a successful build is followed by removing the original and
 					// returning to the main state.
-					if (this.state_ == 7)
+					if (this.state_ == STATE_REPLACE)
 					{
 						this.Replace(cursorChip);
-						this.ChangeState(0);
+						this.ChangeState(STATE_MAIN);
 					}
 				}
 			}
 		}
-		else if (this.state_ == 3)
+		else if (this.state_ == STATE_DESTRUCT)
 		{
 			this.MoveCursor();
 			MapChip cursorChip = this.GetCursorChip(true);
@@ -680,16 +681,16 @@ public partial class GameForm : MyFormBase
 			{
 				this.buildEffectWait_ = 0;
 			}
-			if (this.canvas_.CheckKeyPulse(1048576))
+			if (this.canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
 			{
 				this.Destruct(cursorChip);
 			}
 		}
-		else if (this.state_ == 5)
+		else if (this.state_ == STATE_EXPAND)
 		{
 			this.MoveCursor();
 			this.apdat_.resGame_.seb[5].Frame();
-			if (this.canvas_.CheckKeyPulse(1048576))
+			if (this.canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
 			{
 				MapChip cursorChip = this.GetCursorChip(false);
 				if (cursorChip == null)
@@ -701,7 +702,7 @@ public partial class GameForm : MyFormBase
 				// Expansion is only offered on an expandable area of a floor whose state is not 0.
 				if (map.IsExpandableArea(cursorChip.expandableAreaId_, cursorChip.floor_) && map.GetFloorState(cursorChip.floor_) != 0)
 				{
-					if (this.expandMode_ == 0 && modelId.IsAny(new int[]
+					if (this.expandMode_ == EXPAND_MODE_EXPAND && modelId.IsAny(new int[]
 					{
 						this.apdat_.hideChip_,
 						54
@@ -720,16 +721,16 @@ public partial class GameForm : MyFormBase
 							return base.Push(this.dialog_);
 						}
 					}
-					else if (this.expandMode_ == 1 && modelId == this.apdat_.expandableChip_ && cursorChip.expandableAreaId_ < map.floor_[cursorChip.floor_].openedAreasNum_)
+					else if (this.expandMode_ == EXPAND_MODE_ADD_AREA && modelId == this.apdat_.expandableChip_ && cursorChip.expandableAreaId_ < map.floor_[cursorChip.floor_].openedAreasNum_)
 					{
 						return base.Push(SubForm.CreateExpand(cursorChip));
 					}
 				}
 			}
 		}
-		else if (this.state_ == 6)
+		else if (this.state_ == STATE_PLATFORM)
 		{
-			if (this.canvas_.CheckKeyRepeat(262144) || this.canvas_.CheckKeyRepeat(65536))
+			if (this.canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT) || this.canvas_.CheckKeyRepeat(Canvas.KEY_LEFT))
 			{
 				Map map = this.apdat_.maps_[0];
 				// The last platform area cannot change direction, so its preview stays as is.
@@ -739,7 +740,7 @@ public partial class GameForm : MyFormBase
 					map.PreviewExpandPlatform(this.platformArea_.id_, this.platformArea_.floor_, this.platformDir_);
 				}
 			}
-			else if (this.canvas_.CheckKeyPulse(1048576))
+			else if (this.canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
 			{
 				Map map = this.apdat_.maps_[0];
 				this.dialog_ = SubForm.MakeDialog(MyFormBase.LT("家具追加费用\n费用 <0>万", new object[]
@@ -753,13 +754,13 @@ public partial class GameForm : MyFormBase
 				return false;
 			}
 		}
-		else if (this.state_ == 8)
+		else if (this.state_ == STATE_CHIP_SELECT)
 		{
 			this.UpdateChipSelect();
 		}
 		PopupSystem.GetInstance().Update();
 		this.apdat_.game_.UpdateFeverGauge();
-		if (this.state_ == 0)
+		if (this.state_ == STATE_MAIN)
 		{
 			this.apdat_.game_.UpdateFever();
 		}
@@ -789,7 +790,7 @@ public partial class GameForm : MyFormBase
 			this.updateMethods_.Remove(finished);
 		}
 		finishedMethods.RemoveAllElements();
-		if (this.canvas_.CheckKeyPulse(33554432))
+		if (this.canvas_.CheckKeyPulse(KEY_BUILDING_MOVE_BUTTON))
 		{
 			if (this.selectedMapChip_ != null && !this.selectedMapChip_.Check(8388608))
 			{
@@ -797,7 +798,7 @@ public partial class GameForm : MyFormBase
 				return true;
 			}
 		}
-		else if (this.canvas_.CheckKeyPulse(67108864) && this.selectedMapChip_ != null)
+		else if (this.canvas_.CheckKeyPulse(KEY_BUILDING_INFO_BUTTON) && this.selectedMapChip_ != null)
 		{
 			base.Push(SubForm.CreateBuildInfo(this.selectedMapChip_));
 			this.selectedMapChip_ = null;
@@ -828,7 +829,7 @@ public partial class GameForm : MyFormBase
 				this.apdat_.ExecuteScript(delayEvent.script_, delayEvent.argi_, delayEvent.line_, string.Empty, -1);
 			}
 		}
-		if (this.canvas_.CheckKeyPulse(-2147483648))
+		if (this.canvas_.CheckKeyPulse(Game.KEY_FEVER))
 		{
 			this.apdat_.game_.Fever();
 		}
@@ -845,7 +846,7 @@ public partial class GameForm : MyFormBase
 				this.SetCursor((int)this.focus_.x_, (int)(this.focus_.y_ - this.focus_.GetHeight() - 10f));
 			}
 		}
-		if (this.canvas_.CheckKeyPulse(1048576))
+		if (this.canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
 		{
 			MapChip cursorChip = this.GetCursorChip(true);
 			if (cursorChip != null)
@@ -954,7 +955,7 @@ public partial class GameForm : MyFormBase
 				if (human == this.catchHuman_)
 				{
 					this.catchHuman_ = null;
-					this.ChangeState(0);
+					this.ChangeState(STATE_MAIN);
 				}
 				map.allHumans_.Remove(human);
 			}
