@@ -192,7 +192,7 @@ namespace form
 				}
 			}
 
-			if (canvas_.CheckKeyPulse(1048576))
+			if (canvas_.CheckKeyPulse(CR))
 			{
 				dialog_ = MakeDialog(4, 
 					LT("<0>的周边", "健康城") + "\n" +
@@ -314,7 +314,7 @@ namespace form
 
 			frame_ = (frame_ + 1) % 2147483647;
 			scrollList_.Update(true);
-			if (canvas_.CheckKeyPulse(1048576))
+			if (canvas_.CheckKeyPulse(CR))
 			{
 				int targetCustomerId2 = apdat_.GetTargetCustomerId(select_);
 				if (targetCustomerId2 == -1)
@@ -328,7 +328,7 @@ namespace form
 			}
 			else
 			{
-				if (canvas_.CheckKeyPulse(33554432))
+				if (canvas_.CheckKeyPulse(Canvas.KEY_USER1))
 				{
 					int targetCustomerId3 = apdat_.GetTargetCustomerId(select_);
 					if (targetCustomerId3 != -1)
@@ -456,12 +456,12 @@ namespace form
 
 			scrollList_.Update(true);
 			bool pageChanged = false;
-			if (canvas_.CheckKeyRepeat(262144))
+			if (canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT))
 			{
 				page_ = (page_ + 1) % pagesNum_;
 				pageChanged = true;
 			}
-			else if (canvas_.CheckKeyRepeat(65536))
+			else if (canvas_.CheckKeyRepeat(Canvas.KEY_LEFT))
 			{
 				page_ = (page_ - 1 + pagesNum_) % pagesNum_;
 				pageChanged = true;
@@ -539,11 +539,11 @@ namespace form
 
 		private bool UpdateBalanceReport()
 		{
-			if (canvas_.CheckKeyRepeat(262144))
+			if (canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT))
 			{
 				page_ = (page_ + 1) % pagesNum_;
 			}
-			else if (canvas_.CheckKeyRepeat(65536))
+			else if (canvas_.CheckKeyRepeat(Canvas.KEY_LEFT))
 			{
 				page_ = (page_ - 1 + pagesNum_) % pagesNum_;
 			}
@@ -653,7 +653,7 @@ namespace form
 
 			apdat_.resCom_.seb[65].Frame();
 
-			if (canvas_.CheckKeyPulse(1048576))
+			if (canvas_.CheckKeyPulse(CR))
 			{
 				apdat_.AddCoin(5);
 				return Pop();
@@ -827,7 +827,7 @@ namespace form
 
 		private bool UpdateYearlyReport()
 		{
-			if (canvas_.CheckKeyPulse(1048576))
+			if (canvas_.CheckKeyPulse(CR))
 			{
 				Push(new SubForm(44));
 				return Pop();
