@@ -73,7 +73,7 @@ namespace form
 					//レベルロック表示
 					apdat_.resCom_.DrawSeb(g, x + 1, y + 1, 62);
 					apdat_.resCom_.DrawSeb(g, x + 10, y + 3 + (loopCounter_ / 10) % 2, 135);
-					GameView.AddTouch(g, 11, x, y, 40, 54, 131072 | index, TouchOption.Create(8).Keys(33554432).Margin(0, 0, 0, 0));
+					GameView.AddTouch(g, 11, x, y, 40, 54, 131072 | index, TouchOption.Create(8).Keys(Canvas.KEY_USER1).Margin(0, 0, 0, 0));
 				}
 
 				apdat_.DrawHuman(g, x + 20, y + 43, 5, loopCounter_, chara, 100, -1);
