@@ -63,12 +63,12 @@ namespace form {
 			}
 			scrollList_.Update( true );
 			
-			if( canvas_.CheckKeyPulse( 33554432 ) ){
+			if( canvas_.CheckKeyPulse( Canvas.KEY_USER1 ) ){
 				if( mode_ == 1 ){
 					return Pop(0);
 				}
 			}
-			else if( canvas_.CheckKeyPulse( 67108864 ) ){
+			else if( canvas_.CheckKeyPulse( Canvas.KEY_USER2 ) ){
 				dialog_ = MakeCharaLevelUnlockDialog( chara_.id_ );
 				return Push(dialog_);
 			}
@@ -253,11 +253,11 @@ namespace form {
 			
 			int key = scrollList_.Update( true );
 			bool changePage = false;
-			if( BitUtil.Check( key, 262144 ) ){
+			if( BitUtil.Check( key, Canvas.KEY_RIGHT ) ){
 
 				page_ = ( page_ + 1 ) % pagesNum_;
 				changePage = true;
-			} else if( BitUtil.Check( key, 65536 ) ){
+			} else if( BitUtil.Check( key, Canvas.KEY_LEFT ) ){
 
 				page_ = ( page_ - 1 + pagesNum_ ) % pagesNum_;
 				changePage = true;
@@ -270,7 +270,7 @@ namespace form {
 				scrollList_.ResetScroll();
 			}
 
-			if( canvas_.CheckKeyPulse( 1048576 ) ){
+			if( canvas_.CheckKeyPulse( CR ) ){
 				if( aryList_[ page_ ].IsEmpty() ){
 					return true;
 				}
@@ -299,7 +299,7 @@ namespace form {
 					return Pop( chara.id_ );
 				}
 
-			}else if( canvas_.CheckKeyPulse( 33554432 ) ){
+			}else if( canvas_.CheckKeyPulse( Canvas.KEY_USER1 ) ){
 				if( aryList_[ page_ ].IsEmpty() ){
 					return true;
 				}
@@ -429,7 +429,7 @@ namespace form {
 			textLay_.Frame();
 
 			int total = apdat_.mapList_.Length, showM1 = total - 3 + 1;
-			if( canvas_.CheckKeyRepeat( 262144 ) ){
+			if( canvas_.CheckKeyRepeat( Canvas.KEY_RIGHT ) ){
 				scrollValue_++;
 				select_++;
 				if( scrollValue_ >= showM1 ){
@@ -440,7 +440,7 @@ namespace form {
 						scrollValue_ = showM1 - 1;
 					}
 				}
-			}else if( canvas_.CheckKeyRepeat( 65536 ) ){
+			}else if( canvas_.CheckKeyRepeat( Canvas.KEY_LEFT ) ){
 				scrollValue_--;
 				select_--;
 				if( scrollValue_ < 0 ){
@@ -461,7 +461,7 @@ namespace form {
 			oldSelect_ = select_;
 			
 
-			if( canvas_.CheckKeyPulse( 1048576 ) ){
+			if( canvas_.CheckKeyPulse( CR ) ){
 				MapData md = apdat_.mapList_[ select_ ];
 				Map m = apdat_.map_;
 				if( !md.IsOpen() ){
@@ -491,7 +491,7 @@ namespace form {
 				
 				return Push( CreateMapSelectMenu( md.id_, mapMenus, bool1_, bool2_ ) );
 				
-			} else if( canvas_.CheckKeyPulse( 33554432 ) ){
+			} else if( canvas_.CheckKeyPulse( Canvas.KEY_USER1 ) ){
 				apdat_.ShowStationNameInputPanel( select_ );
 
 			} else if( apdat_.IsPushSoftLabel(3) ){
@@ -640,16 +640,16 @@ namespace form {
 				}
 			}
 
-			if( canvas_.CheckKeyRepeat( 262144 ) ){
+			if( canvas_.CheckKeyRepeat( Canvas.KEY_RIGHT ) ){
 
 				select_ = ( select_ + 1 ) % selectMenuList_.Length;
 
-			}else if( canvas_.CheckKeyRepeat( 65536 ) ){
+			}else if( canvas_.CheckKeyRepeat( Canvas.KEY_LEFT ) ){
 
 				select_ = ( select_ - 1 + selectMenuList_.Length ) % selectMenuList_.Length;
 			}
 
-			if( canvas_.CheckKeyPulse( 1048576 ) ){
+			if( canvas_.CheckKeyPulse( CR ) ){
 				
 				int menu = selectMenuList_[ select_ ];
 
@@ -785,7 +785,7 @@ namespace form {
 			
 			scrollList_.Update( true );
 			
-			if( canvas_.CheckKeyPulse( 1048576 ) ){
+			if( canvas_.CheckKeyPulse( CR ) ){
 				TrainManager tm = TrainManager.GetInstance();
 				TrainSet set = tm.GetTrainSet(select_);
 				if( set == null ){
