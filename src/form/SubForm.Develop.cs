@@ -18,7 +18,7 @@ namespace form
 			this.apdat_.resCom_.seb[65].Frame();
 			if (this.processStep_ == 0)
 			{
-				if (this.canvas_.CheckKeyPulse(1048576))
+				if (this.canvas_.CheckKeyPulse(CR))
 				{
 					this.select2_ = 0;
 					this.scrollList_.ResetScroll();
@@ -26,7 +26,7 @@ namespace form
 				}
 				else
 				{
-					if (this.canvas_.CheckKeyPulse(33554432))
+					if (this.canvas_.CheckKeyPulse(Canvas.KEY_USER1))
 					{
 						int itemsNum = 0;
 						for (int i = 0; i < this.array1_.Length; i++)
@@ -74,7 +74,7 @@ namespace form
 				if (this.processStep_ == 1)
 				{
 					this.scrollList_.Update(true);
-					if (this.canvas_.CheckKeyPulse(1048576))
+					if (this.canvas_.CheckKeyPulse(CR))
 					{
 						ItemData itemData = (ItemData)this.ary1_.ElementAt(this.select2_);
 						if (itemData.GetStock() <= 0)
@@ -100,14 +100,14 @@ namespace form
 					}
 					else
 					{
-						if (this.apdat_.IsPushSoftLabel(3, 33554432))
+						if (this.apdat_.IsPushSoftLabel(3, Canvas.KEY_USER1))
 						{
 							this.processStep_ = 0;
 							this.apdat_.DeleteNew(this.apdat_.itemData_);
 						}
 						else
 						{
-							if (this.canvas_.CheckKeyPulse(67108864))
+							if (this.canvas_.CheckKeyPulse(Canvas.KEY_USER2))
 							{
 								for (int index = 0; index < this.array1_.Length; index++)
 								{
@@ -242,7 +242,7 @@ namespace form
 										if (this.frame_ >= 10)
 										{
 											this.frame_ = 10;
-											if (this.canvas_.CheckKeyPulse(33554432))
+											if (this.canvas_.CheckKeyPulse(Canvas.KEY_USER1))
 											{
 												this.frame_ = 0;
 												Lib.InitArray<int>(this.array1_, -1);
@@ -509,7 +509,7 @@ namespace form
 			}
 			this.apdat_.resCom_.seb[65].Frame();
 			this.scrollList_.Update();
-			if (this.canvas_.CheckKeyPulse(1048576))
+			if (this.canvas_.CheckKeyPulse(CR))
 			{
 				if (this.page_ == 0)
 				{
@@ -534,7 +534,7 @@ namespace form
 			}
 			else
 			{
-				if (this.canvas_.CheckKeyPulse(33554432))
+				if (this.canvas_.CheckKeyPulse(Canvas.KEY_USER1))
 				{
 					this.page_ = 0;
 					this.select_ = 0;
@@ -544,7 +544,7 @@ namespace form
 				}
 				else
 				{
-					if (this.canvas_.CheckKeyPulse(67108864))
+					if (this.canvas_.CheckKeyPulse(Canvas.KEY_USER2))
 					{
 						this.page_ = 1;
 						this.select_ = 0;
@@ -634,7 +634,7 @@ namespace form
 					return true;
 				}
 			}
-			if (this.canvas_.CheckKeyPulse(1048576))
+			if (this.canvas_.CheckKeyPulse(CR))
 			{
 				this.dialog_ = MakeDialog(4, string.Concat(new object[]
 				{
@@ -726,7 +726,7 @@ namespace form
 			}
 			this.apdat_.resCom_.seb[65].Frame();
 			this.scrollList_.Update();
-			if (this.canvas_.CheckKeyPulse(1048576))
+			if (this.canvas_.CheckKeyPulse(CR))
 			{
 				if (this.page_ == 0)
 				{
@@ -751,7 +751,7 @@ namespace form
 			}
 			else
 			{
-				if (this.canvas_.CheckKeyPulse(33554432))
+				if (this.canvas_.CheckKeyPulse(Canvas.KEY_USER1))
 				{
 					this.page_ = 0;
 					this.select_ = 0;
@@ -763,7 +763,7 @@ namespace form
 				}
 				else
 				{
-					if (this.canvas_.CheckKeyPulse(67108864))
+					if (this.canvas_.CheckKeyPulse(Canvas.KEY_USER2))
 					{
 						this.page_ = 1;
 						this.select_ = 0;
