@@ -70,14 +70,14 @@ namespace form {
     private bool UpdateEventNormal() {
       apdat_.resCom_.seb[47].Frame();
       int steps = 1;
-      if (canvas_.CheckKeyState(1048576)) {
+      if (canvas_.CheckKeyState(CR)) {
         steps = 4;
       }
       for (int i = 0; i < steps; i++) {
         frame_ = frame_ + 1;
         if (frame_ > 40) {
           frame_ = 40;
-          if (canvas_.CheckKeyPulse(1048576)) {
+          if (canvas_.CheckKeyPulse(CR)) {
             return Pop();
           }
         }
@@ -165,7 +165,7 @@ namespace form {
 
     private bool UpdateEventRemovalNormal() {
       chipModel_ = apdat_.chipModels_[ext.util.Lib.Random(apdat_.chipModels_.Length)];
-      if (canvas_.CheckKeyPulse(1048576)) {
+      if (canvas_.CheckKeyPulse(CR)) {
         apdat_.PayCost((int)RemovalRequestCost, 1, delegate (bool paid) {
           Pop();
         });
@@ -216,7 +216,7 @@ namespace form {
     private bool UpdateEventResearchComplete() {
       apdat_.resCom_.seb[47].Frame();
       int steps = 1;
-      if (canvas_.CheckKeyState(1048576)) {
+      if (canvas_.CheckKeyState(CR)) {
         steps = 4;
       }
       for (int i = 0; i < steps; i++) {
@@ -224,7 +224,7 @@ namespace form {
           frame_ = frame_ + 1;
           if (frame_ > 40) {
             frame_ = 40;
-            if (canvas_.CheckKeyPulse(1048576)) {
+            if (canvas_.CheckKeyPulse(CR)) {
               frame_ = 0;
               if (array1_[1] == 0) {
                 eventText_ = LT("新的设备「<0>」发现!", "拉面屋");
@@ -241,7 +241,7 @@ namespace form {
           frame_ = frame_ + 1;
           if (frame_ > 40) {
             frame_ = 40;
-            if (canvas_.CheckKeyPulse(1048576)) {
+            if (canvas_.CheckKeyPulse(CR)) {
               return Pop();
             }
           }
@@ -316,7 +316,7 @@ namespace form {
           }
         }
       }
-      if (canvas_.CheckKeyPulse(1048576)) {
+      if (canvas_.CheckKeyPulse(CR)) {
         return Pop();
       }
       return true;
@@ -485,14 +485,14 @@ namespace form {
     private bool UpdateEventNewBuilding() {
       apdat_.resCom_.seb[47].Frame();
       int steps = 1;
-      if (canvas_.CheckKeyState(1048576)) {
+      if (canvas_.CheckKeyState(CR)) {
         steps = 4;
       }
       for (int i = 0; i < steps; i++) {
         frame_ = frame_ + 1;
         if (frame_ > 40) {
           frame_ = 40;
-          if (canvas_.CheckKeyPulse(1048576)) {
+          if (canvas_.CheckKeyPulse(CR)) {
             return Pop();
           }
         }
@@ -526,14 +526,14 @@ namespace form {
     private bool UpdateEventNewTrain() {
       apdat_.resCom_.seb[47].Frame();
       int steps = 1;
-      if (canvas_.CheckKeyState(1048576)) {
+      if (canvas_.CheckKeyState(CR)) {
         steps = 4;
       }
       for (int i = 0; i < steps; i++) {
         frame_ = frame_ + 1;
         if (frame_ > 40) {
           frame_ = 40;
-          if (canvas_.CheckKeyPulse(1048576)) {
+          if (canvas_.CheckKeyPulse(CR)) {
             return Pop();
           }
         }
