@@ -28,7 +28,7 @@ namespace form
 			// Holding the confirm key runs four steps per call, so the animation plays at four
 			// times speed.
 			int steps = 1;
-			if(canvas_.CheckKeyState(1048576))
+			if(canvas_.CheckKeyState(CR))
 			{
 				steps = 4;
 			}
@@ -41,7 +41,7 @@ namespace form
 			if(frame_ > 40)
 				{
 					frame_ = 40;
-					if(canvas_.CheckKeyPulse(1048576))
+					if(canvas_.CheckKeyPulse(CR))
 					{
 						// array1_ holds type, index and amount. Type selects the target: 0 money,
 						// 1 coin, 2 point, 3 car stock, 4 build stock, 5 item stock. Any other
@@ -213,7 +213,7 @@ namespace form
 		private bool UpdateEventUseItem()
 		{
 			int steps = 1;
-			if(canvas_.CheckKeyState(1048576))
+			if(canvas_.CheckKeyState(CR))
 			{
 				steps = 4;
 			}
@@ -301,7 +301,7 @@ namespace form
 		private bool UpdateEventMove()
 		{
 			int steps = 1;
-			if(canvas_.CheckKeyState(1048576))
+			if(canvas_.CheckKeyState(CR))
 			{
 				steps = 4;
 			}
@@ -353,7 +353,7 @@ namespace form
 
 				// The skip check sits inside the loop, so with the key held it runs on each of the
 				// four sub-steps.
-				if(canvas_.CheckKeyPulse(1048576))
+				if(canvas_.CheckKeyPulse(CR))
 				{
 					return Pop();
 				}
