@@ -77,7 +77,7 @@ namespace form
             var ret1 = scrollList_.Update(true);
 
             // 決定
-            if (canvas_.CheckKeyPulse(1048576))
+            if (canvas_.CheckKeyPulse(CR))
             {
                 var mid = subMenus_[select2_];
                 if (!apdat_.IsMenuOpen(mid))
@@ -236,7 +236,7 @@ namespace form
             }
 
             // ミッション
-            else if (canvas_.CheckKeyPulse(33554432))
+            else if (canvas_.CheckKeyPulse(Canvas.KEY_USER1))
             {
                 if (!apdat_.IsMenuOpen(24))
                 {
@@ -259,14 +259,14 @@ namespace form
                 }
             }
 
-            else if (canvas_.CheckKeyRepeat(524288))
+            else if (canvas_.CheckKeyRepeat(Canvas.KEY_DOWN))
             {
                 select_ = (select_ + 1) % menus_.Length;
                 AddSubMenu(SUB_MENU[select_], true);
                 UpdateSoftLabel();
             }
 
-            else if (canvas_.CheckKeyRepeat(131072))
+            else if (canvas_.CheckKeyRepeat(Canvas.KEY_UP))
             {
                 select_ = (select_ - 1 + menus_.Length) % menus_.Length;
                 AddSubMenu(SUB_MENU[select_], true);
@@ -638,7 +638,7 @@ namespace form
             apdat_.resCom_.seb[65].Frame();
 
             var id1 = scrollList_.Update(true);
-            if (canvas_.CheckKeyPulse(1048576))
+            if (canvas_.CheckKeyPulse(CR))
             {
                 int chipModelId = (int)aryList_[select_].ElementAt(select2_);
                 var cm = apdat_.chipModels_[chipModelId];
@@ -786,7 +786,7 @@ namespace form
             ++frame_;
             frame_ %= int.MaxValue;
 
-            if (canvas_.CheckKeyPulse(1048576))
+            if (canvas_.CheckKeyPulse(CR))
             {
                 var map = apdat_.maps_[0];
                 if (select_ == 0)
@@ -805,11 +805,11 @@ namespace form
                     return Push(dialog_);
                 }
             }
-            else if (canvas_.CheckKeyRepeat(262144))
+            else if (canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT))
             {
                 this.select_ = (this.select_ + 1) % 2;
             }
-            else if (canvas_.CheckKeyRepeat(65536))
+            else if (canvas_.CheckKeyRepeat(Canvas.KEY_LEFT))
             {
                 this.select_ = (this.select_ - 1 + 2) % 2;
             }
@@ -950,7 +950,7 @@ namespace form
                 }
             }
 
-            if (canvas_.CheckKeyPulse(1048576))
+            if (canvas_.CheckKeyPulse(CR))
             {
                 int index = apdat_.map_.GetFloorsMaxNum() - 1 - select_;
                 int state = apdat_.map_.GetFloorState(index);
