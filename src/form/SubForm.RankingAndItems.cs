@@ -214,13 +214,13 @@ public partial class SubForm : MyFormBase {
 		    return true;
 		}
 
-		if(canvas_.CheckKeyRepeat(262144)) {
+		if(canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
 			page_ = (page_ + 1) % pagesNum_;
-		}else if(canvas_.CheckKeyRepeat(65536)) {
+		}else if(canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
 			page_ = (page_ - 1 + pagesNum_) % pagesNum_;
 		}
 
-		if(canvas_.CheckKeyPulse(1048576)) {
+		if(canvas_.CheckKeyPulse(CR)) {
 		    Character tc = ary1_.ElementAt(page_) as Character;
 			apdat_.PayCost(tc.recruitCost_, 1,
 			               delegate(bool result) {
@@ -352,7 +352,7 @@ public partial class SubForm : MyFormBase {
 				processStep_ = 1;
 			}
 		}else if (processStep_ == 1) {
-			if(canvas_.CheckKeyPulse(1048576)) {
+			if(canvas_.CheckKeyPulse(CR)) {
 				processStep_ = 2;
 			}
 		}else if (processStep_ == 2) {
@@ -458,12 +458,12 @@ public partial class SubForm : MyFormBase {
 
         scrollList_.Update(true);
 
-        if(canvas_.CheckKeyPulse(1048576)) {
+        if(canvas_.CheckKeyPulse(CR)) {
 			if(ary1_.IsEmpty()) {
 				return true;
 			}
 			textAry_ = MakeItemParamStrs(ary1_.ElementAt(select_) as ItemData);
-		}else if(canvas_.CheckKeyPulse(33554432)) {
+		}else if(canvas_.CheckKeyPulse(Canvas.KEY_USER1)) {
 			if(ary1_.IsEmpty()) {
 				return true;
 			}
@@ -714,7 +714,7 @@ public partial class SubForm : MyFormBase {
 				processStep_ = 1;
 			}
 		}else if (processStep_ == 1) {
-			if(canvas_.CheckKeyPulse(1048576)) {
+			if(canvas_.CheckKeyPulse(CR)) {
 				processStep_ = 2;
 			}
 		}else if (processStep_ == 2) {
