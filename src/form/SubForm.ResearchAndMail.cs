@@ -38,7 +38,7 @@ namespace form
 						// queued. On the next pass the confirm branch below sees platform_ set and
 						// opens the yes/no dialog.
 						platform_ = apdat_.map_.GetPlatform (dlg.result_);
-						canvas_.KeyClick (1048576);
+						canvas_.KeyClick (CR);
 					}
 				} else {
 					// The buttons are "是\t否", so result 0 is the confirm button.
@@ -76,7 +76,7 @@ namespace form
 			}
 
 			scrollList_.Update (true);
-			if (canvas_.CheckKeyPulse (1048576)) {
+			if (canvas_.CheckKeyPulse (CR)) {
 				RouteData route = ary1_.ElementAt (select_) as RouteData;
 				// Routes in state 0 and routes already used by a platform ignore the confirm key.
 				if (route.state_ == 0) {
@@ -191,7 +191,7 @@ namespace form
 			}
 
 			scrollList_.Update (true);
-			if (canvas_.CheckKeyPulse (1048576)) {
+			if (canvas_.CheckKeyPulse (CR)) {
 				
 				// A pending recruit box takes priority over both the confirm key and the back key.
 				if (OpenResearcherRecruitBox())
@@ -305,7 +305,7 @@ namespace form
 				}
 			}
 
-			if (canvas_.CheckKeyPulse (1048576)) {
+			if (canvas_.CheckKeyPulse (CR)) {
 				// select_ 0 to 3 match the touch keys 131072|type in the grid. Keys 131076 and
 				// 131077 are the replace and lay-off buttons (4 and 5).
 				if (select_ == 0) {
@@ -450,7 +450,7 @@ namespace form
 			}
 
 			scrollList_.Update (true);
-			if (canvas_.CheckKeyPulse (1048576)) {
+			if (canvas_.CheckKeyPulse (CR)) {
 				// Page 0 lists unlocked research, which can be invested in. Page 1 lists locked
 				// research, which shows its conditions.
 				if (page_ == 0) {
@@ -475,7 +475,7 @@ namespace form
 						Push (dialog_);
 					}
 				}
-			} else if (canvas_.CheckKeyPulse (33554432)) {
+			} else if (canvas_.CheckKeyPulse (Canvas.KEY_USER1)) {
 				// Switching pages resets the selection and resizes the list to that page's item
 				// count, then scrolls back to the top.
 				page_ = 0;
@@ -483,7 +483,7 @@ namespace form
 				scrollList_.SetElementsNum (ary1_.Size ());
 				scrollList_.SetElementsMaxNum (ary1_.Size ());
 				scrollList_.ResetScroll ();
-			} else if (canvas_.CheckKeyPulse (67108864)) {
+			} else if (canvas_.CheckKeyPulse (Canvas.KEY_USER2)) {
 				page_ = 1;
 				select_ = 0;
 				scrollList_.SetElementsNum (ary2_.Size ());
@@ -565,7 +565,7 @@ namespace form
 				}
 			}
 			scrollList_.Update(true);
-			if (canvas_.CheckKeyPulse (1048576)) {
+			if (canvas_.CheckKeyPulse (CR)) {
 				Mail mail = MailManager.GetMail (select_);
 				if(mail == null)
 				{
@@ -642,7 +642,7 @@ namespace form
 		private bool UpdateMail ()
 		{
 			textLay_.Frame ();
-			if (canvas_.CheckKeyPulse (1048576)) {
+			if (canvas_.CheckKeyPulse (CR)) {
 				// select_ 0 is the left button and 1 the right button, matching touch keys 131072
 				// and 131073 in the draw method.
 				if (select_ == 0) {
@@ -684,7 +684,7 @@ namespace form
 						return Pop ();
 					}
 				}
-			} else if (canvas_.CheckKeyPulse (33554432)) {
+			} else if (canvas_.CheckKeyPulse (Canvas.KEY_USER1)) {
 				// The skip key shows the full text at once. Its touch area exists only while the
 				// text is still running.
 				textLay_.Flush ();
@@ -720,7 +720,7 @@ namespace form
 
 			textLay_.Draw (g, tempX, tempY);
 			if (!textLay_.IsEnd ()) {
-				GameView.AddTouch (2, TouchOption.Create ().Keys (33554432));
+				GameView.AddTouch (2, TouchOption.Create ().Keys (Canvas.KEY_USER1));
 			}
 
 			// Character id 0 uses the player image. Characters with an imgId_ use the event image.
