@@ -104,7 +104,7 @@ namespace form {
 
 		bool UpdateSeasonEvent() {
 			int count = 1;
-			if (canvas_.CheckKeyState(0x100000/*スキップ*/)) count = 4;
+			if (canvas_.CheckKeyState(CR/*スキップ*/)) count = 4;
 			for (int z=0; z<count; z++) {
 				if (_UpdateSeasonEvent()) return true;
 			}
@@ -124,13 +124,13 @@ namespace form {
 				if (frame2_++ < 40) return false;
 				
 				if (value4_ == -1) {
-					if (canvas_.CheckKeyPulse(0x100000/*キー決定*/)) {
+					if (canvas_.CheckKeyPulse(CR/*キー決定*/)) {
 						return Pop();
 					}
 					return false;
 				}
 				
-				if (canvas_.CheckKeyPulse(0x100000/*キー決定*/)) {
+				if (canvas_.CheckKeyPulse(CR/*キー決定*/)) {
 					Character c = apdat_.characters_[value4_];
 					
 					frame_ = 0;
@@ -152,7 +152,7 @@ namespace form {
 				if (frame_++ < 30) return false;
 				if (frame2_++ < 40) return false;
 
-				if (canvas_.CheckKeyPulse(0x100000/*キー決定*/)) {
+				if (canvas_.CheckKeyPulse(CR/*キー決定*/)) {
 					if (value4_ != -1) {
 						Character c = apdat_.characters_[value4_];
 						if (c.state_ == 0) {
@@ -297,14 +297,14 @@ namespace form {
 		
 		bool UpdateTownDevelopComplete() {
 			int count = 1;
-			if (canvas_.CheckKeyState(0x100000/*スキップ*/)) count = 4;
+			if (canvas_.CheckKeyState(CR/*スキップ*/)) count = 4;
 			for (int z=0; z<count; z++) {
 				apdat_.resCom_.seb[47].Frame(); // 矢印
 				
 				if (frame_ < 40) {
 					frame_++;
 					continue;
-				} else if (canvas_.CheckKeyPulse(0x100000/*キー決定*/)) {
+				} else if (canvas_.CheckKeyPulse(CR/*キー決定*/)) {
 					return Pop();
 				}
 			}
