@@ -292,16 +292,16 @@ namespace form {
 		}
 
 		bool UpdateConfig() {
-			if (canvas_.CheckKeyRepeat(0x80000)) { //下
+			if (canvas_.CheckKeyRepeat(Canvas.KEY_DOWN)) { //下
 				select_ = (select_ + 1) % array1_.Length;
 			}
-			else if (canvas_.CheckKeyRepeat(0x20000)) { //上
+			else if (canvas_.CheckKeyRepeat(Canvas.KEY_UP)) { //上
 				select_ = (select_ - 1 + array1_.Length) % array1_.Length;
 			}
-			else if (canvas_.CheckKeyRepeat(0x40000)) { //右
+			else if (canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) { //右
 				ChangeConfig(array1_[select_], 1);
 			}
-			else if (canvas_.CheckKeyRepeat(0x10000)) { //左
+			else if (canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) { //左
 				ChangeConfig(array1_[select_], -1);
 			}
 			else if (apdat_.IsPushSoftLabel(3)) {
@@ -368,13 +368,13 @@ namespace form {
 		}
 
 		bool UpdateManual() {
-			if (pagesNum_ > 1 && canvas_.CheckKeyRepeat(0x40000)) { //右
+			if (pagesNum_ > 1 && canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) { //右
 				SetManualPage((page_ + 1) % pagesNum_);
 			}
-			else if (pagesNum_ > 1 && canvas_.CheckKeyRepeat(0x10000)) { //左
+			else if (pagesNum_ > 1 && canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) { //左
 				SetManualPage((page_ - 1 + pagesNum_) % pagesNum_);
 			}
-			else if (canvas_.CheckKeyPulse(0x100000) || apdat_.IsPushSoftLabel(3)) {
+			else if (canvas_.CheckKeyPulse(CR) || apdat_.IsPushSoftLabel(3)) {
 				return Pop();
 			}
 			return true;
@@ -410,7 +410,7 @@ namespace form {
 				}
 			}
 			else if (processStep_ == 1) {
-				if (frame_ > 20 || canvas_.CheckKeyPulse(0x100000)) {
+				if (frame_ > 20 || canvas_.CheckKeyPulse(CR)) {
 					return Pop();
 				}
 			}
@@ -453,7 +453,7 @@ namespace form {
 		bool UpdateNews() {
 			textLay_.Frame();
 			apdat_.resCom_.seb[47].Frame();
-			if (canvas_.CheckKeyPulse(0x100000)) {
+			if (canvas_.CheckKeyPulse(CR)) {
 				if (!textLay_.IsEnd()) {
 					textLay_.Flush();
 				}
