@@ -202,7 +202,7 @@ namespace form
 
 			scrollList_.Update(true);
 
-			if (canvas_.CheckKeyPulse(0x00100000) == true)
+			if (canvas_.CheckKeyPulse(CR) == true)
 			{
 				ItemData item = itemList_.ElementAt(select_);
 				if (item.currency_ == 0)
@@ -334,7 +334,7 @@ namespace form
 
 			scrollList_.Update(true);
 
-			if (canvas_.CheckKeyPulse(0x00100000) == true)
+			if (canvas_.CheckKeyPulse(CR) == true)
 			{
 				ItemData item = itemList_.ElementAt(select_);
 				if (item.currency_ == 1)
@@ -515,7 +515,7 @@ namespace form
 					scrollList_.Update(false);
 				}
 
-				if (canvas_.CheckKeyRepeat(0x00080000) == true)
+				if (canvas_.CheckKeyRepeat(Canvas.KEY_DOWN) == true)
 				{
 					page_ = (page_ + 1) % pagesNum_;
 
@@ -524,7 +524,7 @@ namespace form
 						scrollList_.ResetScroll();
 					}
 				}
-				else if (canvas_.CheckKeyRepeat(0x00020000) == true)
+				else if (canvas_.CheckKeyRepeat(Canvas.KEY_UP) == true)
 				{
 					page_ = (page_ - 1 + pagesNum_) % pagesNum_;
 
@@ -534,7 +534,7 @@ namespace form
 					}
 				}
 
-				if (canvas_.CheckKeyPulse(0x00100000) == true)
+				if (canvas_.CheckKeyPulse(CR) == true)
 				{
 					if (building_ != null)
 					{
