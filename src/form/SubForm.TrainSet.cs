@@ -162,7 +162,7 @@ namespace form
 
 			if (isScrollBarUse)
 			{
-				if (canvas_.CheckKeyRepeat(0x40000))
+				if (canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT))
 				{
 					value3_++;
 					this.select_++;
@@ -179,7 +179,7 @@ namespace form
 						}
 					}
 				}
-				else if (canvas_.CheckKeyRepeat(0x10000))
+				else if (canvas_.CheckKeyRepeat(Canvas.KEY_LEFT))
 				{
 					value3_--;
 					this.select_--;
@@ -198,7 +198,7 @@ namespace form
 				}
 			}
 
-			if (canvas_.CheckKeyPulse(0x100000))
+			if (canvas_.CheckKeyPulse(CR))
 			{
 				CarModel cm1 = ary1_.ElementAt(select_) as CarModel;
 				CarModel cm2 = ary2_.ElementAt(select2_) as CarModel;
@@ -213,7 +213,7 @@ namespace form
 				return base.Push(dialog_);
 			}
 
-			if (canvas_.CheckKeyPulse(0x2000000))
+			if (canvas_.CheckKeyPulse(Canvas.KEY_USER1))
 			{
 				TrainManager trainManager = TrainManager.GetInstance();
 
@@ -264,7 +264,7 @@ namespace form
 				return Pop();
 			}
 
-			if (canvas_.CheckKeyPulse(0x4000000))
+			if (canvas_.CheckKeyPulse(Canvas.KEY_USER2))
 			{
 				select3_ = 0;
 			}
@@ -569,7 +569,7 @@ namespace form
 		{
 			apdat_.resCom_.seb[107].Frame();
 
-			if (canvas_.CheckKeyPulse(0x100000))
+			if (canvas_.CheckKeyPulse(CR))
 			{
 				CarModel model = apdat_.carModels_[value2_];
 				if (model.GetStock() <= 0)
@@ -598,7 +598,7 @@ namespace form
 				return Pop(0);
 			}
 
-			if (canvas_.CheckKeyPulse(0x4000000))
+			if (canvas_.CheckKeyPulse(Canvas.KEY_USER2))
 			{
 				select3_ = 0;
 			}
@@ -768,7 +768,7 @@ namespace form
 		{
 			scrollList_.Update(true);
 			
-			if (canvas_.CheckKeyPulse(0x100000))
+			if (canvas_.CheckKeyPulse(CR))
 			{
 				if (ary1_.IsEmpty())
 				{
