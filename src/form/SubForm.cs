@@ -263,10 +263,10 @@ namespace form{
 		// Count how many of the four direction keys are held; with two or more at once the key
 		// buffer is cleared so no diagonal or conflicting move reaches the screen logic.
 		int c = 0;
-		if (canvas_.CheckKeyState(0x20000)){c ++;}
-		if (canvas_.CheckKeyState(0x80000)){c++;}
-		if (canvas_.CheckKeyState(0x10000)){c++;}
-		if (canvas_.CheckKeyState(0x40000)){c++;}
+		if (canvas_.CheckKeyState(Canvas.KEY_UP)){c ++;}
+		if (canvas_.CheckKeyState(Canvas.KEY_DOWN)){c++;}
+		if (canvas_.CheckKeyState(Canvas.KEY_LEFT)){c++;}
+		if (canvas_.CheckKeyState(Canvas.KEY_RIGHT)){c++;}
 		if (c > 1){
 			canvas_.ClearKeyBuffer(); //有很多键在按的情况
 		}
@@ -795,19 +795,19 @@ namespace form{
 
 	 public bool UpdateDialog(){
 		frame_ = (frame_ + 1) % int.MaxValue;
-		if (canvas_.CheckKeyRepeat(0x40000)){ //向右
+		if (canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)){ //向右
 			// Left and right wrap around the buttons; with one button select_ stays 0.
 			select_ = (select_+1) % selectButtons_.Length;
 		}
-		else if (canvas_.CheckKeyRepeat(0x10000)){ //左
+		else if (canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)){ //左
 			select_ = (select_-1+selectButtons_.Length) % selectButtons_.Length;
 		}
-		else if (canvas_.CheckKeyPulse(0x100000)){
+		else if (canvas_.CheckKeyPulse(CR)){
 			// result_ holds the chosen button index; the cancel soft key gives -1 instead.
 			result_ = select_;
 			return Pop();
 		}
-		else if (canvas_.CheckKeyPulse(0x02000000)){
+		else if (canvas_.CheckKeyPulse(Canvas.KEY_USER1)){
 			if (dialogType_ == 3){
 				apdat_.ShowTrainSetNameInputPanel(arg_ as TrainSet);
 			}
@@ -880,7 +880,7 @@ namespace form{
 		
 		// The first press shows the rest of the current page at once; a press on a finished page
 		// moves to the next one, and after the last page the form closes.
-		if (canvas_.CheckKeyPulse(0x100000) ||
+		if (canvas_.CheckKeyPulse(CR) ||
 			Config.DEBUG_CMD && canvas_.CheckKeyState(64)
 		){
 			if (textLay_.IsEnd()){
