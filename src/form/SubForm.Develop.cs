@@ -299,8 +299,8 @@ namespace form
 				x = 11;
 				y = 72;
 				this.DrawScrollList(g, x, y);
-				ItemData itemData_ = (ItemData)this.ary1_.ElementAt(this.select2_);
-				this.DrawItemParamBox(g, 11, 241, itemData_, this.textAry2_);
+				ItemData itemData = (ItemData)this.ary1_.ElementAt(this.select2_);
+				this.DrawItemParamBox(g, 11, 241, itemData, this.textAry2_);
 			}
 			else
 			{
@@ -345,8 +345,8 @@ namespace form
 				this.apdat_.DrawHorizontalMeter(g, 88, x + 57, y + 107, this.researcher_.GetExpRate());
 				if (this.frame2_ >= 0)
 				{
-					Seb seb_ = this.apdat_.resCom_.seb[125];
-					int maxFrame = seb_.GetMaxFrame();
+					Seb seb = this.apdat_.resCom_.seb[125];
+					int maxFrame = seb.GetMaxFrame();
 					if (this.frame2_ < maxFrame - 1)
 					{
 						this.apdat_.resCom_.DrawSeb(g, x + 160, y + 93, 125, this.frame2_);
@@ -419,8 +419,8 @@ namespace form
 							int effectFrame = this.frame_ - i * 3;
 							if (effectFrame > 5)
 							{
-								Seb seb_ = this.apdat_.resCom_.seb[125];
-								int maxFrame = seb_.GetMaxFrame();
+								Seb effectSeb = this.apdat_.resCom_.seb[125];
+								int maxFrame = effectSeb.GetMaxFrame();
 								if (effectFrame - 5 < maxFrame - 1)
 								{
 									this.apdat_.resCom_.DrawSeb(g, effectX + 16, effectY + offsetY + 16, 125, effectFrame - 5);
@@ -487,10 +487,10 @@ namespace form
 		}
 		private void InitTrainDevelop()
 		{
-			ResearchManager researchManager_ = ResearchManager.GetInstance();
-			this.ary1_ = (Vector)researchManager_.GetUnlockedResearchList(0);
-			this.ary2_ = (Vector)researchManager_.GetLockedResearchList(0);
-			this.textTables_ = researchManager_.MakeTermTexts(0);
+			ResearchManager researchManager = ResearchManager.GetInstance();
+			this.ary1_ = (Vector)researchManager.GetUnlockedResearchList(0);
+			this.ary2_ = (Vector)researchManager.GetLockedResearchList(0);
+			this.textTables_ = researchManager.MakeTermTexts(0);
 			int size = this.ary1_.Size();
 			this.scrollList_ = new ScrollList(1, 5, size, size, 36, 1, 131072, 0, true).SetElementSize(108 * 2, 36);
 			this.ScrollListElementRender = new SubForm.ScrollListElementRenderMethod(this.TrainDevelopListBoxRender);
@@ -500,9 +500,9 @@ namespace form
 		{
 			if (this.dialog_ != null)
 			{
-				SubForm dlg_ = this.dialog_;
+				SubForm dlg = this.dialog_;
 				this.dialog_ = null;
-				if (dlg_.dialogId_ == DLGID_INVEST_UNLOCK && dlg_.result_ == 0)
+				if (dlg.dialogId_ == DLGID_INVEST_UNLOCK && dlg.result_ == 0)
 				{
 					this.UnlockResearch();
 				}
@@ -517,8 +517,8 @@ namespace form
 					{
 						return true;
 					}
-					ResearchData researchData_ = (ResearchData)this.ary1_.ElementAt(this.select_);
-					return base.Push(CreateTrainDevelopConfirm(this.value1_, researchData_));
+					ResearchData unlockedResearch = (ResearchData)this.ary1_.ElementAt(this.select_);
+					return base.Push(CreateTrainDevelopConfirm(this.value1_, unlockedResearch));
 				}
 				if (!this.ary2_.IsEmpty())
 				{
@@ -526,8 +526,8 @@ namespace form
 					{
 						this.select_ = this.ary2_.Size() - 1;
 					}
-					ResearchData researchData__ = (ResearchData)this.ary2_.ElementAt(this.select_);
-					this.dialog_ = MakeInvestUnlockDialog(researchData__);
+					ResearchData lockedResearch = (ResearchData)this.ary2_.ElementAt(this.select_);
+					this.dialog_ = MakeInvestUnlockDialog(lockedResearch);
 					this.dialog_.dialogId_ = DLGID_INVEST_UNLOCK;
 					base.Push(this.dialog_);
 				}
@@ -599,9 +599,9 @@ namespace form
 		{
 			if (this.dialog_ != null)
 			{
-				SubForm dlg_ = this.dialog_;
+				SubForm dlg = this.dialog_;
 				this.dialog_ = null;
-				if (dlg_.result_ == 0)
+				if (dlg.result_ == 0)
 				{
 					this.apdat_.PayCost(this.research_.cost_, this.research_.currency_, delegate(bool paid)
 					{
@@ -612,7 +612,7 @@ namespace form
 					});
 					return true;
 				}
-				if (dlg_.result_ == 1)
+				if (dlg.result_ == 1)
 				{
 					if (this.apdat_.CheckCoin(5))
 					{
@@ -679,8 +679,8 @@ namespace form
 			int sceneY = y + 44;
 			Lib.FillGradationRect2(g, sceneX, sceneY, 220, 87, MyFormBase.Color(161, 180, 213, 255), MyFormBase.Color(190, 215, 255, 255), MyFormBase.Color(119, 171, 255, 255));
 			g.ClipRect(sceneX + 1, sceneY + 1, 218f, 85f, true);
-			CarModel carModel_ = this.apdat_.carModels_[this.research_.dataId_];
-			this.apdat_.DrawCar(g, sceneX + 140, sceneY + 84, carModel_.seb_, 2, carModel_, 100);
+			CarModel model = this.apdat_.carModels_[this.research_.dataId_];
+			this.apdat_.DrawCar(g, sceneX + 140, sceneY + 84, model.seb_, 2, model, 100);
 			g.PopClip();
 			this.apdat_.DrawChara(g, sceneX + 18, sceneY + 83, 38, this.loopCounter_, 34, 100);
 			this.apdat_.DrawChara(g, sceneX + 203, sceneY + 83, 39, this.loopCounter_, 34, 100);
@@ -691,7 +691,7 @@ namespace form
 				MyFormBase.Color(189, 189, 189, 255),
 				MyFormBase.Color(231, 231, 231, 255)
 			});
-			this.DrawCarParams(g, paramX + 2, paramY + 3, carModel_, 0);
+			this.DrawCarParams(g, paramX + 2, paramY + 3, model, 0);
 			x = 71;
 			y = 212;
 			this.DrawButton(g, "決定", x, y, 94, 3, 0, null);
@@ -702,10 +702,10 @@ namespace form
 		}
 		private void InitTownDevelop()
 		{
-			ResearchManager researchManager_ = ResearchManager.GetInstance();
-			this.ary1_ = (Vector)researchManager_.GetUnlockedResearchList(2);
-			this.ary2_ = (Vector)researchManager_.GetLockedResearchList(2);
-			this.textTables_ = researchManager_.MakeTermTexts(2);
+			ResearchManager researchManager = ResearchManager.GetInstance();
+			this.ary1_ = (Vector)researchManager.GetUnlockedResearchList(2);
+			this.ary2_ = (Vector)researchManager.GetLockedResearchList(2);
+			this.textTables_ = researchManager.MakeTermTexts(2);
 			int size = (this.page_ == 0)?this.ary1_.Size():this.ary2_.Size();
 			int rowsNum = (this.page_ == 0)?3:5;
 			int areaHeightMax = (this.page_ == 0)?101:184;
@@ -717,9 +717,9 @@ namespace form
 		{
 			if (this.dialog_ != null)
 			{
-				SubForm dlg_ = this.dialog_;
+				SubForm dlg = this.dialog_;
 				this.dialog_ = null;
-				if (dlg_.dialogId_ == DLGID_INVEST_UNLOCK && dlg_.result_ == 0)
+				if (dlg.dialogId_ == DLGID_INVEST_UNLOCK && dlg.result_ == 0)
 				{
 					this.UnlockResearch();
 				}
@@ -734,8 +734,8 @@ namespace form
 					{
 						return true;
 					}
-					ResearchData researchData_ = (ResearchData)this.ary1_.ElementAt(this.select_);
-					return base.Push(CreateTownDevelopConfirm(this.value1_, researchData_));
+					ResearchData unlockedResearch = (ResearchData)this.ary1_.ElementAt(this.select_);
+					return base.Push(CreateTownDevelopConfirm(this.value1_, unlockedResearch));
 				}
 				if (!this.ary2_.IsEmpty())
 				{
@@ -743,8 +743,8 @@ namespace form
 					{
 						this.select_ = this.ary2_.Size() - 1;
 					}
-					ResearchData researchData__ = (ResearchData)this.ary2_.ElementAt(this.select_);
-					this.dialog_ = MakeInvestUnlockDialog(researchData__);
+					ResearchData lockedResearch = (ResearchData)this.ary2_.ElementAt(this.select_);
+					this.dialog_ = MakeInvestUnlockDialog(lockedResearch);
 					this.dialog_.dialogId_ = DLGID_INVEST_UNLOCK;
 					base.Push(this.dialog_);
 				}
