@@ -517,16 +517,16 @@ namespace form
                 int eventCharaId = -1;
                 if (mailData.script_.Length > 0) {
                     int[] script = mailData.script_[0];
-                    if (script[0] == 15) {
+                    if (script[0] == AppData.SCR_ITEM) {
                         eventCharaId = script[1];
                     }
                 }
                 mail.itemReceived_ = true;
                 if (researchData.type_ == 1) {
-                    apdat_.ExecuteScript(new int[] { 29, researchData.dataId_, eventCharaId },
+                    apdat_.ExecuteScript(new int[] { AppData.SCR_CHIP, researchData.dataId_, eventCharaId },
                         String.Empty, -1);
                 } else if (researchData.type_ == 0) {
-                    apdat_.ExecuteScript(new int[] { 28, researchData.dataId_, eventCharaId },
+                    apdat_.ExecuteScript(new int[] { AppData.SCR_CAR, researchData.dataId_, eventCharaId },
                         String.Empty, -1);
                 } else if (researchData.type_ == 2) {
                     int coinNum = researchData.bonusValues_[0];
@@ -540,7 +540,7 @@ namespace form
                     int extraCoins = apdat_.save_.ints[18];
                     int mapId = researchData.bonusValues_[2];
                     if (mapId != -1) {
-                        apdat_.ExecuteScript(new int[] { 27, mapId },
+                        apdat_.ExecuteScript(new int[] { AppData.SCR_CHARA, mapId },
                             String.Empty, -1);
                     }
                     apdat_.AddPopulation(population, false);
