@@ -514,19 +514,19 @@ namespace form
             MailData mailData = mail.mailData_;
             if (mailData.category_ == 2) {
                 ResearchData researchData = mail.researchData_;
-                int eventCharaId = -1;
+                int itemId = -1;
                 if (mailData.script_.Length > 0) {
                     int[] script = mailData.script_[0];
                     if (script[0] == AppData.SCR_ITEM) {
-                        eventCharaId = script[1];
+                        itemId = script[1];
                     }
                 }
                 mail.itemReceived_ = true;
                 if (researchData.type_ == 1) {
-                    apdat_.ExecuteScript(new int[] { AppData.SCR_CHIP, researchData.dataId_, eventCharaId },
+                    apdat_.ExecuteScript(new int[] { AppData.SCR_CHIP, researchData.dataId_, itemId },
                         String.Empty, -1);
                 } else if (researchData.type_ == 0) {
-                    apdat_.ExecuteScript(new int[] { AppData.SCR_CAR, researchData.dataId_, eventCharaId },
+                    apdat_.ExecuteScript(new int[] { AppData.SCR_CAR, researchData.dataId_, itemId },
                         String.Empty, -1);
                 } else if (researchData.type_ == 2) {
                     int coinNum = researchData.bonusValues_[0];
@@ -547,8 +547,8 @@ namespace form
                     apdat_.AddRoutePoint(routePoints);
                     apdat_.Push(CreateTownDevelopComplete(coinNum, population,
                         routePoints, extraCoins));
-                    if (eventCharaId != -1) {
-                        apdat_.Push(MakeGetEvent(5, eventCharaId, 1, false));
+                    if (itemId != -1) {
+                        apdat_.Push(MakeGetEvent(5, itemId, 1, false));
                     }
                 }
                 MailManager.RemoveMail(mail);                
