@@ -538,9 +538,9 @@ namespace form
                         }
                     }
                     int extraCoins = apdat_.save_.ints[18];
-                    int mapId = researchData.bonusValues_[2];
-                    if (mapId != -1) {
-                        apdat_.ExecuteScript(new int[] { AppData.SCR_CHARA, mapId },
+                    int charaId = researchData.bonusValues_[2];
+                    if (charaId != -1) {
+                        apdat_.ExecuteScript(new int[] { AppData.SCR_CHARA, charaId },
                             String.Empty, -1);
                     }
                     apdat_.AddPopulation(population, false);
