@@ -118,7 +118,7 @@ namespace form
 
 		public static SubForm CreateTownDevelopConfirm(int researcherIndex, ResearchData research)
 		{
-			return new SubForm(37)
+			return new SubForm(TYPE_TOWN_DEVELOP_CONFIRM)
 			{
 				value1_ = researcherIndex,
 				research_ = research
@@ -162,7 +162,7 @@ namespace form
 				{
 					apdat_.PayCost(research_.cost_, research_.currency_, delegate
 					{
-						BackTo(28);
+						BackTo(TYPE_RESEARCH);
 						ResearchManager.GetInstance().StartResearch(value1_, research_.id_);
 						apdat_.ExecEvent(120, null, string.Empty, -1);
 						Push(CreateMessageBox("周边的开发\n可以开始了。"));
@@ -175,7 +175,7 @@ namespace form
 					{
 						apdat_.PayCost(research_.cost_, research_.currency_, delegate
 						{
-							BackTo(28);
+							BackTo(TYPE_RESEARCH);
 							apdat_.SubCoin(5);
 							ResearchManager.GetInstance().StartResearch(value1_, research_.id_);
 							ResearchManager.GetInstance().CompleteResearch(value1_);
@@ -379,7 +379,7 @@ namespace form
 		public static SubForm CreateCameraMove(int cursorTargetX, int cursorTargetY,
 		                                       SubForm.CameraMovedMethod cameraMovedMethod = null)
 		{
-			return new SubForm(39)
+			return new SubForm(TYPE_CAMERA_MOVE)
 			{
 				value1_ = cursorTargetX,
 				value2_ = cursorTargetY,
@@ -630,7 +630,7 @@ namespace form
 
 		public static SubForm CreateMapLevelUp(int mapDataId, int popEventId, int addChipModelNum)
 		{
-			return new SubForm(42)
+			return new SubForm(TYPE_MAP_LEVEL_UP)
 			{
 				value1_ = mapDataId,
 				value2_ = popEventId,
@@ -715,7 +715,7 @@ namespace form
 
 		public static SubForm CreateYearlyReport(int[] results)
 		{
-			return new SubForm(43)
+			return new SubForm(TYPE_YEARLY_REPORT)
 			{
 				array1_ = results
 			};
