@@ -590,7 +590,7 @@ namespace form
 		}
 		public static SubForm CreateTrainDevelopConfirm(int researcherIndex, ResearchData research)
 		{
-			return new SubForm(35){value1_ = researcherIndex, research_ = research};
+			return new SubForm(TYPE_TRAIN_DEVELOP_CONFIRM){value1_ = researcherIndex, research_ = research};
 		}
 		private void InitTrainDevelopConfirm()
 		{
@@ -605,7 +605,7 @@ namespace form
 				{
 					this.apdat_.PayCost(this.research_.cost_, this.research_.currency_, delegate(bool paid)
 					{
-						this.BackTo(28);
+						this.BackTo(TYPE_RESEARCH);
 						game.ResearchManager.GetInstance().StartResearch(this.value1_, this.research_.id_);
 						this.apdat_.ExecEvent(120, null, string.Empty, -1);
 						base.Push(CreateMessageBox("新的车辆开发\n可以开始了。"));
@@ -618,7 +618,7 @@ namespace form
 					{
 						this.apdat_.PayCost(this.research_.cost_, this.research_.currency_, delegate(bool paid)
 						{
-							this.BackTo(28);
+							this.BackTo(TYPE_RESEARCH);
 							this.apdat_.SubCoin(5);
 							game.ResearchManager.GetInstance().StartResearch(this.value1_, this.research_.id_);
 							game.ResearchManager.GetInstance().CompleteResearch(this.value1_);
@@ -698,7 +698,7 @@ namespace form
 		}
 		public static SubForm CreateTownDevelop(int researcherIndex)
 		{
-			return new SubForm(36){value1_ = researcherIndex};
+			return new SubForm(TYPE_TOWN_DEVELOP){value1_ = researcherIndex};
 		}
 		private void InitTownDevelop()
 		{
