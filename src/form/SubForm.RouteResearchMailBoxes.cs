@@ -397,7 +397,7 @@ namespace form
                 ResearchManager.GetInstance().UnlockResearch(research);
                 if (type_ == 34) {
                     InitTrainDevelop();
-                } else if (type_ == 36) {
+                } else if (type_ == TYPE_TOWN_DEVELOP) {
                     InitTownDevelop();
                 } else if (type_ == 30) {
                     InitBuildInvest();
