@@ -99,7 +99,7 @@ namespace form{
 		else if (type_ == 22){
 			InitMapSelectMenu();
 		}
-		else if (type_ == 23){
+		else if (type_ == TRAINSET_SELECT){
 			InitTrainSetSelect();
 		}
 		else if (type_ == 24){ //火车设置
@@ -162,7 +162,7 @@ namespace form{
 		else if (type_ == TYPE_YEARLY_REPORT){
 			InitYearlyReport();
 		}
-		else if (type_ == 44){
+		else if (type_ == RANKING){
 			InitNationalRanking();
 		}
 		else if (type_ == TYPE_RECRUIT_SELECT){ //发掘员选择
@@ -347,7 +347,7 @@ namespace form{
 		else if (type_ == 22){
 			UpdateMapSelectMenu();
 		}
-		else if (type_ == 23){
+		else if (type_ == TRAINSET_SELECT){
 			UpdateTrainSetSelect();
 		}
 		else if (type_ == 24){
@@ -410,7 +410,7 @@ namespace form{
 		else if (type_ == TYPE_YEARLY_REPORT){
 			UpdateYearlyReport();
 		}
-		else if (type_ == 44){
+		else if (type_ == RANKING){
 			UpdateNationalRanking();
 		}
 		else if (type_ == TYPE_RECRUIT_SELECT){
@@ -615,7 +615,7 @@ namespace form{
 		else if (type_ == 22){
 			DrawMapSelectMenu(g);
 		}
-		else if (type_ == 23){
+		else if (type_ == TRAINSET_SELECT){
 			DrawTrainSetSelect(g);
 		}
 		else if (type_ == 24){ //火车设置
@@ -678,7 +678,7 @@ namespace form{
 		else if (type_ == TYPE_YEARLY_REPORT){
 			DrawYearlyReport(g);
 		}
-		else if (type_ == 44){
+		else if (type_ == RANKING){
 			DrawNationalRanking(g);
 		}
 		else if (type_ == TYPE_RECRUIT_SELECT){ //发掘员选择
