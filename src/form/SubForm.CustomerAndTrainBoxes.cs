@@ -250,7 +250,7 @@ namespace form
 			TrainManager tmgr = TrainManager.GetInstance();
 			TrainSet trainSet = tmgr.GetTrainSet(index);
 			bool dark = false;
-			if (type_ == 23 && trainSet == null && index > 0 && tmgr.GetTrainSet(index - 1) == null)
+			if (type_ == TRAINSET_SELECT && trainSet == null && index > 0 && tmgr.GetTrainSet(index - 1) == null)
 			{
 				dark = true;
 			}
