@@ -148,7 +148,7 @@ namespace form
                     else if (mid == 8)
                     {
                         return Push(
-                            new SubForm(23));
+                            new SubForm(TRAINSET_SELECT));
                     }
                     else if (mid == 9)
                     {
