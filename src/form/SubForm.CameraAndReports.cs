@@ -829,7 +829,7 @@ namespace form
 		{
 			if (canvas_.CheckKeyPulse(CR))
 			{
-				Push(new SubForm(44));
+				Push(new SubForm(RANKING));
 				return Pop();
 			}
 			return true;
