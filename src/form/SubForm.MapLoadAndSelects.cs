@@ -635,7 +635,7 @@ namespace form
 							{
 								model.ChangeState( 1 );
 							}
-							Push( MakeGetEvent( 3, mapData.rankingBonusCar_, 3, false ) );
+							Push( MakeGetEvent( EventData.EVENT_TYPE_GET_TRAIN, mapData.rankingBonusCar_, 3, false ) );
 						}
 					}
 

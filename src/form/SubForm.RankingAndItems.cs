@@ -553,7 +553,7 @@ public partial class SubForm : MyFormBase {
 						item.SubStock(1);
 						Push(MakeEvent(15, item.name_, new int[]{ 3, item.id_ }, false));
 						
-						SubForm lf = MakeGetEvent(3, newCar.id_, 1, false);
+						SubForm lf = MakeGetEvent(EventData.EVENT_TYPE_GET_TRAIN, newCar.id_, 1, false);
 						lf.winFlag_ = 2;
 						lf.bool1_ = true;
 						Push(lf);
@@ -583,7 +583,7 @@ public partial class SubForm : MyFormBase {
 						item.SubStock(1);
 						Push(MakeEvent(15, item.name_, new int[]{ 4, item.id_ }, false));
 
-						SubForm lf = MakeGetEvent(4, cm2.id_, 1, false);
+						SubForm lf = MakeGetEvent(EventData.EVENT_TYPE_GET_CHIP, cm2.id_, 1, false);
 						lf.winFlag_ = 2;
 						lf.bool1_ = true;
 						Push(lf);
@@ -592,7 +592,7 @@ public partial class SubForm : MyFormBase {
 					item.SubStock(1);
 					Push(MakeEvent(15, item.name_, new int[]{ 1, item.id_ }, false));
 
-					SubForm lf = MakeGetEvent(1, -1, Lib.Random(item.value_), false);
+					SubForm lf = MakeGetEvent(EventData.EVENT_TYPE_GET_COIN, -1, Lib.Random(item.value_), false);
 					lf.winFlag_ = 2;
 					lf.bool1_ = true;
 					Push(lf);
@@ -600,7 +600,7 @@ public partial class SubForm : MyFormBase {
 					item.SubStock(1);
 					Push(MakeEvent(15, item.name_, new int[]{ 0, item.id_ }, false));
 
-					SubForm lf = MakeGetEvent(0, -1, Lib.Random(item.value_), false);
+					SubForm lf = MakeGetEvent(EventData.EVENT_TYPE_GET_MONEY, -1, Lib.Random(item.value_), false);
 					lf.winFlag_ = 2;
 					lf.bool1_ = true;
 					Push(lf);
@@ -608,7 +608,7 @@ public partial class SubForm : MyFormBase {
 					item.SubStock(1);
 					Push(MakeEvent(15, item.name_, new int[]{ 2, item.id_ }, false));
 
-					SubForm lf = MakeGetEvent(2, -1, Lib.Random(item.value_), false);
+					SubForm lf = MakeGetEvent(EventData.EVENT_TYPE_GET_POINT, -1, Lib.Random(item.value_), false);
 					lf.winFlag_ = 2;
 					lf.bool1_ = true;
 					Push(lf);

@@ -548,7 +548,7 @@ namespace form
                     apdat_.Push(CreateTownDevelopComplete(coinNum, population,
                         routePoints, extraCoins));
                     if (itemId != -1) {
-                        apdat_.Push(MakeGetEvent(5, itemId, 1, false));
+                        apdat_.Push(MakeGetEvent(EventData.EVENT_TYPE_GET_ITEM, itemId, 1, false));
                     }
                 }
                 MailManager.RemoveMail(mail);                
