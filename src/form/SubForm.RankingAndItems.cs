@@ -551,7 +551,7 @@ public partial class SubForm : MyFormBase {
 					CarModel newCar = Lib.RandomElement<CarModel>(carList);
 					if(newCar != null) {
 						item.SubStock(1);
-						Push(MakeEvent(15, item.name_, new int[]{ 3, item.id_ }, false));
+						Push(MakeEvent(EventMessage.EVENT_MSG_USE_ITEM, item.name_, new int[]{ 3, item.id_ }, false));
 						
 						SubForm lf = MakeGetEvent(EventData.EVENT_TYPE_GET_TRAIN, newCar.id_, 1, false);
 						lf.winFlag_ = 2;
@@ -581,7 +581,7 @@ public partial class SubForm : MyFormBase {
 						apdat_.ExecEvent(30, null, string.Empty, -1);
 					}else{
 						item.SubStock(1);
-						Push(MakeEvent(15, item.name_, new int[]{ 4, item.id_ }, false));
+						Push(MakeEvent(EventMessage.EVENT_MSG_USE_ITEM, item.name_, new int[]{ 4, item.id_ }, false));
 
 						SubForm lf = MakeGetEvent(EventData.EVENT_TYPE_GET_CHIP, cm2.id_, 1, false);
 						lf.winFlag_ = 2;
@@ -590,7 +590,7 @@ public partial class SubForm : MyFormBase {
 					}
 				}else if(item.type_ == 10) {
 					item.SubStock(1);
-					Push(MakeEvent(15, item.name_, new int[]{ 1, item.id_ }, false));
+					Push(MakeEvent(EventMessage.EVENT_MSG_USE_ITEM, item.name_, new int[]{ 1, item.id_ }, false));
 
 					SubForm lf = MakeGetEvent(EventData.EVENT_TYPE_GET_COIN, -1, Lib.Random(item.value_), false);
 					lf.winFlag_ = 2;
@@ -598,7 +598,7 @@ public partial class SubForm : MyFormBase {
 					Push(lf);
 				}else if(item.type_ == 11) {
 					item.SubStock(1);
-					Push(MakeEvent(15, item.name_, new int[]{ 0, item.id_ }, false));
+					Push(MakeEvent(EventMessage.EVENT_MSG_USE_ITEM, item.name_, new int[]{ 0, item.id_ }, false));
 
 					SubForm lf = MakeGetEvent(EventData.EVENT_TYPE_GET_MONEY, -1, Lib.Random(item.value_), false);
 					lf.winFlag_ = 2;
@@ -606,7 +606,7 @@ public partial class SubForm : MyFormBase {
 					Push(lf);
 				}else if(item.type_ == 15) {
 					item.SubStock(1);
-					Push(MakeEvent(15, item.name_, new int[]{ 2, item.id_ }, false));
+					Push(MakeEvent(EventMessage.EVENT_MSG_USE_ITEM, item.name_, new int[]{ 2, item.id_ }, false));
 
 					SubForm lf = MakeGetEvent(EventData.EVENT_TYPE_GET_POINT, -1, Lib.Random(item.value_), false);
 					lf.winFlag_ = 2;

@@ -66,7 +66,7 @@ namespace form
 						// All sub forms are closed before the completion message is pushed, so the
 						// message appears on an empty stack.
 						apdat_.PopAllSubForms ();
-						Push (MakeEvent (5, route.name_, null, false));
+						Push (MakeEvent (EventMessage.EVENT_MSG_OPENING, route.name_, null, false));
 						apdat_.ExecEvent (53);
 						return true;
 					} else if (!bool1_) {
