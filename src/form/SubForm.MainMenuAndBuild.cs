@@ -815,7 +815,7 @@ namespace form
             }
             else if (apdat_.IsPushSoftLabel(3))
             {
-                apdat_.frmGame_.ChangeState(0);
+                apdat_.frmGame_.ChangeState(GameForm.STATE_MAIN);
                 return Pop();
             }
             return true;
