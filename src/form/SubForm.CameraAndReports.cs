@@ -258,7 +258,7 @@ namespace form
 		private void InitTargetCustomerSelect()
 		{
 			scrollList_ = new ext.util.ScrollList(2, 3, 6, 6, 
-				56, 0, 131072, 0, true)
+				56, 0, TOUCH_TAP, 0, true)
 				.SetElementSize(109, 56)
 				.SetDrawsScrollBar(false);
 			ScrollListElementRender = DrawTargetCustomerSelectListRender;
@@ -443,7 +443,7 @@ namespace form
 			value2_ = TrainManager.GetInstance().CountRunningCarTypes();
 			int size = aryList_[0].Size();
 			scrollList_ = new ext.util.ScrollList(1, 3, size, size, 
-				59, 0, 131072, 0, true)
+				59, 0, TOUCH_TAP, 0, true)
 				.SetElementSize(220, 59)
 				.SetScrollBarOffset(2);
 			ScrollListElementRender = CarPictureBookListRender;
