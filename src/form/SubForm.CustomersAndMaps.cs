@@ -45,7 +45,7 @@ namespace form {
 
 			textTable2_ = vt.ToArray();
 
-			scrollList_ = new ScrollList( 1, 7, textTable2_.Length, textTable2_.Length, 9, 5, 131072, 27, true ).SetElementSize( 196, 9 );
+			scrollList_ = new ScrollList( 1, 7, textTable2_.Length, textTable2_.Length, 9, 5, TOUCH_TAP, 27, true ).SetElementSize( 196, 9 );
 			this.ScrollListElementRender = new ScrollListElementRenderMethod( this.DrawCustomerPlan );
 		}
 		
@@ -217,7 +217,7 @@ namespace form {
 			value2_ = map.TotalCustomers();
 			
 			int numListElements = aryList_[ page_ ].Size();
-			scrollList_ = new ScrollList( 2, 3, numListElements, numListElements, 56, 0, 131072, 0, true ).SetElementSize( 109, 56 ).SetScrollBarOffset( 2 );
+			scrollList_ = new ScrollList( 2, 3, numListElements, numListElements, 56, 0, TOUCH_TAP, 0, true ).SetElementSize( 109, 56 ).SetScrollBarOffset( 2 );
 			this.ScrollListElementRender = new ScrollListElementRenderMethod( this.DrawCustomerListBoxRender );
 			
 
@@ -760,7 +760,7 @@ namespace form {
 			array1_ = MakeTrainSetUpperUnderAffinities( TrainSetManager.GetInstance().trainSetSlots_ );
 
 			int numTrainStock = 30;
-			scrollList_ = new ScrollList( 1, 4, numTrainStock, numTrainStock, 60, 1, 131072, 0, true ).SetElementSize( 220, 60 ).SetScrollBarOffset( 2 ).SetListAreaHeightMax( 199 );
+			scrollList_ = new ScrollList( 1, 4, numTrainStock, numTrainStock, 60, 1, TOUCH_TAP, 0, true ).SetElementSize( 220, 60 ).SetScrollBarOffset( 2 ).SetListAreaHeightMax( 199 );
 			this.ScrollListElementRender = new ScrollListElementRenderMethod( this.DrawTrainSetListBoxRender );
 			
 			apdat_.ExecEvent( 105, null, "", -1 );
