@@ -492,7 +492,7 @@ namespace form
 			this.ary2_ = (Vector)researchManager.GetLockedResearchList(0);
 			this.textTables_ = researchManager.MakeTermTexts(0);
 			int size = this.ary1_.Size();
-			this.scrollList_ = new ScrollList(1, 5, size, size, 36, 1, 131072, 0, true).SetElementSize(108 * 2, 36);
+			this.scrollList_ = new ScrollList(1, 5, size, size, 36, 1, TOUCH_TAP, 0, true).SetElementSize(108 * 2, 36);
 			this.ScrollListElementRender = new SubForm.ScrollListElementRenderMethod(this.TrainDevelopListBoxRender);
 			this.apdat_.ExecEvent(57, null, string.Empty, -1);
 		}
@@ -709,7 +709,7 @@ namespace form
 			int size = (this.page_ == 0)?this.ary1_.Size():this.ary2_.Size();
 			int rowsNum = (this.page_ == 0)?3:5;
 			int areaHeightMax = (this.page_ == 0)?101:184;
-			this.scrollList_ = new ScrollList(1, rowsNum, size, size, 36, 1, 131072, 0, true).SetElementSize(108 * 2, 36).SetListAreaHeightMax(areaHeightMax);
+			this.scrollList_ = new ScrollList(1, rowsNum, size, size, 36, 1, TOUCH_TAP, 0, true).SetElementSize(108 * 2, 36).SetListAreaHeightMax(areaHeightMax);
 			this.ScrollListElementRender = new SubForm.ScrollListElementRenderMethod(this.TownDevelopListBoxRender);
 			this.apdat_.ExecEvent(59, null, string.Empty, -1);
 		}
