@@ -109,7 +109,7 @@ public partial class SubForm : MyFormBase {
 		int numMapData = apdat_.rankingData_.Length;
 		scrollList_ = new ScrollList(1, 10,
 		                             numMapData, numMapData,
-		                             26, 1, 131072,
+		                             26, 1, TOUCH_TAP,
 		                             0, true)
 			.SetElementSize(212, 26)
 			.SetScrollBarOffset(2);
@@ -403,7 +403,7 @@ public partial class SubForm : MyFormBase {
 
         scrollList_ = new ScrollList(6, 4,
                                      ary1_.Size(), ary1_.Size(),
-                                     40, 1, 131072, 
+                                     40, 1, TOUCH_TAP, 
                                      3, true)
             .SetElementSize(32, 32)
             .SetScrollBarOffset(8)
