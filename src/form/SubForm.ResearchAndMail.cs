@@ -141,7 +141,7 @@ namespace form
 			
 			int x = 10;
 			int y = x;
-			scrollList_ = new ScrollList (1, 4, x, y, 50, 1, 131072).
+			scrollList_ = new ScrollList (1, 4, x, y, 50, 1, TOUCH_TAP).
 				SetElementSize(222, 50).SetScrollBarOffset(1).SetListAreaHeightMax(179);
 			ScrollListElementRender = new ScrollListElementRenderMethod (ResearchListBoxRender);
 			apdat_.ExecEvent (54);
@@ -404,7 +404,7 @@ namespace form
 			textTables_ = rsma.MakeTermTexts (1);
 			
 			int size = ary1_.Size ();
-			scrollList_ = new ScrollList (1, 5, size, size, 36, 1, 131072).SetElementSize (216, 36);
+			scrollList_ = new ScrollList (1, 5, size, size, 36, 1, TOUCH_TAP).SetElementSize (216, 36);
 			ScrollListElementRender = new ScrollListElementRenderMethod (BuildInvestListBoxRender);
 			
 			apdat_.ExecEvent (58);
@@ -539,7 +539,7 @@ namespace form
 			// value1_ caches the mail count so that changes can be detected in the update.
 			value1_ = MailManager.GetAllMailsNum ();
 
-			scrollList_ = new ScrollList (1, 8, value1_, value1_, 22, 1, 131072).
+			scrollList_ = new ScrollList (1, 8, value1_, value1_, 22, 1, TOUCH_TAP).
 				SetElementSize(218, 22);
 			ScrollListElementRender = new ScrollListElementRenderMethod(MailBoxListBoxRender);
 
