@@ -190,7 +190,7 @@ namespace form
 			}
 
 			int numOfEleDisp = itemList_.Size();
-			scrollList_ = new ScrollList(2, 4, numOfEleDisp, numOfEleDisp, 40, 1, 0x00020000, 0, true);
+			scrollList_ = new ScrollList(2, 4, numOfEleDisp, numOfEleDisp, 40, 1, TOUCH_TAP, 0, true);
 
 			apdat_.ExecEvent(66);
 		}
@@ -320,7 +320,7 @@ namespace form
 			}
 
 			int numOfEleDisp = itemList_.Size();
-			scrollList_ = new ScrollList(2, 3, numOfEleDisp, numOfEleDisp, CoinShopBoxHeight, 0, 0x00020000, 0, true);
+			scrollList_ = new ScrollList(2, 3, numOfEleDisp, numOfEleDisp, CoinShopBoxHeight, 0, TOUCH_TAP, 0, true);
 
 			Push(new BillingForm(6));
 
@@ -466,7 +466,7 @@ namespace form
 
 			int size = ary1_.Size();
 
-			scrollList_ = new ScrollList(1, 9, size, size, 12, 6, 0x00020000, 0, true);
+			scrollList_ = new ScrollList(1, 9, size, size, 12, 6, TOUCH_TAP, 0, true);
 			scrollList_.SetElementSize(188, 12).SetScrollBarOffset(12);
 
 			ScrollListElementRender = DrawBuildInfoListBox;
