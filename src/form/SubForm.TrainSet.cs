@@ -756,7 +756,7 @@ namespace form
 			array1_ = MakeTrainSetUpperUnderAffinities(ts);
 
 			int max = ary1_.Size();
-			scrollList_ = new ScrollList(1, 3, max, max, 60, 1, 0x20000, 0, true)
+			scrollList_ = new ScrollList(1, 3, max, max, 60, 1, TOUCH_TAP, 0, true)
 				.SetElementSize(220, 60)
 				.SetScrollBarOffset(2)
 				.SetListAreaHeightMax(131);
@@ -868,7 +868,7 @@ namespace form
 			
 			int max = ary1_.Size();
 
-			scrollList_ = new ScrollList(1, 5, max, max, 40, 1, 0x20000, 0, true)
+			scrollList_ = new ScrollList(1, 5, max, max, 40, 1, TOUCH_TAP, 0, true)
 				.SetElementSize(218, 40);
 			
 			ScrollListElementRender = DrawRouteSelectListBoxRender;
