@@ -477,7 +477,7 @@ namespace form {
 		public override int GetTouchValue(int type, int index) {
 			type = (int)(type & 0xFFFF0000);
 			switch (type) {
-			case 0x00020000:
+			case TOUCH_TAP:
 				return select_;
 			case 0x000C0000:
 				return select2_;
@@ -505,7 +505,7 @@ namespace form {
 		public override void SetTouchValue(int type, int value) {
 			type = (int)(type & 0xFFFF0000);
 			switch (type) {
-			case 0x00020000:
+			case TOUCH_TAP:
 				select_ = value;
 				if (type_ == 2) {
 					AddSubMenu(SUB_MENU[select_], true);
@@ -639,7 +639,7 @@ namespace form {
 				int select = 0;
 				switch (c.id) {
 				case 3:
-					if ((c.value & 0xFFFF0000) == 0x00020000) {
+					if ((c.value & 0xFFFF0000) == TOUCH_TAP) {
 						if (e.type == TouchEvent.PRESSED || e.type == TouchEvent.FOCUSED) {
 							select = (c.value & 0xFFFF) - select_;
 						}
@@ -664,7 +664,7 @@ namespace form {
 				int select = 0;
 				switch (c.id) {
 				case 3:
-					if ((c.value & 0xFFFF0000) == 0x00020000) {
+					if ((c.value & 0xFFFF0000) == TOUCH_TAP) {
 						if (e.type == TouchEvent.PRESSED || e.type == TouchEvent.FOCUSED) {
 							select = (c.value & 0xFFFF) - select_;
 						}
@@ -680,7 +680,7 @@ namespace form {
 					scrollList_.SetElementsMaxNum(aryList_[select_].Size());
 					scrollList_.ResetScroll();
 					select2_ = 0;
-					TouchComponent tc = view_.GetComponent(3, 0x00020000|select_);
+					TouchComponent tc = view_.GetComponent(3, TOUCH_TAP|select_);
 					if (tc != null) {
 						view_.AddEffect(TouchEffect.ID_BUILDTAB, tc.paintX, tc.paintY, -1, tc);
 					}
