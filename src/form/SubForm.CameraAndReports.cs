@@ -118,7 +118,7 @@ namespace form
 
 		public static SubForm CreateTownDevelopConfirm(int researcherIndex, ResearchData research)
 		{
-			return new SubForm(37)
+			return new SubForm(TYPE_TOWN_DEVELOP_CONFIRM)
 			{
 				value1_ = researcherIndex,
 				research_ = research
@@ -162,7 +162,7 @@ namespace form
 				{
 					apdat_.PayCost(research_.cost_, research_.currency_, delegate
 					{
-						BackTo(28);
+						BackTo(TYPE_RESEARCH);
 						ResearchManager.GetInstance().StartResearch(value1_, research_.id_);
 						apdat_.ExecEvent(120, null, string.Empty, -1);
 						Push(CreateMessageBox("周边的开发\n可以开始了。"));
@@ -175,7 +175,7 @@ namespace form
 					{
 						apdat_.PayCost(research_.cost_, research_.currency_, delegate
 						{
-							BackTo(28);
+							BackTo(TYPE_RESEARCH);
 							apdat_.SubCoin(5);
 							ResearchManager.GetInstance().StartResearch(value1_, research_.id_);
 							ResearchManager.GetInstance().CompleteResearch(value1_);
@@ -192,7 +192,7 @@ namespace form
 				}
 			}
 
-			if (canvas_.CheckKeyPulse(1048576))
+			if (canvas_.CheckKeyPulse(CR))
 			{
 				dialog_ = MakeDialog(4, 
 					LT("<0>的周边", "健康城") + "\n" +
@@ -258,7 +258,7 @@ namespace form
 		private void InitTargetCustomerSelect()
 		{
 			scrollList_ = new ext.util.ScrollList(2, 3, 6, 6, 
-				56, 0, 131072, 0, true)
+				56, 0, TOUCH_TAP, 0, true)
 				.SetElementSize(109, 56)
 				.SetDrawsScrollBar(false);
 			ScrollListElementRender = DrawTargetCustomerSelectListRender;
@@ -314,7 +314,7 @@ namespace form
 
 			frame_ = (frame_ + 1) % 2147483647;
 			scrollList_.Update(true);
-			if (canvas_.CheckKeyPulse(1048576))
+			if (canvas_.CheckKeyPulse(CR))
 			{
 				int targetCustomerId2 = apdat_.GetTargetCustomerId(select_);
 				if (targetCustomerId2 == -1)
@@ -328,7 +328,7 @@ namespace form
 			}
 			else
 			{
-				if (canvas_.CheckKeyPulse(33554432))
+				if (canvas_.CheckKeyPulse(Canvas.KEY_USER1))
 				{
 					int targetCustomerId3 = apdat_.GetTargetCustomerId(select_);
 					if (targetCustomerId3 != -1)
@@ -379,7 +379,7 @@ namespace form
 		public static SubForm CreateCameraMove(int cursorTargetX, int cursorTargetY,
 		                                       SubForm.CameraMovedMethod cameraMovedMethod = null)
 		{
-			return new SubForm(39)
+			return new SubForm(TYPE_CAMERA_MOVE)
 			{
 				value1_ = cursorTargetX,
 				value2_ = cursorTargetY,
@@ -443,7 +443,7 @@ namespace form
 			value2_ = TrainManager.GetInstance().CountRunningCarTypes();
 			int size = aryList_[0].Size();
 			scrollList_ = new ext.util.ScrollList(1, 3, size, size, 
-				59, 0, 131072, 0, true)
+				59, 0, TOUCH_TAP, 0, true)
 				.SetElementSize(220, 59)
 				.SetScrollBarOffset(2);
 			ScrollListElementRender = CarPictureBookListRender;
@@ -456,12 +456,12 @@ namespace form
 
 			scrollList_.Update(true);
 			bool pageChanged = false;
-			if (canvas_.CheckKeyRepeat(262144))
+			if (canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT))
 			{
 				page_ = (page_ + 1) % pagesNum_;
 				pageChanged = true;
 			}
-			else if (canvas_.CheckKeyRepeat(65536))
+			else if (canvas_.CheckKeyRepeat(Canvas.KEY_LEFT))
 			{
 				page_ = (page_ - 1 + pagesNum_) % pagesNum_;
 				pageChanged = true;
@@ -539,11 +539,11 @@ namespace form
 
 		private bool UpdateBalanceReport()
 		{
-			if (canvas_.CheckKeyRepeat(262144))
+			if (canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT))
 			{
 				page_ = (page_ + 1) % pagesNum_;
 			}
-			else if (canvas_.CheckKeyRepeat(65536))
+			else if (canvas_.CheckKeyRepeat(Canvas.KEY_LEFT))
 			{
 				page_ = (page_ - 1 + pagesNum_) % pagesNum_;
 			}
@@ -630,7 +630,7 @@ namespace form
 
 		public static SubForm CreateMapLevelUp(int mapDataId, int popEventId, int addChipModelNum)
 		{
-			return new SubForm(42)
+			return new SubForm(TYPE_MAP_LEVEL_UP)
 			{
 				value1_ = mapDataId,
 				value2_ = popEventId,
@@ -653,7 +653,7 @@ namespace form
 
 			apdat_.resCom_.seb[65].Frame();
 
-			if (canvas_.CheckKeyPulse(1048576))
+			if (canvas_.CheckKeyPulse(CR))
 			{
 				apdat_.AddCoin(5);
 				return Pop();
@@ -715,7 +715,7 @@ namespace form
 
 		public static SubForm CreateYearlyReport(int[] results)
 		{
-			return new SubForm(43)
+			return new SubForm(TYPE_YEARLY_REPORT)
 			{
 				array1_ = results
 			};
@@ -827,9 +827,9 @@ namespace form
 
 		private bool UpdateYearlyReport()
 		{
-			if (canvas_.CheckKeyPulse(1048576))
+			if (canvas_.CheckKeyPulse(CR))
 			{
-				Push(new SubForm(44));
+				Push(new SubForm(RANKING));
 				return Pop();
 			}
 			return true;

@@ -73,7 +73,7 @@ namespace form
 					//レベルロック表示
 					apdat_.resCom_.DrawSeb(g, x + 1, y + 1, 62);
 					apdat_.resCom_.DrawSeb(g, x + 10, y + 3 + (loopCounter_ / 10) % 2, 135);
-					GameView.AddTouch(g, 11, x, y, 40, 54, 131072 | index, TouchOption.Create(8).Keys(33554432).Margin(0, 0, 0, 0));
+					GameView.AddTouch(g, 11, x, y, 40, 54, 131072 | index, TouchOption.Create(8).Keys(Canvas.KEY_USER1).Margin(0, 0, 0, 0));
 				}
 
 				apdat_.DrawHuman(g, x + 20, y + 43, 5, loopCounter_, chara, 100, -1);
@@ -250,7 +250,7 @@ namespace form
 			TrainManager tmgr = TrainManager.GetInstance();
 			TrainSet trainSet = tmgr.GetTrainSet(index);
 			bool dark = false;
-			if (type_ == 23 && trainSet == null && index > 0 && tmgr.GetTrainSet(index - 1) == null)
+			if (type_ == TRAINSET_SELECT && trainSet == null && index > 0 && tmgr.GetTrainSet(index - 1) == null)
 			{
 				dark = true;
 			}

@@ -109,7 +109,7 @@ public partial class SubForm : MyFormBase {
 		int numMapData = apdat_.rankingData_.Length;
 		scrollList_ = new ScrollList(1, 10,
 		                             numMapData, numMapData,
-		                             26, 1, 131072,
+		                             26, 1, TOUCH_TAP,
 		                             0, true)
 			.SetElementSize(212, 26)
 			.SetScrollBarOffset(2);
@@ -214,13 +214,13 @@ public partial class SubForm : MyFormBase {
 		    return true;
 		}
 
-		if(canvas_.CheckKeyRepeat(262144)) {
+		if(canvas_.CheckKeyRepeat(Canvas.KEY_RIGHT)) {
 			page_ = (page_ + 1) % pagesNum_;
-		}else if(canvas_.CheckKeyRepeat(65536)) {
+		}else if(canvas_.CheckKeyRepeat(Canvas.KEY_LEFT)) {
 			page_ = (page_ - 1 + pagesNum_) % pagesNum_;
 		}
 
-		if(canvas_.CheckKeyPulse(1048576)) {
+		if(canvas_.CheckKeyPulse(CR)) {
 		    Character tc = ary1_.ElementAt(page_) as Character;
 			apdat_.PayCost(tc.recruitCost_, 1,
 			               delegate(bool result) {
@@ -352,7 +352,7 @@ public partial class SubForm : MyFormBase {
 				processStep_ = 1;
 			}
 		}else if (processStep_ == 1) {
-			if(canvas_.CheckKeyPulse(1048576)) {
+			if(canvas_.CheckKeyPulse(CR)) {
 				processStep_ = 2;
 			}
 		}else if (processStep_ == 2) {
@@ -403,7 +403,7 @@ public partial class SubForm : MyFormBase {
 
         scrollList_ = new ScrollList(6, 4,
                                      ary1_.Size(), ary1_.Size(),
-                                     40, 1, 131072, 
+                                     40, 1, TOUCH_TAP, 
                                      3, true)
             .SetElementSize(32, 32)
             .SetScrollBarOffset(8)
@@ -458,12 +458,12 @@ public partial class SubForm : MyFormBase {
 
         scrollList_.Update(true);
 
-        if(canvas_.CheckKeyPulse(1048576)) {
+        if(canvas_.CheckKeyPulse(CR)) {
 			if(ary1_.IsEmpty()) {
 				return true;
 			}
 			textAry_ = MakeItemParamStrs(ary1_.ElementAt(select_) as ItemData);
-		}else if(canvas_.CheckKeyPulse(33554432)) {
+		}else if(canvas_.CheckKeyPulse(Canvas.KEY_USER1)) {
 			if(ary1_.IsEmpty()) {
 				return true;
 			}
@@ -551,9 +551,9 @@ public partial class SubForm : MyFormBase {
 					CarModel newCar = Lib.RandomElement<CarModel>(carList);
 					if(newCar != null) {
 						item.SubStock(1);
-						Push(MakeEvent(15, item.name_, new int[]{ 3, item.id_ }, false));
+						Push(MakeEvent(EventMessage.EVENT_MSG_USE_ITEM, item.name_, new int[]{ 3, item.id_ }, false));
 						
-						SubForm lf = MakeGetEvent(3, newCar.id_, 1, false);
+						SubForm lf = MakeGetEvent(EventData.EVENT_TYPE_GET_TRAIN, newCar.id_, 1, false);
 						lf.winFlag_ = 2;
 						lf.bool1_ = true;
 						Push(lf);
@@ -581,34 +581,34 @@ public partial class SubForm : MyFormBase {
 						apdat_.ExecEvent(30, null, string.Empty, -1);
 					}else{
 						item.SubStock(1);
-						Push(MakeEvent(15, item.name_, new int[]{ 4, item.id_ }, false));
+						Push(MakeEvent(EventMessage.EVENT_MSG_USE_ITEM, item.name_, new int[]{ 4, item.id_ }, false));
 
-						SubForm lf = MakeGetEvent(4, cm2.id_, 1, false);
+						SubForm lf = MakeGetEvent(EventData.EVENT_TYPE_GET_CHIP, cm2.id_, 1, false);
 						lf.winFlag_ = 2;
 						lf.bool1_ = true;
 						Push(lf);
 					}
 				}else if(item.type_ == 10) {
 					item.SubStock(1);
-					Push(MakeEvent(15, item.name_, new int[]{ 1, item.id_ }, false));
+					Push(MakeEvent(EventMessage.EVENT_MSG_USE_ITEM, item.name_, new int[]{ 1, item.id_ }, false));
 
-					SubForm lf = MakeGetEvent(1, -1, Lib.Random(item.value_), false);
+					SubForm lf = MakeGetEvent(EventData.EVENT_TYPE_GET_COIN, -1, Lib.Random(item.value_), false);
 					lf.winFlag_ = 2;
 					lf.bool1_ = true;
 					Push(lf);
 				}else if(item.type_ == 11) {
 					item.SubStock(1);
-					Push(MakeEvent(15, item.name_, new int[]{ 0, item.id_ }, false));
+					Push(MakeEvent(EventMessage.EVENT_MSG_USE_ITEM, item.name_, new int[]{ 0, item.id_ }, false));
 
-					SubForm lf = MakeGetEvent(0, -1, Lib.Random(item.value_), false);
+					SubForm lf = MakeGetEvent(EventData.EVENT_TYPE_GET_MONEY, -1, Lib.Random(item.value_), false);
 					lf.winFlag_ = 2;
 					lf.bool1_ = true;
 					Push(lf);
 				}else if(item.type_ == 15) {
 					item.SubStock(1);
-					Push(MakeEvent(15, item.name_, new int[]{ 2, item.id_ }, false));
+					Push(MakeEvent(EventMessage.EVENT_MSG_USE_ITEM, item.name_, new int[]{ 2, item.id_ }, false));
 
-					SubForm lf = MakeGetEvent(2, -1, Lib.Random(item.value_), false);
+					SubForm lf = MakeGetEvent(EventData.EVENT_TYPE_GET_POINT, -1, Lib.Random(item.value_), false);
 					lf.winFlag_ = 2;
 					lf.bool1_ = true;
 					Push(lf);
@@ -714,7 +714,7 @@ public partial class SubForm : MyFormBase {
 				processStep_ = 1;
 			}
 		}else if (processStep_ == 1) {
-			if(canvas_.CheckKeyPulse(1048576)) {
+			if(canvas_.CheckKeyPulse(CR)) {
 				processStep_ = 2;
 			}
 		}else if (processStep_ == 2) {

@@ -397,7 +397,7 @@ namespace form
                 ResearchManager.GetInstance().UnlockResearch(research);
                 if (type_ == 34) {
                     InitTrainDevelop();
-                } else if (type_ == 36) {
+                } else if (type_ == TYPE_TOWN_DEVELOP) {
                     InitTownDevelop();
                 } else if (type_ == 30) {
                     InitBuildInvest();
@@ -514,19 +514,19 @@ namespace form
             MailData mailData = mail.mailData_;
             if (mailData.category_ == 2) {
                 ResearchData researchData = mail.researchData_;
-                int eventCharaId = -1;
+                int itemId = -1;
                 if (mailData.script_.Length > 0) {
                     int[] script = mailData.script_[0];
-                    if (script[0] == 15) {
-                        eventCharaId = script[1];
+                    if (script[0] == AppData.SCR_ITEM) {
+                        itemId = script[1];
                     }
                 }
                 mail.itemReceived_ = true;
                 if (researchData.type_ == 1) {
-                    apdat_.ExecuteScript(new int[] { 29, researchData.dataId_, eventCharaId },
+                    apdat_.ExecuteScript(new int[] { AppData.SCR_CHIP, researchData.dataId_, itemId },
                         String.Empty, -1);
                 } else if (researchData.type_ == 0) {
-                    apdat_.ExecuteScript(new int[] { 28, researchData.dataId_, eventCharaId },
+                    apdat_.ExecuteScript(new int[] { AppData.SCR_CAR, researchData.dataId_, itemId },
                         String.Empty, -1);
                 } else if (researchData.type_ == 2) {
                     int coinNum = researchData.bonusValues_[0];
@@ -538,17 +538,17 @@ namespace form
                         }
                     }
                     int extraCoins = apdat_.save_.ints[18];
-                    int mapId = researchData.bonusValues_[2];
-                    if (mapId != -1) {
-                        apdat_.ExecuteScript(new int[] { 27, mapId },
+                    int charaId = researchData.bonusValues_[2];
+                    if (charaId != -1) {
+                        apdat_.ExecuteScript(new int[] { AppData.SCR_CHARA, charaId },
                             String.Empty, -1);
                     }
                     apdat_.AddPopulation(population, false);
                     apdat_.AddRoutePoint(routePoints);
                     apdat_.Push(CreateTownDevelopComplete(coinNum, population,
                         routePoints, extraCoins));
-                    if (eventCharaId != -1) {
-                        apdat_.Push(MakeGetEvent(5, eventCharaId, 1, false));
+                    if (itemId != -1) {
+                        apdat_.Push(MakeGetEvent(EventData.EVENT_TYPE_GET_ITEM, itemId, 1, false));
                     }
                 }
                 MailManager.RemoveMail(mail);                

@@ -190,7 +190,7 @@ namespace form
 			}
 
 			int numOfEleDisp = itemList_.Size();
-			scrollList_ = new ScrollList(2, 4, numOfEleDisp, numOfEleDisp, 40, 1, 0x00020000, 0, true);
+			scrollList_ = new ScrollList(2, 4, numOfEleDisp, numOfEleDisp, 40, 1, TOUCH_TAP, 0, true);
 
 			apdat_.ExecEvent(66);
 		}
@@ -202,7 +202,7 @@ namespace form
 
 			scrollList_.Update(true);
 
-			if (canvas_.CheckKeyPulse(0x00100000) == true)
+			if (canvas_.CheckKeyPulse(CR) == true)
 			{
 				ItemData item = itemList_.ElementAt(select_);
 				if (item.currency_ == 0)
@@ -320,7 +320,7 @@ namespace form
 			}
 
 			int numOfEleDisp = itemList_.Size();
-			scrollList_ = new ScrollList(2, 3, numOfEleDisp, numOfEleDisp, CoinShopBoxHeight, 0, 0x00020000, 0, true);
+			scrollList_ = new ScrollList(2, 3, numOfEleDisp, numOfEleDisp, CoinShopBoxHeight, 0, TOUCH_TAP, 0, true);
 
 			Push(new BillingForm(6));
 
@@ -334,7 +334,7 @@ namespace form
 
 			scrollList_.Update(true);
 
-			if (canvas_.CheckKeyPulse(0x00100000) == true)
+			if (canvas_.CheckKeyPulse(CR) == true)
 			{
 				ItemData item = itemList_.ElementAt(select_);
 				if (item.currency_ == 1)
@@ -466,7 +466,7 @@ namespace form
 
 			int size = ary1_.Size();
 
-			scrollList_ = new ScrollList(1, 9, size, size, 12, 6, 0x00020000, 0, true);
+			scrollList_ = new ScrollList(1, 9, size, size, 12, 6, TOUCH_TAP, 0, true);
 			scrollList_.SetElementSize(188, 12).SetScrollBarOffset(12);
 
 			ScrollListElementRender = DrawBuildInfoListBox;
@@ -515,7 +515,7 @@ namespace form
 					scrollList_.Update(false);
 				}
 
-				if (canvas_.CheckKeyRepeat(0x00080000) == true)
+				if (canvas_.CheckKeyRepeat(Canvas.KEY_DOWN) == true)
 				{
 					page_ = (page_ + 1) % pagesNum_;
 
@@ -524,7 +524,7 @@ namespace form
 						scrollList_.ResetScroll();
 					}
 				}
-				else if (canvas_.CheckKeyRepeat(0x00020000) == true)
+				else if (canvas_.CheckKeyRepeat(Canvas.KEY_UP) == true)
 				{
 					page_ = (page_ - 1 + pagesNum_) % pagesNum_;
 
@@ -534,7 +534,7 @@ namespace form
 					}
 				}
 
-				if (canvas_.CheckKeyPulse(0x00100000) == true)
+				if (canvas_.CheckKeyPulse(CR) == true)
 				{
 					if (building_ != null)
 					{
