@@ -16,10 +16,6 @@ namespace ext.util
 	{
 		private const int TOUCH_SCROLL_AREA = 19;
 		private const int TOUCH_ELEMENT = 0xb;
-		private const int KEY_LEFT = Canvas.KEY_LEFT;
-		private const int KEY_UP = Canvas.KEY_UP;
-		private const int KEY_RIGHT = Canvas.KEY_RIGHT;
-		private const int KEY_DOWN = Canvas.KEY_DOWN;
 		private const int SCROLL_BAR_W = 3;
 
 		private readonly int width_;
@@ -261,18 +257,18 @@ namespace ext.util
 			if (keys)
 			{
 				Canvas canvas = Canvas.GetInstance();
-				foreach (int key in new int[] { KEY_LEFT, KEY_UP, KEY_RIGHT, KEY_DOWN })
+				foreach (int key in new int[] { Canvas.KEY_LEFT, Canvas.KEY_UP, Canvas.KEY_RIGHT, Canvas.KEY_DOWN })
 				{
 					if (canvas.CheckKeyPulse(key))
 					{
 						pressed |= key;
 					}
 				}
-				if (IsVertical() && (pressed & KEY_UP) != 0)
+				if (IsVertical() && (pressed & Canvas.KEY_UP) != 0)
 				{
 					scroll_ += elementPitch_;
 				}
-				if (IsVertical() && (pressed & KEY_DOWN) != 0)
+				if (IsVertical() && (pressed & Canvas.KEY_DOWN) != 0)
 				{
 					scroll_ -= elementPitch_;
 				}
