@@ -693,6 +693,7 @@ namespace tests
 					Assert.True(h.RunUntil(() => h.Top == h.Data.frmGame_), "top " + h.Top);
 					Assert.Equal(first.id_, h.Data.map_.dataId_);
 					Assert.Equal(money, h.Data.GetMoney());
+					Assert.Equal("新站", h.Data.save_.strs[main.AppData.SAVES_NAME]);
 				}
 			} finally {
 				System.IO.Directory.Delete(saveDir, true);

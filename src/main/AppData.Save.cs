@@ -210,6 +210,7 @@ namespace main
 		public void OnGameLoaded()
 		{
 			sysSave_.ints[6] = map_.GetMapData().id_;
+			save_.strs[SAVES_NAME] = GetCurrentStationName();
 			ChangeSeasonChip(save_.ints[(int)SaveData.INT.Season]);
 			if (customerSlots_ == null)
 			{
